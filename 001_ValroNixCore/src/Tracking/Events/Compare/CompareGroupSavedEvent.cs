@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using ValroNix.Core.Data.Models.Compare.Interfaces;
+using ValroNix.Core.Data.Models.Common.Interfaces;
+
+namespace ValroNix.Core.Tracking.Events.Compare
+{
+    /// <summary>
+    /// Analytics event for saving a comparison group. It records the group name and its drugs.
+    /// </summary>
+    public class CompareGroupSavedEvent : BaseCompareItemsEvent
+    {
+        public CompareGroupSavedEvent(List<IDrugSummaryInfo> compareItems, string groupName) : base(compareItems, groupName)
+        {
+        }
+    }
+}

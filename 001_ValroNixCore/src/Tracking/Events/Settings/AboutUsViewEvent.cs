@@ -1,0 +1,14 @@
+namespace ValroNix.Core.Tracking.Events.Settings
+{
+    /// <summary>
+    /// Page-view event with no properties, sent to both destinations.
+    /// </summary>
+    public class AboutUsViewEvent : TrackingEvent
+    {
+
+        public AboutUsViewEvent() : base(TrackingDestinationTypes.Both)
+        {
+        }
+
+    }
+}

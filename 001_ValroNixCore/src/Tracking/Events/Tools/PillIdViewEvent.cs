@@ -1,0 +1,14 @@
+namespace ValroNix.Core.Tracking.Events.Tools
+{
+    /// <summary>
+    /// Page-view event with no properties, sent to both destinations.
+    /// </summary>
+    public class PillIdViewEvent : TrackingEvent
+    {
+
+        public PillIdViewEvent() : base(TrackingDestinationTypes.Both)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,21 @@
+using Android.Content;
+using ValroNix.Core.Controls;
+using Xamarin.Forms.Platform.Android;
+
+namespace ValroNix.Droid.CustomRenderers
+{
+    public class CreateAccountTableViewRenderer : TableViewRenderer
+    {
+        public CreateAccountTableViewRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.TableView> e)
+        {
+            base.OnElementChanged(e);
+            // Control can be null when the element is being detached.
+            if (Control == null) return;
+            Control.DividerHeight = 0;
+        }
+    }
+}

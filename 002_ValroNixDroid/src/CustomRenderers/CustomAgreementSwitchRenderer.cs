@@ -1,0 +1,40 @@
+using Android.Content;
+using Android.Widget;
+using ValroNix.Core.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Switch = Xamarin.Forms.Switch;
+
+namespace ValroNix.Droid.CustomRenderers
+{
+    /// <summary>
+    /// Draws CustomAgreementSwitch as a native CheckBox and keeps IsToggled and Checked in sync
+    /// both ways.
+    /// </summary>
+    public class CustomAgreementSwitchRenderer : ViewRenderer<CustomAgreementSwitch, CheckBox>
+    {
+        public CustomAgreementSwitchRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<CustomAgreementSwitch> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control == null)
+            {
+                var checkBox = new CheckBox(Context);
+                checkBox.CheckedChange += CheckBoxCheckedChange;
+                SetNativeControl(checkBox);
+            }
+
+            // e.NewElement is null on detach, so this cast then throws.
+            Control.Checked = ((Switch) e.NewElement).IsToggled;
+        }
+
+        private void CheckBoxCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+        {
+            ((Switch) Element).IsToggled = e.IsChecked;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Reactive.Linq;
+using EightBot.BigBang.ViewModel;
+using FluentValidation;
+using ValroNix.MobileCore.Extensions;
+using ValroNix.MobileCore.ViewModels.Claims;
+using ReactiveUI;
+
+namespace ValroNix.MobileCore.ViewModels.Estimates
+{
+    /// <summary>
+    /// Holds the vehicle type for an estimate operation; it has no validation, no title and no
+    /// reactive bindings.
+    /// </summary>
+    public class Operation : ViewModelBase<Operation>
+    {
+        /// <summary>
+        /// Kept protected so derived operation view models can set the fields without going through
+        /// change notification.
+        /// </summary>
+        protected int _vehicleTypeId;
+        protected string _vehicleType;
+
+        public Operation()
+        {
+        }
+
+        public int VehicleTypeId
+        {
+            get { return _vehicleTypeId; }
+            set { this.RaiseAndSetIfChanged(ref _vehicleTypeId, value); }
+        }
+
+        public string VehicleType
+        {
+            get { return _vehicleType; }
+            set { this.RaiseAndSetIfChanged(ref _vehicleType, value); }
+        }
+
+        public override string Title => string.Empty;
+
+        public override AbstractValidator<Operation> Validator => null;
+
+        protected override void RegisterObservables()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,99 @@
+namespace ValroNix.MobileCore.ViewModels
+{
+    using EightBot.BigBang.ViewModel;
+    using FluentValidation;
+    using Humanizer;
+    using ValroNix.Models;
+    using ReactiveUI;
+    using System;
+    using System.Linq;
+    using System.Reactive.Linq;
+
+    /// <summary>
+    /// A note on an entity, with display strings derived from its raw fields.
+    /// </summary>
+    public class Note : ViewModelBase<Note>
+    {
+        private int _noteId;
+        private NoteType _noteType;
+        private int _entityId;
+        private string _value;
+        private string _takenBy;
+        private DateTimeOffset _takenDate;
+        private bool _internal;
+        private ObservableAsPropertyHelper<string> _takenDateFormatted;
+        private ObservableAsPropertyHelper<string> _headerFormatted;
+        private ObservableAsPropertyHelper<string> _valueFormatted;
+
+        public int NoteId
+        {
+            get { return _noteId; }
+            set { this.RaiseAndSetIfChanged(ref _noteId, value); }
+        }
+
+        public NoteType NoteType
+        {
+            get { return _noteType; }
+            set { this.RaiseAndSetIfChanged(ref _noteType, value); }
+        }
+
+        public int EntityId
+        {
+            get { return _entityId; }
+            set { this.RaiseAndSetIfChanged(ref _entityId, value); }
+        }
+
+        public string Value
+        {
+            get { return _value; }
+            set { this.RaiseAndSetIfChanged(ref _value, value); }
+        }
+
+        public string TakenBy
+        {
+            get { return _takenBy; }
+            set { this.RaiseAndSetIfChanged(ref _takenBy, value); }
+        }
+
+        public DateTimeOffset TakenDate
+        {
+            get { return _takenDate; }
+            set { this.RaiseAndSetIfChanged(ref _takenDate, value); }
+        }
+
+        public bool Internal
+        {
+            get { return _internal; }
+            set { this.RaiseAndSetIfChanged(ref _internal, value); }
+        }
+
+        public string TakenDateFormatted { get { return _takenDateFormatted.Value; } }
+
+        public string HeaderFormatted { get { return _headerFormatted.Value; } }
+
+        public string ValueFormatted { get { return _valueFormatted.Value; } }
+
+        public override string Title { get { return string.Empty; } }
+
+        public override AbstractValidator<Note> Validator { get { return null; } }
+
+        protected override void RegisterObservables()
+        {
+            // Humanize turns the local time into a relative phrase, so this text reads against the
+            // current clock but only refreshes when TakenDate itself changes.
+            this.WhenAny(vm => vm.TakenDate, td => td.Value.ToLocalTime().Humanize())
+                .ToProperty(this, x => x.TakenDateFormatted, out _takenDateFormatted);
+
+            // Both author and date feed the header; a change to either rebuilds it, e.g. "Sam on 3
+            // Mar 2015:" in the device's local time.
+            this.WhenAnyValue(vm => vm.TakenBy, vm => vm.TakenDate)
+                .Select(x => string.Format("{0} on {1:d MMM yyyy}:", x.Item1, x.Item2.ToLocalTime()))
+                .ToProperty(this, vm => vm.HeaderFormatted, out _headerFormatted);
+
+            // Internal is read inside the selector and is not observed, so flipping Internal alone
+            // leaves ValueFormatted stale until Value changes again.
+            this.WhenAny(vm => vm.Value, nt => this.Internal ? string.Format("{0} {1}", "[Internal]", nt.Value) : nt.Value)
+                .ToProperty(this, x => x.ValueFormatted, out _valueFormatted);
+        }
+    }
+}

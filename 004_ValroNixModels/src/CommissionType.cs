@@ -1,0 +1,11 @@
+namespace ValroNix.Models
+{
+    /// <summary>
+    /// Amount and Panel are the two ways a commission can be counted.
+    /// </summary>
+    public enum CommissionType
+    {
+        Amount = 1,
+        Panel = 2
+    }
+}

@@ -1,0 +1,14 @@
+namespace ValroNix.Models.Enums
+{
+    /// <summary>
+    /// NotSet = 0 is the default, so an unassigned field reads as NotSet.
+    /// </summary>
+    public enum DamageType
+    {
+        NotSet = 0,
+        NoDamage = 1,
+        RENTAREL = 2,
+        Combo = 3,
+        Conventional = 4,
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValroNix.Models
+{
+    /// <summary>
+    /// Picks gross or net as the basis for payment.
+    /// </summary>
+    public enum PaymentType
+    {
+        Gross = 1,
+        Net = 2
+    }
+}

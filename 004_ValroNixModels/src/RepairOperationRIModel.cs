@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace ValroNix.Models
+{
+    /// <summary>
+    /// Remove and install operation: its parts and their labour totals.
+    /// </summary>
+    public class RepairOperationRIModel : BaseModel
+    {
+        public override int Id { get; set; }
+        public IList<RepairOperationRIPartModel> Parts { get; set; }
+        public double? TotalLaborHours { get; set; }
+        public double? TotalPriceLabor { get; set; }
+        public double? TotalPrice { get; set; }
+    }
+}
