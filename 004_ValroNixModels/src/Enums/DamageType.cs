@@ -10,5 +10,6 @@ namespace ValroNix.Models.Enums
         RENTAREL = 2,
         Combo = 3,
         Conventional = 4,
+        RI = 5,
     }
 }

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using ValroNix.Api.ServiceContract.Portable.Mobile.Info;
+using ValroNix.Api.ServiceContract.Portable.Common.RequestResponse;
+
+namespace ValroNix.Api.ServiceContract.Portable.Mobile.RequestResponse
+{
+	[DataContract(Namespace = "")]
+	public class GetDrugSummarySectionResponse : BaseResponse
+	{
+		[DataMember(EmitDefaultValue = false, Order = 1)]
+		public DrugSummarySection Section { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using ValroNix.Api.ServiceContract.Portable.Mobile.Info;
+using ValroNix.Api.ServiceContract.Portable.Common.RequestResponse;
+
+namespace ValroNix.Api.ServiceContract.Portable.Mobile.RequestResponse
+{
+	[DataContract(Namespace = "")]
+	public class GetPillIdentifierResponse : BaseResponse
+	{
+		[DataMember(EmitDefaultValue = false, Order = 1)]
+		public List<DrugIdentifier> Products { get; set; }
+	}
+}
