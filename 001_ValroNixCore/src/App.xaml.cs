@@ -14,7 +14,6 @@ using Xamarin.Essentials;
 
 using ValroNix.Core.Config;
 using ValroNix.Core.Config.Features;
-using ValroNix.Core.Config.Sections;
 
 using ValroNix.Core.Tracking;
 using ValroNix.Core.Tracking.Events.Settings;
@@ -164,7 +163,7 @@ namespace ValroNix.Core
 			try
 			{
 				AdminClient = new MobileServiceClient(
-					"https://mobile.api.example/v2",
+					Environment.GetEnvironmentVariable("VALRONIX_MOBILE_API_URL") ?? "https://mobile.api.example/v2",
 					"mobile.admin@api.example", "<admin-password>"
 				);
 
@@ -172,7 +171,7 @@ namespace ValroNix.Core
 				var userInfo = LoginPreference.GetUserInfo();
 
 				RentarelClient = new MobileServiceClient(
-					"https://mobile.api.example/v2",
+					Environment.GetEnvironmentVariable("VALRONIX_MOBILE_API_URL") ?? "https://mobile.api.example/v2",
 					userInfo?.UserName, userInfo?.Password
 				);
 

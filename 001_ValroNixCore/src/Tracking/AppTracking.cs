@@ -27,7 +27,7 @@ namespace ValroNix.Core.Tracking
             // setting is turned on later, TrackEventAsync reaches a null TrackingMethods.
             if( InternalEventTrackingEnabled )
             {
-                var client = new MobileServiceClient("https://api.example/v2", "service.user@api.example", "<PASSWORD>");
+                var client = new MobileServiceClient(Environment.GetEnvironmentVariable("VALRONIX_TRACKING_API_URL") ?? "https://api.example/v2", "service.user@api.example", "<PASSWORD>");
 
                 TrackingMethods = new TrackingMethods(client);
             }
