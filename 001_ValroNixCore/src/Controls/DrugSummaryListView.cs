@@ -1,7 +1,6 @@
 using ValroNix.Core.Areas.Drugs.Views;
 using ValroNix.Core.Areas.Interactions.Views;
 using ValroNix.Core.Data.Models.Common.Interfaces;
-using ValroNix.Core.Data.Models.Rentarel;
 using ValroNix.Core.Data.Models.RentarelNet.Db;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

@@ -83,7 +83,7 @@ namespace ValroNix.Core.Areas.Account.Views
             {
                 // Expected to return at least two lists: messages to show, then label names to
                 // color red.
-                var results = ViewModel.ValidateModel(ignoreNetworkId: true);
+                var results = ViewModel.ValidateModel(doPasswordChecks: true);
 
                 // With fewer than two lists nothing is shown and nothing is created.
                 if (results.Count > 1)

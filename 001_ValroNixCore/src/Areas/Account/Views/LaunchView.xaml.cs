@@ -48,7 +48,7 @@ namespace ValroNix.Core.Areas.Account.Views
 
             // Legal text is synchronized before the account page opens; the lock stays set across
             // both awaits.
-            await App.SynchronizeLegalTextAsync(userAccepts: false, showDialog: false, showAcceptText: false);
+            await App.SynchronizeLegalTextAsync(forceUpdate: false, showCompletionMessage: false, showLoadingMessage: false);
 
             await Navigation.PushAsync(new CreateAccount());
 

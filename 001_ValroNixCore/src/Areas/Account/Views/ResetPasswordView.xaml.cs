@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using ValroNix.Core.Tracking.Events.Account;
 using ValroNix.Core.Areas.Account.ViewModels;
-using ValroNix.Core.PageModels;
 using System;
 
 namespace ValroNix.Core.Areas.Account.Views

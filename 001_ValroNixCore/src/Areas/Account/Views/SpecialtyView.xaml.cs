@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using ValroNix.Api.ServiceContract.Portable.Admin.Info;
 
 using ValroNix.Core.Areas.Account.ViewModels;
-using ValroNix.Core.PageModels;
 
 namespace ValroNix.Core.Areas.Account.Views
 {

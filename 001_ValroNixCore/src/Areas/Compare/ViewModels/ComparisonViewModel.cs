@@ -1,6 +1,5 @@
 using ValroNix.Core.Areas.Common.ViewModels;
 using ValroNix.Core.Models;
-using ValroNix.Core.Models.Monograph;
 using ValroNix.Core.Utilities;
 
 namespace ValroNix.Core.Areas.Compare.ViewModels

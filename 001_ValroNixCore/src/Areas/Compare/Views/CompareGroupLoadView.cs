@@ -17,7 +17,6 @@ namespace ValroNix.Core.Areas.Compare.Views
     /// <remarks>
     /// This page expects if it's BindingContext is set that it will contain a <see cref="CompareLandingViewModel"/>.
     /// </remarks>
-    [XamlFilePath("Views\\Compare\\CompareGroupLoadView.xaml")]
     public partial class CompareGroupLoadView : ContentPage, ITrackingModalPage, ITrackingPage
     {
         public CompareGroupLoadView()

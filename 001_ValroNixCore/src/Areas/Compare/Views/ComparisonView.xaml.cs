@@ -1,12 +1,10 @@
 using ValroNix.Core.Areas.Compare.ViewModels;
 using ValroNix.Core.Areas.Drugs.ViewModels;
 using ValroNix.Core.Areas.Drugs.Views;
-using ValroNix.Core.Areas.Settings.Features;
 using ValroNix.Core.Areas.Settings.Views;
 using ValroNix.Core.Areas.Tutorial.Views;
 using ValroNix.Core.Controls;
 using ValroNix.Core.Data.Models.Common.Interfaces;
-using ValroNix.Core.Data.Models.Drugs;
 using ValroNix.Core.Data.Models.UserInfo;
 using ValroNix.Core.Data.Models.UserInfo.Interfaces;
 using ValroNix.Core.Utilities;
@@ -73,7 +71,7 @@ namespace ValroNix.Core.Areas.Compare.Views
             if (!firstTimeHere)
             {
                 await Navigation.PushModalAsync(new ComparisonTipsView());
-                await App.Features.SetFeatureHasBeenShown(AppFeatureNames.ComparisonTipsView);
+                await App.Features.SetFeatureHasBeenShown(AppFeatureNames.ComparisonTipsView, true);
             }
 
             // These subscriptions are removed in OnDisappearing, so the handlers run only while

@@ -59,7 +59,7 @@ namespace ValroNix.Core.Areas.Drugs.ViewModels
                 LabelHtml = "";
                 if (NetworkHelper.IsConnected == true)
                 {
-                    var labelFull = await App.RentarelNetDataAccess.GetFullLabelAsync(DrugLabel.DrugLabelId, refresh: true);
+                    var labelFull = await App.RentarelNetDataAccess.GetFullLabelAsync(DrugLabel.DrugLabelId, contentOnly: true);
                     // Any non-zero error code leaves LabelHtml empty without raising an exception.
                     if (labelFull.Error.Code == 0)
                     {

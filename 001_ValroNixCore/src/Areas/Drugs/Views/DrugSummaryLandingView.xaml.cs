@@ -1,11 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using ValroNix.Api.ServiceContract.Portable.Mobile.Enums;
 using ValroNix.Core.Areas.Compare.ViewModels;
 using ValroNix.Core.Areas.Compare.Views;
 using ValroNix.Core.Areas.Drugs.ViewModels;
-using ValroNix.Core.Areas.Save.Views;
-using ValroNix.Core.Areas.Search.Views;
 using ValroNix.Core.Areas.Settings.Views;
 using ValroNix.Core.Areas.Interactions.Views;
 using ValroNix.Core.Data.Interfaces;
@@ -15,11 +12,9 @@ using ValroNix.Core.Data.Models.UserInfo.Interfaces;
 using ValroNix.Core.Controls;
 using Xamarin.Forms;
 using ValroNix.Core.Tracking.Events;
-using ValroNix.Core.Tracking.Events.Monographs;
 using ValroNix.Core.Tracking.Events.Drugs;
 using ValroNix.Core.Tracking.Interfaces;
 using ValroNix.Core.Notifications.Interfaces;
-using ValroNix.Core.Areas.Report.Views;
 using Xamarin.Essentials;
 
 namespace ValroNix.Core.Areas.Drugs.Views

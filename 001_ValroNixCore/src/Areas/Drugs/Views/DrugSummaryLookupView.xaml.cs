@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ValroNix.Core.Areas.Drugs.ViewModels;
 using ValroNix.Core.Areas.Drugs.Views;
 using ValroNix.Core.Controls;
-using ValroNix.Core.Controls.Popups;
 using ValroNix.Core.Data.Models.Common;
 using ValroNix.Core.Data.Models.Common.Interfaces;
 using ValroNix.Core.Data.Models.UserInfo;

@@ -4,15 +4,10 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
 using ValroNix.Core.Areas.Compare.ViewModels;
-using ValroNix.Core.Contracts;
 using ValroNix.Core.Data.Models.Common;
-using ValroNix.Core.Analytics;
-using ValroNix.Core.Messaging;
-using ValroNix.Core.Areas.Search.ViewModels;
 using ValroNix.Core.Models;
 using ValroNix.Api.ServiceContract.Portable.Mobile.RequestResponse;
 using ValroNix.Api.ServiceContract.Portable.Mobile.Info;
-using ValroNix.Core.Tracking.Events.Monographs;
 using ValroNix.Core.Areas.Common.ViewModels;
 
 #endregion

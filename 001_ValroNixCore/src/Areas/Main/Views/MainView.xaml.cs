@@ -13,7 +13,6 @@ using ValroNix.Core.Data.Models.UserInfo;
 using ValroNix.Core.Tracking;
 using ValroNix.Core.Utilities;
 using ValroNix.Core.Controls.Interfaces;
-using ValroNix.Core.Data.Misc.Features;
 using ValroNix.Core.Areas.Tutorial.Views;
 
 namespace ValroNix.Core.Areas.Main.Views

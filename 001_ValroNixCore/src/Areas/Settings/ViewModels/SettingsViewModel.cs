@@ -26,7 +26,7 @@ namespace ValroNix.Core.Areas.Settings.ViewModels
             set => SetProperty(ref _databaseVersion, value);
         }
 
-        private string LastUpdatedInfo
+        public string LastUpdatedInfo
         {
             get => _lastUpdatedInfo;
             set => SetProperty(ref _lastUpdatedInfo, value);

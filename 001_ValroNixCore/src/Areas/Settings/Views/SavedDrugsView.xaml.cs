@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ValroNix.Core.Areas.Common.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ValroNix.Core.Areas.Settings.ViewModels;
@@ -12,7 +11,6 @@ using ValroNix.Core.Tracking.Events;
 
 namespace ValroNix.Core.Areas.Settings.Views
 {
-    [XamlFilePath("Views\\Settings\\SavedDrugsView.xaml")]
     public partial class SavedDrugsView : ContentPage, ITrackingPage
     {
 	    public SavedDrugsView()

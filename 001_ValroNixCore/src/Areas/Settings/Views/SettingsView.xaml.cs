@@ -1,5 +1,4 @@
 using System;
-using ValroNix.Core.Areas.Common.Views;
 using ValroNix.Core.Areas.Settings.ViewModels;
 using Xamarin.Forms;
 using Acr.UserDialogs;
@@ -14,7 +13,6 @@ using ValroNix.Core.Utilities;
 
 namespace ValroNix.Core.Areas.Settings.Views
 {
-    [XamlFilePath("Views\\Settings\\SettingsView.xaml")]
     public partial class SettingsView : ContentPage, ITrackingPage
     {
         /// <summary>

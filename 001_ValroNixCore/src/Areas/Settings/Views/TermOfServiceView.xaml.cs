@@ -1,5 +1,4 @@
 using System;
-using ValroNix.Core.Areas.Common.Views;
 using ValroNix.Core.Areas.Settings.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,7 +9,6 @@ using Xamarin.Essentials;
 
 namespace ValroNix.Core.Areas.Settings.Views
 {
-    [XamlFilePath("Views\\Settings\\TermOfServiceView.xaml")]
     public partial class TermOfServiceView : ContentPage, ITrackingPage
     {
         public TermOfServiceView()

@@ -154,7 +154,7 @@ namespace ValroNix.Core.Areas.Tools.ViewModels
                 var iScoring = DrugScoringSelected.ScoringId;
                 var baseUrl = App.RentarelClient.ServiceUrl + "pillimages/";
                 PillIdentifierResult = await App.RentarelNetDataAccess.GetProductIdentifier(Imprint1, Imprint2, iColorId, iShapeId, iScoring, 
-                    baseUrl, imgThumbnailFolder: "thumbnails/", imgThumbnailFolderWidth:100);
+                    baseUrl, thumbNailFolder: "thumbnails/", limit: 100);
                 //limit images to number specified
                 if (PillIdentifierResult?.Products != null)
                 {
@@ -167,7 +167,7 @@ namespace ValroNix.Core.Areas.Tools.ViewModels
                     }
                 }
                 //Analytics Stuff
-                await App.Tracking.TrackEventAsync(new DoPillIdSearchEvent(Imprint1, Imprint2, DrugColorSelected.ColorName, DrugShapeSelected.ShapeName, DrugScoringSelected.ScoringName, limit:100));
+                await App.Tracking.TrackEventAsync(new DoPillIdSearchEvent(Imprint1, Imprint2, DrugColorSelected.ColorName, DrugShapeSelected.ShapeName, DrugScoringSelected.ScoringName, PillIdentifierResult?.Products?.Count ?? 0));
             }
             finally
             {

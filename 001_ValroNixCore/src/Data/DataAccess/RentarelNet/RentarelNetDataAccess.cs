@@ -18,7 +18,6 @@ using ValroNix.Api.ServiceContract.Portable.Mobile.RequestResponse;
 using ValroNix.Core.Data.Models.Common;
 using ValroNix.Core.Data.Models.Common.Interfaces;
 using ValroNix.Core.Utilities;
-using Plugin.Connectivity;
 using System.Net;
 using Xamarin.Forms;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValroNix.Core.Data.DataAccess.Common;
 using ValroNix.Core.Data.Models.Common.Interfaces;
-using ValroNix.Core.Data.Models.Mapper.UserInfo;
 using ValroNix.Core.Data.Models.RentarelNet.Db;
 using ValroNix.Core.Data.Models.UserInfo;
 using ValroNix.Core.Data.Models.UserInfo.Db;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ValroNix.Core.Data.Models.Compare.Interfaces;
 using ValroNix.Core.Data.Models.Common.Interfaces;
 
 namespace ValroNix.Core.Tracking.Events.Compare

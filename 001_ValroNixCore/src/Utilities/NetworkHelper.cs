@@ -1,0 +1,34 @@
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using ValroNix.Core.Config;
+
+namespace ValroNix.Core.Utilities
+{
+    public static class NetworkHelper
+    {
+        public static bool IsConnected => NetworkInterface.GetIsNetworkAvailable();
+
+        /// <summary>
+        /// True on a link that is not metered: wifi, or a wired link where the host has one.
+        /// </summary>
+        public static bool IsWifi => NetworkInterface.GetAllNetworkInterfaces().Any(nic =>
+            nic.OperationalStatus == OperationalStatus.Up &&
+            (nic.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet));
+
+        /// <summary>
+        /// When offline, tells the user so under the given title and returns false.
+        /// </summary>
+        public static async Task<bool> IsNetworkAvailable(string alertTitle = null)
+        {
+            if (IsConnected)
+            {
+                return true;
+            }
+
+            await UserDialogs.Instance.AlertAsync(ErrorMessages.NoInternet, alertTitle ?? DialogTitles.NetworkError);
+            return false;
+        }
+    }
+}
