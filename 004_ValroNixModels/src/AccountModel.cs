@@ -141,5 +141,26 @@ namespace ValroNix.Models
         public string UserEmail { get; set; }
 
         public bool RestrictEstimateVisibility { get; set; }
+
+        /// <summary>
+        /// Changes when the server wants the app to rebuild its main view for this user.
+        /// </summary>
+        public string UserStatusToken { get; set; }
+
+        /// <summary>
+        /// Other names for Id and UserEmail.
+        /// </summary>
+        public int AccountId { get { return Id; } set { Id = value; } }
+
+        public string UserName { get { return UserEmail; } set { UserEmail = value; } }
+
+        public string DisplayName { get; set; }
+        public string Prefix { get; set; }
+        public string Suffix { get; set; }
+        public string Status { get; set; }
+        public string GeneralInfo { get; set; }
+        public string MaskedPassword { get; set; }
+        public int LanguageLCID { get; set; }
+        public int DefaultIndex { get; set; }
     }
 }

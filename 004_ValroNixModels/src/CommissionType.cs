@@ -6,6 +6,10 @@ namespace ValroNix.Models
     public enum CommissionType
     {
         Amount = 1,
-        Panel = 2
+        Panel = 2,
+        Estimate = 3,
+        Tech = 4,
+        TechAmount = 5,
+        AdminAmount = 6
     }
 }

@@ -13,5 +13,7 @@ namespace ValroNix.Models
         Open = 1,
         [Display(Description = "Closed")]
         Closed = 3,
+        [Display(Description = "Deleted")]
+        Deleted = 4,
     }
 }

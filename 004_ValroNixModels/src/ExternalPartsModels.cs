@@ -31,6 +31,21 @@ namespace ValroNix.Models
         public int StatusID { get; set; }
         public string Description { get; set; }
         public List<ExternalPart> Parts { get; set; }
+
+        /// <summary>
+        /// The parts grouped by estimate and category, as the lookup also sends them.
+        /// </summary>
+        public List<ExternalPartsEstimate> ESTIMATE { get; set; }
+    }
+
+    public class ExternalPartsEstimate
+    {
+        public List<ExternalPartsCategory> CATEGORIES { get; set; }
+    }
+
+    public class ExternalPartsCategory
+    {
+        public List<ExternalPart> PARTS { get; set; }
     }
 
     /// <summary>

@@ -7,6 +7,10 @@ namespace ValroNix.Models
     {
         Pending = 1,
         Rejected = 2,
-        Accepted = 3
+        Accepted = 3,
+        Invited = 4,
+        Active = 5,
+        NotResponded = 6,
+        Created = 7
     }
 }

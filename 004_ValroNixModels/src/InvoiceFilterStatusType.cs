@@ -7,5 +7,7 @@ namespace ValroNix.Models
     {
         Sold = 0,
         Unsold = 1,
+        Paid = 2,
+        Unpaid = 3,
     }
 }

@@ -24,5 +24,19 @@ namespace ValroNix.Models
         /// Internal notes are flagged separately from ordinary notes.
         /// </summary>
         public bool Internal { get; set; }
+
+        /// <summary>
+        /// Other names for Value, TakenBy and TakenDate.
+        /// </summary>
+        public string Text { get { return Value; } set { Value = value; } }
+
+        public string AddedBy { get { return TakenBy; } set { TakenBy = value; } }
+
+        public DateTimeOffset Created { get { return TakenDate; } set { TakenDate = value; } }
+
+        /// <summary>
+        /// The photo the note was taken on, if any.
+        /// </summary>
+        public PhotoModel NotePhoto { get; set; }
     }
 }

@@ -14,6 +14,12 @@ namespace ValroNix.Models
         Invoice = 7,
         InvoiceVoid = 8,
         InvoiceEmailLog = 9,
-        QuoteEmailLog = 10
+        QuoteEmailLog = 10,
+        EstimateNote = Estimate,
+        EstimateEmail = 11,
+        Quote = 12,
+        RENTARELCompare = 13,
+        EmailLog = 14,
+        Email_Search = 15
     }
 }

@@ -6,6 +6,8 @@ namespace ValroNix.Models
     public enum PaymentType
     {
         Gross = 1,
-        Net = 2
+        Net = 2,
+        Cash = 3,
+        CreditCard = 4
     }
 }

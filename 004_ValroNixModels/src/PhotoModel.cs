@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
@@ -39,5 +40,45 @@ namespace ValroNix.Models
         /// The category list may be null; callers must check before iterating.
         /// </summary>
         public IList<EstimatePhotoCategoryModel> EstimatePhotoCategories { get; set; }
+
+        /// <summary>
+        /// Other names for Name, ThumbnailUrl and LastNote.
+        /// </summary>
+        public string PhotoName { get { return Name; } set { Name = value; } }
+
+        public string ThumbnailUri { get { return ThumbnailUrl; } set { ThumbnailUrl = value; } }
+
+        public string Notes { get { return LastNote; } set { LastNote = value; } }
+
+        public int EstimatePhotoId { get; set; }
+
+        public int PhotoType { get; set; }
+
+        public DateTimeOffset? DateTaken { get; set; }
+
+        public string PhotoOriginalName { get; set; }
+
+        public int? PhotoNumber { get; set; }
+
+        public int? LineItemPhotoId { get; set; }
+
+        public int? SortOrder { get; set; }
+
+        [StringLength(500)]
+        public string LargeUri { get; set; }
+
+        [StringLength(500)]
+        public string MediumUri { get; set; }
+
+        [StringLength(500)]
+        public string SmallUri { get; set; }
+
+        public byte[] Bytes { get; set; }
+
+        public byte[] ThumbnailBytes { get; set; }
+
+        public int? Devicex { get; set; }
+
+        public int? Devicey { get; set; }
     }
 }

@@ -11,6 +11,11 @@ namespace ValroNix.Models
     {
         public override int Id { get; set; }
         public IList<RepairOperationREPLPartModel> Parts { get; set; }
+
+        /// <summary>
+        /// Another name for Parts.
+        /// </summary>
+        public IList<RepairOperationREPLPartModel> RepairOperationREPLParts { get { return Parts; } set { Parts = value; } }
         public double? TotalLaborHours { get; set; }
         public double? TotalPaintLaborHours { get; set; }
         public double? TotalPriceLabor { get; set; }

@@ -10,6 +10,11 @@ namespace ValroNix.Models
     {
         public override int Id { get; set; }
         public IList<RepairOperationRIPartModel> Parts { get; set; }
+
+        /// <summary>
+        /// Another name for Parts.
+        /// </summary>
+        public IList<RepairOperationRIPartModel> RepairOperationRIParts { get { return Parts; } set { Parts = value; } }
         public double? TotalLaborHours { get; set; }
         public double? TotalPriceLabor { get; set; }
         public double? TotalPrice { get; set; }

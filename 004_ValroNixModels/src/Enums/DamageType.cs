@@ -11,5 +11,13 @@ namespace ValroNix.Models.Enums
         Combo = 3,
         Conventional = 4,
         RI = 5,
+        // Other names the code uses for the kinds above.
+        None = NoDamage,
+        REPAIR = RENTAREL,
+        Combination = Combo,
+        CONVENTIONAL = Conventional,
+        Update = 6,
+        Replace = 7,
+        Repaired = 8,
     }
 }

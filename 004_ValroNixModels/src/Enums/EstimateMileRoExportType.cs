@@ -8,6 +8,9 @@ namespace ValroNix.Models.Enums
     public enum EstimateMileRoExportType
     {
         CccExport = 0,
-        AudatexExport = 1
+        AudatexExport = 1,
+        // The names the export buttons use for the two formats.
+        CCCOne = CccExport,
+        AudatexNexus = AudatexExport
     }
 }

@@ -8,5 +8,9 @@ namespace ValroNix.Models.Enums
         All = 0,
         Open = 1,
         Paid = 2,
+        Unpaid = Open,
+        Ongoing = 3,
+        Closed = 4,
+        Voided = 5,
     }
 }

@@ -8,6 +8,7 @@ namespace ValroNix.Models.Enums
     public enum WorkFileSubmitWorkflowType
     {
         MileRoExport = 0,
-        ValroNixExport = 1
+        ValroNixExport = 1,
+        ConfirmFileSent = 2
     }
 }

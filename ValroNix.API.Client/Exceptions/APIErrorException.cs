@@ -1,0 +1,11 @@
+using System;
+
+namespace ValroNix.API.Client
+{
+    public class APIErrorException : Exception
+    {
+        public APIErrorException(string message, ApiResponseException innerException) : base(message, innerException)
+        {
+        }
+    }
+}
