@@ -11,7 +11,6 @@ using System.Reactive.Subjects;
 using EightBot.BigBang;
 using ReactiveUI;
 using ValroNix.Models;
-using ValroNix.MobileCore.Models;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.RateMatrix;
 using ValroNix.MobileCore.ViewModels.RepairOperation;

@@ -10,15 +10,13 @@ using Akavache;
 using Acr.UserDialogs;
 using EightBot.BigBang;
 using EightBot.BigBang.Interfaces;
-using EightBot.BigBang.Validations;
 using FluentValidation;
 using ValroNix.API.Client;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.Models;
 using ReactiveUI;
-using ValroNix.MobileCore.MixIns;
+using Splat;
 using ValroNix.MobileCore.Constants;
-using ValroNix.MobileCore.Messages;
 
 namespace ValroNix.MobileCore
 {

@@ -70,7 +70,7 @@ namespace ValroNix.MobileCore
                     {
                         var response =
                             await
-                                Observable.FromAsync(() => apiClient.GetRateRateMatrixSizes(rateMatrixId, cancellationToken))
+                                Observable.FromAsync(() => apiClient.GetRateMatrixSizes(rateMatrixId, cancellationToken))
                                     .Timeout(TimeSpan.FromSeconds(10))
                                     .Retry(5)
                                     .Catch<APIResponse<IList<RateMatrixSizeModel>>, Exception>(_ => { return Observable.Return(default(APIResponse<IList<RateMatrixSizeModel>>)); });

@@ -266,55 +266,6 @@ namespace ValroNix.MobileCore
 			}
 		}
 
-		static async Task SaveLoginInformation(string username, string password, AccountModel model, bool isTemporary)
-		{
-			// A permanent sign-in first clears locally owned estimate data, so estimates from the
-			// previous user are not carried over. Temporary sign-ins leave that data in place.
-			if (!isTemporary)
-			{
-				var repo = new ValroNixRepository();
-				await repo.RemoveLocalOnwedEstimatesData();
-			}
-
-			var root = Locator.Current.GetService<AppBootstrapper>();
-			// The main view is rebuilt only when the server reports a different user status token.
-			// A null model leaves the current view and token unchanged.
-			if (model != null && root.UserStatusToken != model.UserStatusToken)
-			{
-				root.UserStatusToken = model.UserStatusToken;
-				root.ReCreateMainView();
-			}
-
-			//check for password change
-			var _password = SecureStorageHelpers.GetSecureStore().RetrieveStoredString("Password");
-			var _temporaryPassword = SecureStorageHelpers.GetSecureStore().RetrieveStoredString("ValidTemporaryPassword");
-
-			// A password counts as changed only when one is already stored and the new one matches
-			// neither the stored password nor the stored temporary password. A first sign-in, with
-			// nothing stored yet, never triggers a log-out.
-			var passwordChanged = !string.IsNullOrEmpty(_password) && password != _password && password != _temporaryPassword;
-
-			// Temporary credentials are kept under separate keys, so they never overwrite the
-			// permanent username, password or response.
-			if (isTemporary)
-			{
-				SecureStorageHelpers.GetSecureStore().InsertObject<AccountModel>("ValidTemporaryResponse", model);
-				SecureStorageHelpers.GetSecureStore().InsertObject<string>("ValidTemporaryUsername", username);
-				SecureStorageHelpers.GetSecureStore().InsertObject<string>("ValidTemporaryPassword", password);
-			}
-			else
-			{
-				SecureStorageHelpers.GetSecureStore().InsertObject<string>("Username", username);
-				SecureStorageHelpers.GetSecureStore().InsertObject<string>("Password", password);
-				SecureStorageHelpers.GetSecureStore().InsertObject<AccountModel>("Response", model);
-			}
-
-			// The log-out message is sent after the new credentials are stored, so the stored
-			// password already holds the new value when the log-out runs.
-			if (passwordChanged)
-				MessagingCenter.Instance.Send(new LogOutMessage(), LogOutMessage.LogOutMessageKey);
-		}
-
 		/// <summary>
 		/// Searches RENTAREL Users API Endpoint by a search term
 		/// </summary>

@@ -8,31 +8,24 @@ using System.Reactive.Linq;
 using Splat;
 using ValroNix.Models;
 using ValroNix.API.Client.Requests;
-using ValroNix.API.Client.Responses;
 using ValroNix.MobileCore.Maps.ModelToViewModel;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Accounting;
-using ValroNix.MobileCore.Requests;
 using ValroNix.MobileCore;
 using Newtonsoft.Json;
 using ValroNix.API.Client;
 using Akavache;
 using AutoMapper;
 using ValroNix.MobileCore.Exceptions;
-using BigBang.Validations;
 using ValroNix.MobileCore.ViewModels.Commissions;
 using ValroNix.MobileCore.ViewModels.Projects;
 using ValroNix.MobileCore.ViewModels.Quotes;
 using ValroNix.MobileCore.ViewModels.Accounting;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using ValroNix.MobileCore.ViewModels.Sites;
-using ValroNix.MobileCore.ViewModels.Stations;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
 using ModernHttpClient;
 using System.Net.Http.Headers;
 using EightBot.BigBang.Interfaces;
-using BigBang.Dialogs.Interfaces;
-using ValroNix.MobileCore.ViewModels.Commons;
-using ValroNix.MobileCore.Tracking;
 using ValroNix.MobileCore.ViewModels.Invoicing;
 
 namespace ValroNix.MobileCore
@@ -478,58 +471,6 @@ namespace ValroNix.MobileCore
 			return response.Result.Select(mapper.Map).ToList();
         }
 
-        /// <summary>
-        /// Pays the invoice in full.
-        /// </summary>
-        /// <returns>The invoice in full.</returns>
-        /// <param name="invoiceId">Invoice identifier.</param>
-        /// <param name="cancellationToken">Cancellation token.</param>
-        public async Task<Invoice> PayInvoiceInFull(int invoiceId, CancellationToken cancellationToken)
-		{
-			try
-			{
-				var response = await Client.PayInvoiceInFullAsync(invoiceId, cancellationToken).ConfigureAwait(false);
-				var mapper = new InvoiceModelToInvoice();
-				return mapper.Map(response.Result);
-			}
-			catch (ApiResponseException ex)
-			{
-				// Logging happens before the rethrow, so a payment the server rejected is always
-				// recorded before the caller sees APIErrorException.
-				foreach (var service in Locator.Current.GetServices<IAnalytics>()) {
-					service.LogEvent("Invoice Event",
-									 $"{nameof(ValroNixRepository)}.{nameof(PayInvoiceInFull)}",
-					                 $"Exception thrown in {nameof(PayInvoiceInFull)}",
-					                 $"Message: {ex.Response.Message} \n\n HTTP Status Code: {ex.Response.Code}");
-				}
-				throw new APIErrorException(ex.Response.Message, ex);
-			}
-		}
-
-		/// <summary>
-		/// Voids the invoice.
-		/// </summary>
-		/// <returns>The invoice.</returns>
-		/// <param name="invoiceId">Invoice identifier.</param>
-		/// <param name="cancellationToken">Cancellation token.</param>
-		public async Task VoidInvoice(int invoiceId, CancellationToken cancellationToken)
-		{
-			try
-			{
-				await Client.VoidInvoiceAsync(invoiceId, cancellationToken).ConfigureAwait(false);
-			}
-			catch (ApiResponseException ex)
-			{
-				foreach (var service in Locator.Current.GetServices<IAnalytics>()) {
-					service.LogEvent("Invoice Event",
-					                 $"{nameof(ValroNixRepository)}.{nameof(VoidInvoice)}",
-					                 "Exception thrown in VoiceInvoice",
-					                 $"Message: {ex.Response.Message} \n\n HTTP Status Code: {ex.Response.Code}");
-				}
-				throw new APIErrorException(ex.Response.Message, ex);
-			}
-		}
-
 		/// <summary>
 		/// Pays the invoice in part.
 		/// </summary>
@@ -559,37 +500,6 @@ namespace ValroNix.MobileCore
 				}
 				throw new APIErrorException(ex.Response.Message, ex);
 			}
-		}
-
-		/// <summary>
-		/// Pays the invoices in full.
-		/// </summary>
-		/// <returns>The invoices in full.</returns>
-		/// <param name="invoiceIds">Invoice identifiers.</param>
-		/// <param name="cancellationToken">Cancellation token.</param>
-		/// <exception cref="PayInvoicesBulkOperationException">Pay invoices bulk operation exception.</exception>
-		public async Task<int> PayInvoicesInFull(IEnumerable<int> invoiceIds, CancellationToken cancellationToken)
-		{
-			var response = await Client.PayInvoicesInFull(invoiceIds, cancellationToken).ConfigureAwait(false);
-			// Unlike the single-invoice operations, failure is detected by checking the response
-			// code rather than by catching ApiResponseException. Any code other than 200,
-			// including other 2xx codes, is treated as a failure.
-			if (response.Code != HttpStatusCode.OK)
-			{
-				foreach (var service in Locator.Current.GetServices<IAnalytics>()) {
-					service.LogEvent("Invoice Event",
-					                 $"{nameof(ValroNixRepository)}.{nameof(PayInvoicesInFull)}",
-					                   $"Exception thrown in {nameof(PayInvoicesInFull)}",
-					                 $"Message: {response.Message} \n\n HTTP Status Code: {response.Code}");
-				}
-				// Callers of the bulk payment must handle PayInvoicesBulkOperationException rather
-				// than APIErrorException. The analytics events are logged before the throw, so
-				// every registered service records the failure first.
-				throw new PayInvoicesBulkOperationException(response.Message);
-			}
-			// The count comes straight from the API result and is not checked against the number
-			// of ids passed in.
-			return response.Result;
 		}
 
 		/// <summary>

@@ -14,10 +14,8 @@ using MapperClasses = ValroNix.MobileCore.Maps.ModelToViewModel;
 using ValroNix.Models;
 using PhotoTypes = ValroNix.MobileCore.Enums.PhotoType;
 using AutoMapper;
-using ValroNix.MobileCore.ViewModels.SearchCriteria;
+using EightBot.BigBang;
 using ValroNix.MobileCore.ViewModels.Settings;
-using ValroNix.MobileCore.ViewModels.Lists;
-using ValroNix.MobileCore.ViewModels.Company;
 
 namespace ValroNix.MobileCore
 {

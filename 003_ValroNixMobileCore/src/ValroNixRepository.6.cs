@@ -7,8 +7,6 @@ using ValroNix.MobileCore.ViewModels.Photos;
 using ValroNix.Models;
 using AutoMapper;
 using ValroNix.MobileCore.ViewModels.Vehicles;
-using ValroNix.MobileCore.ViewModels.Notes;
-using ValroNix.MobileCore.ViewModels.ExternalEstimates;
 
 namespace ValroNix.MobileCore
 {

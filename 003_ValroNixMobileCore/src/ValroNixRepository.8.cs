@@ -7,12 +7,9 @@ using AutoMapper;
 using ValroNix.Models;
 using ValroNix.API.Client;
 using ValroNix.MobileCore.Constants;
-using ValroNix.MobileCore.ViewModels.ApplicationSettings;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.RateMatrix;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
-using ValroNix.MobileCore.ViewModels.RepairOperationType;
-using ValroNix.MobileCore.ViewModels.Ros;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using Action = System.Action;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ValroNix.API.Client;
-using ValroNix.API.Client.Models;
 using ValroNix.Models;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Commissions;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using AutoMapper;
 using EightBot.BigBang.Extensions;
 using ValroNix.API.Client;
-using ValroNix.API.Client.Models;
 using ValroNix.Models;
 using ValroNix.MobileCore.Maps.ModelToViewModel.ProjectSiteInvite;
 using ValroNix.MobileCore.Maps.ViewModelToModel.ProjectSiteInvite;

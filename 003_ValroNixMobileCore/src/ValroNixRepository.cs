@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using ValroNix.MobileCore.Services;
 using ValroNix.Models;
 using Humanizer;
-using ValroNix.Models.Adapters;
 using ValroNix.MobileCore.ViewModels;
 using ReactiveUI;
 using System.Threading;

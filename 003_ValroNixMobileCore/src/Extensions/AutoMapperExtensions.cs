@@ -14,7 +14,7 @@ namespace ValroNix.MobileCore.Extensions
             var destinationType = typeof(TDestination);
 
             // First throws unless a map between these two types has already been registered.
-            var existingMaps = Mapper.GetAllTypeMaps().First
+            var existingMaps = Mapper.Configuration.GetAllTypeMaps().First
             (x => x.SourceType.Equals(sourceType) && x.DestinationType.Equals(destinationType));
 
             // Marks every destination member the map leaves unmapped as ignored.

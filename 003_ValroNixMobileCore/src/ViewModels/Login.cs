@@ -11,6 +11,7 @@ using Splat;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 using ValroNix.MobileCore.Constants;

@@ -9,7 +9,6 @@ using ReactiveUI;
 using FluentValidation;
 
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ReactiveCommands;
 
 using Plugin.Share;
 using Plugin.Share.Abstractions;

@@ -4,7 +4,6 @@ using System.Reactive;
 using ReactiveUI;
 using FluentValidation;
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ReactiveCommands;
 using ValroNix.MobileCore.Validators;
 using ValroNix.MobileCore.Values;
 using System.Threading;

@@ -5,6 +5,7 @@ using ValroNix.Models;
 using ReactiveUI;
 using System;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;

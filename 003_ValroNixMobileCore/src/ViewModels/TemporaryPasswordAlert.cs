@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using EightBot.BigBang.ReactiveCommands;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.MobileCore.Values;

@@ -2,7 +2,6 @@ namespace ValroNix.MobileCore.Validators.Contacts
 {
     using FluentValidation;
     using ViewModels.Contacts;
-    using Utils;
 
     /// <summary>
     /// Validator for the contact list screen; it declares no rules, so every ContactList passes

@@ -2,7 +2,6 @@ namespace ValroNix.MobileCore.Validators.Contacts
 {
     using FluentValidation;
     using ViewModels.Contacts;
-    using Utils;
     /// <summary>
     /// An edit screen is valid only while the contact it holds reports itself valid.
     /// </summary>

@@ -2,7 +2,6 @@ using FluentValidation;
 using FluentValidation.Results;
 using System;
 using ValroNix.MobileCore.Constants;
-using ValroNix.MobileCore.FileTransfer;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
 
 

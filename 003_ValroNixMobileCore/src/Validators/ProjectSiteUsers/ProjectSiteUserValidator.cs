@@ -1,7 +1,6 @@
 using FluentValidation;
 using FluentValidation.Results;
 using ValroNix.MobileCore.Constants;
-using ValroNix.MobileCore.FileTransfer;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
 
 

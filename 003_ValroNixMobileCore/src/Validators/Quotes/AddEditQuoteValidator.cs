@@ -1,6 +1,5 @@
 using FluentValidation;
 using ValroNix.MobileCore.Constants;
-using ValroNix.MobileCore.Contracts.API;
 using ValroNix.MobileCore.Exceptions;
 using ValroNix.MobileCore.ViewModels.Quotes;
 

@@ -173,7 +173,7 @@ namespace ValroNix.MobileCore.ViewModels.Commissions
             this.WhenAnyValue(vm => vm.EstimateTotalPrice, vm => vm.EstimateCommissionPercentRemaining, (etp, ecpr) => etp * ecpr)
                 .ToProperty(this, vm => vm.EstimateTotalPriceRemaining, out _estimateTotalPriceRemaining);
 
-            this.WhenAnyValue(vm => vm.CommissionTech.AccountNameFormatted, name => $"{name} Commission")
+            this.WhenAnyValue(vm => vm.CommissionTech.AccountNameFormatted, (string name) => $"{name} Commission")
                 .ToProperty(this, vm => vm.TechHeader, out _techHeader);
 
             // The percent and price subscriptions feed each other, and so do the float and
@@ -260,20 +260,20 @@ namespace ValroNix.MobileCore.ViewModels.Commissions
             this.WhenAnyValue(vm => vm.IsEstimateOwner, ieo => !ieo)
                 .ToProperty(this, vm => vm.IsNotEstimateOwner, out _isNotEstimateOwner, false);
 
-            this.WhenAnyValue(vm => vm.EstimateTotalPrice, etp => $"Estimate Total Price: {etp:C}")
+            this.WhenAnyValue(vm => vm.EstimateTotalPrice, (double etp) => $"Estimate Total Price: {etp:C}")
                 .ToProperty(this, vm => vm.EstimateTotalPriceFormatted, out _estimateTotalPriceFormatted);
 
-            this.WhenAnyValue(vm => vm.EstimateCommissionPercentRemaining, etp => $"Percent Remaining: {etp:P0}")
+            this.WhenAnyValue(vm => vm.EstimateCommissionPercentRemaining, (double etp) => $"Percent Remaining: {etp:P0}")
                 .ToProperty(this, vm => vm.EstimateCommissionPercentRemainingFormatted, out _estimateCommissionPercentRemainingFormatted);
 
-            this.WhenAnyValue(vm => vm.EstimateTotalPriceRemaining, etp => $"Funds Remaining: {etp:C}")
+            this.WhenAnyValue(vm => vm.EstimateTotalPriceRemaining, (double etp) => $"Funds Remaining: {etp:C}")
                 .ToProperty(this, vm => vm.EstimateTotalPriceRemainingFormatted, out _estimateTotalPriceRemainingFormatted);
 
             // When the rate is not a percent, the rate value is not shown at all.
             this.WhenAnyValue(vm => vm.CommissionTech.TechRate, vm => vm.CommissionTech.IsTechRatePercent, (cp, isTechRatePercent) => !isTechRatePercent ? "Flat Fee" : $"Commission Percent: {cp:P0}")
                 .ToProperty(this, vm => vm.CommissionPercentFormatted, out _commissionPercentFormatted);
 
-            this.WhenAnyValue(vm => vm.CommissionTech.CommissionPrice, ctcp => $"Tech Commission: {ctcp:C}")
+            this.WhenAnyValue(vm => vm.CommissionTech.CommissionPrice, (double ctcp) => $"Tech Commission: {ctcp:C}")
                 .ToProperty(this, vm => vm.CommissionTechPriceFormatted, out _commissionTechPriceFormatted);
 
             // Any change to the tech, the total or the unavailable share reloads, but only when

@@ -7,7 +7,6 @@ using EightBot.BigBang.ViewModel;
 using EightBot.BigBang.Extensions;
 using FluentValidation;
 using Humanizer;
-using ValroNix.MobileCore.Common;
 using ValroNix.MobileCore.Validators.Contacts;
 using ReactiveUI;
 

@@ -21,9 +21,7 @@ using Acr.UserDialogs;
 
 using ValroNix.API.Client.Exceptions;
 using ValroNix.Models;
-using ValroNix.Models.Server;
 using ValroNix.MobileCore.Validators.Contacts;
-using ValroNix.MobileCore.ViewModels.BaseView;
 using ValroNix.MobileCore.Values;
 using EightBot.BigBang.Extensions;
 using System.Threading;
@@ -213,7 +211,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
         protected override void RegisterObservables()
         {
             // The filter reads SearchBarFilter on every call, so each change of that property must
-            // reset the derived list through resetChangeThreshold; otherwise contacts already in
+            // reset the derived list through signalReset; otherwise contacts already in
             // the list would keep the old filter result.
             FilteredContacts = AllContacts.CreateDerivedCollection(
                 selector: x => x,
@@ -247,7 +245,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                     }
                     return false;
                 },
-                resetChangeThreshold:
+                signalReset:
                     this.WhenAnyValue(vm => vm.SearchBarFilter));
 
 

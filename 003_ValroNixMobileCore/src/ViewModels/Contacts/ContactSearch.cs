@@ -9,13 +9,10 @@ using Akavache;
 using ValroNix.Models;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using ValroNix.API.Exceptions;
 using ValroNix.MobileCore.Validators.Contacts;
 using ValroNix.MobileCore.Validators.Estimates;
 using ValroNix.MobileCore.Helpers;
 using ValroNix.MobileCore.Values;
-using ValroNix.MobileCore.ViewModels.Vehicle;
-using ValroNix.MobileCore.Values.Helpers;
 using EightBot.BigBang.ViewModel;
 
 namespace ValroNix.MobileCore.ViewModels.Contacts

@@ -2,12 +2,9 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
 {
     #region Using Statements
     using EightBot.BigBang.Extensions;
-    using EightBot.BigBang.Helpers;
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
-    using ValroNix.API.Client.Dtos;
     using ValroNix.API.Client.Exceptions;
-    using ValroNix.API.Client.Services;
     using ValroNix.MobileCore.Enums;
     using ValroNix.MobileCore.Values;
     using ReactiveUI;

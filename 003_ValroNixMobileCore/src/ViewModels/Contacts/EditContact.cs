@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.MobileCore.Common;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.MobileCore.Validators.Contacts;
 using ValroNix.MobileCore.Values;

@@ -4,7 +4,6 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
     using ReactiveUI;
-    using ValroNix.API.Client.Services;
     using ValroNix.MobileCore.Values;
     using System.Reactive.Linq;
     #endregion

@@ -5,9 +5,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
     using EightBot.BigBang.Extensions;
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
-    using ValroNix.API.Client.Dtos;
     using ValroNix.API.Client.Exceptions;
-    using ValroNix.API.Client.Services;
     using ValroNix.MobileCore.Values;
     using ReactiveUI;
     using System;

@@ -2,7 +2,6 @@ using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using Humanizer;
-using ValroNix.MobileCore.Common;
 
 namespace ValroNix.MobileCore.ViewModels.Contacts
 {

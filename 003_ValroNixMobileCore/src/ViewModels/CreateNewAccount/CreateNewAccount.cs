@@ -9,7 +9,6 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using EightBot.BigBang.Enumerations;
 using EightBot.BigBang.ViewModel;
 
 using ValroNix.MobileCore.Validators.CreateNewAccount;

@@ -2,7 +2,6 @@ using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using EightBot.BigBang.Enumerations;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 

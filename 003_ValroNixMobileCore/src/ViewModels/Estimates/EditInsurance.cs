@@ -6,7 +6,6 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
     using ValroNix.API.Client.Exceptions;
-    using ValroNix.MobileCore.Models;
     using ValroNix.MobileCore.Values;
     using ReactiveUI;
     using System.Reactive;

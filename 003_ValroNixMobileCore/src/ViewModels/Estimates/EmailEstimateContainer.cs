@@ -14,7 +14,6 @@ using ValroNix.MobileCore.Values;
 using System.Reactive;
 using Strings = ValroNix.MobileCore.Values.Strings;
 using EightBot.BigBang;
-using ValroNix.MobileCore.Processors;
 using System.Reactive.Linq;
 using EightBot.BigBang.Extensions;
 using FluentValidation;

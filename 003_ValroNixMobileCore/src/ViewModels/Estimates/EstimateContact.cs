@@ -199,7 +199,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                     contactTypeId.Value != null && Enum.IsDefined(typeof(ContactTypes), contactTypeId.Value)
                         ? ((ContactTypes) contactTypeId.Value).ToString().Humanize(LetterCasing.Title)
                         : "Unknown")
-                .ToProperty(this, vm => vm.ContactTypeFormatted, out _contactTypeFormatted, defaultValue: string.Empty)
+                .ToProperty(this, vm => vm.ContactTypeFormatted, out _contactTypeFormatted, initialValue: string.Empty)
                 .DisposeWith(ViewModelBindings.Value);
         }
     }

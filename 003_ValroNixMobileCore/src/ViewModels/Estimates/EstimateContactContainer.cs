@@ -12,7 +12,6 @@ using System.Reactive.Linq;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.Values;
 using ValroNix.API.Client.Exceptions;
-using ValroNix.MobileCore.Processors;
 using Strings = ValroNix.MobileCore.Values.Strings;
 
 namespace ValroNix.MobileCore.ViewModels.Estimates

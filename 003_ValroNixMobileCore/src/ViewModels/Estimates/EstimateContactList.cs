@@ -10,8 +10,6 @@ using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.API.Client.Exceptions;
-using ValroNix.MobileCore.UserInterface.Contacts;
-using ValroNix.MobileCore.UserInterface.Estimates;
 using ValroNix.MobileCore.Validators.Estimates;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;

@@ -7,9 +7,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
     using FluentValidation;
     using Humanizer;
     using ValroNix.Models.Enums;
-    using ValroNix.Models.Entities;
     using ReactiveUI;
-    using ReactiveUI.Legacy;
 
     /// <summary>
     /// One repair operation line of an estimate, exposing a formatted price and a display name

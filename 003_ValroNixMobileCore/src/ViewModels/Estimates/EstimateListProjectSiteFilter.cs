@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValroNix.MobileCore.Models;
 using ReactiveUI;
 using System.Reactive.Linq;
 using System.Reactive;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BigBang.Validations.Fluent;
+using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Estimates;
 using ReactiveUI;
 using System.Reactive.Linq;
@@ -17,7 +17,7 @@ using ValroNix.MobileCore.Values;
 using System.IO;
 using System.Threading;
 using ValroNix.MobileCore.ViewModels.Contacts;
-using BigBang.ViewModels;
+using EightBot.BigBang.ViewModel;
 using System.Reactive.Subjects;
 using System.Reactive.Concurrency;
 

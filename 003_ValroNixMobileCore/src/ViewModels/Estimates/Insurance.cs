@@ -8,7 +8,6 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
     using FluentValidation;
     using ValroNix.MobileCore.Values;
     using ReactiveUI;
-    using ReactiveUI.Legacy;
 
     /// <summary>
     /// Insurance details of an estimate, keeping text fields for entry controls in step with their

@@ -2,7 +2,6 @@ using System.Reactive.Linq;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.ViewModels.Claims;
 using ReactiveUI;
 
 namespace ValroNix.MobileCore.ViewModels.Estimates

@@ -1,6 +1,5 @@
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.MobileCore.Services.Repository;
 using ValroNix.MobileCore.ViewModels.RateMatrix;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;

@@ -12,16 +12,12 @@ using Newtonsoft.Json;
 using Plugin.Settings;
 using FluentValidation;
 
-using EightBot.BigBang.Validation;
 using EightBot.BigBang.ViewModel;
 using ModernHttpClient;
 
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.Models;
-using ValroNix.Models.Criteria;
-using ValroNix.Models.Responses;
-using ValroNix.Models.Validators;
 using ValroNix.API.Client;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using EightBot.BigBang.Extensions;

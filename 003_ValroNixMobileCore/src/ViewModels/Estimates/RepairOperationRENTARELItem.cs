@@ -1,6 +1,5 @@
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.MobileCore.Services.Repository;
 using ValroNix.MobileCore.Values;
 using ValroNix.Models.Enums;
 using ReactiveUI;

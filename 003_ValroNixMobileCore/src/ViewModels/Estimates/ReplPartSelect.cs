@@ -11,7 +11,6 @@ using ValroNix.API.Client;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ValroNix.MobileCore.Helpers;
 using EightBot.BigBang.ViewModel;
-using ValroNix.MobileCore.Validators.CarrierProgram;
 using ValroNix.MobileCore.ViewModels.Contacts;
 
 namespace ValroNix.MobileCore.ViewModels.Estimates

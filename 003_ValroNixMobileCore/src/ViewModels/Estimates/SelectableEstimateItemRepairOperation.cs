@@ -4,7 +4,6 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
     using EightBot.BigBang.Extensions;
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
-    using ValroNix.Models.Entities;
     using ReactiveUI;
 
     /// <summary>

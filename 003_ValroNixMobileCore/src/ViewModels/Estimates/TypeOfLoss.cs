@@ -5,7 +5,6 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
     using EightBot.BigBang.Extensions;
     using EightBot.BigBang.ViewModel;
     using FluentValidation;
-    using ValroNix.Models.Entities;
     using ReactiveUI;
 
     /// <summary>

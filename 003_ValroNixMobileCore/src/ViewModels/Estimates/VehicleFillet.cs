@@ -8,8 +8,6 @@ using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using FluentValidation.Results;
-using ValroNix.MobileCore.Mapping;
-using ValroNix.MobileCore.Models;
 using ValroNix.MobileCore.Validators.Estimates;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ValroNix.MobileCore.Extensions;

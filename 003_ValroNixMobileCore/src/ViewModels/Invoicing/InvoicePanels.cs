@@ -1,14 +1,10 @@
 using EightBot.BigBang.ViewModel;
 using ModernHttpClient;
-using ValroNix.MobileCore.Configuration;
 using ValroNix.MobileCore.Maps.ModelToViewModel;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Accounting;
 using ValroNix.MobileCore.Maps.ViewModelToModel;
-using ValroNix.MobileCore.Meta;
-using ValroNix.MobileCore.Meta.Utilities;
 using ValroNix.MobileCore.Services;
 using ValroNix.MobileCore.ViewModels.Estimates;
-using ValroNix.MobileCore.ViewModels.Navigation;
 using Plugin.Settings.Abstractions;
 using ReactiveUI;
 using System;
@@ -23,7 +19,6 @@ using ValroNix.Models.Enums;
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
-using ValroNix.MobileCore.ViewModels.Localization.Accounting;
 
 namespace ValroNix.MobileCore.ViewModels.Invoicing
 {

@@ -12,7 +12,6 @@ using ValroNix.API.Client.Exceptions;
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.Values;
 using ValroNix.Models;
-using ValroNix.Models.Exceptions;
 using ReactiveUI;
 
 namespace ValroNix.MobileCore.ViewModels.Invoicing

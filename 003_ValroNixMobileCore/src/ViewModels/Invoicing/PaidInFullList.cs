@@ -3,7 +3,6 @@ using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.API.Client.Exceptions;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.Services.Logging;
 using ValroNix.MobileCore.Validators.Invoicing;
 using ValroNix.MobileCore.Values;
 using ValroNix.Models.Enums;

@@ -9,6 +9,7 @@ using FluentValidation;
 using ValroNix.MobileCore.ViewModels.Accounting;
 using Humanizer;
 using System.Reactive;
+using System.Reactive.Linq;
 
 namespace ValroNix.MobileCore.ViewModels.Invoicing
 {

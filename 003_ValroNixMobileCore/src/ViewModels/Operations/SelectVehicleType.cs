@@ -12,7 +12,6 @@ using FluentValidation;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.MobileCore.Validators.Vehicles;
 using ValroNix.MobileCore.ViewModels.Estimates;
-using ValroNix.MobileCore.ViewModels.PartTypes;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;

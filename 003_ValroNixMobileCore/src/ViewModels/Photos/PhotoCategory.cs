@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using AutoMapper;
-using EightBot.BigBang.Utilities.Validation;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using Humanizer;

@@ -10,8 +10,6 @@ using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using ValroNix.MobileCore.Values;
 using ValroNix.Models.Enums;
-using ValroNix.Models.DTOs.Requests;
-using ValroNix.Models.DTOs.Responses;
 
 namespace ValroNix.MobileCore.ViewModels.Photos
 {

@@ -11,7 +11,6 @@ using FluentValidation;
 using ValroNix.Models;
 using ValroNix.Models.Enums;
 using ValroNix.MobileCore.Values;
-using ValroNix.MobileCore.ViewModels.Auth;
 using EightBot.BigBang.ViewModel;
 using EightBot.BigBang.Extensions;
 

@@ -10,8 +10,6 @@ using AutoMapper;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.Models;
-using ValroNix.MobileCore.ViewModels.Accounts;
 using ValroNix.MobileCore.ViewModels.Projects;
 using ValroNix.MobileCore.ViewModels.Sites;
 using ValroNix.Models;

@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.API.Client.Resources.ProjectSiteUsers;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.Models;
 using ValroNix.MobileCore.Validators.ProjectSiteUsers;

@@ -7,7 +7,6 @@ using AutoMapper;
 using FluentValidation;
 using ValroNix.API.Client;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.Infrastructure;
 using ValroNix.MobileCore.ViewModels.Projects;
 using ValroNix.MobileCore.ViewModels.Sites;
 using ValroNix.MobileCore.Values;

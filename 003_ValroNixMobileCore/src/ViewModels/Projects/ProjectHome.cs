@@ -14,7 +14,6 @@ using ValroNix.MobileCore.Services;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Sites;
-using ValroNix.MobileCore.Views;
 using ReactiveUI;
 
 namespace ValroNix.MobileCore.ViewModels.Projects

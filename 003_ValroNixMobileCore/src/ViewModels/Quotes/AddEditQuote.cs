@@ -11,7 +11,6 @@ using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using EightBot.BigBang.Extensions;
 using System.Threading;
-using ValroNix.MobileCore.ViewModels.EmailSheet;
 using System.Reactive;
 using System.Reactive.Linq;
 using FluentValidation;
@@ -433,7 +432,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
 
             // The per vehicle edit is highlighted whenever PerVehiclePrice is set, including when
             // it is 0.
-            this.WhenAnyValue(x => x.Quote.PerVehiclePrice, pvp => pvp != null)
+            this.WhenAnyValue(x => x.Quote.PerVehiclePrice, (double? pvp) => pvp != null)
                 .Subscribe(hasPerVehiclePrice =>
                 {
                     this.IsHighLightedEditPerVehicle = hasPerVehiclePrice;

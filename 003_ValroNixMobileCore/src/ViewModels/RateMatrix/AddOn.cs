@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using System.Runtime.Serialization;
 using AutoMapper;
-using EightBot.BigBang.Utilities.Validation;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ReactiveUI;

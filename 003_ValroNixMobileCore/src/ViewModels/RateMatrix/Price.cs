@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using AutoMapper;
-using EightBot.BigBang.Utilities.Validation;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ReactiveUI;

@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Runtime.Serialization;
 using Akavache;
 using AutoMapper;
-using EightBot.BigBang.Utilities.Validation;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using Humanizer;

@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using AutoMapper;
-using EightBot.BigBang.Utilities.Validation;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ReactiveUI;

@@ -3,16 +3,13 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using ValroNix.Models.Entities;
 using ValroNix.MobileCore.Interfaces;
 using ValroNix.MobileCore.Extensions;
 using EightBot.BigBang.ViewModel;
 using ValroNix.Models;
-using ValroNix.MobileCore.Resources;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;
 using Splat;
-using ValroNix.Models.Entities.RepairOperations;
 
 namespace ValroNix.MobileCore.ViewModels.RepairOperation
 {

@@ -7,7 +7,6 @@ using ReactiveUI;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Validators.Settings;
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ViewModel.Interface;
 
 namespace ValroNix.MobileCore.ViewModels.Settings
 {

@@ -8,7 +8,6 @@ using ValroNix.MobileCore.ViewModels.CreateNewAccount;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Validators.Settings;
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ViewModel.Interface;
 
 namespace ValroNix.MobileCore.ViewModels.Settings
 {

@@ -10,7 +10,6 @@ using ValroNix.MobileCore.Constants;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Validators.Settings;
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ViewModel.Interface;
 
 namespace ValroNix.MobileCore.ViewModels.Settings
 {

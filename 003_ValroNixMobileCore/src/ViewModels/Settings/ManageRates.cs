@@ -12,7 +12,6 @@ using ValroNix.MobileCore.Constants;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Validators.Settings;
 using EightBot.BigBang.ViewModel;
-using EightBot.BigBang.ViewModel.Interface;
 using EightBot.BigBang.Extensions;
 
 namespace ValroNix.MobileCore.ViewModels.Settings

@@ -11,12 +11,9 @@ using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using Newtonsoft.Json;
 using ValroNix.API.Client;
-using ValroNix.Common.Messages;
 using ValroNix.MobileCore.Extensions;
 using ReactiveUI;
 using Humanizer;
-using ValroNix.Common.Services;
-using ValroNix.MobileCore.Data;
 
 namespace ValroNix.MobileCore.ViewModels.Sites
 {

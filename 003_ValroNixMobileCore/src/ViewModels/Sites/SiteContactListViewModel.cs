@@ -10,7 +10,6 @@ using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.API.Client.Exceptions;
-using ValroNix.MobileCore.Internal;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Contacts;
 using ReactiveUI;

@@ -9,9 +9,6 @@ using FluentValidation;
 using ValroNix.API.Client;
 using ValroNix.MobileCore.Extensions;
 using ReactiveUI;
-using ValroNix.Common.Services;
-using ValroNix.Common.Providers;
-using ValroNix.Common.Messages;
 
 namespace ValroNix.MobileCore.ViewModels.Sites
 {

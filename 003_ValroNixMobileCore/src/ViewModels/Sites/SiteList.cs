@@ -16,7 +16,6 @@ using System.Reactive.Subjects;
 using System.Reactive.Disposables;
 using System.Reactive;
 using ValroNix.Models;
-using ValroNix.MobileCore.Validators.Generic;
 using EightBot.BigBang.ViewModel;
 using Akavache;
 

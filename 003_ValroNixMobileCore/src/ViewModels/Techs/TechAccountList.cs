@@ -18,9 +18,7 @@ using System.Windows.Input;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using ValroNix.Models;
-using ValroNix.MobileCore.ViewModels.ClientServices;
 using ValroNix.MobileCore.ViewModels.Commissions;
-using ValroNix.MobileCore.ViewModels.Lookups;
 using ReactiveUI;
 
 namespace ValroNix.MobileCore.ViewModels.Techs

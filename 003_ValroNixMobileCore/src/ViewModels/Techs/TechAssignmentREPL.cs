@@ -1,6 +1,5 @@
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.Models.Validators;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 

@@ -102,7 +102,7 @@ namespace ValroNix.MobileCore.ViewModels.Techs
 
                     return isMatch;
                 },
-                triggerUpdate: this.WhenAnyValue(vm => vm.Filter));
+                signalReset: this.WhenAnyValue(vm => vm.Filter));
 
             _estimateCount = FilteredEstimates.CountChanged.ToProperty(this, vm => vm.EstimateCount);
 
@@ -110,7 +110,7 @@ namespace ValroNix.MobileCore.ViewModels.Techs
             // removes it from the picked estimates.
             SelectedEstimates = Estimates.CreateDerivedCollection(x => x.ViewModel,
                 filter: x => x.IsSelected,
-                triggerUpdate: this.WhenAnyValue(vm => vm.Estimates.ItemChanged)
+                signalReset: this.WhenAnyValue(vm => vm.Estimates.ItemChanged)
             );
 
             // Without change tracking, ItemChanged never fires and SelectedEstimates would not

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
-using ValroNix.MobileCore.Models;
 using ReactiveUI;
 using Splat;
 

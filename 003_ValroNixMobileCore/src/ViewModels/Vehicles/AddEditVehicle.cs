@@ -16,7 +16,6 @@ using ValroNix.API.Client;
 using ValroNix.MobileCore.Extensions;
 using ValroNix.MobileCore.Helpers;
 using ValroNix.MobileCore.Validators.Vehicles;
-using ValroNix.Models.Identity;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.Values;

@@ -11,15 +11,11 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
 	using FluentValidation;
 
 	using Humanizer;
-	using ValroNix.API.Client.Models.DataStoreAPI;
-	using ValroNix.API.Client.Models.EstimatingAPI;
 
-	using ValroNix.MobileCore.Validators.Estimating;
 	using ValroNix.MobileCore.Validators.Vehicles;
 
 	using ReactiveUI;
 
-	using Resources = ValroNix.MobileCore.Resources;
 	/// <summary>
 	/// One repair part line on a panel: quantity, unit price and the derived total and display
 	/// strings.
@@ -206,7 +202,7 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
 
 			// Only a positive Quantity counts, so zero or a negative value gives false.
 			_hasQuantity = this.WhenAnyValue(vm => vm.Quantity, (quantity) => { return quantity > 0; })
-				.ToProperty(this, vm => vm.HasQuantity, startValue: false);
+				.ToProperty(this, vm => vm.HasQuantity, initialValue: false);
 
 			_quantityFormatted = this.WhenAny(vm => vm.Quantity, qty => string.Format("{0}", qty.Value))
 				.ToProperty(this, vm => vm.QuantityFormatted);
@@ -219,7 +215,7 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
 			// Recomputed when either input changes, e.g. 12.50 × 3 = 37.50. Starts at 0 before the
 			// first value arrives.
 			_totalPanelPartPrice = this.WhenAnyValue(vm => vm.PanelPartPrice, vm => vm.Quantity, (panelPartPrice, quantity) => { return panelPartPrice * quantity; })
-				.ToProperty(this, vm => vm.TotalPanelPartPrice, startValue: 0D);
+				.ToProperty(this, vm => vm.TotalPanelPartPrice, initialValue: 0D);
 		}
 
 		#endregion

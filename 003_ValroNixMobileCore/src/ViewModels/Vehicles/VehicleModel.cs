@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
-using ValroNix.Models.Validators;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 

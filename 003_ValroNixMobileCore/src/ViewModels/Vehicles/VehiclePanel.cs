@@ -19,7 +19,6 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
 
 	using ReactiveUI;
 
-	using Resources = ValroNix.MobileCore.Resources;
 
 	using System.Reactive;
 	using System.Reactive.Linq;

@@ -1,7 +1,6 @@
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using Humanizer;
-using ValroNix.MobileCore.Validators.RentarelAdmin;
 using ValroNix.MobileCore.Validators.Vehicles;
 using ReactiveUI;
 using System;
