@@ -160,6 +160,39 @@ namespace ValroNix.API.Client
         public Task<APIResponse<InsuranceModel>> UpdateInsurance(int estimateId, InsuranceModel insurance, CancellationToken cancellationToken) =>
             Put<InsuranceModel>("UpdateInsurance", new { estimateId }, insurance, cancellationToken);
 
+        /// <summary>
+        /// The estimate as a PDF.
+        /// </summary>
+        public Task<APIResponse<byte[]>> GetEstimateReport(int estimateId, bool includePhotos, CancellationToken cancellationToken) =>
+            Get<byte[]>("GetEstimateReport", new { estimateId, includePhotos }, cancellationToken);
+
+        public Task<APIResponse<IList<EstimateItemModel>>> GetEstimateItems(int estimateId, CancellationToken cancellationToken) =>
+            Get<IList<EstimateItemModel>>("GetEstimateItems", new { estimateId }, cancellationToken);
+
+        public Task<APIResponse<EstimateItemModel>> GetEstimateItem(int estimateItemId, CancellationToken cancellationToken) =>
+            Get<EstimateItemModel>("GetEstimateItem", new { estimateItemId }, cancellationToken);
+
+        /// <summary>
+        /// The newest item of the estimate on this vehicle panel; no result when there is none.
+        /// </summary>
+        public Task<APIResponse<EstimateItemModel>> GetLatestEstimateItem(int estimateId, int vehiclePanelId, CancellationToken cancellationToken) =>
+            Get<EstimateItemModel>("GetLatestEstimateItem", new { estimateId, vehiclePanelId }, cancellationToken);
+
+        public Task<APIResponse<EstimateItemModel>> AddEstimateItem(int estimateId, int vehiclePanelId, CancellationToken cancellationToken) =>
+            Post<EstimateItemModel>("AddEstimateItem", new { estimateId, vehiclePanelId }, null, cancellationToken);
+
+        public Task<APIResponse<bool>> SetEstimateItemNoDamage(int estimateId, int estimateItemId, bool noDamage, CancellationToken cancellationToken) =>
+            Put<bool>("SetEstimateItemNoDamage", new { estimateId, estimateItemId, noDamage }, null, cancellationToken);
+
+        public Task<APIResponse<EstimateItemModel>> SetEstimateItemRepairHours(int estimateId, int estimateItemId, double? repairBodyLaborHours, double? repairPaintLaborHours, bool blend, int typeOfDamage, CancellationToken cancellationToken) =>
+            Put<EstimateItemModel>("SetEstimateItemRepairHours", new { estimateId, estimateItemId, repairBodyLaborHours, repairPaintLaborHours, blend, typeOfDamage }, null, cancellationToken);
+
+        /// <summary>
+        /// Removes every repair operation of the item.
+        /// </summary>
+        public Task<APIResponse<bool>> ClearEstimateItemOperations(int estimateId, int estimateItemId, CancellationToken cancellationToken) =>
+            Put<bool>("ClearEstimateItemOperations", new { estimateId, estimateItemId }, null, cancellationToken);
+
         #endregion
 
         #region Notes
@@ -261,6 +294,9 @@ namespace ValroNix.API.Client
 
         public Task<APIResponse<bool>> DeleteProjectSiteContact(int projectId, int siteId, int contactId, CancellationToken cancellationToken) =>
             Delete<bool>("DeleteProjectSiteContact", new { projectId, siteId, contactId }, cancellationToken);
+
+        public Task<APIResponse<ContactModel>> GetContact(int contactId, CancellationToken cancellationToken) =>
+            Get<ContactModel>("GetContact", new { contactId }, cancellationToken);
 
         #endregion
 
@@ -466,6 +502,48 @@ namespace ValroNix.API.Client
         public Task<APIResponse<QuoteModel>> GetDraftQuoteAsync(int id, CancellationToken cancellationToken) =>
             EnsureSuccess(Get<QuoteModel>("GetDraftQuoteAsync", new { id }, cancellationToken));
 
+        public Task<APIResponse<IList<InvoiceSummaryModel>>> GetInvoiceSummaries(List<int> invoiceIds, CancellationToken cancellationToken) =>
+            Post<IList<InvoiceSummaryModel>>("GetInvoiceSummaries", null, invoiceIds, cancellationToken);
+
+        public Task<APIResponse<object>> EmailInvoice(int invoiceId, IList<string> emailAddresses, CancellationToken cancellationToken) =>
+            Post<object>("EmailInvoice", new { invoiceId }, emailAddresses, cancellationToken);
+
+        /// <summary>
+        /// The invoice the estimate's repair operations would make, not stored.
+        /// </summary>
+        public Task<APIResponse<InvoiceModel>> PreviewInvoiceFromEstimate(int estimateId, CancellationToken cancellationToken) =>
+            Get<InvoiceModel>("PreviewInvoiceFromEstimate", new { estimateId }, cancellationToken);
+
+        /// <summary>
+        /// The invoice the chosen repair operations (per estimate item id) would make, not stored.
+        /// </summary>
+        public Task<APIResponse<InvoiceModel>> PreviewInvoiceFromEstimateItems(Dictionary<int, SelectedRepairOperationsModel> estimateItems, CancellationToken cancellationToken) =>
+            Post<InvoiceModel>("PreviewInvoiceFromEstimateItems", null, estimateItems, cancellationToken);
+
+        public Task<APIResponse<InvoiceModel>> PreviewInvoiceFromQuote(int quoteId, CancellationToken cancellationToken) =>
+            Get<InvoiceModel>("PreviewInvoiceFromQuote", new { quoteId }, cancellationToken);
+
+        /// <summary>
+        /// One unsaved invoice per estimate of the quote, with the discount taken off.
+        /// </summary>
+        public Task<APIResponse<IList<InvoiceModel>>> PreviewInvoicesFromEstimates(int quoteId, double? discount, List<int> estimateIds, CancellationToken cancellationToken) =>
+            Post<IList<InvoiceModel>>("PreviewInvoicesFromEstimates", new { quoteId, discount }, estimateIds, cancellationToken);
+
+        public Task<APIResponse<QuoteModel>> AddQuote(QuoteModel model, CancellationToken cancellationToken) =>
+            Post<QuoteModel>("AddQuote", null, model, cancellationToken);
+
+        public Task<APIResponse<QuoteModel>> UpdateQuote(QuoteModel model, CancellationToken cancellationToken) =>
+            Put<QuoteModel>("UpdateQuote", null, model, cancellationToken);
+
+        /// <summary>
+        /// The quote as a PDF.
+        /// </summary>
+        public Task<APIResponse<byte[]>> GetQuoteReport(int quoteId, bool includePhotos, CancellationToken cancellationToken) =>
+            Get<byte[]>("GetQuoteReport", new { quoteId, includePhotos }, cancellationToken);
+
+        public Task<APIResponse<object>> EmailQuote(int quoteId, IList<string> emailAddresses, CancellationToken cancellationToken) =>
+            Post<object>("EmailQuote", new { quoteId }, emailAddresses, cancellationToken);
+
         #endregion
 
         #region Vehicles and panels
@@ -509,6 +587,9 @@ namespace ValroNix.API.Client
         public Task<APIResponse<IList<PartModel>>> GetPanelParts(int panelId, CancellationToken cancellationToken) =>
             Get<IList<PartModel>>("GetPanelParts", new { panelId }, cancellationToken);
 
+        public Task<APIResponse<IList<VehicleTypeModel>>> GetVehicleTypes(CancellationToken cancellationToken) =>
+            Get<IList<VehicleTypeModel>>("GetVehicleTypes", null, cancellationToken);
+
         #endregion
 
         #region Rate matrices
@@ -524,6 +605,12 @@ namespace ValroNix.API.Client
 
         public Task<APIResponse<IList<RateMatrixPriceModel>>> GetRateMatrixPrices(int rateMatrixId, int panelId, CancellationToken cancellationToken) =>
             Get<IList<RateMatrixPriceModel>>("GetRateMatrixPrices", new { rateMatrixId, panelId }, cancellationToken);
+
+        public Task<APIResponse<IList<RateMatrixModel>>> GetRateMatrices(CancellationToken cancellationToken) =>
+            Get<IList<RateMatrixModel>>("GetRateMatrices", null, cancellationToken);
+
+        public Task<APIResponse<RateMatrixModel>> GetRateMatrix(int rateMatrixId, CancellationToken cancellationToken) =>
+            Get<RateMatrixModel>("GetRateMatrix", new { rateMatrixId }, cancellationToken);
 
         #endregion
 
@@ -612,6 +699,12 @@ namespace ValroNix.API.Client
 
         public Task<APIResponse<RepairOperationSUBLItemModel>> UpdateRepairOperationSUBLItem(int estimateId, int estimateItemId, int sublId, RepairOperationSUBLItemModel model, CancellationToken cancellationToken) =>
             Put<RepairOperationSUBLItemModel>("UpdateRepairOperationSUBLItem", new { estimateId, estimateItemId, sublId }, model, cancellationToken);
+
+        public Task<APIResponse<RepairOperationRENTARELModel>> AddRepairOperationRENTAREL(int estimateId, int estimateItemId, CancellationToken cancellationToken) =>
+            Post<RepairOperationRENTARELModel>("AddRepairOperationRENTAREL", new { estimateId, estimateItemId }, null, cancellationToken);
+
+        public Task<APIResponse<IList<RENTARELCompareModel>>> GetRENTARELCompares(CancellationToken cancellationToken) =>
+            Get<IList<RENTARELCompareModel>>("GetRENTARELCompares", null, cancellationToken);
 
         #endregion
     }

@@ -37,10 +37,5 @@ namespace ValroNix.API.Client
         {
             return Result != null;
         }
-
-        public bool SuccessfulWithResult()
-        {
-            return Success && HasResult();
-        }
     }
 }

@@ -55,6 +55,40 @@ namespace ValroNix.MobileCore
             }
         }
 
+        /// <summary>
+        /// Saves the commission screen's techs for the estimate the same way SaveTechCommissions
+        /// saves commissions: new ones (no id) in one POST, stored ones in one PUT. The commission
+        /// type itself goes with the estimate (UpdateEstimateCommissionTypeAsync).
+        /// </summary>
+        public async Task<bool> SaveCommissionTechs(int estimateId, CommissionType commissionType,
+            IEnumerable<ViewModels.Commissions.CommissionTech> commissionTechs, CancellationToken cancellationToken = default)
+        {
+            using (var apiClient = await BuildApiClientAsync(false).ConfigureAwait(false))
+            {
+                var models = commissionTechs.Select(new Maps.ViewModelToModel.Commissions.CommissionTechToTechCommissionModel()
+                    .Map).ToList();
+                models.ForEach(x => x.EstimateId = estimateId);
+
+                var newModels = models.Where(x => x.Id <= 0).ToList();
+                var oldModels = models.Where(x => x.Id > 0).ToList();
+
+                var success = true;
+                if (newModels.Any())
+                {
+                    var newResponse = await apiClient.PostAllTechCommissions(newModels, cancellationToken).ConfigureAwait(false);
+                    success = newResponse != null && newResponse.SuccessfulWithResult();
+                }
+
+                if (oldModels.Any())
+                {
+                    var oldResponse = await apiClient.PutAllTechCommissions(oldModels, cancellationToken).ConfigureAwait(false);
+                    success = success && oldResponse != null && oldResponse.SuccessfulWithResult();
+                }
+
+                return success;
+            }
+        }
+
         public async Task<bool> DeleteTechCommission(int id, CancellationToken cancellationToken = default)
         {
             using (var apiClient = await BuildApiClientAsync(false).ConfigureAwait(false))

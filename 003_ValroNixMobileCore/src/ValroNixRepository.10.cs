@@ -21,6 +21,7 @@ using ValroNix.Models;
 using ValroNix.Models.Enums;
 using ValroNix.MobileCore.Services;
 using ValroNix.MobileCore.ViewModels.Vehicles;
+using VehicleModel = ValroNix.MobileCore.ViewModels.Vehicles.VehicleModel;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
 using Plugin.Settings;

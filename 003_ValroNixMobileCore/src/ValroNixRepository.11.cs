@@ -24,6 +24,7 @@ using ValroNix.MobileCore.ViewModels.Projects;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Techs;
 using ValroNix.MobileCore.ViewModels.Techs;
 using ValroNix.MobileCore.ViewModels.Vehicles;
+using VehicleModel = ValroNix.MobileCore.ViewModels.Vehicles.VehicleModel;
 
 namespace ValroNix.MobileCore
 {
@@ -126,7 +127,7 @@ namespace ValroNix.MobileCore
                 // Cached lists are re-sorted by Name on every read, so callers see the same
                 // ordering regardless of how the list was stored; a null cached value returns null
                 // rather than an empty list.
-                return cachedItems?.OrderBy(x => x.Name);
+                return cachedItems?.OrderBy(x => x.NameFormatted);
             }
             catch (KeyNotFoundException)
             {
@@ -155,7 +156,7 @@ namespace ValroNix.MobileCore
             try
             {
                 var cachedItems = await Cache.GetObject<IEnumerable<Contact>>(cacheName);
-                return cachedItems?.OrderBy(x => x.Name);
+                return cachedItems?.OrderBy(x => x.NameFormatted);
             }
             catch (KeyNotFoundException)
             {
@@ -186,7 +187,7 @@ namespace ValroNix.MobileCore
             try
             {
                 var cachedItems = await Cache.GetObject<IEnumerable<Contact>>(cacheName);
-                return cachedItems?.OrderBy(x => x.Name);
+                return cachedItems?.OrderBy(x => x.NameFormatted);
             }
             catch (KeyNotFoundException)
             {
@@ -213,6 +214,61 @@ namespace ValroNix.MobileCore
             {
                 return cachedItem;
             }
+        }
+
+        // The contact lists below are the account's contacts, kept in the Cache under the
+        // list's name; reload is the caller's flag, and these loaders always go to the service.
+        private Task<IEnumerable<Contact>> LoadContactsFromRepositoryAsync(bool reload, CancellationToken cancellationToken)
+        {
+            return FetchContactsAsync($"contacts-{PersistentData.ProjectId}-{PersistentData.EstimateId}", cancellationToken);
+        }
+
+        private Task<IEnumerable<Contact>> LoadQuoteContactsFromRepositoryAsync(bool reload, CancellationToken cancellationToken)
+        {
+            return FetchContactsAsync($"quote-contacts-{PersistentData.QuoteId}", cancellationToken);
+        }
+
+        private Task<IEnumerable<Contact>> LoadProjectContactsFromRepositoryAsync(int projectId, bool reload, CancellationToken cancellationToken)
+        {
+            return FetchContactsAsync($"contacts-{projectId}", cancellationToken);
+        }
+
+        /// <summary>
+        /// Fetches the contacts and keeps them under cacheName, sorted by name; a failed fetch
+        /// gives an empty list and keeps nothing.
+        /// </summary>
+        private async Task<IEnumerable<Contact>> FetchContactsAsync(string cacheName, CancellationToken cancellationToken)
+        {
+            using (var apiClient = await BuildApiClientAsync(false).ConfigureAwait(false))
+            {
+                var response = await apiClient.GetContacts(cancellationToken).ConfigureAwait(false);
+                if (response == null || !response.Success || !response.HasResult())
+                    return new List<Contact>();
+
+                var contacts = response.Result.Select(x => x.ToViewModel()).OrderBy(x => x.NameFormatted).ToList();
+                await Cache.InsertObject<IEnumerable<Contact>>(cacheName, contacts);
+                return contacts;
+            }
+        }
+
+        private async Task<Contact> LoadContactFromServiceAsync(int contactId, CancellationToken cancellationToken)
+        {
+            using (var apiClient = await BuildApiClientAsync(false).ConfigureAwait(false))
+            {
+                var response = await apiClient.GetContact(contactId, cancellationToken).ConfigureAwait(false);
+                return response != null && response.SuccessfulWithResult() ? response.Result.ToViewModel() : null;
+            }
+        }
+
+        /// <summary>
+        /// Drops every Cache entry whose key starts with name, in any letter case, e.g. "Contacts"
+        /// drops every "contacts-..." list.
+        /// </summary>
+        private async Task InvalidateAsync(string name)
+        {
+            var keys = await BlobCache.LocalMachine.GetAllKeys();
+            foreach (var key in keys.Where(k => k.StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToList())
+                await Cache.Invalidate(key);
         }
 
         public async Task<int> DeleteContactAsync(int contactId, CancellationToken cancellationToken)
@@ -294,7 +350,8 @@ namespace ValroNix.MobileCore
                             return await Cache.GetAndFetchLatest(
                                 "UserClassifications"
                                 , () => apiClient.GetUserClassifications(cancellationToken).ToObservable()
-                                , v => v.Result != null
+                                    .Select(v => (IEnumerable<UserClassification>)v.Result.Select(Mapper.Map<UserClassification>).ToList())
+                                , v => v.Any()
                             );
                         else
                         {
@@ -312,9 +369,9 @@ namespace ValroNix.MobileCore
             // yields an empty list instead of throwing when the service is unreachable.
             return await Cache.GetAndFetchLatest(
                 "UserClassifications"
-                , () => new List<UserClassification>().ToObservable()
-                , v => v != null
-            );
+                , () => Observable.Return(Enumerable.Empty<UserClassification>())
+                , v => v.Any()
+            ).FirstAsync();
         }
 
         public async Task<IList<ContactTypeViewModel>> LoadContactTypes(CancellationToken cancellationToken)

@@ -66,7 +66,7 @@ namespace ValroNix.MobileCore
         /// password, no account and a non-temporary flag. That also clears the cached limits and
         /// access flags.
         /// </summary>
-        public async Task RemoveAndSaveLoginInformation()
+        public async Task LogoutAsync()
         {
             var loginInfo = await RetrieveLoginInformation().ConfigureAwait(false);
             var username = loginInfo?.UserName ?? string.Empty;
@@ -75,6 +75,24 @@ namespace ValroNix.MobileCore
 
             if (!string.IsNullOrEmpty(username))
                 await SaveLoginInformation(username, String.Empty, null, true).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Clears the temporary-password flag that signing out leaves, so the next sign-in does not
+        /// start with it.
+        /// </summary>
+        public async Task ResetPassword()
+        {
+            await Akavache.JsonSerializationMixin.InsertObject<bool>(BlobCache.LocalMachine, "PASSWORD_IS_TEMPORARY", false);
+        }
+
+        /// <summary>
+        /// Readies the repository before the first sign-in: the object maps are set up (once).
+        /// </summary>
+        public Task Startup()
+        {
+            InitializeMapping();
+            return Task.CompletedTask;
         }
 
         public static async Task SaveLoginInformation(string username, string password, AccountModel model, bool isTemporary)
@@ -134,7 +152,7 @@ namespace ValroNix.MobileCore
             await Akavache.JsonSerializationMixin.InsertObject<bool>(BlobCache.LocalMachine, "PASSWORD_IS_TEMPORARY", isTemporary);
         }
 
-        public async Task<AccountModel> RetrieveAccountModel()
+        public async Task<AccountModel> GetCurrentAccountAsync()
         {
             return await Akavache.JsonSerializationMixin.GetObject<AccountModel>(BlobCache.InMemory, CacheKey_CurrentAccount);
         }
@@ -170,6 +188,41 @@ namespace ValroNix.MobileCore
         public async Task<int?> GetEstimateLimit()
         {
             return await Akavache.JsonSerializationMixin.GetObject<int?>(BlobCache.InMemory, CacheKey_EstimateLimit);
+        }
+
+        /// <summary>
+        /// Retrieves the EstimateLimit from the Cache
+        /// </summary>
+        /// <returns>The estimate limit.</returns>
+        public async Task<int?> GetMonthlyEstimatesLimit()
+        {
+            // GetObject throws when the key is absent. The catch turns that, and any other cache
+            // failure, into null.
+            try
+            {
+                return await BlobCache.InMemory.GetObject<Nullable<int>>(CacheKey_EstimateLimit);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Retrieves the estimate warning limit from the Cache
+        /// </summary>
+        /// <returns>The estimate warning limit.</returns>
+        public async Task<int?> GetMonthlyEstimatesWarning()
+        {
+            // As with GetMonthlyEstimatesLimit, a missing key or a cache failure is reported as null.
+            try
+            {
+                return await BlobCache.InMemory.GetObject<Nullable<int>>(CacheKey_EstimateWarning);
+            }
+            catch
+            {
+                return null;
+            }
         }
     }
 }

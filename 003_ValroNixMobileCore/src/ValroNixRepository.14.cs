@@ -67,24 +67,6 @@ namespace ValroNix.MobileCore
     public partial class ValroNixRepository
 	{
         /// <summary>
-        /// Retrieves the EstimateLimit from the Cache
-        /// </summary>
-        /// <returns>The estimate limit.</returns>
-        public async Task<int?> GetEstimateLimit()
-        {
-            // GetObject throws when the key is absent. The catch turns that, and any other cache
-            // failure, into null.
-            try
-            {
-                return await BlobCache.InMemory.GetObject<Nullable<int>>(CacheKey_EstimateLimit);
-            }
-            catch
-            {
-                return null;
-            }
-        }
-
-        /// <summary>
         /// Checks the estimate limits.
         /// </summary>
         /// <returns>The estimate limits.</returns>
@@ -97,23 +79,6 @@ namespace ValroNix.MobileCore
             // A null limit means the count is not capped. Otherwise the count must be strictly
             // below the limit: with a limit of 10, a count of 9 passes and a count of 10 fails.
             return (EstimateLimit == null || ((int)EstimateLimit) > currentEstimateCount);
-        }
-
-        /// <summary>
-        /// Retrieves the estimate warning limit from the Cache
-        /// </summary>
-        /// <returns>The estimate warning limit.</returns>
-        public async Task<int?> GetWarningLimit()
-        {
-            // As with GetEstimateLimit, a missing key or a cache failure is reported as null.
-            try
-            {
-                return await BlobCache.InMemory.GetObject<Nullable<int>>(CacheKey_EstimateWarning);
-            }
-            catch
-            {
-                return null;
-            }
         }
 
         /// <summary>
@@ -454,16 +419,6 @@ namespace ValroNix.MobileCore
         }
         #endregion
 
-        /// <summary>
-        /// Removes the cached estimate
-        /// </summary>
-        /// <param name="estimateId"> The Id of the estimate to remove from the cache </param>
-        public async Task InvalidateEstimateAsync(int estimateId)
-        {
-            // The key format matches the reload paths above, so this removes the same entry they
-            // invalidate.
-            await BlobCache.LocalMachine.Invalidate("Estimate_{0}".FormatWith(estimateId));
-        }
 
         #region Estimate
 

@@ -120,7 +120,7 @@ namespace ValroNix.MobileCore
 			// A failed fetch leaves previously cached settings untouched and is only logged.
 			if (appSettingsApiResponse.Success && appSettingsApiResponse.HasResult())
 			{
-				await SaveAppSettings(appSettingsApiResponse.Result);
+				await SetAppSettings(appSettingsApiResponse.Result);
 			}
 			else
 			{

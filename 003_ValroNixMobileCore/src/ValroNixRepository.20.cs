@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Reactive.Linq;
 using Splat;
 using ValroNix.Models;
+using ValroNix.Models.Enums;
 using ValroNix.API.Client.Requests;
 using ValroNix.MobileCore.Maps.ModelToViewModel;
 using ValroNix.MobileCore.Maps.ModelToViewModel.Accounting;
@@ -512,9 +513,9 @@ namespace ValroNix.MobileCore
 		{
 			var response = await Client.DownloadInvoicePdf(invoiceId, cancellationToken).ConfigureAwait(false);
 			// A null or empty URI from the client yields null rather than an Invoice. When an
-			// Invoice is returned, only PdfReportUri is set on it.
+			// Invoice is returned, only PdfUrl is set on it.
 			if (!string.IsNullOrEmpty(response))
-				return new Invoice { PdfReportUri = response };
+				return new Invoice { PdfUrl = response };
 			else
 				return null;
 		}

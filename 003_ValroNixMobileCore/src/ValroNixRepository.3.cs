@@ -14,6 +14,7 @@ using ValroNix.MobileCore.Maps.ViewModelToModel.Settings;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.CreateNewAccount;
 using ValroNix.MobileCore.ViewModels.Settings;
+using Profile = ValroNix.MobileCore.ViewModels.Settings.Profile;
 
 namespace ValroNix.MobileCore
 {

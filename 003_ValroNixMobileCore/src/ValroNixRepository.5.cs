@@ -258,5 +258,74 @@ namespace ValroNix.MobileCore
                 return emailResponse.Success;
             }
         }
+
+        readonly EstimateContactModelRepository estimateContactModelRepository = new EstimateContactModelRepository();
+
+        /// <summary>
+        /// Shares one fetch of an estimate's contact models between the loads made together: a
+        /// fetched list is kept in memory for a second. A fetch that gives nothing is not kept.
+        /// </summary>
+        class EstimateContactModelRepository
+        {
+            public async Task<IEnumerable<EstimateContactModel>> LoadAll(int estimateId, Func<Task<IList<EstimateContactModel>>> fetch, CancellationToken cancellationToken)
+            {
+                var key = "EstimateContacts_EstimateId_{0}".FormatWith(estimateId);
+                try
+                {
+                    return await BlobCache.InMemory.GetObject<IList<EstimateContactModel>>(key);
+                }
+                catch (KeyNotFoundException) { }
+
+                var models = await fetch().ConfigureAwait(false);
+                if (models == null)
+                    return Enumerable.Empty<EstimateContactModel>();
+
+                await BlobCache.InMemory.InsertObject(key, models, TimeSpan.FromSeconds(1));
+                return models;
+            }
+        }
+
+        IEnumerable<ValroNix.MobileCore.ViewModels.Note> GetNotes(IEnumerable<NoteModel> models)
+        {
+            return models.Select(this.CreateNote).ToList();
+        }
+
+        ValroNix.MobileCore.ViewModels.Note CreateNote(NoteModel model)
+        {
+            return Mapper.Map<ValroNix.MobileCore.ViewModels.Note>(model);
+        }
+
+        EstimateContact CreateEstimateContact(EstimateContactModel model)
+        {
+            return Mapper.Map<EstimateContact>(model);
+        }
+
+        IEnumerable<EstimateContact> CreateContactModels(IEnumerable<EstimateContactModel> models)
+        {
+            return models.Select(this.CreateEstimateContact).ToList();
+        }
+
+        IEnumerable<SelectableContact> CreateSelectableContactsFromEstimateContactModels(IEnumerable<EstimateContactModel> models, bool isSelected)
+        {
+            return models.Select(model =>
+            {
+                var contact = Mapper.Map<SelectableContact>(model);
+                contact.IsSelected = isSelected;
+                return contact;
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The contacts that are not already on the estimate.
+        /// </summary>
+        IEnumerable<SelectableContact> CreateSelectableContactsFromGlobalMinusEstimateContacts(IEnumerable<EstimateContactModel> estimateContacts, IEnumerable<ContactModel> contacts)
+        {
+            return this.CreateSelectableContacts(contacts.Where(c => !estimateContacts.Any(ec => ec.ContactId == c.Id)));
+        }
+
+        IEnumerable<SelectableContact> CreateSelectableContacts(IEnumerable<ContactModel> contacts)
+        {
+            return contacts.Select(Mapper.Map<SelectableContact>).ToList();
+        }
     }
 }

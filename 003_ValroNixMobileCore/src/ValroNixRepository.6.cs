@@ -7,6 +7,7 @@ using ValroNix.MobileCore.ViewModels.Photos;
 using ValroNix.Models;
 using AutoMapper;
 using ValroNix.MobileCore.ViewModels.Vehicles;
+using VehicleModel = ValroNix.Models.VehicleModel;
 
 namespace ValroNix.MobileCore
 {

@@ -12,6 +12,7 @@ using ValroNix.MobileCore.ViewModels.RateMatrix;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using Action = System.Action;
+using AddOn = ValroNix.MobileCore.ViewModels.RateMatrix.AddOn;
 
 namespace ValroNix.MobileCore
 {

@@ -141,9 +141,8 @@ namespace ValroNix.MobileCore
 
                 return await Task.Run(() =>
                 {
-                    // LoadTechEstimate runs synchronously for each summary inside the pool task,
-                    // using the same cancellation token.
-                    return response.Result.Select(summary => LoadTechEstimate(summary.Id, summary, cancellationToken)).ToList();
+                    // Each summary is mapped inside the pool task.
+                    return response.Result.Select(new EstimateSummaryModelToEstimate().Map).ToList();
                 }, cancellationToken).ConfigureAwait(false);
             }
         }

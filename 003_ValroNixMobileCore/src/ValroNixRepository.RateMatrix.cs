@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,7 +19,7 @@ namespace ValroNix.MobileCore
         /// Returns the cached rate matrix for this id when one is present. Otherwise it fetches,
         /// maps and stores it for seven days. A failed fetch leaves no cache entry behind.
         /// </summary>
-        public async Task<RateMatrix> RefreshCachedRateMatrixAsync(int rateMatrixId, CancellationToken cancellationToken)
+        public async Task<RateMatrix> LoadRateMatrixAsync(int rateMatrixId, CancellationToken cancellationToken)
         {
             var success = true;
 
@@ -54,6 +56,36 @@ namespace ValroNix.MobileCore
                 await Akavache.BlobCache.LocalMachine.Invalidate(CacheKey_RateMatrix.FormatWith(rateMatrixId));
 
             return rateMatrix;
+        }
+
+        /// <summary>
+        /// Returns the rate matrices, from the cache when they are there; a fetch is kept for a
+        /// week, and a failed fetch leaves no cache entry behind.
+        /// </summary>
+        public async Task<IEnumerable<RateMatrix>> LoadRateMatriciesAsync(CancellationToken cancellationToken)
+        {
+            var success = true;
+
+            var rateMatrices = await Akavache.BlobCache.LocalMachine.GetOrFetchObject<IEnumerable<RateMatrixModel>>(
+                    CacheKey_RateMatrices,
+                    async () =>
+                    {
+                        using (var apiClient = await BuildApiClientAsync(false).ConfigureAwait(false))
+                        {
+                            var found = await Observable.FromAsync(() => apiClient.GetRateMatrices(cancellationToken))
+                                .Timeout(TimeSpan.FromSeconds(10)).Retry(5).Catch((Exception _) => Observable.Return<APIResponse<IList<RateMatrixModel>>>(null));
+
+                            success = found != null && found.SuccessfulWithResult();
+
+                            return success ? found.Result.OrderBy(rm => rm.Id).ToList() : new List<RateMatrixModel>();
+                        }
+                    },
+                    ValroNix.MobileCore.Constants.Caching.CacheTimeSpanWeekLong);
+
+            if (!success)
+                await Akavache.BlobCache.LocalMachine.Invalidate(CacheKey_RateMatrices);
+
+            return rateMatrices.Select(Mapper.Map<RateMatrix>).ToList();
         }
     }
 }

@@ -28,9 +28,8 @@ namespace ValroNix.MobileCore
 
                 return await Task.Run(() =>
                 {
-                    // GetOrLoadTech runs synchronously for each id, so the whole loop is moved off
-                    // the caller's thread.
-                    return response.Result.Select(t => GetOrLoadTech(t.Id, false)).ToList();
+                    // The whole mapping loop is moved off the caller's thread.
+                    return response.Result.Select(new Maps.ModelToViewModel.AccountModelToAccount().Map).ToList();
                 }, cancellationToken).ConfigureAwait(false);
             }
         }

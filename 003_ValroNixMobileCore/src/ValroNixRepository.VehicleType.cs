@@ -18,7 +18,7 @@ namespace ValroNix.MobileCore
         /// Returns the cached vehicle type list, or fetches it and caches it for seven days. A
         /// failed fetch caches an empty list, which is then invalidated.
         /// </summary>
-        public async Task<IEnumerable<VehicleType>> RefreshCachedVehicleTypesAsync(CancellationToken cancellationToken)
+        public async Task<IEnumerable<VehicleType>> LoadVehicleTypesAsync(CancellationToken cancellationToken)
         {
             var success = true;
 

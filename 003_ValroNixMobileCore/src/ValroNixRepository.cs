@@ -22,6 +22,7 @@ namespace ValroNix.MobileCore
 		private const string CacheKey_RateMatrices = "RateMatricesList";
 		private const string CacheKey_RateMatrix = "RateMatrix_{0}";
 		private const string CacheKey_AppSettings = "CacheKey_AppSettings";
+		private const string CacheKey_VehiclePanels = "CacheKey_VehiclePanels{0}";
 
 		private const string CacheKey_AppSettings_StartDateOfEstimateRentarelTax = "StartDateOfEstimateRentarelTax";
 		#endregion
@@ -61,10 +62,20 @@ namespace ValroNix.MobileCore
 		public static ValroNixRepository Current => _current ?? (_current = new ValroNixRepository());
 
 		SemaphoreSlim mutex = new SemaphoreSlim(1);
+
+		// Cleared by a failed vehicle-panel fetch and read by its cached wrappers.
+		bool success = true;
+
+		/// <summary>
+		/// A client signed in with the stored login, built as BuildApiClientAsync builds one, for
+		/// the calls that do not build and dispose their own.
+		/// </summary>
+		APIClient Client => BuildApiClientAsync().GetAwaiter().GetResult();
 		#endregion
 
 		private ValroNixRepository()
 		{
+			InitializeMapping();
 		}
 
 		/// <summary>

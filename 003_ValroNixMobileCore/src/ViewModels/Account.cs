@@ -120,6 +120,25 @@ namespace ValroNix.MobileCore.ViewModels
             set { this.RaiseAndSetIfChanged(ref _emailAddress, value?.Trim()); }
         }
 
+        /// <summary>
+        /// The models' name for EmailAddress.
+        /// </summary>
+        public string UserName
+        {
+            get { return EmailAddress; }
+            set { EmailAddress = value; }
+        }
+
+        // The account's profile as the service describes it; nothing here derives from them.
+        public string DisplayName { get; set; }
+        public string Prefix { get; set; }
+        public string Suffix { get; set; }
+        public string Status { get; set; }
+        public string GeneralInfo { get; set; }
+        public string MaskedPassword { get; set; }
+        public int LanguageLCID { get; set; }
+        public int DefaultIndex { get; set; }
+
         public string City
         {
             get { return _city; }

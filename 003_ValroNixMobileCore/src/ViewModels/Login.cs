@@ -70,8 +70,8 @@ namespace ValroNix.MobileCore.ViewModels
 			set { this.RaiseAndSetIfChanged(ref _loginInformation, value); }
 		}
 
-        private CreateNewAccount _thirdPartyAccountInfo;
-		public CreateNewAccount ThirdPartyAccountInfo
+        private CreateNewAccount.CreateNewAccount _thirdPartyAccountInfo;
+		public CreateNewAccount.CreateNewAccount ThirdPartyAccountInfo
 		{
 		    get { return _thirdPartyAccountInfo; }
 		    set { this.RaiseAndSetIfChanged(ref _thirdPartyAccountInfo, value); }

@@ -67,6 +67,32 @@ namespace ValroNix.MobileCore.ViewModels
             set { this.RaiseAndSetIfChanged(ref _internal, value); }
         }
 
+        /// <summary>
+        /// The models' names for Value, TakenDate and TakenBy.
+        /// </summary>
+        public string Text
+        {
+            get { return Value; }
+            set { Value = value; }
+        }
+
+        public DateTimeOffset Created
+        {
+            get { return TakenDate; }
+            set { TakenDate = value; }
+        }
+
+        public string AddedByPin
+        {
+            get { return TakenBy; }
+            set { TakenBy = value; }
+        }
+
+        /// <summary>
+        /// The photo the note was taken with, if any.
+        /// </summary>
+        public Photos.PhotoInformation Photo { get; set; }
+
         public string TakenDateFormatted { get { return _takenDateFormatted.Value; } }
 
         public string HeaderFormatted { get { return _headerFormatted.Value; } }

@@ -4,6 +4,7 @@ using Humanizer;
 using ValroNix.MobileCore.Constants;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Vehicles;
+using ValroNix.MobileCore.ViewModels.Operations;
 
 namespace ValroNix.MobileCore.Validators.Vehicles
 {

@@ -195,14 +195,14 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                 {
                     this.IsLoading = true;
 
-                    Task<System.Collections.Generic.IEnumerable<UserClassification>> userClassificationsTask = ValroNixRepository.Current.LoadUserClassificationsAsync(this.CancellationToken, bypassCache: false);
+                    Task<System.Collections.Generic.IEnumerable<UserClassification>> userClassificationsTask = ValroNixRepository.Current.LoadUserClassificationsAsync(this.CancellationToken, reload: false);
                     Task<System.Collections.Generic.IList<ContactTypeViewModel>> contactTypesTask = ValroNixRepository.Current.LoadContactTypes(this.CancellationToken);
 
                     await Task.WhenAll(contactTypesTask, userClassificationsTask);
 
                     if (this.Contact != null && this.Contact.ContactId > 0 && !_siteId.HasValue)
                     {
-                        var contact = await ValroNixRepository.Current.LoadContactAsync(this.Contact.ContactId, this.CancellationToken, bypassCache: false);
+                        var contact = await ValroNixRepository.Current.LoadContactAsync(this.Contact.ContactId, this.CancellationToken, reload: false);
 
                         if (contact != null)
                         {

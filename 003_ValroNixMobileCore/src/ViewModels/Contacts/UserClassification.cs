@@ -1,6 +1,7 @@
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
+using ReactiveUI;
 using Humanizer;
 
 namespace ValroNix.MobileCore.ViewModels.Contacts

@@ -111,7 +111,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                     var rateMatricies = await ValroNixRepository.Current.LoadRateMatriciesAsync(cancellationTokenSource.Token);
 
                     // Load the estimate
-                    var estimateResult = await ValroNixRepository.Current.GetEstimateDetailInformationAsync(Estimate.EstimateId, cancellationTokenSource.Token, loadSublets: false);
+                    var estimateResult = await ValroNixRepository.Current.GetEstimateDetailInformationAsync(Estimate.EstimateId, cancellationTokenSource.Token, reload: false);
                     // A null result leaves the estimate as it was, keeping at least the id it was
                     // opened with.
                     if (estimateResult != null)

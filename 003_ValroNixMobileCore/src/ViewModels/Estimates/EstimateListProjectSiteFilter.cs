@@ -265,6 +265,37 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             }
         }
 
+        /// <summary>
+        /// Lists the projects, after the blank one when it is allowed, and selects the project of
+        /// the current filter again (the blank or first one when it is not listed), keeping its
+        /// chosen sites.
+        /// </summary>
+        async Task<bool> LoadAsync()
+        {
+            try
+            {
+                IsLoading = true;
+
+                var projects = (await ValroNixRepository.Current.LoadAllProjects(CancellationToken)).ToList();
+
+                using (AvailableProjects.SuppressChangeNotifications())
+                {
+                    AvailableProjects.Clear();
+                    if (_includeBlankProject)
+                        AvailableProjects.Add(DefaultProject);
+                    AvailableProjects.AddRange(projects);
+                }
+            }
+            finally
+            {
+                IsLoading = false;
+            }
+
+            var project = AvailableProjects.FirstOrDefault(x => x.ProjectId == ProjectFilter?.ProjectId) ?? AvailableProjects.FirstOrDefault();
+
+            return project == null || await SelectProject(project, CancellationToken);
+        }
+
         async Task Reset()
         {
             //If Resetting... Clear filters and Select default project

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -198,6 +199,42 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
         #endregion
 
         #region commands implementations
+
+        /// <summary>
+        /// Lists the projects and selects the estimate's project and site, so Done without a
+        /// change keeps them.
+        /// </summary>
+        protected async Task<bool> LoadAsync()
+        {
+            try
+            {
+                IsLoading = true;
+
+                var projects = (await ValroNixRepository.Current.LoadAllProjects(CancellationToken)).ToList();
+
+                using (AvailableProjects.SuppressChangeNotifications())
+                {
+                    AvailableProjects.Clear();
+                    AvailableProjects.AddRange(projects);
+                }
+            }
+            finally
+            {
+                IsLoading = false;
+            }
+
+            var project = AvailableProjects.FirstOrDefault(x => x.ProjectId == Estimate.ProjectId);
+            if (project == null)
+                return true;
+
+            await SelectProject(project);
+
+            var site = AvailableProjectSites.FirstOrDefault(x => x.SiteId == Estimate.SiteId);
+            if (site != null)
+                SelectSite(site);
+
+            return true;
+        }
 
         protected async Task<bool> LoadProjectSitesAsync(int projectId, CancellationToken cancellationToken)
         {

@@ -18,6 +18,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
         /// </summary>
         protected int _vehicleTypeId;
         protected string _vehicleType;
+        protected int _vehiclePanelId;
 
         public Operation()
         {
@@ -33,6 +34,15 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
         {
             get { return _vehicleType; }
             set { this.RaiseAndSetIfChanged(ref _vehicleType, value); }
+        }
+
+        /// <summary>
+        /// The panel chosen for the operation; 0 while none is.
+        /// </summary>
+        public int VehiclePanelId
+        {
+            get { return _vehiclePanelId; }
+            set { this.RaiseAndSetIfChanged(ref _vehiclePanelId, value); }
         }
 
         public override string Title => string.Empty;

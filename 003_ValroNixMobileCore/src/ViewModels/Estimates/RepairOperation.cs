@@ -13,6 +13,7 @@ using ValroNix.MobileCore.Extensions;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Photos;
 using ValroNix.MobileCore.ViewModels.RateMatrix;
+using Severity = ValroNix.MobileCore.ViewModels.RateMatrix.Severity;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using ValroNix.Models;
@@ -1034,6 +1035,51 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             {
                 Discount = RENTARELItem.DiscountPercentage.Value;
             }
+
+            return true;
+        }
+
+        private async Task<bool> SetupAddOns()
+        {
+            // As for RI and REPL, an item without an Add operation gets one, so SaveAddOn has an
+            // id to save to.
+            if (!EstimateItem.RepairOperationAddId.HasValue)
+            {
+                var add = await ValroNixRepository.Current.AddRepairOperationAddAsync(EstimateId, EstimateItem.Id, CancellationToken);
+                if (add == null)
+                    return false;
+
+                await ValroNixRepository.Current.InvalidateEstimate(EstimateId);
+
+                EstimateItem.RepairOperationAddId = add.AddId;
+            }
+
+            // The matrix's add-ons, and the ones already on the item
+            var addOns = (await ValroNixRepository.Current.LoadAddOnRateMatricies(Estimate.RateMatrixId.Value, CancellationToken)).ToList();
+            var operation = await ValroNixRepository.Current.LoadAddRepairOperationAsync(EstimateId, EstimateItem.Id, EstimateItem.RepairOperationAddId, CancellationToken);
+            if (operation == null)
+                return false;
+
+            // Stored add-ons are matched on RateMatrixAddOnId against the matrix AddOnId, as on
+            // the add-ons screen.
+            foreach (var addOn in addOns)
+                addOn.Selected = operation.RateMatrixAddOns.Any(x => x.RateMatrixAddOnId == addOn.AddOnId);
+
+            using (OriginalAddOns.SuppressChangeNotifications())
+            {
+                OriginalAddOns.Clear();
+                OriginalAddOns.AddRange(operation.RateMatrixAddOns);
+            }
+
+            // Soft-deleted add-ons stay listed only while still selected.
+            using (AvailableAddOns.SuppressChangeNotifications())
+            {
+                AvailableAddOns.Clear();
+                AvailableAddOns.AddRange(addOns.Where(x => !x.IsSoftDeleted || x.Selected));
+            }
+
+            SelectedAddOnIds.Clear();
+            SelectedAddOnIds.AddRange(addOns.Where(x => x.Selected).Select(x => x.AddOnId));
 
             return true;
         }

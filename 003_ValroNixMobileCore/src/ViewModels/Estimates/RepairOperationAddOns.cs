@@ -65,7 +65,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
 		public ReactiveList<AddOn> AvailableAddOns { get; private set; }
 
-		public ReactiveList<RepairOperation.AddOn> OriginalAddOns { get; private set; }
+		public ReactiveList<ViewModels.RepairOperation.AddOn> OriginalAddOns { get; private set; }
 
 		public override string Title => Strings.RepairOperationAddOns_Title;
 
@@ -100,7 +100,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 		protected override void Initialize()
 		{
 			AvailableAddOns = new ReactiveList<AddOn>();
-			OriginalAddOns = new ReactiveList<RepairOperation.AddOn>();
+			OriginalAddOns = new ReactiveList<ViewModels.RepairOperation.AddOn>();
 		}
 
 		protected override void RegisterObservables()
@@ -242,7 +242,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 				var originalAddonIds = OriginalAddOns.Select(x => x.RateMatrixAddOnId).ToList();
 
 				// Example: original {1,2}, selected {2,3} gives removed {1} and new {3}.
-				var newAddons = selectedAddons.Where(x => !originalAddonIds.Contains(x.AddOnId)).Select(x => new RepairOperation.AddOn
+				var newAddons = selectedAddons.Where(x => !originalAddonIds.Contains(x.AddOnId)).Select(x => new ViewModels.RepairOperation.AddOn
 				{
 					RateMatrixAddOnId = x.AddOnId,
 					RepairOperationAddId = RepairOperationAddId.Value

@@ -312,26 +312,25 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
 			// Only panels of this vehicle type with HasOperation explicitly true are listed; a
 			// null HasOperation excludes the panel.
-			var computed = (await ValroNixRepository.Current.GetVehiclePanelsAsync(this.Operation.VehicleTypeId))
+			var computed = (await ValroNixRepository.Current.GetCachedVehiclePanelsAsync(this.Operation.VehicleTypeId, cancellationToken))
 				.Where(x => x.VehicleTypeId.Equals(this.Operation.VehicleTypeId))
 				.Where(o => o.HasOperation.HasValue && o.HasOperation.Value);
 
-			var groups = computed.Select(ConvertGroup);
+			var groups = computed.GroupBy(x => (x.PanelId, x.PanelSectionId)).Select(ConvertGroup);
 
-			var estimate = await ValroNixRepository.Current.LoadEstimateAsync(EstimateId);
-			// The first matrix whose rate type matches the estimate is used. This can be null when
-			// the shop has no matrix for that rate type.
-			var rateMatrix = (await ValroNixRepository.Current.GetLatestMappedShopRateMatrix(estimate.ShopId)).Where(o=>o.RateTypeId.Equals(estimate.RateTypeId)).FirstOrDefault();
+			var estimate = await ValroNixRepository.Current.GetEstimateDetailInformationAsync(EstimateId, cancellationToken);
+			// The estimate's own rate matrix is used. This is null when the estimate has none.
+			var rateMatrix = estimate.RateMatrixId.HasValue ? await ValroNixRepository.Current.LoadRateMatrixAsync(estimate.RateMatrixId.Value, cancellationToken) : null;
 
 			Operation.VehicleTypeId = type;
 			VehiclePanelGroups.Clear();
-			// Groups are shown in ascending Key.Order.
-			VehiclePanelGroups.AddRange(groups.OrderBy(x => x.Key.Order));
+			// Groups are shown in the ascending Order of their first panel.
+			VehiclePanelGroups.AddRange(groups.OrderBy(x => x.OpenVehiclePanels.Min(p => p.Order)));
 
             // The selection is restored from the operation only when nothing is selected yet and
             // the operation names a panel, so a reload keeps what the user has picked.
             if (SelectedVehiclePanel == null && Operation != null && Operation.VehiclePanelId > 0)
-                SelectedVehiclePanel = VehiclePanelGroups.SelectMany(vpg => vpg).FirstOrDefault(x => x.VehiclePanelId == Operation.VehiclePanelId);
+                SelectedVehiclePanel = VehiclePanelGroups.SelectMany(vpg => vpg.OpenVehiclePanels).FirstOrDefault(x => x.VehiclePanelId == Operation.VehiclePanelId);
 
 			FullVehiclePrice = estimate.FullVehiclePrice;
 
@@ -342,6 +341,23 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 			RateMatrix = rateMatrix;
 
 			return true;
+		}
+
+		/// <summary>
+		/// One row of the panel picker: the left, centre and right panels of one panel and section,
+		/// named like the panel without its side.
+		/// </summary>
+		static VehiclePanelGroup ConvertGroup(IGrouping<(int PanelId, int? PanelSectionId), VehiclePanel> group)
+		{
+			var panels = group.OrderBy(x => x.Order).ToList();
+			var first = panels[0];
+
+			return new VehiclePanelGroup
+			{
+				Id = group.Key.PanelId,
+				Name = first.PanelSectionType.HasValue ? $"{first.PanelSectionType} {first.VehiclePanelName}" : first.VehiclePanelName,
+				OpenVehiclePanels = new ReactiveList<VehiclePanel>(panels)
+			};
 		}
 
         #endregion Methods

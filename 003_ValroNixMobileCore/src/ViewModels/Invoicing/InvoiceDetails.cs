@@ -482,7 +482,7 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 
 					var saveInvoiceModel = new InvoiceToInvoiceModel().Map(Invoice);
 
-					var newInvoice = await ValroNixRepository.Current.SaveInvoice(saveInvoiceModel);
+					var newInvoice = await ValroNixRepository.Current.SaveInvoice(saveInvoiceModel, CancellationToken);
 					if (newInvoice == null)
 						await UserError.Throw(new UserError("Failed to set the invoices sent date."));
 				});

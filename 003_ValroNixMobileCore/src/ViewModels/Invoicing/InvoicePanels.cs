@@ -414,7 +414,7 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
             {
                 // A site is only looked up when there is an estimate; otherwise hasSite stays
                 // false.
-                var result = await ValroNixRepository.Current.GetEstimateSummaryInformationAsync((int)this.EstimateId, this.CancellationToken, loadFirstPanel: false);
+                var result = await ValroNixRepository.Current.GetEstimateSummaryInformationAsync((int)this.EstimateId, this.CancellationToken, reload: false);
 
                 hasSite = result.SiteId != null;
             }

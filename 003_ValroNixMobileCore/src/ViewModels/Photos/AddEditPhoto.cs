@@ -598,7 +598,7 @@ namespace ValroNix.MobileCore.ViewModels.Photos
                     // A photo type not covered above gets the default title.
                     return Strings.PhotoType_Default;
                 })
-                .ToProperty(this, vm => vm.Title, out _title, string.Empty, null);
+                .ToProperty(this, vm => vm.Title, out _title, string.Empty);
         }
 
         private async Task<PhotoInformation> SetPhotoRelatedDamageAsync()

@@ -2,6 +2,7 @@ using System.Runtime.Serialization;
 using AutoMapper;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
+using ReactiveUI;
 using Humanizer;
 using ValroNix.MobileCore.Extensions;
 

@@ -59,6 +59,40 @@ namespace ValroNix.MobileCore.ViewModels.Photos
             set { this.RaiseAndSetIfChanged(ref _thumbnailUrl, value); }
         }
 
+        /// <summary>
+        /// The models' name for ThumbnailUrl.
+        /// </summary>
+        public string ThumbnailUri
+        {
+            get { return ThumbnailUrl; }
+            set { ThumbnailUrl = value; }
+        }
+
+        /// <summary>
+        /// The models' name for Name.
+        /// </summary>
+        public string PhotoName
+        {
+            get { return Name; }
+            set { Name = value; }
+        }
+
+        // The stored photo's details as the service describes it; nothing here derives from them.
+        public int PhotoType { get; set; }
+        public int EstimatePhotoId { get; set; }
+        public DateTimeOffset? DateTaken { get; set; }
+        public string PhotoOriginalName { get; set; }
+        public int? PhotoNumber { get; set; }
+        public int? LineItemPhotoId { get; set; }
+        public int? SortOrder { get; set; }
+        public string LargeUri { get; set; }
+        public string MediumUri { get; set; }
+        public string SmallUri { get; set; }
+        public byte[] PhotoBytes { get; set; }
+        public byte[] ThumbnailBytes { get; set; }
+        public int Devicex { get; set; }
+        public int Devicey { get; set; }
+
         protected ObservableAsPropertyHelper<bool> _hasPhoto;
         public bool HasPhoto
         {

@@ -87,7 +87,7 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
 
 				var contacts =
 					await ValroNixRepository
-						.Current.LoadContactsAsync(cancellationToken, fromDeviceOnly: false);
+						.Current.LoadContactsAsync(cancellationToken, reload: false);
 
 				if (contacts == null)
 				{

@@ -106,6 +106,11 @@ namespace ValroNix.MobileCore.ViewModels.RateMatrix
 
         public AddOn() : base() { }
 
+        public AddOn(ValroNix.Models.RateMatrixAddOnModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
+
         protected override void RegisterObservables()
         {
             // Recomputed whenever Value or IsMultiplier changes. "P0" scales by 100 with no

@@ -85,6 +85,11 @@ namespace ValroNix.MobileCore.ViewModels.RateMatrix
 
         public Price() : base() { }
 
+        public Price(ValroNix.Models.RateMatrixPriceModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
+
         /// <summary>
         /// base() runs first, then other is passed to Remap.
         /// </summary>

@@ -74,6 +74,11 @@ namespace ValroNix.MobileCore.ViewModels.RateMatrix
 
         public Severity() : base() { }
 
+        public Severity(ValroNix.Models.RateMatrixSeverityModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
+
         /// <summary>
         /// The base constructor finishes before Remap receives other.
         /// </summary>

@@ -55,6 +55,11 @@ namespace ValroNix.MobileCore.ViewModels.RateMatrix
 
         public Size() : base() { }
 
+        public Size(ValroNix.Models.RateMatrixSizeModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
+
         /// <summary>
         /// base() completes before Remap gets other.
         /// </summary>

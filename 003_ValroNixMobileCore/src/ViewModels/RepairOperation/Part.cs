@@ -172,6 +172,11 @@ namespace ValroNix.MobileCore.ViewModels.RepairOperation
 
         public Part() { }
 
+        public Part(ValroNix.Models.PartModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
+
         /// <summary>
         /// The helpers are created here, so the formatted getters return null-reference errors if
         /// read before this runs.

@@ -132,6 +132,32 @@ namespace ValroNix.MobileCore.ViewModels.RepairOperation
 		}
 
 		/// <summary>
+		/// Fills REPLItems with the operation's stored parts; with no operation id the list stays
+		/// empty.
+		/// </summary>
+		private async Task<bool> LoadAsync()
+		{
+			try
+			{
+				IsLoading = true;
+
+				var items = await ValroNixRepository.Current.LoadREPLItemsAsync(this.EstimateId, this.EstimateItemId, this.RepairOperationReplId, this.CancellationToken);
+
+				using (this.REPLItems.SuppressChangeNotifications())
+				{
+					this.REPLItems.Clear();
+					this.REPLItems.AddRange(items);
+				}
+
+				return true;
+			}
+			finally
+			{
+				IsLoading = false;
+			}
+		}
+
+		/// <summary>
 		/// Removes the item from the server first and touches the local list only when the
 		/// repository reports success, so a failed delete leaves REPLItems unchanged.
 		/// </summary>

@@ -11,6 +11,7 @@ using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.API.Client.Exceptions;
 using ValroNix.MobileCore.Values;
+using ValroNix.Models.Enums;
 using ValroNix.MobileCore.ViewModels.Contacts;
 using ReactiveUI;
 
@@ -126,7 +127,7 @@ namespace ValroNix.MobileCore.ViewModels.Sites
 
                 // A single contact needs no invoicing type; with two or more, at least one must be
                 // Invoicing or the save stops after the alert.
-                if (AllContacts.Count > 1 && !AllContacts.Any(o => o.Contact.ContactTypeId == (int)ContactType.Invoicing))
+                if (AllContacts.Count > 1 && !AllContacts.Any(o => o.Contact.ContactTypeId == (int)ContactTypes.InvoicingContact))
                 {
                     await UserDialogs.Instance.AlertAsync("There should be at least 1 Invoicing contact");
                     return true;

@@ -1,3 +1,4 @@
+using AutoMapper;
 using System.Threading.Tasks;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
@@ -51,6 +52,11 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
         }
 
         public VehicleColor() { }
+
+        public VehicleColor(ValroNix.Models.ColorModel model) : this()
+        {
+            Mapper.Map(model, this);
+        }
 
         protected override void RegisterObservables()
         {

@@ -1,0 +1,11 @@
+namespace ValroNix.MobileCore.Enums
+{
+    /// <summary>
+    /// Whether the payable list shows only open payables or all of them.
+    /// </summary>
+    public enum PayableDisplayStatus
+    {
+        ShowOpenPayables,
+        ShowAllPayables
+    }
+}
