@@ -24,7 +24,7 @@ namespace Plugin.DeviceInfo
 
     class ProcessApp : IApp
     {
-        public string Version => (Assembly.GetEntryAssembly() ?? typeof(ProcessApp).Assembly).GetName().Version?.ToString();
+        public string Version => HostDevice.HostAppVersion ?? (Assembly.GetEntryAssembly() ?? typeof(ProcessApp).Assembly).GetName().Version?.ToString();
     }
 
     /// <summary>
@@ -33,6 +33,9 @@ namespace Plugin.DeviceInfo
     public class HostDevice : IDevice
     {
         public static int HostScreenHeight { get; set; }
+
+        /// <summary>The installed app's version (its manifest's versionName), when a host that plays the phone sets it.</summary>
+        public static string HostAppVersion { get; set; }
 
         public string OperatingSystem => Environment.OSVersion.VersionString;
 

@@ -8,14 +8,17 @@ namespace ValroNix.Core.Utilities
 {
     public static class NetworkHelper
     {
-        public static bool IsConnected => NetworkInterface.GetIsNetworkAvailable();
+        /// <summary>
+        /// Any link that is up counts, the host's loopback included: the servers may live on it.
+        /// </summary>
+        public static bool IsConnected => NetworkInterface.GetAllNetworkInterfaces().Any(nic => nic.OperationalStatus == OperationalStatus.Up);
 
         /// <summary>
-        /// True on a link that is not metered: wifi, or a wired link where the host has one.
+        /// True on a link that is not metered: wifi, or a wired or loopback link where the host has one.
         /// </summary>
         public static bool IsWifi => NetworkInterface.GetAllNetworkInterfaces().Any(nic =>
             nic.OperationalStatus == OperationalStatus.Up &&
-            (nic.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet));
+            (nic.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || nic.NetworkInterfaceType == NetworkInterfaceType.Ethernet || nic.NetworkInterfaceType == NetworkInterfaceType.Loopback));
 
         /// <summary>
         /// When offline, tells the user so under the given title and returns false.

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Page), typeof(ValroNix.Droid.CustomRenderers.BasePageRenderer))]
+
 namespace ValroNix.Droid.CustomRenderers
 {
     /// <summary>

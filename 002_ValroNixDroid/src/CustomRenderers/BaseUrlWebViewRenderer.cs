@@ -1,5 +1,8 @@
 using Android.Content;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.BaseUrlWebView), typeof(ValroNix.Droid.CustomRenderers.BaseUrlWebViewRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ViewGroup = Android.Views.ViewGroup;
 
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.CompareViewPage), typeof(ValroNix.Droid.CustomRenderers.ComparePageCustomRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

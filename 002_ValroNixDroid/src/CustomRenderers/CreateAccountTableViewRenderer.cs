@@ -1,6 +1,9 @@
 using Android.Content;
 using ValroNix.Core.Controls;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.CreateAccountTableView), typeof(ValroNix.Droid.CustomRenderers.CreateAccountTableViewRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

@@ -4,6 +4,9 @@ using ValroNix.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Switch = Xamarin.Forms.Switch;
+using CheckBox = Android.Widget.CheckBox;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.CustomAgreementSwitch), typeof(ValroNix.Droid.CustomRenderers.CustomAgreementSwitchRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

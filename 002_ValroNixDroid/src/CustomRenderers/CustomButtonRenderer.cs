@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.CustomButton), typeof(ValroNix.Droid.CustomRenderers.CustomButtonRenderer))]
+
 namespace ValroNix.Droid.CustomRenderers
 {
     public class CustomButtonRenderer : ButtonRenderer

@@ -4,6 +4,8 @@ using ValroNix.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.CustomSearchBar), typeof(ValroNix.Droid.CustomRenderers.CustomSearchBarRenderer))]
+
 namespace ValroNix.Droid.CustomRenderers
 {
     public class CustomSearchBarRenderer : SearchBarRenderer

@@ -1,8 +1,11 @@
 using Android.Content;
 using Android.Widget;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ValroNix.Core.Controls;
 using ValroNix.Droid.Adapters;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.DraggableListView), typeof(ValroNix.Droid.CustomRenderers.DraggableListViewRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

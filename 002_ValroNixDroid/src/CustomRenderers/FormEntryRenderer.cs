@@ -1,7 +1,10 @@
 using Android.Content;
 using ValroNix.Core.Controls;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AndroidTypeface = Android.Graphics.Typeface;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.FormEntry), typeof(ValroNix.Droid.CustomRenderers.FormEntryRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

@@ -3,6 +3,9 @@ using Android.Views;
 using ValroNix.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using View = Android.Views.View;
+
+[assembly: ExportRenderer(typeof(Xamarin.Forms.TextCell), typeof(ValroNix.Droid.CustomRenderers.ImprovedTextCellRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.MessagesPage), typeof(ValroNix.Droid.CustomRenderers.MessagesPageRenderer))]
+
 namespace ValroNix.Droid.CustomRenderers
 {
     /// <summary>

@@ -1,6 +1,9 @@
 using Android.Content;
 using ValroNix.Core.Controls;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(ValroNix.Core.Controls.SelectableLabel), typeof(ValroNix.Droid.CustomRenderers.SelectableLabelRenderer))]
 
 namespace ValroNix.Droid.CustomRenderers
 {

@@ -11,6 +11,8 @@ using ActionBarTabbedPage = Android.App.ActionBar.Tab;
 using ActionBar = Android.App.ActionBar;
 using Exception = System.Exception;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.TabbedPage), typeof(ValroNix.Droid.CustomRenderers.TabbedPageRenderer))]
+
 namespace ValroNix.Droid.CustomRenderers
 {
     /// <summary>

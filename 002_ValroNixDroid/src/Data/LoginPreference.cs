@@ -8,6 +8,8 @@ using ValroNix.Core.Utilities;
 using Xamarin.Auth;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Data.LoginPreference))]
+
 namespace ValroNix.Droid.Data
 {
     /// <summary>

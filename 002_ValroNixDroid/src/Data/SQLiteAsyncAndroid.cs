@@ -4,6 +4,8 @@ using System.Linq;
 using ValroNix.Core.Data.Interfaces;
 using SQLite;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Data.SQLiteAsyncAndroid))]
+
 namespace ValroNix.Droid.Data
 {
 	public class SQLiteAsyncAndroid : ISQLiteAsync

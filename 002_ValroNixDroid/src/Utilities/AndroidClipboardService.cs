@@ -3,6 +3,8 @@ using System;
 using ValroNix.Core.Utilities.Interfaces;
 using Clipboard = Android.Content.ClipboardManager;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Utilities.AndroidClipboardService))]
+
 namespace ValroNix.Droid.Utilities
 {
     /// <summary>

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using ValroNix.Core.Controls.Interfaces;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Utilities.SendMailService))]
+
 namespace ValroNix.Droid.Utilities
 {
     public class SendMailService : ISendMailService

@@ -1,0 +1,81 @@
+// Stand-in for the Java base types of Mono.Android: every platform object is a Java.Lang.Object.
+using System;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+    public class Object : IDisposable
+    {
+        public Object()
+        {
+        }
+
+        public Object(IntPtr handle, JniHandleOwnership transfer)
+        {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+
+    public interface ICharSequence
+    {
+        string ToString();
+    }
+
+    public sealed class String : Object, ICharSequence
+    {
+        readonly string _value;
+
+        public String(string value)
+        {
+            _value = value;
+        }
+
+        public override string ToString() => _value;
+    }
+}
+
+namespace Java.IO
+{
+    /// <summary>A path on the device's disk.</summary>
+    public class File : Java.Lang.Object
+    {
+        public File(string path)
+        {
+            AbsolutePath = System.IO.Path.GetFullPath(path);
+        }
+
+        public string AbsolutePath { get; }
+    }
+}
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0,
+        TransferLocalRef = 1,
+        TransferGlobalRef = 2
+    }
+
+    /// <summary>Names the app's Resource class, so the platform can map resource ids to names.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class ResourceDesignerAttribute : Attribute
+    {
+        public ResourceDesignerAttribute(string fullName)
+        {
+            FullName = fullName;
+        }
+
+        public string FullName { get; }
+
+        public bool IsApplication { get; set; }
+    }
+}
