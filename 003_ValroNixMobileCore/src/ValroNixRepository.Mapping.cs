@@ -110,9 +110,14 @@ namespace ValroNix.MobileCore
 
             // Accounts and sign-in
             Use<AccountModel, Account, AccountModelToAccount>();
-            Map<CreateNewAccount, AccountAddModel>();
-            Map<NewPassword, ChangePasswordModel>();
-            Map<ResetPassword, ResetPasswordModel>();
+            Map<CreateNewAccount, AccountAddModel>()
+                .ForMember(d => d.Email, o => o.MapFrom(s => s.EmailAddress))
+                .ForMember(d => d.Address1, o => o.MapFrom(s => s.StreetAddress1))
+                .ForMember(d => d.Address2, o => o.MapFrom(s => s.StreetAddress2));
+            Map<NewPassword, ChangePasswordModel>()
+                .ForMember(d => d.NewPassword, o => o.MapFrom(s => s.Password));
+            Map<ResetPassword, ResetPasswordModel>()
+                .ForMember(d => d.UserName, o => o.MapFrom(s => s.EmailAddress));
             Map<Account, AccountSettingsModel>();
             Map<Account, AccountCreditCardModel>();
             Map<UserClassificationModel, UserClassification>();

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ValroNix.Models;
+using ValroNix.Models.Enums;
 
 namespace EstimatesApiServer
 {
@@ -458,6 +459,56 @@ namespace EstimatesApiServer
                 insurance.Id = Estimate(c).InsuranceId ?? throw new ApiError(404, $"Estimate {c.Id("estimateId")} has no insurance.");
                 return Replace(insurance, c.Co);
             },
+            ["GET GetEstimateReport"] = c => EstimatePdf(Estimate(c), c.Q<bool>("includePhotos"), c.Co),
+
+            // Estimate items
+            ["GET GetEstimateItems"] = c => Items(Recalc(Estimate(c), c.Co).Id, c.Co).Select(i => ItemOut(i, c.Co)).ToList(),
+            ["GET GetEstimateItem"] = c =>
+            {
+                var item = Get<EstimateItemModel>(c.Id("estimateItemId"), c.Co);
+                Recalc(Get<EstimateModel>(item.EstimateId, c.Co), c.Co);
+                return ItemOut(item, c.Co);
+            },
+            ["GET GetLatestEstimateItem"] = c => Current(Items(Recalc(Estimate(c), c.Co).Id, c.Co).Where(i => i.VehiclePanelId == c.Id("vehiclePanelId")), i => i.Supplement) is EstimateItemModel item
+                ? ItemOut(item, c.Co) : null,
+            ["POST AddEstimateItem"] = c =>
+            {
+                var e = Estimate(c);
+                var panel = Get<VehiclePanelModel>(c.Id("vehiclePanelId"), c.Co);
+                return ItemOut(AddChild(c, new EstimateItemModel { EstimateId = e.Id, VehiclePanelId = panel.Id, Supplement = e.Supplement }), c.Co);
+            },
+            ["PUT SetEstimateItemNoDamage"] = c =>
+            {
+                Item(c).NoDamage = c.Q<bool>("noDamage");
+                return Priced(c, true);
+            },
+            ["PUT SetEstimateItemRepairHours"] = c =>
+            {
+                var item = Item(c);
+                item.RepairBodyLaborHours = c.Q<double?>("repairBodyLaborHours");
+                item.RepairPaintLaborHours = c.Q<double?>("repairPaintLaborHours");
+                item.Blend = c.Q<bool>("blend");
+                item.TypeOfDamage = (DamageType)c.Id("typeOfDamage");
+                return ItemOut(Priced(c, item), c.Co);
+            },
+            ["PUT ClearEstimateItemOperations"] = c =>
+            {
+                var item = Item(c);
+                RemoveWhere<RepairOperationRENTARELItemModel>(c.Co, x => x.RepairOperationRENTARELId == item.RepairOperationRENTARELId);
+                RemoveWhere<RepairOperationAddOnModel>(c.Co, x => x.RepairOperationAddId == item.RepairOperationAddId);
+                RemoveWhere<RepairOperationREPLPartModel>(c.Co, x => x.RepairOperationREPLId == item.RepairOperationREPLId);
+                RemoveWhere<RepairOperationRIPartModel>(c.Co, x => x.RepairOperationRIId == item.RepairOperationRIId);
+                RemoveWhere<RepairOperationSUBLItemModel>(c.Co, x => x.RepairOperationSUBLId == item.RepairOperationSUBLId);
+                Remove<RepairOperationRENTARELModel>(item.RepairOperationRENTARELId ?? 0, c.Co);
+                Remove<RepairOperationAddModel>(item.RepairOperationAddId ?? 0, c.Co);
+                Remove<RepairOperationREPLModel>(item.RepairOperationREPLId ?? 0, c.Co);
+                Remove<RepairOperationRIModel>(item.RepairOperationRIId ?? 0, c.Co);
+                Remove<RepairOperationSUBLModel>(item.RepairOperationSUBLId ?? 0, c.Co);
+                item.RepairOperationRENTARELId = item.RepairOperationAddId = item.RepairOperationREPLId = item.RepairOperationRIId = item.RepairOperationSUBLId = null;
+                item.RepairOperationREPLTotalPrice = item.RepairOperationRITotalPrice = null;
+                item.RepairOperationREPLCount = item.RepairOperationRICount = 0;
+                return Priced(c, true);
+            },
 
             // Notes
             ["GET GetNotes"] = c => All<NoteModel>(c.Co).Where(n => n.Type == c.Q<NoteType>("noteType") && n.EntityId == c.Id("entityId")).OrderByDescending(n => n.TakenDate).ToList(),
@@ -512,6 +563,7 @@ namespace EstimatesApiServer
             ["POST AddSignatureToQuote"] = c => Get<QuoteModel>(c.Id("quoteId"), c.Co).SignatureUrl = c.Link($"files/{AddFile(c.B<byte[]>())}"),
 
             // Contacts
+            ["GET GetContact"] = c => Get<ContactModel>(c.Id("contactId"), c.Co),
             ["GET GetContacts"] = c => All<ContactModel>(c.Co).Where(x => !x.IsOneTime).OrderBy(x => x.LastName).ToList(),
             ["GET GetAccountOrOwnerContacts"] = c => All<ContactModel>(c.Co).OrderBy(x => x.LastName).ToList(),
             ["POST AddContact"] = c => Add(c.B<ContactModel>(), c.Co),
@@ -764,6 +816,30 @@ namespace EstimatesApiServer
                 var pdf = InvoicePdf(invoice, c.Co);
                 return new InvoicePreview { PDF = pdf, RemotePath = c.Link($"files/{AddFile(pdf)}") };
             },
+            ["POST GetInvoiceSummaries"] = c => (c.B<List<int>>() ?? new List<int>()).Select(id => InvoiceSummary(Get<InvoiceModel>(id, c.Co), c.Co)).ToList(),
+            ["GET PreviewInvoiceFromEstimate"] = c => PriceInvoice(new InvoiceModel { EstimateId = Estimate(c).Id }, c.Me),
+            ["POST PreviewInvoiceFromEstimateItems"] = c =>
+            {
+                var chosen = c.B<Dictionary<int, SelectedRepairOperationsModel>>() ?? new Dictionary<int, SelectedRepairOperationsModel>();
+                var items = chosen.Keys.Select(id => Get<EstimateItemModel>(id, c.Co)).ToList();
+                var invoice = PriceInvoice(new InvoiceModel { Estimates = items.Select(i => new EstimateModel { Id = i.EstimateId }).ToList() }, c.Me, e => KeepSelected(e, chosen, c.Co));
+                invoice.SelectedEstimateItems = items;
+                return invoice;
+            },
+            ["GET PreviewInvoiceFromQuote"] = c => PriceInvoice(new InvoiceModel { QuoteId = Get<QuoteModel>(c.Id("quoteId"), c.Co).Id }, c.Me),
+            ["POST PreviewInvoicesFromEstimates"] = c =>
+            {
+                Get<QuoteModel>(c.Id("quoteId"), c.Co);
+                var invoices = (c.B<List<int>>() ?? new List<int>()).Select(id => PriceInvoice(new InvoiceModel { EstimateId = id, Discount = c.Q<double?>("discount") }, c.Me)).ToList();
+                for (var n = 1; n < invoices.Count; n++)
+                    invoices[n].Number += n;
+                return invoices;
+            },
+            ["POST EmailInvoice"] = c =>
+            {
+                var invoice = Get<InvoiceModel>(c.Id("invoiceId"), c.Co);
+                return MailAll(c, NoteType.InvoiceEmailLog, invoice.Id, $"Invoice {invoice.Number} from {c.Name}, total {invoice.TotalPrice:0.00}: {c.Link($"files/{AddFile(InvoicePdf(invoice, c.Co))}")}");
+            },
             ["POST PayInvoiceInFull"] = c => PayInFull(c, c.Id("id")),
             ["POST PayInvoiceInPart"] = c => Pay(c.Id("id"), c.Q<double>("amount"), c.Q<DateTimeOffset?>("paymentDate") ?? DateTimeOffset.Now, c.Co),
             ["POST PayInvoicesInFull"] = c => c.B<List<int>>().Count(id => PayInFull(c, id)),
@@ -838,6 +914,14 @@ namespace EstimatesApiServer
             },
             ["GET GetQuoteAsync"] = c => QuoteOut(c.Id("id"), c.Co),
             ["GET GetDraftQuoteAsync"] = c => QuoteOut(c.Id("id"), c.Co),
+            ["POST AddQuote"] = c => SaveQuote(c, c.B<QuoteModel>() ?? throw new ApiError(400, "No quote sent."), true),
+            ["PUT UpdateQuote"] = c => SaveQuote(c, c.B<QuoteModel>() ?? throw new ApiError(400, "No quote sent."), false),
+            ["GET GetQuoteReport"] = c => QuotePdf(QuoteOut(c.Id("quoteId"), c.Co), c.Q<bool>("includePhotos"), c.Co),
+            ["POST EmailQuote"] = c =>
+            {
+                var quote = QuoteOut(c.Id("quoteId"), c.Co);
+                return MailAll(c, NoteType.QuoteEmailLog, quote.Id, $"Quote {quote.Number} from {c.Name}, total {quote.TotalPrice:0.00}: {c.Link($"files/{AddFile(QuotePdf(quote, false, c.Co))}")}");
+            },
 
             // Vehicles and panels
             ["GET GetVehicle"] = c => c.Has("vin")
@@ -859,15 +943,8 @@ namespace EstimatesApiServer
             ["GET GetPanelParts"] = c => All<PartModel>(c.Co).Where(p => p.PanelId == c.Id("panelId")).ToList(),
 
             // Rate matrices
-            ["GET GetRateMatrix"] = c =>
-            {
-                var m = Copy<RateMatrixModel>(Get<RateMatrixModel>(c.Id("rateMatrixId"), c.Co));
-                m.AddOns = All<RateMatrixAddOnModel>(0).Where(x => x.RateMatrixId == m.Id && !x.IsSoftDeleted).ToList();
-                m.Sizes = All<RateMatrixSizeModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
-                m.Severities = All<RateMatrixSeverityModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
-                m.Prices = All<RateMatrixPriceModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
-                return m;
-            },
+            ["GET GetRateMatrix"] = c => RateMatrixOut(Get<RateMatrixModel>(c.Id("rateMatrixId"), c.Co)),
+            ["GET GetRateMatrices"] = c => All<RateMatrixModel>(c.Co).Where(m => !m.IsSoftDeleted).Select(RateMatrixOut).ToList(),
             ["GET GetRateMatrixAddOns"] = c => All<RateMatrixAddOnModel>(c.Co).Where(x => x.RateMatrixId == c.Id("rateMatrixId") && !x.IsSoftDeleted).ToList(),
             ["GET GetRateMatrixSeverities"] = c => All<RateMatrixSeverityModel>(c.Co).Where(x => x.RateMatrixId == c.Id("rateMatrixId")).OrderBy(x => x.Min).ToList(),
             ["GET GetRateMatrixSizes"] = c => All<RateMatrixSizeModel>(c.Co).Where(x => x.RateMatrixId == c.Id("rateMatrixId")).ToList(),
@@ -901,6 +978,13 @@ namespace EstimatesApiServer
             ["DELETE DeleteRepairOperationAddOn"] = c => Priced(c, Find<RepairOperationAddOnModel>(c.Id("addOnId"), c.Co)?.RepairOperationAddId == c.Id("repairOperationAddId") &&
                                                                  Remove<RepairOperationAddOnModel>(c.Id("addOnId"), c.Co)),
             ["GET GetRepairOperationRENTAREL"] = c => RentarelOut(OpId(Item(c).RepairOperationRENTARELId, c, "repairOperationRentarelId"), c),
+            ["POST AddRepairOperationRENTAREL"] = c =>
+            {
+                var item = Item(c);
+                item.RepairOperationRENTARELId ??= Add(new RepairOperationRENTARELModel(), c.Co).Id;
+                return RentarelOut(item.RepairOperationRENTARELId.Value, c);
+            },
+            ["GET GetRENTARELCompares"] = c => All<RENTARELCompareModel>(c.Co).ToList(),
             ["GET GetRepairOperationRENTARELItem"] = c => Get<RepairOperationRENTARELItemModel>(c.Id("id"), c.Co) is var i && i.RepairOperationRENTARELId == RentarelId(c)
                 ? Priced(c, i) : throw new ApiError(404, $"No RENTAREL item {c.Id("id")}."),
             ["GET GetRepairOperationRENTARELItemCurrent"] = c => Priced(c, CurrentRentarelItem(RentarelId(c), c.Co)),
@@ -996,6 +1080,56 @@ namespace EstimatesApiServer
             if (part is RepairOperationRIPartModel ri)
                 ri.Part = Find<PartModel>(ri.PartId, c.Co);
             return part;
+        }
+
+        EstimateItemModel ItemOut(EstimateItemModel item, int company)
+        {
+            item.PhotoVehiclePanelCount = All<PhotoModel>(company).Count(p => p.EstimateId == item.EstimateId && p.VehiclePanelId == item.VehiclePanelId);
+            return item;
+        }
+
+        RateMatrixModel RateMatrixOut(RateMatrixModel matrix)
+        {
+            var m = Copy<RateMatrixModel>(matrix);
+            m.AddOns = All<RateMatrixAddOnModel>(0).Where(x => x.RateMatrixId == m.Id && !x.IsSoftDeleted).ToList();
+            m.Sizes = All<RateMatrixSizeModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
+            m.Severities = All<RateMatrixSeverityModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
+            m.Prices = All<RateMatrixPriceModel>(0).Where(x => x.RateMatrixId == m.Id).ToList();
+            return m;
+        }
+
+        /// <summary>Mails the text to each address of the body and logs it as a note of the given type.</summary>
+        bool MailAll(Call c, NoteType type, int entityId, string text)
+        {
+            var to = c.B<List<string>>() ?? new List<string>();
+            foreach (var address in to)
+                Mail(address, text);
+            Add(new NoteModel { Type = type, EntityId = entityId, Value = $"Emailed to {string.Join(", ", to)}.", TakenBy = c.Name, TakenDate = DateTimeOffset.Now }, c.Co);
+            return true;
+        }
+
+        /// <summary>Stores the quote's name, contact, state and estimates; a new one is numbered after the company's last.</summary>
+        QuoteModel SaveQuote(Call c, QuoteModel sent, bool add)
+        {
+            var q = add ? new QuoteModel { CreatedDate = DateTimeOffset.Now } : Get<QuoteModel>(sent.Id, c.Co);
+            q.Name = sent.Name;
+            q.ContactId = sent.ContactId;
+            q.IsInvoiced = sent.IsInvoiced;
+            q.IsVoided = sent.IsVoided;
+            q.SentDate = sent.SentDate;
+            if (add)
+            {
+                q.Number = Math.Max(Get<AccountModel>(c.Co, c.Co).QuoteNumberSeed ?? 0, All<QuoteModel>(c.Co).Select(x => x.Number).DefaultIfEmpty().Max()) + 1;
+                Add(q, c.Co);
+            }
+            if (sent.Estimates != null)
+            {
+                var ids = sent.Estimates.Select(e => Get<EstimateModel>(e.Id, c.Co).Id).Distinct().ToList();
+                RemoveWhere<QuoteEstimateModel>(c.Co, x => x.QuoteId == q.Id);
+                foreach (var id in ids)
+                    Add(new QuoteEstimateModel { QuoteId = q.Id, EstimateId = id }, c.Co);
+            }
+            return QuoteOut(q.Id, c.Co);
         }
 
         RepairOperationAddModel AddOut(int id, Call c)

@@ -472,8 +472,21 @@ namespace EstimatesApiServer
 
         #region Invoices
 
-        /// <summary>Bills the invoice's estimates (or its quote's): numbers it, copies the estimates as they are now and totals it.</summary>
+        /// <summary>Bills the invoice's estimates (or its quote's) and stores it.</summary>
         public InvoiceModel CreateInvoice(InvoiceModel invoice, AccountModel me)
+        {
+            var company = CompanyOf(me);
+            Add(PriceInvoice(invoice, me), company);
+            if (invoice.QuoteId is int q)
+                Get<QuoteModel>(q, company).IsInvoiced = true;
+            return invoice;
+        }
+
+        /// <summary>
+        /// The invoice as it would be billed now, not stored: numbers it, copies its estimates (or its quote's) as they are now,
+        /// lets select narrow each copy to the chosen work, and totals it.
+        /// </summary>
+        public InvoiceModel PriceInvoice(InvoiceModel invoice, AccountModel me, Action<EstimateModel> select = null)
         {
             var company = CompanyOf(me);
             var owner = Get<AccountModel>(company, company);
@@ -485,7 +498,10 @@ namespace EstimatesApiServer
                 throw new ApiError(400, "An invoice needs an estimate or a quote.");
             invoice.Estimates = ids.Select(id => Copy<EstimateModel>(Recalc(Get<EstimateModel>(id, company), company))).ToList();
             foreach (var e in invoice.Estimates)
+            {
                 e.Site = Find<SiteModel>(e.SiteId, company);
+                select?.Invoke(e);
+            }
             if (invoice.IsInvoice && invoice.Estimates.FirstOrDefault(e => InvoiceOf(e.Id, company) != null) is EstimateModel billed)
                 throw new ApiError(409, $"Estimate {billed.Id} is already invoiced.");
             invoice.AccountId = company;
@@ -497,10 +513,55 @@ namespace EstimatesApiServer
             invoice.AmountPaid = null;
             invoice.IsVoided = false;
             invoice.RefreshTotals();
-            Add(invoice, company);
-            if (invoice.QuoteId is int q)
-                Get<QuoteModel>(q, company).IsInvoiced = true;
             return invoice;
+        }
+
+        /// <summary>The estimate's totals counting only the chosen operations of its chosen items (item id → choice).</summary>
+        public void KeepSelected(EstimateModel e, IDictionary<int, SelectedRepairOperationsModel> chosen, int company)
+        {
+            double labor = 0, paint = 0, parts = 0, rentarel = 0, subl = 0, hours = 0, paintHours = 0;
+            foreach (var i in Items(e.Id, company).Where(i => chosen.ContainsKey(i.Id) && !i.NoDamage))
+            {
+                var s = chosen[i.Id];
+                rentarel += s.RepairOperationRENTARELId == null ? 0 : (i.RepairOperationRENTARELTotalPrice ?? 0) + (i.RepairOperationAddTotalPrice ?? 0);
+                subl += s.RepairOperationSUBLId == null ? 0 : i.RepairOperationSUBLTotalPrice ?? 0;
+                if (s.IncludeEstimateItemConventionalBody)
+                {
+                    labor += i.TotalPriceRepairBodyLabor ?? 0;
+                    hours += i.RepairBodyLaborHours ?? 0;
+                }
+                if (s.IncludeEstimateItemConventionalPaint)
+                {
+                    paint += i.TotalPriceRepairPaintLabor ?? 0;
+                    paintHours += i.RepairPaintLaborHours ?? 0;
+                }
+                foreach (var p in All<RepairOperationREPLPartModel>(company).Where(p => p.RepairOperationREPLId == i.RepairOperationREPLId))
+                {
+                    if (s.RepairOperationREPLItemIds?.Contains(p.Id) == true)
+                    {
+                        labor += p.TotalPriceLabor ?? 0;
+                        parts += p.TotalPriceParts ?? 0;
+                        hours += p.TotalLaborHours ?? 0;
+                    }
+                    if (s.REPLConventionalPaintPartIds?.Contains(p.Id) == true)
+                    {
+                        paint += p.TotalPricePaintLabor ?? 0;
+                        paintHours += p.TotalPaintLaborHours ?? 0;
+                    }
+                }
+                foreach (var p in All<RepairOperationRIPartModel>(company).Where(p => p.RepairOperationRIId == i.RepairOperationRIId && s.RepairOperationRIItemIds?.Contains(p.Id) == true))
+                {
+                    labor += p.TotalPriceLabor ?? 0;
+                    hours += p.TotalLaborHours ?? 0;
+                }
+            }
+            e.TotalPriceLabor = Math.Round(labor, 2);
+            e.TotalPricePaintLabor = Math.Round(paint, 2);
+            e.TotalPriceParts = Math.Round(parts, 2);
+            e.TotalPriceRentarel = Math.Round(rentarel, 2);
+            e.TotalPriceSubl = Math.Round(subl, 2);
+            e.TotalLaborHours = Math.Round(hours, 2);
+            e.TotalPaintLaborHours = Math.Round(paintHours, 2);
         }
 
         public InvoiceModel Pay(int invoiceId, double? amount, DateTimeOffset when, int company)
@@ -558,8 +619,7 @@ namespace EstimatesApiServer
         /// <summary>A one-page PDF of the invoice: its number, dates, lines per estimate and totals.</summary>
         public byte[] InvoicePdf(InvoiceModel i, int company)
         {
-            var account = Find<AccountModel>(company, company);
-            var lines = new List<string> { account?.CompanyName ?? $"{account?.FirstName} {account?.LastName}", $"Invoice {i.Number}", $"Sent {i.SentDate:d}   Due {i.DueDate:d}", "" };
+            var lines = new List<string> { CompanyTitle(company), $"Invoice {i.Number}", $"Sent {i.SentDate:d}   Due {i.DueDate:d}", "" };
             foreach (var e in i.Estimates ?? new List<EstimateModel>())
             {
                 var v = VehicleOut(e.VehicleId, company);
@@ -569,6 +629,44 @@ namespace EstimatesApiServer
             lines.AddRange(new[] { "", $"Subtotal {i.SubtotalPrice:0.00}", $"Discount {i.TotalDiscountPrice:0.00}", $"Tax {i.TotalTaxesPrice:0.00}",
                 $"Total {i.TotalPrice:0.00}", $"Paid {i.AmountPaid ?? 0:0.00}", $"Balance {i.AmountUnpaid:0.00}", i.IsVoided ? "VOID" : "" });
             return Pdf(lines);
+        }
+
+        /// <summary>A one-page PDF of the estimate: its vehicle, customer, each panel's work and price, the totals, and the photos' addresses if asked.</summary>
+        public byte[] EstimatePdf(EstimateModel e, bool includePhotos, int company)
+        {
+            Recalc(e, company);
+            var v = VehicleOut(e.VehicleId, company);
+            var contact = Find<ContactModel>(e.PrimaryContactId, company);
+            var lines = new List<string> { CompanyTitle(company), $"Estimate {e.Id}   {e.CreatedDate:d}", $"{v?.Year} {v?.Make} {v?.Model}  VIN {v?.VIN}",
+                $"Customer {contact?.FirstName} {contact?.LastName} {contact?.CompanyName}".TrimEnd(), "" };
+            lines.AddRange(Items(e.Id, company).Select(i => $"{Find<PanelModel>(Find<VehiclePanelModel>(i.VehiclePanelId, 0)?.PanelId, 0)?.Name}  " +
+                $"{(i.NoDamage ? "no damage" : i.TypeOfDamage.ToString())}  {i.TotalPrice:0.00}"));
+            lines.AddRange(new[] { "", $"Repair {e.TotalPriceRentarel:0.00}  Labor {e.TotalPriceLabor:0.00}  Paint {e.TotalPricePaintLabor:0.00}  Parts {e.TotalPriceParts:0.00}  Sublet {e.TotalPriceSubl:0.00}",
+                $"Total {e.TotalPriceWithTax:0.00}" });
+            if (includePhotos)
+                lines.AddRange(All<PhotoModel>(company).Where(p => p.EstimateId == e.Id).Select(p => $"Photo {p.Name}: {p.Url}"));
+            return Pdf(lines);
+        }
+
+        /// <summary>A one-page PDF of the quote (as QuoteOut gives it): each estimate's vehicle and total, and the quote's totals.</summary>
+        public byte[] QuotePdf(QuoteModel q, bool includePhotos, int company)
+        {
+            var lines = new List<string> { CompanyTitle(company), $"Quote {q.Number}: {q.Name}", $"For {q.Contact?.FirstName} {q.Contact?.LastName} {q.Contact?.CompanyName}".TrimEnd(), "" };
+            foreach (var e in q.Estimates)
+            {
+                var v = VehicleOut(e.VehicleId, company);
+                lines.Add($"Estimate {e.Id}: {v?.Year} {v?.Make} {v?.Model} {v?.VIN}  {e.TotalPriceWithTax:0.00}");
+                if (includePhotos)
+                    lines.AddRange(All<PhotoModel>(company).Where(p => p.EstimateId == e.Id).Select(p => $"  Photo {p.Name}: {p.Url}"));
+            }
+            lines.AddRange(new[] { "", $"Vehicles {q.VehicleCount}   Per vehicle {q.PerVehiclePrice:0.00}", $"Total {q.TotalPrice:0.00}" });
+            return Pdf(lines);
+        }
+
+        string CompanyTitle(int company)
+        {
+            var account = Find<AccountModel>(company, company);
+            return account?.CompanyName ?? $"{account?.FirstName} {account?.LastName}";
         }
 
         static byte[] Pdf(IEnumerable<string> lines)
