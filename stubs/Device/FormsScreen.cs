@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace ValroNix.Device
 {
@@ -25,6 +26,8 @@ namespace ValroNix.Device
             public Action Tap;
             public Action<string> Type;
             public Action<int> Pick;
+            public Action<int> Hold;
+            public Action<int, int> Drag;
             public string Tabs;
             public bool Toolbar;
             public bool Hidden;
@@ -55,15 +58,17 @@ namespace ValroNix.Device
         public static string Act(string verb, string rest)
         {
             var items = Collect(Shown());
-            var (name, argument) = Split(rest, verb == "type" ? 1 : verb == "pick" ? -1 : 0);
+            var (name, argument) = Split(rest, verb == "type" ? 1 : verb == "pick" || verb == "hold" ? -1 : verb == "drag" ? -2 : 0);
             var candidates = verb == "menu" ? items.Where(i => i.Toolbar).ToList() : items;
-            // Text as written first, then in any case. Before rows, tabs and the toolbar comes what the page
-            // itself shows: a button in a row has the row's text, and the button is what the finger meets.
+            // Text as written first, then in any case; last, an unnamed tappable view by its line (`tap Image`). Before rows,
+            // tabs and the toolbar comes what the page itself shows: a button in a row has the row's text, and the button
+            // is what the finger meets.
             var byText = candidates.OrderBy(i => i.Tabs != null || i.Toolbar).ThenBy(i => i.Row).ToList();
             var item = candidates.FirstOrDefault(i => i.Name == name)
                 ?? byText.FirstOrDefault(i => i.Text == name)
                 ?? byText.FirstOrDefault(i => string.Equals(i.Text, name, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(i => string.Equals(i.Hint, name, StringComparison.OrdinalIgnoreCase));
+                ?? candidates.FirstOrDefault(i => string.Equals(i.Hint, name, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault(i => i.Tap != null && i.Line == name);
             if (item == null)
             {
                 return $"nothing named {name} on screen";
@@ -76,6 +81,12 @@ namespace ValroNix.Device
                 case "pick" when item.Pick != null && int.TryParse(argument, out var row):
                     item.Pick(row);
                     return null;
+                case "hold" when item.Hold != null && int.TryParse(argument, out var held):
+                    item.Hold(held);
+                    return null;
+                case "drag" when item.Drag != null && argument.Split(' ') is [var from, var to] && int.TryParse(from, out var a) && int.TryParse(to, out var b):
+                    item.Drag(a, b);
+                    return null;
                 case "tap" when item.Tap != null:
                 case "menu" when item.Tap != null:
                     item.Tap();
@@ -85,7 +96,7 @@ namespace ValroNix.Device
             }
         }
 
-        /// <summary>Splits NAME (quoted when it has spaces) from the argument: the word after it (1) or the last word (-1).</summary>
+        /// <summary>Splits NAME (quoted when it has spaces) from the argument: the word after it (1) or the last word(s) (-1, -2).</summary>
         static (string, string) Split(string rest, int argument)
         {
             if (argument == 0)
@@ -94,7 +105,7 @@ namespace ValroNix.Device
             }
             if (argument < 0)
             {
-                var last = rest.LastIndexOf(' ');
+                var last = argument == -2 ? rest.LastIndexOf(' ', Math.Max(0, rest.LastIndexOf(' ') - 1)) : rest.LastIndexOf(' ');
                 return last < 0 ? (rest, "") : (rest.Substring(0, last).Trim().Trim('"'), rest.Substring(last + 1));
             }
             var match = Regex.Match(rest, "^(\"[^\"]*\"|\\S+)\\s?(.*)$");
@@ -187,7 +198,8 @@ namespace ValroNix.Device
                 item.Name = names.TryGetValue(element, out var name) ? name : NullIfEmpty(element.AutomationId);
                 item.Depth = depth;
                 item.Line = (item.Name == null ? "" : "#" + item.Name + " ") + item.Line +
-                    (element is VisualElement { IsEnabled: false } ? " (disabled)" : "");
+                    (element is VisualElement { IsEnabled: false } ? " (disabled)" : "") +
+                    (element is Button { BackgroundColor: var back } && back != Color.Default ? " " + back.ToHex() : "");
                 items.Add(item);
             }
             switch (element)
@@ -258,9 +270,12 @@ namespace ValroNix.Device
                 case ActivityIndicator spinner when spinner.IsRunning:
                     return new Item { Line = "ActivityIndicator running" };
                 case ListView list:
-                    return new Item { Line = "ListView", Pick = row => Rows(list).ElementAtOrDefault(row - 1).Tap?.Invoke() };
+                    return new Item { Line = "ListView", Pick = row => Rows(list).ElementAtOrDefault(row - 1).Tap?.Invoke(), Hold = row => Hold(list, row),
+                        Drag = (from, to) => (Platform.GetRenderer(list) as Android.Views.ViewGroup)?.GetChildAt(0).ToDraggable()?.MoveRow(from - 1, to - 1) };
                 case TableView _:
                     return new Item { Line = "TableView" };
+                case Image image when image.Source is UriImageSource uri:
+                    return new Item { Line = "Image " + uri.Uri, Tap = tap };
                 case View view when tap != null:
                     return new Item { Line = view.GetType().Name, Tap = tap };
                 default:
@@ -307,13 +322,34 @@ namespace ValroNix.Device
             }
         }
 
+        /// <summary>
+        /// A long press on row N: a list drawn by the app's draggable list offers the row's deletion;
+        /// a Forms row with context actions opens them as a menu to answer.
+        /// </summary>
+        static void Hold(ListView list, int row)
+        {
+            if ((Platform.GetRenderer(list) as Android.Views.ViewGroup)?.GetChildAt(0).ToDraggable() is { } draggable)
+            {
+                draggable.DeleteRow(row - 1);
+                return;
+            }
+            var actions = RowsWithHeaders(list).Where(r => r.Cell != null).ElementAtOrDefault(row - 1).Cell?.ContextActions.ToList();
+            if (actions?.Count > 0)
+            {
+                new Android.App.AlertDialog.Builder(Android.App.ActivityThread.TopActivity)
+                    .SetItems(actions.Select(a => a.Text).ToArray(), (sender, e) => ((IMenuItemController)actions[e.Which]).Activate()).Show();
+            }
+        }
+
+        static ValroNix.Droid.Controls.DraggableListView ToDraggable(this Android.Views.View view) => view as ValroNix.Droid.Controls.DraggableListView;
+
         static IEnumerable<Item> Rows(ListView list) =>
             RowsWithHeaders(list).Where(r => r.Cell != null).Select(r => new Item { Tap = r.Tap });
 
         static void AddCell(Cell cell, Dictionary<Element, string> names, List<Item> items, int depth, Action tap, string number)
         {
             var text = Text(cell);
-            items.Add(new Item { Row = true, Text = text, Line = number + text, Depth = depth, Tap = cell.IsEnabled ? tap : null,
+            items.Add(new Item { Row = true, Name = names.TryGetValue(cell, out var cellName) ? cellName : null, Text = text, Line = number + text, Depth = depth, Tap = cell.IsEnabled ? tap : null,
                 Type = cell is EntryCell entry ? value => entry.Text = value : (Action<string>)null });
             if (cell is ViewCell viewCell && viewCell.View != null)
             {

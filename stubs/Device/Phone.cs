@@ -89,12 +89,22 @@ namespace ValroNix.Device
             return error == null ? screen : error + "\n" + screen;
         }
 
+        /// <summary>The user leaves the app (it goes to the background, as before a phone ends it), then the phone stops.</summary>
         public void Dispose()
         {
+            OnMain(() =>
+            {
+                ActivityThread.Home();
+                return 0;
+            });
+            WaitIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(30));
             Looper.MainLooper.Quit();
             _main.Join();
             _server?.StopAsync().GetAwaiter().GetResult();
         }
+
+        /// <summary>The phone's clipboard: `copy TEXT` puts on it what the user selected and copied.</summary>
+        static ClipboardManager Clipboard => (ClipboardManager)Application.Context.GetSystemService(Context.ClipboardService);
 
         static string Execute(string verb, string rest)
         {
@@ -102,6 +112,9 @@ namespace ValroNix.Device
             {
                 case "back":
                     ActivityThread.Back();
+                    return null;
+                case "copy":
+                    Clipboard.Text = rest;
                     return null;
                 case "answer":
                     var dialog = ActivityThread.Dialogs.OfType<AlertDialog>().LastOrDefault(d => !(d is ProgressDialog));
@@ -113,12 +126,14 @@ namespace ValroNix.Device
                 case "type":
                 case "tap":
                 case "pick":
+                case "hold":
+                case "drag":
                 case "menu":
                     return ActivityThread.TopActivity is FormsAppCompatActivity
                         ? FormsScreen.Act(verb, rest)
                         : "nothing on screen to " + verb;
                 default:
-                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, menu NAME, answer BUTTON, back, wait, quit";
+                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, answer BUTTON, copy TEXT, back, wait, quit";
             }
         }
 
@@ -152,6 +167,10 @@ namespace ValroNix.Device
             Drain(ActivityThread.Toasts, screen, "toast: ", t => t);
             Drain(ActivityThread.SentIntents, screen, "sent: ", i => i.ToString());
             Drain(ActivityThread.Crashes, screen, "crash: ", e => e.GetType().Name + ": " + e.Message);
+            if (!string.IsNullOrEmpty(Clipboard.Text))
+            {
+                screen.AppendLine("clipboard: " + Clipboard.Text);
+            }
             return screen.ToString().TrimEnd();
         }
 

@@ -69,7 +69,8 @@ namespace DrugApiServer
 
     public class DrugStore
     {
-        static readonly TimeSpan TokenLifetime = TimeSpan.FromDays(14);
+        // DRUGAPI_TOKEN_LIFETIME (a TimeSpan, e.g. "1.00:00:00") shortens the tokens' life, so a run can reach their expiry.
+        static readonly TimeSpan TokenLifetime = TimeSpan.TryParse(Environment.GetEnvironmentVariable("DRUGAPI_TOKEN_LIFETIME"), out var lifetime) ? lifetime : TimeSpan.FromDays(14);
         readonly ConcurrentDictionary<string, (Account Account, DateTime Expires)> _tokens = new ConcurrentDictionary<string, (Account, DateTime)>();
         readonly object _lock = new object();
 

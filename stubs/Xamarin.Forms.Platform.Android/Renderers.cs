@@ -42,6 +42,9 @@ namespace Xamarin.Forms.Platform.Android
 
     public static class Platform
     {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<VisualElement, IVisualElementRenderer> Renderers =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+
         /// <summary>The renderer registered for the element's type, or null when there is none.</summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
         {
@@ -51,9 +54,14 @@ namespace Xamarin.Forms.Platform.Android
                 return null;
             }
             var renderer = (IVisualElementRenderer)Activator.CreateInstance(type, context);
+            Renderers.AddOrUpdate(element, renderer);
             renderer.SetElement(element);
             return renderer;
         }
+
+        /// <summary>The renderer made for the element, or null when it has none.</summary>
+        public static IVisualElementRenderer GetRenderer(VisualElement element) =>
+            Renderers.TryGetValue(element, out var renderer) ? renderer : null;
     }
 
     public static class ColorExtensions
@@ -155,6 +163,13 @@ namespace Xamarin.Forms.Platform.Android
     public class SearchBarRenderer : NativeViewRenderer<SearchBar, SearchView>
     {
         public SearchBarRenderer(Context context) : base(context)
+        {
+        }
+    }
+
+    public class ListViewRenderer : NativeViewRenderer<ListView, AListView>
+    {
+        public ListViewRenderer(Context context) : base(context)
         {
         }
     }

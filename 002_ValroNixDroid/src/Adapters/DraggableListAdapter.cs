@@ -55,8 +55,10 @@ namespace ValroNix.Droid.Adapters
 
         public void Remove(int position)
         {
-            DeleteRow?.Invoke(position, _items[position]);
+            var item = _items[position];
+            _items.RemoveAt(position);
             NotifyDataSetChanged();
+            DeleteRow?.Invoke(position, item);
         }
 
         private static string Read(object item, string property)

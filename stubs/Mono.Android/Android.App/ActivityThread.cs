@@ -104,6 +104,16 @@ namespace Android.App
             TopActivity?.OnBackPressed();
         }
 
+        /// <summary>The home key: the top activity goes to the background (paused, then stopped).</summary>
+        public static void Home()
+        {
+            if (TopActivity != null)
+            {
+                Pause(TopActivity);
+                Stop(TopActivity);
+            }
+        }
+
         internal static void Finish(Activity activity)
         {
             if (!_activities.Contains(activity))

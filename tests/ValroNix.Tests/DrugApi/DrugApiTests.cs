@@ -76,7 +76,7 @@ namespace ValroNix.Tests.DrugApi
 
             Assert.Equal(0, all.Error.Code);
             Assert.Equal(2, all.Tables.tblVersion.VersionId);
-            Assert.Equal(new[] { 101, 102, 103, 104 }, all.Tables.tblDrugSummary.Select(d => d.DrugSummaryId).OrderBy(id => id));
+            Assert.Equal(Enumerable.Range(101, 9), all.Tables.tblDrugSummary.Select(d => d.DrugSummaryId).OrderBy(id => id));
             Assert.DoesNotContain(all.Tables.tblLinkDrugSummaryClass, link => link.Deleted);
             Assert.Equal(2, delta.Tables.tblVersion.VersionId);
             Assert.Equal(new[] { 102, 104 }, delta.Tables.tblDrugSummary.Select(d => d.DrugSummaryId));

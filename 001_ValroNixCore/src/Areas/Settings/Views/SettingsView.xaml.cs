@@ -277,10 +277,9 @@ namespace ValroNix.Core.Areas.Settings.Views
                 }
                 _appUpdatesNotBusy = false;
 
-                // The awaited task is the ContinueWith itself; the inner async lambda is not
-                // awaited, so the database and section syncs may still be running when the version
-                // info is refreshed.
-                await App.SynchronizeLegalTextAsync(true, false, false).ContinueWith(async t =>
+                // The second await waits for the inner async lambda too, so the version info is
+                // refreshed after the database and section syncs.
+                await await App.SynchronizeLegalTextAsync(true, false, false).ContinueWith(async t =>
                 {
                     // Database and section syncs run only when the legal-text sync finished
                     // without a fault.

@@ -13,7 +13,13 @@ namespace ValroNix.Core.Data.Models.Common
     {
         public int DrugSummaryId { get; set; }
         public int DrugSummaryVersionId { get; set; }
-        public string MonographName { get; set; }
+        string _monographName;
+
+        /// <summary>
+        /// The lookup search gives no monograph name; the summary then goes by its generic name, as the
+        /// other drug summary queries name it.
+        /// </summary>
+        public string MonographName { get => _monographName ?? GenericName; set => _monographName = value; }
         public string GenericName { get; set; }
         public string BrandNames { get; set; }
 
