@@ -18,6 +18,7 @@ namespace Android.App
         static readonly List<Activity> _activities = new List<Activity>();
         static readonly ClipboardManager _clipboard = new ClipboardManager();
         static readonly ActivityManager _activityManager = new ActivityManager();
+        static readonly Dictionary<Intent, (Activity Caller, int RequestCode)> _waitingForResult = new Dictionary<Intent, (Activity, int)>();
 
         public static string DataDir { get; private set; }
 
@@ -65,15 +66,53 @@ namespace Android.App
             return app;
         }
 
-        public static void StartActivity(Context from, Intent intent)
+        public static void StartActivity(Context from, Intent intent) => Start(intent, null, -1);
+
+        /// <summary>Starts the activity; when it finishes, the caller hears its result in OnActivityResult.</summary>
+        public static void StartActivityForResult(Activity caller, Intent intent, int requestCode) => Start(intent, caller, requestCode);
+
+        /// <summary>
+        /// Starts the intent's activity on top of the stack. ClearTask (with NewTask) first finishes every activity;
+        /// ClearTop finishes those above a running instance of the same class, which then hears the intent.
+        /// An intent that names no activity of the app leaves it (SentIntents); the host may answer one that
+        /// wants a result with DeliverResult.
+        /// </summary>
+        static void Start(Intent intent, Activity caller, int requestCode)
         {
             if (intent.Component == null)
             {
                 SentIntents.Add(intent);
+                if (caller != null)
+                {
+                    _waitingForResult[intent] = (caller, requestCode);
+                }
                 return;
+            }
+            if (intent.Flags.HasFlag(ActivityFlags.ClearTask))
+            {
+                foreach (var old in _activities.ToList())
+                {
+                    old.IsFinishing = true;
+                }
+            }
+            else if (intent.Flags.HasFlag(ActivityFlags.ClearTop))
+            {
+                var running = _activities.LastOrDefault(a => a.GetType() == intent.Component);
+                if (running != null)
+                {
+                    foreach (var above in _activities.Skip(_activities.IndexOf(running) + 1).Reverse().ToList())
+                    {
+                        above.Finish();
+                    }
+                    running.Intent = intent;
+                    running.PerformNewIntent(intent);
+                    return;
+                }
             }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
+            activity.Caller = caller;
+            activity.RequestCode = requestCode;
             var previous = TopActivity;
             if (previous != null)
             {
@@ -87,7 +126,35 @@ namespace Android.App
             {
                 Stop(previous);
             }
+            foreach (var cleared in _activities.Where(a => a.IsFinishing).ToList())
+            {
+                _activities.Remove(cleared);
+                if (cleared == previous)
+                {
+                    cleared.PerformDestroy();
+                    Notify(c => c.OnActivityDestroyed(cleared));
+                }
+                else
+                {
+                    Destroy(cleared);
+                }
+            }
         }
+
+        /// <summary>For the host: the outside app that took a sent intent gives back its result.</summary>
+        public static bool DeliverResult(Intent sent, Result resultCode, Intent data)
+        {
+            if (!_waitingForResult.TryGetValue(sent, out var waiting))
+            {
+                return false;
+            }
+            _waitingForResult.Remove(sent);
+            waiting.Caller.DispatchActivityResult(waiting.RequestCode, resultCode, data);
+            return true;
+        }
+
+        /// <summary>Sent intents whose sender waits for a result.</summary>
+        public static IEnumerable<Intent> WaitingForResult => _waitingForResult.Keys;
 
         /// <summary>The back key: cancels the open dialog, else goes to the top activity.</summary>
         public static void Back()
@@ -120,12 +187,17 @@ namespace Android.App
             {
                 return;
             }
+            activity.IsFinishing = true;
             var wasTop = activity == TopActivity;
             if (wasTop)
             {
                 Pause(activity);
             }
             _activities.Remove(activity);
+            if (activity.Caller != null && _activities.Contains(activity.Caller))
+            {
+                activity.Caller.DispatchActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+            }
             if (wasTop && TopActivity != null)
             {
                 Resume(TopActivity);
@@ -138,9 +210,19 @@ namespace Android.App
             Notify(c => c.OnActivityDestroyed(activity));
         }
 
+        static void Destroy(Activity activity)
+        {
+            activity.PerformDestroy();
+            Notify(c => c.OnActivityDestroyed(activity));
+        }
+
         internal static Java.Lang.Object GetSystemService(string name) =>
             name == Context.ClipboardService ? _clipboard :
-            name == Context.ActivityService ? (Java.Lang.Object)_activityManager : null;
+            name == Context.ActivityService ? _activityManager :
+            name == Context.InputMethodService ? (Java.Lang.Object)Keyboard : null;
+
+        /// <summary>The phone's on-screen keyboard.</summary>
+        public static Android.Views.InputMethods.InputMethodManager Keyboard { get; } = new Android.Views.InputMethods.InputMethodManager();
 
         internal static void ReportCrash(Exception e) => Crashes.Add(e);
 

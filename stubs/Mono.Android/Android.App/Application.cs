@@ -57,6 +57,11 @@ namespace Android.App
     {
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
+        public string Theme { get; set; }
+        public string Icon { get; set; }
+        /// <summary>Where the up button leads (NavUtils).</summary>
+        public Type ParentActivity { get; set; }
+        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
     }
 
     /// <summary>Reports the memory the host process may still take.</summary>

@@ -89,8 +89,8 @@ namespace Android.App
             {
                 return false;
             }
-            Dismiss();
             button.Handler?.Invoke(this, new DialogClickEventArgs(button.Which));
+            Dismiss();
             return true;
         }
 

@@ -6,10 +6,12 @@ using Android.Content.Res;
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string ActivityService = "activity";
         public const string ClipboardService = "clipboard";
+        public const string InputMethodService = "input_method";
+        public const string LayoutInflaterService = "layout_inflater";
 
         public virtual string PackageName => ActivityThread.PackageName;
 
@@ -28,12 +30,13 @@ namespace Android.Content
             }
         }
 
-        public virtual Java.Lang.Object GetSystemService(string name) => ActivityThread.GetSystemService(name);
+        public virtual Java.Lang.Object GetSystemService(string name) =>
+            name == LayoutInflaterService ? Android.Views.LayoutInflater.From(this) : ActivityThread.GetSystemService(name);
 
         public virtual void StartActivity(Intent intent) => ActivityThread.StartActivity(this, intent);
     }
 
-    public class ContextWrapper : Context
+    public partial class ContextWrapper : Context
     {
     }
 }

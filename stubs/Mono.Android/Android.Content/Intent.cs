@@ -1,11 +1,21 @@
-// Stand-in for Android.Content.Intent: an action or an activity class, with its type, data and extras.
+// Stand-in for Android.Content.Intent: an action or an activity class, with its type, data, flags and
+// extras.
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using Android.OS;
 
 namespace Android.Content
 {
-    public class Intent : Java.Lang.Object
+    [Flags]
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 1,
+        ClearTop = 67108864,
+        NewTask = 268435456,
+        ClearTask = 32768
+    }
+
+    public partial class Intent : Java.Lang.Object
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionView = "android.intent.action.VIEW";
@@ -14,7 +24,7 @@ namespace Android.Content
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
 
-        readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
+        readonly Bundle _extras = new Bundle();
 
         public Intent(string action)
         {
@@ -40,6 +50,33 @@ namespace Android.Content
 
         public string Type { get; private set; }
 
+        public ActivityFlags Flags { get; private set; }
+
+        /// <summary>The extras put on the intent; null when it has none, as on Android.</summary>
+        public Bundle Extras => _extras.KeySet().Count == 0 ? null : _extras;
+
+        public Intent SetFlags(ActivityFlags flags)
+        {
+            Flags = flags;
+            return this;
+        }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
+        public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetBoolean(name, defaultValue);
+
+        public int GetIntExtra(string name, int defaultValue) => _extras.GetInt(name, defaultValue);
+
+        public string GetStringExtra(string name) => _extras.GetString(name);
+
+        public Intent PutExtra(string name, bool value) => Put(name, value);
+
+        public Intent PutExtra(string name, int value) => Put(name, value);
+
         public Intent SetType(string type)
         {
             Type = type;
@@ -54,14 +91,14 @@ namespace Android.Content
 
         Intent Put(string name, object value)
         {
-            _extras[name] = value;
+            _extras.Put(name, value);
             return this;
         }
 
         public override string ToString()
         {
-            var extras = _extras.Select(e => e.Key.Split('.').Last() + "=" +
-                (e.Value is string[] list ? string.Join(",", list) : e.Value?.ToString()));
+            var extras = _extras.KeySet().Select(key => key.Split('.').Last() + "=" +
+                (_extras.Raw(key) is string[] list ? string.Join(",", list) : _extras.Raw(key)?.ToString()));
             return string.Join(" ", new[] { Action?.Split('.').Last(), Component?.Name, Type, Data?.ToString() }
                 .Concat(extras).Where(part => !string.IsNullOrEmpty(part)));
         }

@@ -15,7 +15,8 @@ namespace Android.Content.Res
         /// <summary>The framework's own ids that the app looks up by name.</summary>
         internal static readonly Dictionary<string, int> Framework = new Dictionary<string, int>
         {
-            ["id/search_src_text"] = 0x01020400
+            ["id/search_src_text"] = 0x01020400,
+            ["id/home"] = Android.Resource.Id.Home
         };
 
         static Resources _app;

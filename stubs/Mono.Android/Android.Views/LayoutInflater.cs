@@ -1,11 +1,14 @@
 // Stand-in for Android.Views.LayoutInflater: builds views from the app's Resources/layout/*.xml. A tag
-// names a view class (Android.Widget/Views/Webkit for short names, the full class name otherwise);
-// android:id="@+id/X" gives the app's Resource.Id.X; text, hint and visibility are set as written.
+// names a view class (Android.Widget/Views/Webkit for short names, the full class name otherwise), made
+// with its (Context, IAttributeSet) constructor where it has one; android:id="@+id/X" gives the app's
+// Resource.Id.X; text, hint, visibility, enabled, checked and imeOptions are set as written.
 using System;
 using System.Linq;
 using System.Runtime.Loader;
 using System.Xml.Linq;
 using Android.Content;
+using Android.Util;
+using Android.Views.InputMethods;
 using Android.Widget;
 
 namespace Android.Views
@@ -21,12 +24,16 @@ namespace Android.Views
             _context = context;
         }
 
+        public Context Context => _context;
+
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
-        public View Inflate(int resource, ViewGroup root)
+        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
+
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             var view = Create(XDocument.Load(_context.Resources.FindFile(resource)).Root);
-            if (root == null)
+            if (root == null || !attachToRoot)
             {
                 return view;
             }
@@ -37,7 +44,9 @@ namespace Android.Views
         View Create(XElement element)
         {
             var type = FindViewClass(element.Name.LocalName) ?? throw new InvalidOperationException("Binary XML: Error inflating class " + element.Name.LocalName);
-            var view = (View)Activator.CreateInstance(type, _context);
+            var view = (View)(type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) != null
+                ? Activator.CreateInstance(type, _context, new XmlAttributeSet(element))
+                : Activator.CreateInstance(type, _context));
             var id = (string)element.Attribute(AndroidNs + "id");
             if (id != null)
             {
@@ -48,10 +57,23 @@ namespace Android.Views
             {
                 view.Visibility = (ViewStates)Enum.Parse(typeof(ViewStates), visibility, true);
             }
+            if ((string)element.Attribute(AndroidNs + "enabled") == "false")
+            {
+                view.Enabled = false;
+            }
             if (view is TextView text)
             {
                 text.Text = (string)element.Attribute(AndroidNs + "text");
                 text.Hint = (string)element.Attribute(AndroidNs + "hint");
+                var ime = (string)element.Attribute(AndroidNs + "imeOptions");
+                if (ime != null && ime.StartsWith("action"))
+                {
+                    text.ImeOptions = (ImeAction)Enum.Parse(typeof(ImeAction), ime.Substring("action".Length), true);
+                }
+            }
+            if (view is CompoundButton button && (string)element.Attribute(AndroidNs + "checked") == "true")
+            {
+                button.Checked = true;
             }
             foreach (var child in element.Elements())
             {
@@ -68,9 +90,63 @@ namespace Android.Views
                 return new[] { "Android.Widget.", "Android.Views.", "Android.Webkit." }
                     .Select(ns => platform.GetType(ns + tag)).FirstOrDefault(t => t != null);
             }
-            return AssemblyLoadContext.GetLoadContext(typeof(View).Assembly).Assemblies
-                .SelectMany(a => a.GetTypes())
-                .FirstOrDefault(t => typeof(View).IsAssignableFrom(t) && string.Equals(t.FullName, tag, StringComparison.OrdinalIgnoreCase));
+            var context = AssemblyLoadContext.GetLoadContext(typeof(View).Assembly);
+            var found = Find(context, tag);
+            if (found == null)
+            {
+                // A view library the app has not touched yet is loaded, as the app's APK holds it.
+                foreach (var reference in context.Assemblies.SelectMany(a => a.GetReferencedAssemblies()).ToList())
+                {
+                    try
+                    {
+                        context.LoadFromAssemblyName(reference);
+                    }
+                    catch (System.IO.IOException)
+                    {
+                    }
+                }
+                found = Find(context, tag);
+            }
+            return found;
         }
+
+        static Type Find(AssemblyLoadContext context, string tag) => context.Assemblies
+            .SelectMany(a =>
+            {
+                try
+                {
+                    return a.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException e)
+                {
+                    return e.Types.Where(t => t != null).ToArray();
+                }
+            })
+            .FirstOrDefault(t => typeof(View).IsAssignableFrom(t) && string.Equals(t.FullName, tag, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>The attributes a layout element gives its view.</summary>
+        sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+        {
+            readonly XElement _element;
+
+            public XmlAttributeSet(XElement element)
+            {
+                _element = element;
+            }
+
+            public int AttributeCount => _element.Attributes().Count();
+
+            public string GetAttributeValue(string namespaceUri, string name) => (string)_element.Attribute(XName.Get(name, namespaceUri ?? ""));
+        }
+    }
+}
+
+namespace Android.Util
+{
+    /// <summary>The attributes a layout gives a view it inflates.</summary>
+    public interface IAttributeSet
+    {
+        int AttributeCount { get; }
+        string GetAttributeValue(string namespaceUri, string name);
     }
 }

@@ -24,6 +24,51 @@ namespace Java.Lang
         }
     }
 
+    public class Throwable : System.Exception
+    {
+        public Throwable()
+        {
+        }
+
+        public Throwable(string message) : base(message)
+        {
+        }
+
+        public void PrintStackTrace() => System.Diagnostics.Debug.WriteLine(this);
+    }
+
+    public class Exception : Throwable
+    {
+        public Exception()
+        {
+        }
+
+        public Exception(string message) : base(message)
+        {
+        }
+    }
+
+    public class RuntimeException : Exception
+    {
+        public RuntimeException(string message) : base(message)
+        {
+        }
+    }
+
+    public class IllegalStateException : RuntimeException
+    {
+        public IllegalStateException(string message) : base(message)
+        {
+        }
+    }
+
+    public class IllegalArgumentException : RuntimeException
+    {
+        public IllegalArgumentException(string message) : base(message)
+        {
+        }
+    }
+
     public interface ICharSequence
     {
         string ToString();
@@ -32,6 +77,10 @@ namespace Java.Lang
     public sealed class String : Object, ICharSequence
     {
         readonly string _value;
+
+        public String() : this("")
+        {
+        }
 
         public String(string value)
         {
