@@ -11,6 +11,8 @@ namespace ValroNix.MobileCore.Constants
         public static readonly SubscriptionAccess Estimates_EstimateList_RepairOrderStatus = new SubscriptionAccess("Access_Estimates_EstimateList_RepairOrderStatus");
         public static readonly SubscriptionAccess Estimates_EstimateList_MoreSettings = new SubscriptionAccess("Access_Estimates_EstimateList_MoreSettings");
         public static readonly SubscriptionAccess Access_Estimates_AddOrViewEstimates = new SubscriptionAccess("Access_Estimates_AddOrViewEstimates");
+        public static readonly SubscriptionAccess Estimates_EstimateListFilter_RepairOrderFilter = new SubscriptionAccess("Access_Estimates_EstimateListFilter_RepairOrderFilter");
+        public static readonly SubscriptionAccess Estimates_EstimateListFilter_ProjectSiteFilter = new SubscriptionAccess("Access_Estimates_EstimateListFilter_ProjectSiteFilter");
         public static readonly SubscriptionAccess Estimates_EstimateMenu_RepairOrderStatus = new SubscriptionAccess("Access_Estimates_EstimateMenu_RepairOrderStatus");
         public static readonly SubscriptionAccess Estimates_EstimateMenu_Invoice = new SubscriptionAccess("Access_Estimates_EstimateMenu_Invoice");
         public static readonly SubscriptionAccess Estimates_PanelSelection_Inspection = new SubscriptionAccess("Access_Estimates_PanelSelection_Inspection");

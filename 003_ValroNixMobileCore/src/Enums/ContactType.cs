@@ -8,6 +8,7 @@ namespace ValroNix.MobileCore.Enums
         Custom,
         Estimate,
         GlobalButNotEstimateContacts,
-        Device
+        Device,
+        Global = GlobalButNotEstimateContacts
     }
 }

@@ -1,13 +1,14 @@
 namespace ValroNix.MobileCore.Enums
 {
     /// <summary>
-    /// What an e-mail sends: an estimate, an invoice, a quote, or an estimate export.
+    /// What an e-mail sends: an estimate, an invoice, a quote, or an estimate export (DCS).
     /// </summary>
     public enum EmailType
     {
         Estimate,
         Invoice,
         Quote,
-        Export
+        Export,
+        DCS = Export
     }
 }

@@ -1,11 +1,15 @@
 namespace ValroNix.MobileCore.Enums
 {
     /// <summary>
-    /// An invoice list loaded page by page, or the invoices just generated from a quote.
+    /// An invoice list loaded page by page, or the invoices just generated from a quote (a writ), or
+    /// a list of quotes.
     /// </summary>
     public enum InvoiceListType
     {
         Normal,
-        FromQuoteGeneratedInvoices
+        FromQuoteGeneratedInvoices,
+        Quotes,
+        Invoices = Normal,
+        Writ = FromQuoteGeneratedInvoices
     }
 }

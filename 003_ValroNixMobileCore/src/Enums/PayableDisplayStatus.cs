@@ -6,6 +6,8 @@ namespace ValroNix.MobileCore.Enums
     public enum PayableDisplayStatus
     {
         ShowOpenPayables,
-        ShowAllPayables
+        ShowAllPayables,
+        Open = ShowOpenPayables,
+        All = ShowAllPayables
     }
 }

@@ -9,6 +9,8 @@ namespace ValroNix.MobileCore.Enums
         Stylus,
         Dent,
         Hail,
-        Scratch
+        Scratch,
+        // The drawing view's name for free drawing.
+        Scribble = Stylus
     }
 }

@@ -6,6 +6,7 @@ namespace ValroNix.MobileCore.Enums
     public enum RentarelDiscountType
     {
         Percentage,
-        Money
+        Money,
+        Dollars = Money
     }
 }

@@ -197,10 +197,10 @@ namespace ValroNix.MobileCore.ViewModels.Photos
 
         public ReactiveCommand<Unit> ResetPictureCommand { get; private set; }
 
-        public IReactiveCommand DoDentCommand { get; private set; }
-        public IReactiveCommand DoHailCommand { get; private set; }
-        public IReactiveCommand DoScratchCommand { get; private set; }
-        public IReactiveCommand DoStylusCommand { get; private set; }
+        public ReactiveCommand<PhotoEditMode> DoDentCommand { get; private set; }
+        public ReactiveCommand<PhotoEditMode> DoHailCommand { get; private set; }
+        public ReactiveCommand<PhotoEditMode> DoScratchCommand { get; private set; }
+        public ReactiveCommand<PhotoEditMode> DoStylusCommand { get; private set; }
 
         public ReactiveCommand<Unit> AddNotesCommand { get; private set; }
 

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
 using EightBot.BigBang.ViewModel;
 using FluentValidation;
 using ValroNix.MobileCore.Validators.Projects;
@@ -10,7 +13,8 @@ namespace ValroNix.MobileCore.ViewModels.Projects
 {
     /// <summary>
     /// A pending invite to a project: one entry per invited project, with the ids of the
-    /// underlying project and site invites and the sites they name.
+    /// underlying project and site invites and the sites they name. SelectCommand yields the invite
+    /// itself when its row is picked.
     /// </summary>
     public class ProjectInvite : ViewModelBase<ProjectInvite>
     {
@@ -114,6 +118,20 @@ namespace ValroNix.MobileCore.ViewModels.Projects
             set { this.RaiseAndSetIfChanged(ref _dateSent, value); }
         }
 
+        private ObservableAsPropertyHelper<string> _displayProject;
+        public string DisplayProject => _displayProject.Value;
+
+        private ObservableAsPropertyHelper<string> _displaySites;
+        /// <summary>
+        /// The invited sites' names, e.g. "North Lot, South Lot".
+        /// </summary>
+        public string DisplaySites => _displaySites.Value;
+
+        private ObservableAsPropertyHelper<string> _displayDateSent;
+        public string DisplayDateSent => _displayDateSent.Value;
+
+        public ReactiveCommand<ProjectInvite> SelectCommand { get; private set; }
+
         public override string Title => string.Empty;
 
         public override AbstractValidator<ProjectInvite> Validator => _validator;
@@ -125,6 +143,29 @@ namespace ValroNix.MobileCore.ViewModels.Projects
             Ids = new ReactiveList<int>();
             SiteIds = new ReactiveList<int>();
             Sites = new ReactiveList<Site>();
+        }
+
+        protected override void RegisterObservables()
+        {
+            SelectCommand = ReactiveCommand.CreateAsyncTask(_ => Task.FromResult(this));
+
+            this.WhenAnyValue(x => x.Project.Name)
+                .ToProperty(this, vm => vm.DisplayProject, out _displayProject);
+
+            // Follows both a new Sites list and changes to it; sites the service did not describe
+            // are left out.
+            this.WhenAnyValue(x => x.Sites)
+                .Select(sites => sites == null
+                    ? Observable.Return(string.Empty)
+                    : sites.Changed.StartWith(default(System.Collections.Specialized.NotifyCollectionChangedEventArgs))
+                        .Select(_ => string.Join(", ", sites.Where(s => s != null).Select(s => s.Name))))
+                .Switch()
+                .ToProperty(this, vm => vm.DisplaySites, out _displaySites);
+
+            // A new invite has no date yet (MinValue, which cannot be moved to local time).
+            this.WhenAnyValue(x => x.DateSent)
+                .Select(date => date == default(DateTimeOffset) ? string.Empty : date.ToLocalTime().ToString("d"))
+                .ToProperty(this, vm => vm.DisplayDateSent, out _displayDateSent);
         }
     }
 }

@@ -76,6 +76,10 @@ namespace ValroNix.MobileCore.ViewModels.Projects
                     });
                 }
 
+                // Picking an invite's row opens it through NavigateToEditProjectInviteCommand.
+                foreach (var projectInvite in projectInvites)
+                    projectInvite.SelectCommand.Subscribe(invite => NavigateToEditProjectInviteCommand.Execute(invite));
+
                  return true;
             }
             finally
