@@ -7,7 +7,7 @@ using Android.Content;
 
 namespace Android.App
 {
-    public class Dialog : Java.Lang.Object
+    public partial class Dialog : Java.Lang.Object
     {
         public Dialog(Context context)
         {
@@ -59,7 +59,7 @@ namespace Android.App
         public int Which { get; }
     }
 
-    public class AlertDialog : Dialog
+    public partial class AlertDialog : Dialog
     {
         const int Positive = -1, Negative = -2;
 
@@ -94,7 +94,7 @@ namespace Android.App
             return true;
         }
 
-        public class Builder : Java.Lang.Object
+        public partial class Builder : Java.Lang.Object
         {
             readonly AlertDialog _dialog;
 
@@ -134,7 +134,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog with a message and a spinner; it has no buttons.</summary>
-    public class ProgressDialog : AlertDialog
+    public partial class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context)
         {
@@ -150,7 +150,7 @@ namespace Android.Widget
         Long = 1
     }
 
-    public class Toast : Java.Lang.Object
+    public partial class Toast : Java.Lang.Object
     {
         readonly string _text;
 

@@ -41,7 +41,7 @@ namespace Android.Widget
         Multiple = 2
     }
 
-    public abstract class AdapterView : ViewGroup
+    public abstract partial class AdapterView : ViewGroup
     {
         public const int InvalidPosition = -1;
 
@@ -411,7 +411,7 @@ namespace Android.Widget
         }
     }
 
-    public class ListView : AbsListView
+    public partial class ListView : AbsListView
     {
         readonly List<View> _headers = new List<View>();
         readonly List<View> _footers = new List<View>();
