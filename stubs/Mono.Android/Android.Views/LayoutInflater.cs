@@ -1,7 +1,7 @@
 // Stand-in for Android.Views.LayoutInflater: builds views from the app's Resources/layout/*.xml. A tag
 // names a view class (Android.Widget/Views/Webkit for short names, the full class name otherwise), made
 // with its (Context, IAttributeSet) constructor where it has one; android:id="@+id/X" gives the app's
-// Resource.Id.X; text, hint, visibility, enabled, checked and imeOptions are set as written.
+// Resource.Id.X; text, hint, visibility, enabled, checked, imeOptions and a password inputType are set as written.
 using System;
 using System.Linq;
 using System.Runtime.Loader;
@@ -65,6 +65,10 @@ namespace Android.Views
             {
                 text.Text = (string)element.Attribute(AndroidNs + "text");
                 text.Hint = (string)element.Attribute(AndroidNs + "hint");
+                if ((string)element.Attribute(AndroidNs + "inputType") == "textPassword")
+                {
+                    text.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword;
+                }
                 var ime = (string)element.Attribute(AndroidNs + "imeOptions");
                 if (ime != null && ime.StartsWith("action"))
                 {

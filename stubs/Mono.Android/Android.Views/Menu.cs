@@ -148,6 +148,11 @@ namespace Android.Views
                 {
                     item.SetEnabled(false);
                 }
+                var actionLayout = (string)element.Attribute(AndroidNs + "actionLayout");
+                if (actionLayout != null)
+                {
+                    item.SetActionView(_context.Resources.GetIdentifier(actionLayout.Replace("@", ""), "layout", _context.PackageName));
+                }
             }
         }
     }

@@ -19,6 +19,7 @@ namespace Android.Widget
     {
         string _text;
         string _hint;
+        string _error;
         IInputFilter[] _filters = new IInputFilter[0];
 
         public TextView(Context context) : base(context)
@@ -56,6 +57,13 @@ namespace Android.Widget
         {
             get => _hint;
             set => Set(ref _hint, value);
+        }
+
+        /// <summary>The error the field shows beside it (null: none).</summary>
+        public string Error
+        {
+            get => _error;
+            set => Set(ref _error, value);
         }
 
         public Java.Lang.ICharSequence HintFormatted
