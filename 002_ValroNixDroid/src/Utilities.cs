@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Support.V4.App;
+using Fragment = Android.Support.V4.App.Fragment;
 using Android.Views.InputMethods;
 using Android.Widget;
 using System;

@@ -3,9 +3,9 @@ using System;
 using ValroNix.Core.Utilities.Interfaces;
 using Clipboard = Android.Content.ClipboardManager;
 
-[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Utilities.AndroidClipboardService))]
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Services.AndroidClipboardService))]
 
-namespace ValroNix.Droid.Utilities
+namespace ValroNix.Droid.Services
 {
     /// <summary>
     /// Wraps the system clipboard and raises OnClipboardChanged only for clip changes this service

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using ValroNix.Core.Controls.Interfaces;
 using Xamarin.Forms;
 
-[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Utilities.SendMailService))]
+[assembly: Xamarin.Forms.Dependency(typeof(ValroNix.Droid.Services.SendMailService))]
 
-namespace ValroNix.Droid.Utilities
+namespace ValroNix.Droid.Services
 {
     public class SendMailService : ISendMailService
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using System.IO;
+using Path = Android.Graphics.Path;
 using Android.Views;
 
 using Android.Widget;

@@ -16,7 +16,6 @@ using ValroNix.MobileCore.Values;
 using ReactiveUI;
 using Splat;
 using ValroNix.Droid.AdapterViews.Estimates;
-using ValroNix.Droid.Utilities;
 using Android.Util;
 
 namespace ValroNix.Droid.AdapterViews.Estimates

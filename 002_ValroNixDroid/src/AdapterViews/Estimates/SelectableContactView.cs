@@ -6,6 +6,7 @@ using EightBot.BigBang.Droid.AdapterViews;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using System;
 using ValroNix.MobileCore.ViewModels.Contacts;
+using SelectableContact = ValroNix.MobileCore.ViewModels.Estimates.SelectableContact;
 using System.Reactive;
 using EightBot.BigBang.Extensions;
 using Android.Content;

@@ -14,7 +14,6 @@ using EightBot.BigBang.Extensions;
 
 using ValroNix.Droid.AdapterViews.Claims;
 using ValroNix.Droid.AdapterViews.Commissions;
-using ValroNix.Droid.Utilities;
 
 using ValroNix.MobileCore.Roosters;
 using ValroNix.MobileCore.ViewModels.Commissions;

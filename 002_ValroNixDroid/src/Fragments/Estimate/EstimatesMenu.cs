@@ -70,7 +70,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 		/// fromInvoice is kept by the view model as FromInvoice and later changes how opening the
 		/// invoice behaves.
 		/// </summary>
-		public EstimatesMenu(int? estimateId = null, bool fromInvoice = false)
+		public EstimatesMenu(int? estimateId, bool fromInvoice)
 		{
 			ViewModel = new ValroNix.MobileCore.ViewModels.Estimates.EstimatesMenu(estimateId, fromInvoice);
 			ViewModel.GetEstimateInformationCommand.ExecuteIfCan();

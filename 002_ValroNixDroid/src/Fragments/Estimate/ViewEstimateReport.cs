@@ -11,7 +11,7 @@ using EightBot.BigBang.Droid.WebViewClients;
 using EightBot.BigBang.Extensions;
 using ValroNix.Droid.Adapters;
 using ValroNix.MobileCore.ViewModels.Estimates;
-using ValroNix.MobileCore.ViewModels.SignaturePad;
+using static ValroNix.MobileCore.ViewModels.SignaturePad;
 using ReactiveUI;
 using Splat;
 using EightBot.BigBang.Droid.Views;

@@ -236,9 +236,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
 				.Subscribe(invoiceId =>
 				{
 				    if (ViewModel.ListType == InvoiceListType.Invoices)
-				        SwitchToFragment(new InvoiceDetails(invoiceId));
+				        SwitchToFragment(new InvoiceDetails(invoiceId, false));
 				    else if (ViewModel.ListType == InvoiceListType.Quotes)
-				        SwitchToFragment(new EditNewInvoice(invoiceId));
+				        SwitchToFragment(new EditNewInvoice(invoiceId, true));
 				})
 				.DisposeWith(ControlBindings);
 

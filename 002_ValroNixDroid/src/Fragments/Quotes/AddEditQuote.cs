@@ -20,7 +20,7 @@ using ValroNix.Droid.Themes;
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Estimates;
-using ValroNix.MobileCore.ViewModels.SignaturePad;
+using static ValroNix.MobileCore.ViewModels.SignaturePad;
 using Splat;
 using EightBot.BigBang.Droid.Views;
 using Math = System.Math;
