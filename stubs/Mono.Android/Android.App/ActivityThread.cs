@@ -13,7 +13,7 @@ using Android.Runtime;
 
 namespace Android.App
 {
-    public static class ActivityThread
+    public static partial class ActivityThread
     {
         static readonly List<Activity> _activities = new List<Activity>();
         static readonly ClipboardManager _clipboard = new ClipboardManager();

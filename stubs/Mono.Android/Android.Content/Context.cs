@@ -31,7 +31,7 @@ namespace Android.Content
         }
 
         public virtual Java.Lang.Object GetSystemService(string name) =>
-            name == LayoutInflaterService ? Android.Views.LayoutInflater.From(this) : ActivityThread.GetSystemService(name);
+            name == LayoutInflaterService ? Android.Views.LayoutInflater.From(this) : ActivityThread.GetSystemService(name) ?? ActivityThread.GetPhoneService(name);
 
         public virtual void StartActivity(Intent intent) => ActivityThread.StartActivity(this, intent);
     }

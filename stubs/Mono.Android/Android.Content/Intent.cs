@@ -41,7 +41,7 @@ namespace Android.Content
             Component = type;
         }
 
-        public string Action { get; }
+        public string Action { get; private set; }
 
         /// <summary>The activity class the intent starts, when it names one.</summary>
         public Type Component { get; }
@@ -107,7 +107,7 @@ namespace Android.Content
 
 namespace Android.Net
 {
-    public sealed class Uri : Java.Lang.Object
+    public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string _text;
 

@@ -60,6 +60,9 @@ namespace Android.Content.Res
             return table.TryGetValue(key, out var id) ? id : 0;
         }
 
+        /// <summary>The phone's screen.</summary>
+        public Android.Util.DisplayMetrics DisplayMetrics => Android.Util.DisplayMetrics.Phone;
+
         public Drawable GetDrawable(int id) => new ResourceDrawable(Path.GetFileNameWithoutExtension(FindFile(id)));
 
         /// <summary>The file behind a resource id, as aapt would have packed it.</summary>

@@ -14,6 +14,9 @@ namespace Java.Lang
         {
         }
 
+        /// <summary>An array handed to Java as one object (a value callback's result).</summary>
+        public static implicit operator Object(Object[] value) => value == null ? null : new ObjectArray(value);
+
         public void Dispose()
         {
             Dispose(true);
@@ -67,6 +70,18 @@ namespace Java.Lang
         public IllegalArgumentException(string message) : base(message)
         {
         }
+    }
+
+    sealed class ObjectArray : Object
+    {
+        public ObjectArray(Object[] items)
+        {
+            Items = items;
+        }
+
+        public Object[] Items { get; }
+
+        public override string ToString() => string.Join(", ", (object[])Items);
     }
 
     public interface ICharSequence
