@@ -13,6 +13,8 @@ namespace Android.Views
 {
     public interface IMenuItem
     {
+        /// <summary>The Java peer's handle (zero once disposed), as every Java object has.</summary>
+        IntPtr Handle { get; }
         int ItemId { get; }
         int GroupId { get; }
         int Order { get; }

@@ -6,6 +6,8 @@ namespace Java.Lang
 {
     public class Object : IDisposable
     {
+        static long _lastHandle;
+
         public Object()
         {
         }
@@ -14,12 +16,16 @@ namespace Java.Lang
         {
         }
 
+        /// <summary>The Java peer's handle: set while the object lives, zero once it is disposed.</summary>
+        public IntPtr Handle { get; private set; } = new IntPtr(System.Threading.Interlocked.Increment(ref _lastHandle));
+
         /// <summary>An array handed to Java as one object (a value callback's result).</summary>
         public static implicit operator Object(Object[] value) => value == null ? null : new ObjectArray(value);
 
         public void Dispose()
         {
             Dispose(true);
+            Handle = IntPtr.Zero;
         }
 
         protected virtual void Dispose(bool disposing)
