@@ -14,10 +14,15 @@ using System.Reactive.Subjects;
 
 namespace ReactiveUI
 {
-    /// <summary>A read-only list that follows a source collection.</summary>
-    public interface IReactiveDerivedList<T> : IReadOnlyList<T>, INotifyCollectionChanged, INotifyPropertyChanged, IDisposable
+    /// <summary>A list that tells of its changes: what list adapters follow.</summary>
+    public interface IReadOnlyReactiveList<T> : IReadOnlyList<T>, INotifyCollectionChanged
     {
         IObservable<NotifyCollectionChangedEventArgs> Changed { get; }
+    }
+
+    /// <summary>A read-only list that follows a source collection.</summary>
+    public interface IReactiveDerivedList<T> : IReadOnlyReactiveList<T>, INotifyPropertyChanged, IDisposable
+    {
         IObservable<int> CountChanged { get; }
         IObservable<IReactivePropertyChangedEventArgs<T>> ItemChanged { get; }
         IObservable<bool> IsEmptyChanged { get; }
@@ -31,7 +36,7 @@ namespace ReactiveUI
     /// at the end of a SuppressChangeNotifications block, and ItemChanged for its items' property
     /// changes while ChangeTrackingEnabled is set.
     /// </summary>
-    public class ReactiveList<T> : IList<T>, IReadOnlyList<T>, INotifyCollectionChanged, INotifyPropertyChanged
+    public class ReactiveList<T> : IList<T>, IReadOnlyReactiveList<T>, INotifyPropertyChanged
     {
         readonly List<T> _items = new List<T>();
         readonly Subject<NotifyCollectionChangedEventArgs> _changed = new Subject<NotifyCollectionChangedEventArgs>();

@@ -321,24 +321,52 @@ namespace Android.Support.V4.App
             {
                 return false;
             }
-            var any = false;
             _executing = true;
             try
             {
-                while (_pending.Count > 0)
+                return Batch(() =>
                 {
-                    var next = _pending[0];
-                    _pending.RemoveAt(0);
-                    next();
-                    any = true;
-                }
+                    var any = false;
+                    while (_pending.Count > 0)
+                    {
+                        var next = _pending[0];
+                        _pending.RemoveAt(0);
+                        next();
+                        any = true;
+                    }
+                    return any;
+                });
             }
             finally
             {
                 _executing = false;
             }
-            return any;
         }
+
+        /// <summary>
+        /// Runs transactions together, as Android does: the fragments they bring in go no further than created
+        /// until all have run; then those that stay take the manager's state.
+        /// </summary>
+        bool Batch(Func<bool> work)
+        {
+            bool done;
+            _batch++;
+            try
+            {
+                done = work();
+            }
+            finally
+            {
+                _batch--;
+            }
+            if (_batch == 0)
+            {
+                MoveTo(State);
+            }
+            return done;
+        }
+
+        int _batch;
 
         internal void Enqueue(Action action)
         {
@@ -390,11 +418,14 @@ namespace Android.Support.V4.App
                 return false;
             }
             var keep = (flags & PopBackStackInclusive) != 0 ? index : index + 1;
-            while (_backStack.Count > keep)
+            return Batch(() =>
             {
-                PopOne();
-            }
-            return true;
+                while (_backStack.Count > keep)
+                {
+                    PopOne();
+                }
+                return true;
+            });
         }
 
         internal ViewGroup FindContainer(int containerId) => containerId == 0 ? null :
@@ -410,7 +441,7 @@ namespace Android.Support.V4.App
             _added.Add(fragment);
             fragment.Manager = this;
             fragment.IsRemoving = false;
-            fragment.MoveToState(State, FindContainer(fragment.Id));
+            fragment.MoveToState(_batch > 0 ? Math.Min(State, Fragment.Created) : State, FindContainer(fragment.Id));
         }
 
         /// <summary>Takes the fragment out; one that a back stack entry may bring back keeps its instance (its view goes).</summary>
