@@ -14,13 +14,15 @@ using Android.OS;
 using Android.Widget;
 using Microsoft.AspNetCore.Builder;
 using Plugin.DeviceInfo;
+using ReactiveUI;
+using System.Reactive.Concurrency;
 using Xamarin.Forms.Platform.Android;
 
 namespace ValroNix.Device
 {
     public sealed class Phone : IDisposable
     {
-        public static readonly string[] Apps = { "drugs" };
+        public static readonly string[] Apps = { "drugs", "estimates" };
 
         static readonly TimeSpan Soon = TimeSpan.FromSeconds(1);
 
@@ -35,6 +37,8 @@ namespace ValroNix.Device
             {
                 _main = new Thread(() =>
                 {
+                    // The phone's locale; the app's work started from its main thread carries it.
+                    Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
                     Looper.PrepareMainLooper();
                     ready.Set();
                     Looper.Loop();
@@ -53,18 +57,30 @@ namespace ValroNix.Device
         public static Phone Start(string app, string dataDir = null)
         {
             var phone = new Phone(dataDir ?? Path.Combine(Path.GetTempPath(), "valronix-device", app));
-            phone._server = DrugApiServer.Program.Start("http://127.0.0.1:0");
-            var url = phone._server.Urls.First();
-            Environment.SetEnvironmentVariable("VALRONIX_MOBILE_API_URL", url);
-            Environment.SetEnvironmentVariable("VALRONIX_TRACKING_API_URL", url);
+            var launcher = typeof(ValroNix.Droid.DrugsActivity);
+            if (app == "estimates")
+            {
+                phone._server = EstimatesApiServer.Program.Start("http://127.0.0.1:0");
+                Environment.SetEnvironmentVariable("VALRONIX_ESTIMATES_API_URL", phone._server.Urls.First() + "/");
+                launcher = typeof(ValroNix.Droid.Activities.SplashScreen);
+            }
+            else
+            {
+                phone._server = DrugApiServer.Program.Start("http://127.0.0.1:0");
+                var url = phone._server.Urls.First();
+                Environment.SetEnvironmentVariable("VALRONIX_MOBILE_API_URL", url);
+                Environment.SetEnvironmentVariable("VALRONIX_TRACKING_API_URL", url);
+            }
             phone.OnMain(() =>
             {
+                // ReactiveUI's Android platform schedules its main-thread work on the main looper.
+                RxApp.MainThreadScheduler = new SynchronizationContextScheduler(SynchronizationContext.Current, true);
                 UserDialogs.Handler = phone.ShowDialog;
                 Xamarin.Essentials.Launcher.Handler = uri => Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri.ToString())));
                 HostDevice.HostScreenHeight = 1920;
-                var application = ActivityThread.Boot(typeof(ValroNix.Droid.DrugsActivity).Assembly, phone.DataDir);
+                var application = ActivityThread.Boot(launcher.Assembly, phone.DataDir);
                 HostDevice.HostAppVersion = ActivityThread.VersionName;
-                application.StartActivity(new Intent(application, typeof(ValroNix.Droid.DrugsActivity)));
+                application.StartActivity(new Intent(application, launcher));
                 return 0;
             });
             phone.WaitIdle(TimeSpan.FromMilliseconds(250), TimeSpan.FromSeconds(30));
@@ -129,11 +145,13 @@ namespace ValroNix.Device
                 case "hold":
                 case "drag":
                 case "menu":
+                case "enter":
+                case "scroll":
                     return ActivityThread.TopActivity is FormsAppCompatActivity
                         ? FormsScreen.Act(verb, rest)
-                        : "nothing on screen to " + verb;
+                        : ActivityThread.TopActivity != null ? AndroidScreen.Act(verb, rest, ActivityThread.TopActivity) : "nothing on screen to " + verb;
                 default:
-                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, answer BUTTON, copy TEXT, back, wait, quit";
+                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, enter NAME, scroll NAME, answer BUTTON, copy TEXT, back, wait, quit";
             }
         }
 
@@ -154,7 +172,7 @@ namespace ValroNix.Device
                 }
                 else
                 {
-                    screen.AppendLine();
+                    AndroidScreen.Print(screen, activity);
                 }
             }
             foreach (var dialog in ActivityThread.Dialogs.OfType<AlertDialog>())

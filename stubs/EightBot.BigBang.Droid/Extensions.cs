@@ -39,6 +39,16 @@ namespace EightBot.BigBang.Droid.Extensions
             return tab;
         }
 
+        /// <summary>The bitmap encoded in the format (PNG or JPEG, at the quality), as bytes.</summary>
+        public static byte[] ToByteArray(this Android.Graphics.Bitmap bitmap, Android.Graphics.Bitmap.CompressFormat format, int quality)
+        {
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Compress(format, quality, stream);
+                return stream.ToArray();
+            }
+        }
+
         /// <summary>Enables or disables the item (a disabled item's icon is shown dimmed).</summary>
         public static IMenuItem SetEnabledWithAlpha(this IMenuItem item, bool enabled) => item.SetEnabled(enabled);
 
@@ -271,14 +281,6 @@ namespace EightBot.AnimExt.Droid
                 view.Alpha = 0;
             }
         }
-    }
-}
-
-namespace EightBot.AnimExt.Droid.Extensions
-{
-    /// <summary>The screens import this namespace and take nothing from it.</summary>
-    internal static class NamespaceMarker
-    {
     }
 }
 

@@ -159,6 +159,16 @@ namespace EightBot.BigBang.Droid.Fragments
                 .Commit();
         }
 
+        /// <summary>Hands the objects to the next screen (SavePassingObject), then shows it.</summary>
+        public void SwitchToFragment(Fragment fragment, Bundle args, params KeyValuePair<string, object>[] passingObjects)
+        {
+            foreach (var passing in passingObjects)
+            {
+                SavePassingObject(passing.Key, passing.Value);
+            }
+            SwitchToFragment(fragment, args);
+        }
+
         /// <summary>Shows the fragments one over the other, each on the back stack, the last on top.</summary>
         public void SwitchToFragments(params Fragment[] fragments)
         {

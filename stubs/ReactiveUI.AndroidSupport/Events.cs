@@ -1,8 +1,7 @@
 // Stand-in for ReactiveUI.Events on Android: control.Events().X is an observable of the control's X
 // event, giving each event's arguments. The Events() methods live in the controls' own namespaces
 // (Android.Views, Android.Widget), so every screen that names a control sees them; the classes holding
-// the observables are in ReactiveUI.Events. (TextureView's SurfaceTextureAvailable is left to the
-// texture view's stand-in.)
+// the observables are in ReactiveUI.Events.
 using System;
 using System.Reactive.Linq;
 using Android.Views;
@@ -57,6 +56,19 @@ namespace ReactiveUI.Events
             h => _view.CheckedChange += h, h => _view.CheckedChange -= h).Select(e => e.EventArgs);
     }
 
+    public class RxTextureViewEvents : RxViewEvents
+    {
+        readonly TextureView _view;
+
+        public RxTextureViewEvents(TextureView view) : base(view)
+        {
+            _view = view;
+        }
+
+        public IObservable<TextureView.SurfaceTextureAvailableEventArgs> SurfaceTextureAvailable => Observable.FromEventPattern<TextureView.SurfaceTextureAvailableEventArgs>(
+            h => _view.SurfaceTextureAvailable += h, h => _view.SurfaceTextureAvailable -= h).Select(e => e.EventArgs);
+    }
+
     public class RxAdapterViewEvents : RxViewEvents
     {
         readonly AdapterView _view;
@@ -79,6 +91,8 @@ namespace Android.Views
     public static class EventsMixin
     {
         public static ReactiveUI.Events.RxViewEvents Events(this View view) => new ReactiveUI.Events.RxViewEvents(view);
+
+        public static ReactiveUI.Events.RxTextureViewEvents Events(this TextureView view) => new ReactiveUI.Events.RxTextureViewEvents(view);
     }
 }
 

@@ -117,19 +117,3 @@ namespace ReactiveUI
         }
     }
 }
-
-namespace ReactiveUI.AndroidSupport
-{
-    /// <summary>The screens import this namespace and take nothing from it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace ReactiveUI.Android
-{
-    /// <summary>The screens import this namespace and take nothing from it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-}

@@ -6,7 +6,6 @@ using EightBot.BigBang.Droid.AdapterViews;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 
-using ValroNix.MobileCore.ViewModels.DemoShop;
 
 using ReactiveUI;
 

@@ -1,6 +1,4 @@
-using ValroNix.MobileCore.ViewModels.RepairOrders;
 using ValroNix.Models;
-using ValroNix.Resources;
 
 namespace ValroNix.Droid.Extensions
 {

@@ -10,7 +10,6 @@ using Android.Widget;
 using EightBot.BigBang.Droid.Fragments;
 using ValroNix.MobileCore.ViewModels;
 using Splat;
-using ReactiveUI.AndroidSupport;
 using ReactiveUI;
 
 using ValroNix.MobileCore.Values;

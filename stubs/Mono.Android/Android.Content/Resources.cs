@@ -63,7 +63,15 @@ namespace Android.Content.Res
         /// <summary>The phone's screen.</summary>
         public Android.Util.DisplayMetrics DisplayMetrics => Android.Util.DisplayMetrics.Phone;
 
-        public Drawable GetDrawable(int id) => new ResourceDrawable(Path.GetFileNameWithoutExtension(FindFile(id)));
+        /// <summary>The framework's colours the app names, by id.</summary>
+        static readonly Dictionary<int, Android.Graphics.Color> FrameworkColors = new Dictionary<int, Android.Graphics.Color>
+        {
+            [Android.Resource.Color.Transparent] = new Android.Graphics.Color(0, 0, 0, 0)
+        };
+
+        public Drawable GetDrawable(int id) => FrameworkColors.TryGetValue(id, out var color)
+            ? new ColorDrawable(color)
+            : new ResourceDrawable(Path.GetFileNameWithoutExtension(FindFile(id)));
 
         /// <summary>The file behind a resource id, as aapt would have packed it.</summary>
         internal string FindFile(int id)

@@ -11,7 +11,7 @@ using Android.Graphics.Drawables;
 
 namespace Android.Views
 {
-    public interface IMenuItem
+    public interface IMenuItem : IDisposable
     {
         /// <summary>The Java peer's handle (zero once disposed), as every Java object has.</summary>
         IntPtr Handle { get; }

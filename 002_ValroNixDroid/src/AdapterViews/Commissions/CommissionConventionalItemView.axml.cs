@@ -4,17 +4,13 @@ using Android;
 using Android.Graphics;
 using EightBot.BigBang.Droid.AdapterViews;
 using Android.Locations;
-using Android.Speech.Tts;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using EightBot.BigBang.Core;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.Droid.Extensions;
 using ValroNix.Droid.Extensions;
-using ValroNix.MobileCore.Models.Common;
 using ValroNix.MobileCore.Services;
-using ValroNix.MobileCore.Utilities;
 using ValroNix.MobileCore.ViewModels.Commissions;
 using ReactiveUI;
 using System.Reactive.Linq;
@@ -22,9 +18,6 @@ using Splat;
 using Color = Android.Graphics.Color;
 using Plugin.CurrentActivity;
 using static ValroNix.MobileCore.Values.Colors;
-using static ValroNix.MobileCore.Values.Constants;
-using static ValroNix.MobileCore.Utilities.StringFunctions;
-using ValroNix.MobileCore.ViewModels.Common;
 using Android.Content;
 
 namespace ValroNix.Droid.AdapterViews.Commissions

@@ -4,7 +4,6 @@ using Android.Widget;
 
 using EightBot.BigBang.Droid.AdapterViews;
 
-using ValroNix.Models.Commissions;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Commissions;
 

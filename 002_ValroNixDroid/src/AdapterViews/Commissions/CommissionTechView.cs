@@ -6,7 +6,6 @@ using Android.Widget;
 
 using EightBot.BigBang.Droid.AdapterViews;
 
-using ValroNix.Models.Commissions;
 using ValroNix.MobileCore.ViewModels.Commissions;
 using ValroNix.MobileCore.Values;
 

@@ -6,19 +6,13 @@ using Android.Locations;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using EightBot.BigBang.Core;
 using EightBot.BigBang.Extensions;
-using ValroNix.MobileCore.Models.Common;
 using ValroNix.MobileCore.Services;
-using ValroNix.MobileCore.Utilities;
 using ValroNix.MobileCore.ViewModels.Contacts;
 using ReactiveUI;
 using ModernHttpClient;
 using Plugin.CurrentActivity;
-using UrlImageViewHelper;
-using Color = Splat.Color;
 using Plugin.Permissions.Abstractions;
-using ValroNix.Droid.FormViews;
 
 namespace ValroNix.Droid.AdapterViews.Contacts
 {

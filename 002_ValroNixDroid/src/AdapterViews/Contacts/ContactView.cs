@@ -5,7 +5,6 @@ using Android.Widget;
 using EightBot.BigBang.Droid.AdapterViews;
 using ValroNix.MobileCore.ViewModels.Contacts;
 using ReactiveUI;
-using Android.Media;
 using Android.Content.PM;
 using Android.Provider;
 using EightBot.BigBang.Extensions;

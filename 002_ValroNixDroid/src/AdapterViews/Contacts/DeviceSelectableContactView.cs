@@ -7,18 +7,14 @@ using Android.Gms.Maps;
 using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V4.Content;
 using Android.Support.V4.View;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
 
-using ValroNix.MobileCore.Resx;
-using Android.Media;
 using Android.Provider;
 using Android.Content.Res;
-using Android.Gms.Common;
 using Android.Gms.Maps.Model;
 using EightBot.BigBang.Droid.AdapterViews;
 using ValroNix.MobileCore.ViewModels.Contacts;

@@ -2,7 +2,6 @@ using System;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using ValroNix.MobileCore.Resources.Languages;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using EightBot.BigBang.Droid.AdapterViews;

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Runtime;
 using EightBot.BigBang.Droid.AdapterViews;
-using EightBot.BigBang.Droid.Utilities;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.Contacts;

@@ -4,7 +4,6 @@ using EightBot.BigBang.Droid.AdapterViews;
 using Android.Widget;
 using Android.Content;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
-using ValroNix.Droid.Views.Estimates;
 using System.Linq.Expressions;
 using ReactiveUI;
 using EightBot.BigBang.Extensions;

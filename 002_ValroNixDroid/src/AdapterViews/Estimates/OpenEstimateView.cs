@@ -14,7 +14,6 @@ using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using Android.Content;
-using ValroNix.ViewModels;
 
 namespace ValroNix.Droid.AdapterViews.Estimates
 {

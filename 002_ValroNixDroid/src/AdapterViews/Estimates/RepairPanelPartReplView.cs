@@ -10,10 +10,8 @@ using EightBot.BigBang.Droid.AdapterViews;
 using EightBot.BigBang.Extensions;
 using System.Reactive.Linq;
 using ValroNix.Droid;
-using UrlImageViewHelper;
 using ValroNix.MobileCore;
 using ValroNix.Droid.Controls;
-using ReactiveUI.AndroidSupport;
 using ReactiveUI;
 #endregion // USINGS
 namespace ValroNix.Droid.AdapterViews.Estimates

@@ -11,9 +11,6 @@ using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ValroNix.MobileCore.Services;
 using ModernHttpClient;
 using System.Reactive;
-using ValroNix.MobileCore.Resources.Languages;
-using ValroNix.Droid.Resources.Behaviors;
-using Android.Gestures;
 using Android.Widget;
 
 namespace ValroNix.Droid.AdapterViews.Estimates

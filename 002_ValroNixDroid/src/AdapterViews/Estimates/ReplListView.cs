@@ -7,7 +7,6 @@ using EightBot.BigBang.Droid.AdapterViews;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ReactiveUI;
 using System.Reactive.Linq;
-using Android.Media;
 using Android.Content.PM;
 using Android.Provider;
 using EightBot.BigBang.Extensions;

@@ -4,6 +4,7 @@ using Android.Widget;
 using EightBot.BigBang.Droid.AdapterViews;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ReactiveUI;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.AdapterViews.Estimates
 {

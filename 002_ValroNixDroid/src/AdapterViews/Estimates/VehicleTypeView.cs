@@ -7,7 +7,6 @@ using Android.Widget;
 using EightBot.BigBang.Droid.AdapterViews;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.ViewModels;
-using ValroNix.MobileCore.ViewModels.Payment;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using Splat;
 using System.Reactive.Linq;
@@ -15,7 +14,6 @@ using System.Reactive;
 using ValroNix.MobileCore.ViewModels.Settings;
 using ReactiveUI;
 using ZXing;
-using ValroNix.MobileCore.Utilities;
 
 namespace ValroNix.Droid.AdapterViews.Estimates
 {

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Widget;
 using EightBot.BigBang.Droid.AdapterViews;
-using EightBot.BigBang.Droid.Controls;
 using ValroNix.MobileCore.ViewModels.Photos;
 using ReactiveUI;
 using EightBot.BigBang.Extensions;

@@ -10,9 +10,9 @@ using ReactiveUI;
 
 namespace ValroNix.Droid.AdapterViews.Sites
 {
-    public class SelectableSiteView : AdapterViewBase<Site>
+    public class SelectableSiteView : AdapterViewBase<MobileCore.ViewModels.Sites.Site>
     {
-        public SelectableSiteView(Site viewModel, Context context, ViewGroup parent) : base(context, Resource.Layout.listItem_siteSelectable, parent)
+        public SelectableSiteView(MobileCore.ViewModels.Sites.Site viewModel, Context context, ViewGroup parent) : base(context, Resource.Layout.listItem_siteSelectable, parent)
         {
             // ViewModel is set before any binding, because each OneWayBind call is given
             // this.ViewModel as its source.

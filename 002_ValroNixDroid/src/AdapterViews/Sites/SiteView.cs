@@ -10,13 +10,13 @@ using ReactiveUI;
 
 namespace ValroNix.Droid.AdapterViews.Sites
 {
-    public class SiteView : AdapterViewBase<Site>
+    public class SiteView : AdapterViewBase<MobileCore.ViewModels.Sites.Site>
     {
         /// <summary>
         /// Binds the site's Name and Address to this row. ViewModel is set first, since the
         /// bindings below read it.
         /// </summary>
-        public SiteView(Site viewModel, Context ctx, ViewGroup parent) : base(ctx, Resource.Layout.listItem_site, parent)
+        public SiteView(MobileCore.ViewModels.Sites.Site viewModel, Context ctx, ViewGroup parent) : base(ctx, Resource.Layout.listItem_site, parent)
         {
             this.ViewModel = viewModel;
 

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using ReactiveUI;
-using EightBot.BigBang.Droid.Attributes;
 using EightBot.BigBang.Droid.AdapterViews;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore;
@@ -18,7 +17,6 @@ using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.Droid.Helpers;
 using ValroNix.Droid.Extensions;
-using ValroNix.Droid.Attributes;
 using ValroNix.Models;
 
 

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using EightBot.BigBang.Analytics.Droid.GoogleAnalyticsAnalytics;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Extensions;

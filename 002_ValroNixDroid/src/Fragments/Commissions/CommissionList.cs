@@ -16,6 +16,8 @@ using ValroNix.Droid.Activities;
 using Android.OS;
 using ValroNix.MobileCore.ViewModels.Techs;
 using ValroNix.MobileCore.ViewModels.Vehicles;
+using EightBot.BigBang.Extensions;
+using Splat;
 
 namespace ValroNix.Droid.Fragments.Commissions
 {

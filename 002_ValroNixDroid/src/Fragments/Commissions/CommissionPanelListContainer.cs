@@ -18,7 +18,6 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Techs;
 using ValroNix.MobileCore.ViewModels.Vehicles;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 
 namespace ValroNix.Droid.Fragments.Commissions
 {
@@ -33,7 +32,7 @@ namespace ValroNix.Droid.Fragments.Commissions
 		ActionBar.Tab _rentarelTab, _replTab, _riTab, _convBodyTab, _convPaintTab;
 		#endregion
 
-		public CommissionPanelListContainer(Estimate estimate, CommissionTech tech, IEnumerable<EstimateItem> estimateItems, IEnumerable<TechAssignment> unavailablePanels, int selectedPageIndex = 0)
+		public CommissionPanelListContainer(MobileCore.ViewModels.Estimates.Estimate estimate, CommissionTech tech, IEnumerable<EstimateItem> estimateItems, IEnumerable<TechAssignment> unavailablePanels, int selectedPageIndex = 0)
 		{
 			ViewModel = new MobileCore.ViewModels.Commissions.CommissionPanelListContainer(estimate, tech, estimateItems, unavailablePanels, selectedPageIndex);
 		}

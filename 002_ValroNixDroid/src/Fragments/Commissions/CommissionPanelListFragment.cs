@@ -7,19 +7,16 @@ using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using CurrentActivityPlugin;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using EightBot.BigBang.Extensions;
 
-using ValroNix.Droid.AdapterViews.Claims;
 using ValroNix.Droid.AdapterViews.Commissions;
 
-using ValroNix.MobileCore.Roosters;
 using ValroNix.MobileCore.ViewModels.Commissions;
 
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
+using System.Reactive.Linq;
 
 namespace ValroNix.Droid.Fragments.Commissions
 {
@@ -78,7 +75,7 @@ namespace ValroNix.Droid.Fragments.Commissions
             _listView.Bind((_listAdapter = new ReactiveListAdapter<Panel>(ViewModel.Panels, (viewModel, parent) => new CommissionPanelView(viewModel, Activity, parent))))
                                             .DisposeWith(ControlBindings);
 
-            _listView.ItemClick
+            _listView.Events().ItemClick
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(args =>
             {

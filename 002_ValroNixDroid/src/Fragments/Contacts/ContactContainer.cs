@@ -8,7 +8,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using EightBot.BigBang.Extensions;
-using ValroNix.MobileCore.Utility.Services;
 using ValroNix.MobileCore.ViewModels.Contacts;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;

@@ -11,7 +11,6 @@ using EightBot.BigBang.Droid.Views;
 using Splat;
 using EightBot.Droid.FloatLabeledEditText;
 using System.Linq.Expressions;
-using Android.Views.Animations;
 using ValroNix.Droid.AdapterViews.Contacts;
 using EightBot.BigBang.Droid.Adapters;
 using EightBot.BigBang.Droid.Extensions;

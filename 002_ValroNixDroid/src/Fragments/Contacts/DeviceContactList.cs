@@ -26,6 +26,7 @@ namespace ValroNix.Droid.Fragments.Contacts
 	using ReactiveUI;
 	using Xamarin.Contacts;
 	using ValroNix.MobileCore.Values;
+using System;
 
 
 	/// <summary>

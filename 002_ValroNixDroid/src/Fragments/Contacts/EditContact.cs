@@ -13,14 +13,11 @@ using Android.Support.V4.App;
 
 using EightBot.BigBang.Droid.Extensions;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using EightBot.BigBang.Extensions;
 using Splat;
-using static EightBot.BigBang.Extensions.IDisposableExtensions;
 
-using ValroNix.Droid.Bindings;
 using ValroNix.Droid.Themes;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Contacts;

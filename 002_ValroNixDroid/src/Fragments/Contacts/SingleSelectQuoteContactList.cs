@@ -9,7 +9,6 @@ using Android.Widget;
 using Android.Support.V4.App;
 
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 
 using EightBot.BigBang;
 using EightBot.BigBang.Extensions;

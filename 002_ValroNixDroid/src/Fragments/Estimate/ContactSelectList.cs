@@ -20,7 +20,6 @@ using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.ViewModels.Estimates;
 
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 
 using ViewModels = ValroNix.MobileCore.ViewModels;
 

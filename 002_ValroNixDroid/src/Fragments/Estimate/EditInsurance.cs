@@ -10,7 +10,6 @@ using EightBot.Droid.FloatLabeledEditText;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Extensions;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Estimates;
@@ -18,7 +17,6 @@ using System.Reactive.Linq;
 using EightBot.BigBang.Droid.Views;
 using Android.Support.V4.App;
 using Android.Graphics;
-using ValroNix.MobileCore.DataProviders;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

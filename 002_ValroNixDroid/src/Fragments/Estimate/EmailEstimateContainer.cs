@@ -18,14 +18,11 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.Models;
 using ValroNix.Models.Enums;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using EightBot.BigBang.Droid.Enums;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.MobileCore.Values;
 using Splat;
-using EightBot.Droid.FloatLabeledEditText.Extensions;
-using ValroNix.MobileCore.ViewModels.AddEditItems;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

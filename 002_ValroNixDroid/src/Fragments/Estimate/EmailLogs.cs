@@ -12,6 +12,7 @@ namespace ValroNix.Droid.Fragments.Estimate
     using EightBot.BigBang.Extensions;
     using ValroNix.Models;
     using ReactiveUI;
+using ValroNix.Droid.AdapterViews.Appointments;
 
     /// <summary>
     /// Email Log fragment view.

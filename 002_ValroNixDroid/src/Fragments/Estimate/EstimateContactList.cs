@@ -17,6 +17,7 @@ using EightBot.BigBang.Droid.Views;
 using Splat;
 using S = ValroNix.MobileCore.Values.Strings;
 using Android.Widget;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

@@ -20,12 +20,9 @@ using EightBot.BigBang.Droid.Adapters;
 using EightBot.BigBang.Droid.Enums;
 using ValroNix.Droid.Fragments.Techs;
 using EightBot.BigBang.Droid.Views;
-using ValroNix.MobileCore.Helpers.Enums;
-using ValroNix.MobileCore.Models;
 using ZXing.Mobile;
 using System.Collections.Generic;
 using ZXing;
-using ValroNix.Droid.Helpers.Barcode;
 using ValroNix.Droid.Views;
 using ValroNix.MobileCore.Interfaces;
 using System.Threading.Tasks;
@@ -682,7 +679,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 
 			#region Search Bar Clear Button
 
-			Observable.FromEventPattern<EventHandler> (
+			Observable.FromEventPattern(
 				x => this.searchBoxClear.Click += x,
 				x => this.searchBoxClear.Click -= x
 			)

@@ -12,12 +12,9 @@ using EightBot.BigBang.Extensions;
 using System.Reactive.Linq;
 using Android.Support.V4.App;
 using Android.Views.InputMethods;
-using ReactiveUI.AndroidSupport;
-using Android.Support.V4.Content;
 using Android.Views;
-using EightBot.BigBang.Droid.Common;
-using ValroNix.Droid.Fragments.Menu;
 using Android.Support.V4.Widget;
+using ValroNix.Droid.AdapterViews.Appointments;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

@@ -18,17 +18,14 @@ using ValroNix.Droid.Themes;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.MobileCore.Values;
-using ValroNix.Droid.Fragments.Operations;
 using EightBot.BigBang.Droid.Enums;
 using ValroNix.Models;
 using ValroNix.Droid.Fragments.Invoicing;
-using ValroNix.Droid.Fragments.Estimate.Operations;
 using ValroNix.Droid.Fragments.Photos;
 using ValroNix.Models.Enums;
-using ValroNix.Droid.Fragments.Notes;
 using Android.Support.V4.App;
-using ValroNix.Droid.Fragments.Emails;
 using System.Reactive.Disposables;
+using Splat;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {
@@ -255,7 +252,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 			// The invoice button switches between the orange fill and the disabled style through
 			// its state delegates.
 			createInvoice = view.FindViewById<StateButton>(Resource.Id.createEditInvoiceButton).DisposeWith(ControlReferences.Value);
-			createInvoice.StylizeButtonNormal = (x) => x.StylizeButtonOrangeFill();
+			createInvoice.StylizeButtonNormal = ButtonThemes.StylizeButtonOrangeFill;
 			createInvoice.StylizeButtonDisabled = ButtonThemes.StylizeButtonDisabled;
 		}
 

@@ -300,7 +300,7 @@ namespace ValroNix.Droid.Fragments.Estimate
                 .DisposeWith(ControlBindings);
 
 		    // Bind Add-Ons
-            _addOnList.Bind(new ReactiveListAdapter<AddOn>(
+            _addOnList.Bind(new ReactiveListAdapter<MobileCore.ViewModels.RateMatrix.AddOn>(
                 ViewModel.AvailableAddOns,
                 (viewModel, parent) => new AddOnsView(viewModel, Activity, parent)))
                 .DisposeWith(ControlBindings.Value);

@@ -7,6 +7,8 @@ using EightBot.BigBang.Droid.Views;
 using ValroNix.Models.Enums;
 using ReactiveUI;
 using Severity = ValroNix.MobileCore.ViewModels.RateMatrix.Severity;
+using System;
+using System.Reactive.Disposables;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

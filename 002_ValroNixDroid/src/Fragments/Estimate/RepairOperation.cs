@@ -19,7 +19,6 @@ using ValroNix.MobileCore.ViewModels.Vehicles;
 using ValroNix.Models.Enums;
 using ReactiveUI;
 using Splat;
-using ValroNix.MobileCore.Enums.OperationEnums;
 using DamageType = ValroNix.Models.Enums.DamageType;
 
 namespace ValroNix.Droid.Fragments.Estimate

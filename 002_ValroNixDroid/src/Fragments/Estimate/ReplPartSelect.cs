@@ -10,10 +10,10 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ReactiveUI;
 using Splat;
-using ReactiveUI.AndroidSupport;
 using System.Reactive.Linq;
 using System.Reactive;
 using ReactiveUI.Events;
+using EightBot.BigBang.Extensions;
 
 
 namespace ValroNix.Droid.Fragments.Estimate

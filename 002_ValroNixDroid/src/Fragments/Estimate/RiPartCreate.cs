@@ -12,11 +12,10 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ReactiveUI;
 using Splat;
-using ReactiveUI.AndroidSupport;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.ViewModels.Estimates.Items;
 using EightBot.AnimExt.Droid;
 using Android.Graphics;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.Fragments.Estimate
 {

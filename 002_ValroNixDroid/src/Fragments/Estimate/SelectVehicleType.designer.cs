@@ -8,14 +8,14 @@ namespace ValroNix.Droid.Fragments.Estimate {
 	using System.Linq;
 	using System.Reactive.Linq;
 
-	public class SelectVehicleType : EightBot.BigBang.Droid.Fragments.SupportFragmentBase<ValroNix.MobileCore.ViewModels.Estimates.SelectVehicleType> {
+	public class SelectVehicleType : EightBot.BigBang.Droid.Fragments.SupportFragmentBase<ValroNix.MobileCore.ViewModels.Operations.SelectVehicleType> {
 
 		private Android.Widget.ListView VehicleTypes;
 
 		private Android.Widget.ProgressBar loading;
 
 		public SelectVehicleType(int estimateId) {
-			this.ViewModel = new ValroNix.MobileCore.ViewModels.Estimates.SelectVehicleType(estimateId, null);
+			this.ViewModel = new ValroNix.MobileCore.ViewModels.Operations.SelectVehicleType(estimateId, null);
 		}
 
 		public SelectVehicleType() {
@@ -47,7 +47,7 @@ namespace ValroNix.Droid.Fragments.Estimate {
 				return new ValroNix.Droid.AdapterViews.Estimates.VehicleTypeView(vm, this.Activity, parent);
 			}))).DisposeWith(this.ControlBindings.Value);
 			this.ViewModel.NavigateToSelectPanel.ObserveOn(RxApp.MainThreadScheduler).Subscribe(((ValroNix.MobileCore.ViewModels.Estimates.Operation obj) => {
-				this.SwitchToFragment(new SelectVehiclePanel(this.ViewModel.EstimateId, null, obj, null), null, new System.Collections.Generic.KeyValuePair<string, object>[] {
+				this.SwitchToFragment(new Fragments.SelectVehiclePanel(this.ViewModel.EstimateId, null, obj, null), null, new System.Collections.Generic.KeyValuePair<string, object>[] {
 				});
 			})).DisposeWith(this.ControlBindings.Value);
 			this.VehicleTypes.Events().ItemClick.ObserveOn(RxApp.MainThreadScheduler).Subscribe(((Android.Widget.AdapterView.ItemClickEventArgs e) => {

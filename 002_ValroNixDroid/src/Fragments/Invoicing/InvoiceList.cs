@@ -16,6 +16,7 @@ using ReactiveUI;
 using Splat;
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.Values;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.Fragments.Invoicing
 {

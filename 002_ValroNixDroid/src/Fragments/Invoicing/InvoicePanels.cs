@@ -6,14 +6,12 @@ using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using Android.Support.V4.App;
-using ReactiveUI.AndroidSupport;
 using Android.Views;
 using EightBot.BigBang.Droid.Views;
 using Android.Widget;
 using ValroNix.Droid.AdapterViews.Invoicing;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Invoicing;
-using ValroNix.MobileCore.Models;
 using ReactiveUI;
 
 namespace ValroNix.Droid.Fragments.Invoicing

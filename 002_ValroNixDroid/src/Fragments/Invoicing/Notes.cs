@@ -6,20 +6,18 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Util;
 using Android.Widget;
-using EightBot.BigBang.Core;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.Droid.AdapterViews.Estimates;
 using ValroNix.Droid.Extensions;
 using ValroNix.MobileCore.ViewModels.Invoicing;
 using ReactiveUI;
-using EightBot.BigBang.Droid.Fragments.Loading;
-using EightBot.BigBang.Droid.Fragments.Silent;
 using EightBot.BigBang.Droid.Extensions;
 using Android.Views.InputMethods;
 using System.Reactive.Threading.Tasks;
 using ValroNix.Droid.Fragments.Estimate;
 using Android.Graphics;
+using ValroNix.Droid.AdapterViews.Appointments;
 	
 namespace ValroNix.Droid.Fragments.Invoicing
 {

@@ -19,7 +19,6 @@ using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Extensions;
 
-using PaidInFullListResources = ValroNix.Droid.Resources.Layout.invoicing.PaidInFullList;
 
 namespace ValroNix.Droid.Fragments.Invoicing
 {
@@ -72,7 +71,7 @@ namespace ValroNix.Droid.Fragments.Invoicing
 		{
 			// The view is inflated without a parent, so layout parameters from the container are
 			// not applied to the root.
-			var view = inflater.Inflate(PaidInFullListResources.PaidInFullListView, null);
+			var view = inflater.Inflate(Resource.Layout.PaidInFullList, null);
 
 			base.OnCreateView(inflater, container, savedInstanceState);
 

@@ -14,7 +14,6 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Invoicing;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using ReactiveUI.Events;
 using SelectEstimateListViewModel = ValroNix.MobileCore.ViewModels.Invoicing.SelectEstimateList;
 using SelectableEstimateViewModel = ValroNix.MobileCore.ViewModels.Estimates.SelectableEstimate;

@@ -14,8 +14,8 @@ using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.Invoicing;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using Splat;
+using ValroNix.Droid.AdapterViews.Appointments;
 
 namespace ValroNix.Droid.Fragments.Invoicing
 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -27,7 +28,6 @@ using ValroNix.Droid.Activities;
 using ValroNix.Droid.Adapters;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Services;
-using ValroNix.MobileCore.Common.Values;
 using ValroNix.MobileCore.ViewModels.Accounting;
 
 using VmInvoicing = ValroNix.MobileCore.ViewModels.Invoicing;

@@ -14,12 +14,11 @@ using ValroNix.MobileCore.ViewModels.Photos;
 using ValroNix.MobileCore.ViewModels;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Adapters;
-using ValroNix.MobileCore.DataModelFactories;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.Droid.AdapterViews.Estimates;
 using System.Reactive.Linq;
 using ValroNix.MobileCore.Extensions;
-using ValroNix.MobileCore.ViewModels.Notes;
+using ValroNix.Droid.AdapterViews.Appointments;
 
 
 

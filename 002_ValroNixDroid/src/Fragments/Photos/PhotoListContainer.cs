@@ -16,7 +16,6 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.Photos;
 using System.Reactive.Linq;
-using ValroNix.MobileCore.ViewModels.Reports;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.MobileCore.Enums;
 using System.Threading.Tasks;

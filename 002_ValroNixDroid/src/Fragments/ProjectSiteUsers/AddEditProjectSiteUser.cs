@@ -2,11 +2,9 @@ using System;
 
 using Android.OS;
 using Android.Text;
-using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 
 using Splat;
 using System.Linq;

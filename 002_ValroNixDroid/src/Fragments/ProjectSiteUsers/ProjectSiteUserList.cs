@@ -9,7 +9,6 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
     using EightBot.BigBang.Droid.Enums;
     using EightBot.BigBang.Droid.Extensions;
     using EightBot.BigBang.Droid.Fragments;
-    using MobileCore.Common.Enums;
     using MobileCore.ViewModels.ProjectSiteUsers;
     using MobileCore.Values;
     using EightBot.Droid.FloatLabeledEditText;

@@ -11,7 +11,6 @@ using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.Enums;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using FloatLabeledEditText = EightBot.Droid.FloatLabeledEditText;
 
 namespace ValroNix.Droid.Fragments.ProjectSiteUsers

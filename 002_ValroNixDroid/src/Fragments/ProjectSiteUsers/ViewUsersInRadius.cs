@@ -1,7 +1,6 @@
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
-using ValroNix.MobileCore.ViewModels.Sync;
 using ValroNix.Droid.Extensions;
 using System;
 using Android.OS;
@@ -17,6 +16,7 @@ using Android.Widget;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.Droid.Enums;
 using EightBot.BigBang.Droid.Helpers;
+using Splat;
 
 namespace ValroNix.Droid.Fragments.ProjectSiteUsers
 {

@@ -18,7 +18,7 @@ using ReactiveUI;
 
 namespace ValroNix.Droid.Fragments.ProjectSiteUsers
 {
-    public class ViewUsersInRadiusDialog : SupportFragmentBase<ViewUsersInRadius>
+    public class ViewUsersInRadiusDialog : SupportFragmentBase<MobileCore.ViewModels.ProjectSiteUsers.ViewUsersInRadius>
     {
         #region Fields
 
@@ -33,9 +33,9 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
         /// The parameterless constructor leaves ViewModel unset; the platform uses it when it
         /// re-creates the fragment.
         /// </summary>
-        public ViewUsersInRadiusDialog(AddEditProjectSiteUser parent)
+        public ViewUsersInRadiusDialog(MobileCore.ViewModels.ProjectSiteUsers.AddEditProjectSiteUser parent)
         {
-            ViewModel = new ViewUsersInRadius(parent);
+            ViewModel = new MobileCore.ViewModels.ProjectSiteUsers.ViewUsersInRadius(parent);
         }
 
         public ViewUsersInRadiusDialog()

@@ -8,11 +8,9 @@ using EightBot.BigBang.Droid.Enums;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using EightBot.BigBang.Extensions;
-using ValroNix.Droid.Fragments.Common;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.ViewModels.Projects;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 
 namespace ValroNix.Droid.Fragments.Projects
 {

@@ -1,7 +1,5 @@
 using System;
 using ValroNix.MobileCore.ViewModels.Projects;
-using ReactiveUI.AndroidSupport;
-using EightBot.BigBang.Droid.Binders;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Extensions;
 using Android.Support.V4.View;
@@ -16,13 +14,8 @@ using ValroNix.Droid.Adapters.Projects;
 using Android.Graphics;
 using System.Reactive.Linq;
 using ReactiveUI;
-using ValroNix.Shared.Framework;
-using EightBot.BigBang.Framework;
 using ValroNix.Droid.AdapterViews.Projects;
-using ValroNix.MobileCore.ViewModels.Reservations;
 using EightBot.BigBang.Droid;
-using ValroNix.Droid.Adapters.Reservations;
-using ValroNix.MobileCore.ViewModels.Mileages;
 
 namespace ValroNix.Droid.Fragments.Projects
 {

@@ -21,7 +21,6 @@ using ValroNix.MobileCore.Values;
 using ReactiveUI;
 using EightBot.BigBang.Extensions;
 using ValroNix.MobileCore.ViewModels.Sites;
-using ReactiveUI.AndroidSupport;
 using Splat;
 
 namespace ValroNix.Droid.Fragments.Projects
@@ -220,7 +219,7 @@ namespace ValroNix.Droid.Fragments.Projects
                 .Subscribe(_ =>
                 {
                     // The site list needs both the project id and its name.
-                    SwitchToFragment(new SiteList(ViewModel.Project.ProjectId, ViewModel.Project.Name));
+                    SwitchToFragment(new Sites.SiteList(ViewModel.Project.ProjectId, ViewModel.Project.Name));
                 })
                 .DisposeWith(ControlBindings);
 

@@ -6,13 +6,9 @@ using Android.Views;
 using Android.Widget;
 using ValroNix.MobileCore.ViewModels.Projects;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
-using EightBot.BigBang.Droid.Binders;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Extensions;
-using EightBot.BigBang.Framework;
 using ValroNix.Droid.AdapterViews.Projects;
-using ValroNix.Shared.Framework;
 
 namespace ValroNix.Droid.Fragments.Projects
 {

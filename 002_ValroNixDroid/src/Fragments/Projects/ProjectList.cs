@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using EightBot.BigBang.Droid.Consts;
 using EightBot.BigBang.Droid.Enums;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Runtime;
 using EightBot.BigBang.Droid.Enums;
-using EightBot.BigBang.Droid.Themes;
 using ValroNix.Droid.AdapterViews.Estimates;
 using ValroNix.Droid.Fragments.Contacts;
 using ValroNix.Droid.Fragments.Estimate;
@@ -23,6 +22,8 @@ using ValroNix.MobileCore.ViewModels.Estimates;
 using static ValroNix.MobileCore.ViewModels.SignaturePad;
 using Splat;
 using EightBot.BigBang.Droid.Views;
+using EightBot.BigBang.Extensions;
+using System.Reactive.Linq;
 using Math = System.Math;
 
 namespace ValroNix.Droid.Fragments.Quotes
@@ -40,11 +41,11 @@ namespace ValroNix.Droid.Fragments.Quotes
         StateButton EditPerCarButton, PreviewQuoteButton, CreateInvoiceButton, EmailQuoteButton;
         ImageButton AddSignature;
 
-        ReactiveListAdapter<Estimate> EstimateListAdapter;
+        ReactiveListAdapter<MobileCore.ViewModels.Estimates.Estimate> EstimateListAdapter;
         SingleSelectQuoteContactList ContactList;
         EstimateSelectList EstimateSelectList;
         EditPerVehicleCost EditPerVehicleCost;
-        EmailEstimateContainer EmailQuoteContainer;
+        Estimate.EmailEstimateContainer EmailQuoteContainer;
         PreviewQuote PreviewQuote;
         SignaturePad _signaturePad;
 
@@ -165,7 +166,7 @@ namespace ValroNix.Droid.Fragments.Quotes
                .ObserveOn(RxApp.MainThreadScheduler)
                .Subscribe(_ =>
                {
-                   EstimateList.Bind(new ReactiveListAdapter<Estimate>(ViewModel.Quote.Estimates, (viewModel, parent) =>
+                   EstimateList.Bind(new ReactiveListAdapter<MobileCore.ViewModels.Estimates.Estimate>(ViewModel.Quote.Estimates, (viewModel, parent) =>
                        new EstimateCondensedView(viewModel, Activity, parent)))
                        .DisposeWith(ControlBindings.Value);
                })
@@ -267,7 +268,7 @@ namespace ValroNix.Droid.Fragments.Quotes
                             // quote cannot open it.
                             if (ViewModel != null && ViewModel.QuoteId != null && ViewModel.QuoteId > 0)
                             {
-                                _signaturePad = new SignaturePad(ViewModel.QuoteId.Value, SignatureType.Sales);
+                                _signaturePad = new SignaturePad(ViewModel.QuoteId.Value, SignatureType.Quote);
                                 SwitchToFragment(_signaturePad);
                             }
                         })
@@ -295,7 +296,7 @@ namespace ValroNix.Droid.Fragments.Quotes
                             if (ViewModel.QuoteId.HasValue && ViewModel.Quote != null && ViewModel.Quote.Estimates.Any())
                             {
                                 var estimateIds = ViewModel.Quote.Estimates.Select(x => x.EstimateId).ToList();
-                                SwitchToFragment(EmailQuoteContainer = new EmailEstimateContainer(estimateIds, ViewModel.QuoteId.Value, EmailType.Quote));
+                                SwitchToFragment(EmailQuoteContainer = new Estimate.EmailEstimateContainer(estimateIds, ViewModel.QuoteId.Value, EmailType.Quote));
                             }
                         })
                         .DisposeWith(ControlBindings.Value);

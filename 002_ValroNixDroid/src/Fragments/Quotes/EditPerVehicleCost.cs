@@ -19,11 +19,9 @@ using System.Reactive.Linq;
 using Splat;
 using ReactiveUI;
 using ValroNix.Droid.AdapterViews.Estimates;
-using ValroNix.Droid.Fragments.Customers;
 using System.Reactive;
 using EightBot.BigBang.Extensions;
 using ValroNix.Droid.Extensions;
-using EightBot.BigBang.Core.Views.Fragments;
 using EightBot.BigBang.Droid.Extensions;
 
 namespace ValroNix.Droid.Fragments.Quotes
@@ -43,7 +41,7 @@ namespace ValroNix.Droid.Fragments.Quotes
         Android.Widget.TextView EstimatedTotal;
         Android.Widget.TextView NewTotal;
 
-        ReactiveListAdapter<Estimate> EstimateListAdapter;
+        ReactiveListAdapter<MobileCore.ViewModels.Estimates.Estimate> EstimateListAdapter;
 
 		/// <summary>
 		/// A parameterless constructor is kept so the platform can recreate the fragment. That path
@@ -58,7 +56,7 @@ namespace ValroNix.Droid.Fragments.Quotes
         /// A null cost is passed through to the view model as is, and the estimates become the list
         /// shown.
         /// </summary>
-        public EditPerVehicleCost(double? perVehicleCost, IEnumerable<Estimate> estimates)
+        public EditPerVehicleCost(double? perVehicleCost, IEnumerable<MobileCore.ViewModels.Estimates.Estimate> estimates)
 		{
 			ViewModel = new ValroNix.MobileCore.ViewModels.Quotes.EditPerVehicleCost(perVehicleCost, estimates);
 		}
@@ -120,7 +118,7 @@ namespace ValroNix.Droid.Fragments.Quotes
 		{
             // Every binding is added to ControlBindings so all of them are disposed together with
             // the controls.
-            EstimateList.Bind(EstimateListAdapter = new ReactiveListAdapter<Estimate>(ViewModel.SelectedEstimates, (viewModel, parent) =>
+            EstimateList.Bind(EstimateListAdapter = new ReactiveListAdapter<MobileCore.ViewModels.Estimates.Estimate>(ViewModel.SelectedEstimates, (viewModel, parent) =>
                 new EstimateCondensedView(viewModel, Activity, parent))).DisposeWith(ControlBindings.Value);
 
             this.OneWayBind(ViewModel, vm => vm.Title, vc => vc.Activity.ActionBar.Title).DisposeWith(ControlBindings.Value);

@@ -7,15 +7,12 @@ using Android.Views;
 using Android.Widget;
 using ReactiveUI;
 using EightBot.BigBang.Analytics;
-using EightBot.BigBang.Analytics.AnalyticEvents;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using EightBot.Droid.FloatLabeledEditText;
 using ValroNix.Models;
-using ValroNix.MobileCore.Values.DTO;
-using ValroNix.Droid.Events;
 using EightBot.BigBang.Droid.Views;
 using Akavache;
 

@@ -7,8 +7,6 @@ using Android.Widget;
 using EightBot.BigBang.Droid;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Extensions;
-using ValroNix.Droid.Fragments.Estimates;
-using ValroNix.Models.Messages;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.RepairOperation;
 using ReactiveUI;

@@ -10,10 +10,10 @@ using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
 using EightBot.Droid.FloatLabeledEditText;
-using ValroNix.MobileCore.ViewModels.Main;
 using ValroNix.MobileCore.ViewModels.Settings;
 using ValroNix.MobileCore.Values;
 using ValroNix.MobileCore.Extensions;
+using Splat;
 
 namespace ValroNix.Droid.Fragments.Settings
 {
@@ -266,9 +266,9 @@ namespace ValroNix.Droid.Fragments.Settings
                 // The icon is tinted blue when available and white when not, using SrcAtop so only
                 // the icon's own pixels are recolored.
                 if (isAvailable)
-                    handIcon.Icon.SetColorFilter(Values.Colors.Blue.ToNative(), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    handIcon.Icon.SetColorFilter(MobileCore.Values.Colors.Blue.ToNative(), Android.Graphics.PorterDuff.Mode.SrcAtop);
                 else
-                    handIcon.Icon.SetColorFilter(Values.Colors.White.ToNative(), Android.Graphics.PorterDuff.Mode.SrcAtop);
+                    handIcon.Icon.SetColorFilter(MobileCore.Values.Colors.White.ToNative(), Android.Graphics.PorterDuff.Mode.SrcAtop);
             }).DisposeWith(ControlBindings);
 
                 // This hides or shows the hand icon and the whole current-address group together.

@@ -12,10 +12,7 @@ namespace ValroNix.Droid.Fragments.Settings
     using EightBot.BigBang.Droid.Fragments;
     using EightBot.BigBang.Extensions;
 
-    using ValroNix.MobileCore.ValueObjects.ScanModels;
     using ValroNix.MobileCore.Values;
-    using ValroNix.MobileCore.ViewModels.Inspection;
-    using ValroNix.MobileCore.ViewModels.Scan;
     using ValroNix.MobileCore.ViewModels.Settings;
 
     using ReactiveUI;

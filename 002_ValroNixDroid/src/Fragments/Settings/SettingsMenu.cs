@@ -12,10 +12,8 @@ using Android.Widget;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Extensions;
-using ValroNix.MobileCore.ViewModels.FingerPrint;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.Settings;
-using ReactiveUI.AndroidSupport;
 using ValroNix.Droid.AdapterViews.Settings;
 
 namespace ValroNix.Droid.Fragments.Settings

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
-using ReactiveUI.AndroidSupport;
 using Android.OS;
 using Android.Views;
 using EightBot.BigBang.Droid.Extensions;
@@ -12,6 +11,7 @@ using ValroNix.MobileCore.ViewModels.Sites;
 using ReactiveUI;
 using EightBot.BigBang.Droid.Fragments;
 using ValroNix.Droid.Fragments.Contacts;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.Fragments.Sites
 {

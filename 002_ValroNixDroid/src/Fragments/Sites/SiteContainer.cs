@@ -1,12 +1,10 @@
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
-using ReactiveUI.AndroidSupport;
 using Android.OS;
 using Android.Views;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
-using ValroNix.MobileCore.Models.Projects;
 using ValroNix.MobileCore.ViewModels.Sites;
 using ValroNix.MobileCore.Values;
 using ValroNix.Models;
@@ -17,9 +15,9 @@ using Android.Graphics;
 using Android.Support.V4.App;
 using Android.Support.V4.View;
 using Android.Widget;
-using Android.Views.Animations;
 using EightBot.AnimExt.Droid;
 using ValroNix.Droid.Extensions;
+using EightBot.BigBang.Extensions;
 using FragmentManager = Android.Support.V4.App.FragmentManager;
 
 namespace ValroNix.Droid.Fragments.Sites

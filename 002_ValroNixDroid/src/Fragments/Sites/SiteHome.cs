@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.OS;
 using EightBot.BigBang.Droid.Fragments;
 using ValroNix.MobileCore.ViewModels.Sites;
-using EightBot.BigBang.Attributes;
 using ReactiveUI;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;

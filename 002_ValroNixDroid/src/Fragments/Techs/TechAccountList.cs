@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using EightBot.BigBang.Core.Enum;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
@@ -17,6 +16,7 @@ using ValroNix.MobileCore.Values;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.Commissions;
+using EightBot.BigBang.Extensions;
 
 namespace ValroNix.Droid.Fragments.Techs
 {
@@ -147,7 +147,7 @@ namespace ValroNix.Droid.Fragments.Techs
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(_ =>
                 {
-                    SwitchToFragment(new CommissionList(ViewModel.EstimateId));
+                    SwitchToFragment(new Commissions.CommissionList(ViewModel.EstimateId));
                 }).DisposeWith(ControlBindings.Value);
 
             this.WhenAnyValue(vc => vc.ViewModel.IsLoading)

@@ -12,7 +12,6 @@ using EightBot.Droid.FloatLabeledEditText;
 using ValroNix.Droid.AdapterViews.Estimates;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using Fragment = Android.Support.V4.App.Fragment;
 
 namespace ValroNix.Droid.Fragments.Techs

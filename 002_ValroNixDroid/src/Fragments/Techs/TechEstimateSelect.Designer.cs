@@ -8,23 +8,20 @@ using Android.OS;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Widget;
 using Acr.UserDialogs;
 using EightBot.BigBang.Extensions;
-using EightBot.BigBang.Droid.BoundLists;
 using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using EightBot.Droid.FloatLabeledEditText;
 using ValroNix.MobileCore.Values;
-using ValroNix.MobileCore.ViewModels.Enums;
 using ReactiveUI;
-using ReactiveUI.Android;
 using ValroNix.Droid.AdapterViews.Techs;
 using ValroNix.MobileCore.ViewModels;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels.Techs;
+using ValroNix.Droid.Views;
 
 namespace ValroNix.Droid.Fragments.Techs
 {

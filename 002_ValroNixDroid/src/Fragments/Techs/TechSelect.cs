@@ -9,12 +9,10 @@ using EightBot.BigBang.Droid.Extensions;
 using EightBot.BigBang.Droid.Fragments;
 using EightBot.BigBang.Droid.Views;
 using EightBot.BigBang.Extensions;
-using EightBot.BigBang.Styles;
 using EightBot.Droid.FloatLabeledEditText;
 using ValroNix.Droid.AdapterViews.Techs;
 using ValroNix.MobileCore.Values;
 using ReactiveUI;
-using ReactiveUI.AndroidSupport;
 using Fragment = Android.Support.V4.App.Fragment;
 
 namespace ValroNix.Droid.Fragments.Techs

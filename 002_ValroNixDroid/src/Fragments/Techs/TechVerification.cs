@@ -10,7 +10,6 @@ using Android.Views;
 using Android.OS;
 using EightBot.BigBang.Droid.Views;
 using Android.Widget;
-using ReactiveUI.AndroidSupport;
 using ValroNix.Droid.Activities;
 using ValroNix.MobileCore.ViewModels.Estimates;
 using ValroNix.MobileCore.ViewModels;
