@@ -257,6 +257,8 @@ namespace ValroNix.Device
                     };
                 case ProgressBar _:
                     return new Item { Line = type };
+                case Android.Webkit.WebView web:
+                    return new Item { Text = web.Url, Line = $"{type} \"{web.Url}\"" };
                 case ViewGroup _:
                     return Tappable(view) && view.Id != 0 ? new Item { Line = type, Tap = () => view.Tap() } : null;
                 default:

@@ -73,8 +73,8 @@ namespace ValroNix.Device
             }
             phone.OnMain(() =>
             {
-                // ReactiveUI's Android platform schedules its main-thread work on the main looper.
-                RxApp.MainThreadScheduler = new SynchronizationContextScheduler(SynchronizationContext.Current, true);
+                // ReactiveUI's Android platform runs main-thread work on the main looper: at once when already there.
+                RxApp.MainThreadScheduler = new SynchronizationContextScheduler(SynchronizationContext.Current, false);
                 UserDialogs.Handler = phone.ShowDialog;
                 Xamarin.Essentials.Launcher.Handler = uri => Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri.ToString())));
                 HostDevice.HostScreenHeight = 1920;
@@ -184,7 +184,7 @@ namespace ValroNix.Device
             }
             Drain(ActivityThread.Toasts, screen, "toast: ", t => t);
             Drain(ActivityThread.SentIntents, screen, "sent: ", i => i.ToString());
-            Drain(ActivityThread.Crashes, screen, "crash: ", e => e.GetType().Name + ": " + e.Message);
+            Drain(ActivityThread.Crashes, screen, "crash: ", e => Environment.GetEnvironmentVariable("VALRONIX_DEVICE_TRACE") != null ? e.ToString() : e.GetType().Name + ": " + e.Message);
             if (!string.IsNullOrEmpty(Clipboard.Text))
             {
                 screen.AppendLine("clipboard: " + Clipboard.Text);

@@ -3,11 +3,13 @@
 // its ViewModel); BindControls runs once, on the first resume; ControlBindings end in OnDestroy. The
 // back key first asks the screen on show (its ProcessBackButtonPressed) whether to go back. Screens tell
 // the activity whether the action bar's home button opens the navigation drawer (SetOpenDrawerToggle);
-// a drawer activity overrides that.
+// a drawer activity overrides that. While the activity is on show it shows the app's user errors
+// (ReactiveUI's UserError) as alerts.
 using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Android.OS;
 using Android.Support.V4.App;
@@ -23,6 +25,23 @@ namespace EightBot.BigBang.Droid.Activities
         public bool OpenDrawerToggle { get; private set; }
 
         public virtual void SetOpenDrawerToggle(bool openDrawer) => OpenDrawerToggle = openDrawer;
+
+        IDisposable _userErrors;
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            _userErrors = UserError.RegisterHandler(error => Observable.FromAsync(() =>
+                Views.ModalAlertDialog.ShowModalAlertViewAsync(this, error.ErrorMessage, error.ErrorCauseOrResolution, "OK"))
+                .Select(_ => RecoveryOptionResult.CancelOperation));
+        }
+
+        protected override void OnPause()
+        {
+            _userErrors?.Dispose();
+            _userErrors = null;
+            base.OnPause();
+        }
 
         public override async void OnBackPressed()
         {

@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
 
 namespace ValroNix.Tests.Device
 {
@@ -31,6 +34,14 @@ namespace ValroNix.Tests.Device
         }
 
         public string Send(string command) => _send(command);
+
+        /// <summary>Runs the commands and gives back the screen after the last one; a command the screen cannot take fails.</summary>
+        public string Run(params string[] commands) => commands.Aggregate("", (screen, command) =>
+        {
+            screen = Send(command);
+            Assert.False(Regex.IsMatch(screen, "^(nothing named|cannot|no dialog|the dialog has no button)"), command + ": " + screen);
+            return screen;
+        });
 
         /// <summary>Stops the phone and gives the test process its HOME back (the phone's Android set it).</summary>
         public void Dispose()

@@ -42,12 +42,7 @@ namespace ValroNix.Tests.DrugJobs.Drugs
         }
 
         /// <summary>Runs the commands and gives back the screen after the last one; a command the screen cannot take fails.</summary>
-        internal static string Run(IsolatedPhone phone, params string[] commands) => commands.Aggregate("", (screen, command) =>
-        {
-            screen = phone.Send(command);
-            Assert.False(Regex.IsMatch(screen, "^(nothing named|cannot|no dialog|the dialog has no button)"), command + ": " + screen);
-            return screen;
-        });
+        internal static string Run(IsolatedPhone phone, params string[] commands) => phone.Run(commands);
 
         /// <summary>Searches, opens the first result and closes the drug summary tips shown the first time.</summary>
         internal static string OpenDrug(IsolatedPhone phone, string search)
