@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Text.RegularExpressions;
 using Android.App;
 using Android.Support.V4.View;
 using Android.Views;
@@ -65,7 +64,7 @@ namespace ValroNix.Device
         public static string Act(string verb, string rest, Activity activity)
         {
             var items = Collect(activity);
-            var (name, argument) = Split(rest, verb == "type" ? 1 : verb == "pick" || verb == "hold" ? -1 : 0);
+            var (name, argument) = FormsScreen.Split(rest, verb == "type" ? 1 : verb == "pick" || verb == "hold" ? -1 : 0);
             var candidates = verb == "menu" ? items.Where(i => i.Menu).ToList() : items.Where(i => !i.Menu || verb == "tap").ToList();
             // By id name first, then by the text the user reads (a view before a row of a list), then by hint.
             var byText = candidates.OrderBy(i => i.Row).ThenBy(i => i.Menu).ToList();
@@ -101,22 +100,6 @@ namespace ValroNix.Device
                 default:
                     return $"cannot {verb} {name}";
             }
-        }
-
-        /// <summary>Splits NAME (quoted when it has spaces) from the argument: the word after it (1) or the last word (-1).</summary>
-        static (string, string) Split(string rest, int argument)
-        {
-            if (argument == 0)
-            {
-                return (rest.Trim('"'), null);
-            }
-            if (argument < 0)
-            {
-                var last = rest.LastIndexOf(' ');
-                return last < 0 ? (rest, "") : (rest.Substring(0, last).Trim().Trim('"'), rest.Substring(last + 1));
-            }
-            var match = Regex.Match(rest, "^(\"[^\"]*\"|\\S+)\\s?(.*)$");
-            return (match.Groups[1].Value.Trim('"'), match.Groups[2].Value);
         }
 
         static List<Item> Collect(Activity activity)

@@ -97,7 +97,7 @@ namespace ValroNix.Device
         }
 
         /// <summary>Splits NAME (quoted when it has spaces) from the argument: the word after it (1) or the last word(s) (-1, -2).</summary>
-        static (string, string) Split(string rest, int argument)
+        internal static (string, string) Split(string rest, int argument)
         {
             if (argument == 0)
             {
