@@ -100,11 +100,6 @@ namespace ValroNix.MobileCore
         
         public async Task<IEnumerable<Contact>> LoadContactsAsync(CancellationToken cancellationToken, bool reload = false)
         {
-            if (PersistentData.ProjectId == 0)
-            {
-                return new List<Contact>();
-            }
-
             // The key includes both ProjectId and EstimateId, so each estimate within a project
             // gets its own cached list; an EstimateId of 0 still yields a distinct key such as
             // "contacts-12-0".
@@ -137,11 +132,6 @@ namespace ValroNix.MobileCore
 
         public async Task<IEnumerable<Contact>> LoadQuoteContactsAsync(CancellationToken cancellationToken, bool reload = false)
         {
-            if (PersistentData.QuoteId == 0)
-            {
-                return new List<Contact>();
-            }
-
             // Quote contacts are cached per quote only, for example "quote-contacts-7", and are
             // independent of the project and estimate.
             var cacheName = $"quote-contacts-{PersistentData.QuoteId}";
@@ -166,13 +156,6 @@ namespace ValroNix.MobileCore
 
         public async Task<IEnumerable<Contact>> LoadProjectContactsAsync(int projectId, CancellationToken cancellationToken, bool reload = false)
         {
-            // The guard checks the stored PersistentData.ProjectId, not the projectId argument, so
-            // a valid argument still returns an empty list while no project is stored.
-            if (PersistentData.ProjectId == 0)
-            {
-                return new List<Contact>();
-            }
-
             // This key has no estimate part, so for a project id of 12 it is "contacts-12", which
             // differs from the per-estimate keys built by LoadContactsAsync.
             var cacheName = $"contacts-{projectId}";
@@ -198,8 +181,7 @@ namespace ValroNix.MobileCore
         public async Task<Contact> LoadContactAsync(int contactId, CancellationToken cancellationToken, bool reload = false)
         {
             // Goes through LoadContactsAsync, so the same reload flag also refreshes the whole
-            // contact list; with ProjectId 0 that list is empty and every lookup goes to the
-            // service.
+            // contact list.
             var cachedItems = (await LoadContactsAsync(cancellationToken, reload).ConfigureAwait(false)).ToList();
             var cachedItem = cachedItems.FirstOrDefault(x => x.ContactId == contactId);
 
