@@ -156,10 +156,14 @@ namespace ValroNix.MobileCore
                 .ForMember(d => d.Id, o => o.MapFrom(s => s.PhotoId ?? 0));
 
             // Projects, sites and their users
-            Map<ProjectModel, Project>();
-            Map<Project, ProjectModel>();
-            Map<SiteModel, Site>();
-            Map<Site, SiteModel>();
+            Map<ProjectModel, Project>()
+                .ForMember(d => d.ProjectId, o => o.MapFrom(s => s.Id));
+            Map<Project, ProjectModel>()
+                .ForMember(d => d.Id, o => o.MapFrom(s => s.ProjectId));
+            Map<SiteModel, Site>()
+                .ForMember(d => d.SiteId, o => o.MapFrom(s => s.Id));
+            Map<Site, SiteModel>()
+                .ForMember(d => d.Id, o => o.MapFrom(s => s.SiteId));
             Map<ProjectSiteAccountModel, ProjectSiteAccount>();
             Map<ProjectSiteAccount, ProjectSiteAccountModel>();
             Use<ProjectSiteAccountModel, ProjectSiteUser, ModelToProjectSiteUser>();

@@ -27,6 +27,7 @@ namespace ValroNix.Device
             public bool Menu;
             public bool Tab;
             public bool Row;
+            public bool Cell;
             public Action Tap;
             public Action<string> Type;
             public Action<int> Pick;
@@ -56,7 +57,7 @@ namespace ValroNix.Device
             {
                 screen.AppendLine("menu: " + string.Join(" | ", menu));
             }
-            foreach (var item in items.Where(i => !i.Menu))
+            foreach (var item in items.Where(i => !i.Menu && !i.Cell))
             {
                 screen.Append(' ', 2 + 2 * item.Depth).AppendLine(item.Line);
             }
@@ -72,7 +73,8 @@ namespace ValroNix.Device
             var item = candidates.FirstOrDefault(i => i.Name == name)
                 ?? byText.FirstOrDefault(i => i.Text == name)
                 ?? byText.FirstOrDefault(i => string.Equals(i.Text, name, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(i => string.Equals(i.Hint, name, StringComparison.OrdinalIgnoreCase));
+                ?? candidates.FirstOrDefault(i => string.Equals(i.Hint, name, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault(i => i.Name == null && !i.Cell && i.Line?.Split(' ')[0] == name); // an unnamed view, by its type
             if (item == null)
             {
                 return $"nothing named {name} on screen";
@@ -294,6 +296,16 @@ namespace ValroNix.Device
                     Line = $"{position + 1}. {text}",
                     Tap = list is AbsListView abs ? () => abs.PerformItemClick(row, index, abs.GetItemIdAtPosition(index)) : (Action)null
                 });
+                // A row's own named views (its check boxes, its fields) answer to "NAME N", N the row.
+                var cells = new List<Item>();
+                Walk(row, cells, depth);
+                foreach (var cell in cells.Where(c => c.Name != null))
+                {
+                    cell.Name += " " + (position + 1);
+                    cell.Cell = true;
+                    cell.Text = cell.Hint = null;
+                    items.Add(cell);
+                }
             }
         }
 

@@ -37,11 +37,16 @@ namespace EightBot.BigBang.Droid.Interfaces
 
 namespace EightBot.BigBang.Droid.Fragments
 {
+    static class SharedPassingObjects
+    {
+        internal static readonly Dictionary<string, object> Objects = new Dictionary<string, object>();
+    }
+
     public abstract class SupportFragmentBase<TViewModel> : Fragment, IViewFor<TViewModel>, INotifyPropertyChanged, IFragmentNavigatingBack
         where TViewModel : class
     {
-        /// <summary>Objects one screen hands to the next: shared by every fragment of the app.</summary>
-        static readonly Dictionary<string, object> PassingObjects = new Dictionary<string, object>();
+        /// <summary>Objects one screen hands to the next: shared by every fragment of the app (a generic class's static is per view model type).</summary>
+        static Dictionary<string, object> PassingObjects => SharedPassingObjects.Objects;
 
         readonly Subject<Unit> _activated = new Subject<Unit>();
         readonly Subject<Unit> _createOptionsMenuCompleted = new Subject<Unit>();

@@ -32,6 +32,15 @@ namespace EstimatesApiServer
 
         public T B<T>(string property) => Body?[property] is JToken t && t.Type != JTokenType.Null ? t.ToObject<T>() : default;
 
+        /// <summary>The model, when its data annotations hold (as the service's model binding checks them); else 400.</summary>
+        public static T Valid<T>(T model)
+        {
+            var errors = new List<System.ComponentModel.DataAnnotations.ValidationResult>();
+            if (model != null && !System.ComponentModel.DataAnnotations.Validator.TryValidateObject(model, new System.ComponentModel.DataAnnotations.ValidationContext(model), errors, true))
+                throw new ApiError(400, string.Join(" ", errors.Select(e => e.ErrorMessage)));
+            return model;
+        }
+
         public string Link(string path) => $"{Request.Scheme}://{Request.Host}/{path}";
 
         public static JToken Parse(string text) =>
@@ -190,7 +199,7 @@ namespace EstimatesApiServer
                 row.AccountId = account.Id;
                 row.ProjectSiteRole = invite.ProjectSiteRole;
                 row.InviteNotes = invite.InviteNotes;
-                row.InviteStatus = invite.InviteStatus == 0 ? InviteStatusType.Invited : invite.InviteStatus;
+                row.InviteStatus = invite.InviteStatus == 0 ? InviteStatusType.Pending : invite.InviteStatus;
                 row.InviterName = c.Name;
                 row.DateSent = DateTimeOffset.Now;
                 first ??= Add(row, c.Co);
@@ -566,9 +575,9 @@ namespace EstimatesApiServer
             ["GET GetContact"] = c => Get<ContactModel>(c.Id("contactId"), c.Co),
             ["GET GetContacts"] = c => All<ContactModel>(c.Co).Where(x => !x.IsOneTime).OrderBy(x => x.LastName).ToList(),
             ["GET GetAccountOrOwnerContacts"] = c => All<ContactModel>(c.Co).OrderBy(x => x.LastName).ToList(),
-            ["POST AddContact"] = c => Add(c.B<ContactModel>(), c.Co),
-            ["PUT UpdateContact"] = c => Replace(c.B<ContactModel>(), c.Co),
-            ["POST SaveContact"] = c => c.B<ContactModel>() is var m && m.Id == 0 ? Add(m, c.Co) : Replace(m, c.Co),
+            ["POST AddContact"] = c => Add(Call.Valid(c.B<ContactModel>()), c.Co),
+            ["PUT UpdateContact"] = c => Replace(Call.Valid(c.B<ContactModel>()), c.Co),
+            ["POST SaveContact"] = c => Call.Valid(c.B<ContactModel>()) is var m && m.Id == 0 ? Add(m, c.Co) : Replace(m, c.Co),
             ["DELETE DeleteContact"] = c =>
             {
                 var id = c.Id("contactId");

@@ -160,7 +160,7 @@ using System;
 			this.loading = view.FindViewById<ProgressBar>(Resource.Id.loading);
 			// Requires a parent fragment whose view already holds the view pager; otherwise this
 			// lookup fails.
-			this.parentViewPager = ParentFragment.View.FindViewById<ViewPager>(Resource.Id.viewPager);
+			this.parentViewPager = ParentFragment.View.FindViewById<ViewPager>(Resource.Id.pager);
 		}
 
 		/// <summary>

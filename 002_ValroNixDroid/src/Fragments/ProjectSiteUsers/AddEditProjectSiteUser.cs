@@ -221,7 +221,8 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
                 .DisposeWith(ControlBindings);
 
             // Handle Field Behaviors
-            this.Sites.Events().Touch.ObserveOn(RxApp.MainThreadScheduler).Subscribe(_ =>
+            // A touch raises a down and an up; the picker opens once, on the up.
+            this.Sites.Events().Touch.Where(args => args.Event.Action == MotionEventActions.Up).ObserveOn(RxApp.MainThreadScheduler).Subscribe(_ =>
             {
                 // Focus is cleared before leaving for the site picker so the on-screen keyboard
                 // does not stay attached to a field on this screen.

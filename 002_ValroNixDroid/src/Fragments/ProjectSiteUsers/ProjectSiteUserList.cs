@@ -234,6 +234,13 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
                 })
                 .DisposeWith(ControlBindings.Value);
 
+            // The add item's state is set when the menu is prepared, so the menu is prepared again
+            // once the role is loaded.
+            this.WhenAnyValue(x => x.ViewModel.CanEdit)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(_ => Activity.InvalidateOptionsMenu())
+                .DisposeWith(ControlBindings.Value);
+
             this.WhenAnyObservable(vm => vm.ViewModel.NavigateToAddEditProjectSiteUserCommand)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(_ =>

@@ -78,7 +78,7 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
                             // A null contact at the clicked position is ignored.
                             if (item == null) { return; }
 
-                            item.ViewContactCommand.Execute(null);
+                            ViewModel.ContactSelectedCommand.Execute(item);
                         })
                 .DisposeWith(ControlBindings.Value);
             

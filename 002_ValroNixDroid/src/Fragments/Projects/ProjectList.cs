@@ -44,7 +44,7 @@ namespace ValroNix.Droid.Fragments.Projects
 		{
 			switch (item.ItemId)
 			{
-				case Resource.Id.Add:
+				case Resource.Id.AddProject:
 					ViewModel.AddCommand.Execute(null);
 					return true;
 				default:

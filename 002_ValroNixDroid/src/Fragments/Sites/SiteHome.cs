@@ -187,10 +187,6 @@ namespace ValroNix.Droid.Fragments.Sites
 
             }).DisposeWith(ControlBindings);
 
-            // Both this binding and the EstimatesCommand binding above target the same button.
-            this.BindCommand(ViewModel, vc => vc.NavigateToEstimateListCommand, vc => vc._estimates)
-                .DisposeWith(ControlBindings);
-
 
             this.WhenAnyObservable(vm => vm.ViewModel.NavigateToAddEditSiteCommand).ObserveOn(RxApp.MainThreadScheduler).Subscribe(_ =>
             {

@@ -250,11 +250,10 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                 return role == ProjectSiteRoleType.Unknown ? string.Empty : role.ToReadableString();
             }).ToProperty(this, vm => vm.ProjectSiteRoleField, out _projectSiteRoleField);
 
-            // string.Join is called with whatever Sites holds. Sites starts unset, because nothing
-            // in this class assigns it.
+            // Sites starts unset, because nothing in this class assigns it; unset joins as empty.
             this.WhenAnyValue(vm => vm.Sites).Select(sites =>
             {
-                return string.Join(", ", sites);
+                return string.Join(", ", sites ?? new List<string>());
             }).ToProperty(this, vm => vm.SitesFormatted, out _sitesFormatted);
 
             // HasAcceptedInvite is derived from InviteStatus on the main thread, so it can lag the

@@ -253,10 +253,10 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                     .ToProperty(this, vm => vm.Title,
                         initialValue: ValroNix.MobileCore.Values.Strings.ProjectSiteUserList_ProjectUsersTitle);
 
-            // CanEdit is recomputed only when the role changes, so LoadAsync must set
-            // IsSiteManager before CurrentProjectRole or the site-manager flag would be missed.
+            // CanEdit is recomputed when the role or the site-manager flag changes (the owner's
+            // role, Owner, is the default, so it does not change).
             _ =
-                this.WhenAnyValue(vm => vm.CurrentProjectRole)
+                this.WhenAnyValue(vm => vm.CurrentProjectRole, vm => vm.IsSiteManager, (role, isSiteManager) => role)
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Subscribe(role =>
                     {
@@ -276,7 +276,6 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
             {
                 IsLoading = true;
 
-                // Must run before the role is assigned below; see the CanEdit subscription.
                 IsSiteManager =
                     await ValroNixRepository
                         .Current.LoadIsSiteManagerAsync(ProjectId, cancellationToken);

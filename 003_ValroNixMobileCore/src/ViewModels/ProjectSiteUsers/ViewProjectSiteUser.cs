@@ -149,9 +149,10 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                     UpdateSitesField();
                 });
 
-            // CanEdit is recomputed only when the role changes, not when IsSiteManager changes. It
-            // is true for Admins and for site managers of any role.
-            this.WhenAnyValue(vm => vm.CurrentProjectSiteRole)
+            // CanEdit is recomputed when the role or IsSiteManager changes (the owner's role, Owner,
+            // is the default, so it does not change). It is true for Admins and for site managers
+            // of any role.
+            this.WhenAnyValue(vm => vm.CurrentProjectSiteRole, vm => vm.IsSiteManager, (role, isSiteManager) => role)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(role => { this.CanEdit = (role == ProjectSiteRoleType.Admin || this.IsSiteManager); });
         }
@@ -163,8 +164,6 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
             {
                 this.IsLoading = true;
 
-                // This must run before the role is assigned below, because the CanEdit
-                // subscription reads IsSiteManager at the moment CurrentProjectSiteRole changes.
                 this.IsSiteManager = await ValroNixRepository.Current.LoadIsSiteManagerAsync(ProjectId, cancellationToken);
 
                 var projectSiteRole = await ValroNixRepository.Current.LoadProjectSiteRoleAsync(this.ProjectId, this.SiteId, cancellationToken);
@@ -177,8 +176,6 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                 }
                 else
                 {
-                    // Assigning the role here triggers the CanEdit subscription, which reads the
-                    // IsSiteManager value loaded just above.
                     this.CurrentProjectSiteRole = projectSiteRole.Value;
                 }
 
