@@ -260,7 +260,10 @@ namespace ValroNix.Device
                 case ProgressBar _:
                     return new Item { Line = type };
                 case Android.Webkit.WebView web:
-                    return new Item { Text = web.Url, Line = $"{type} \"{web.Url}\"" };
+                    // A tap is a tap on the page's file input.
+                    return new Item { Text = web.Url, Line = $"{type} \"{web.Url}\"" + (web.ChosenFiles == null ? "" : $" file: {web.ChosenFiles}"), Tap = web.ChooseFiles };
+                case ViewGroup _ when view.Tag is Android.Gms.Maps.GoogleMap map:
+                    return new Item { Line = $"Map ({string.Join("; ", map.Markers.Select(m => $"{m.Position.Latitude}, {m.Position.Longitude}").Concat(map.Circles.Select(c => $"circle at {c.Center.Latitude}, {c.Center.Longitude}")))})" };
                 case ViewGroup _:
                     return Tappable(view) && view.Id != 0 ? new Item { Line = type, Tap = () => view.Tap() } : null;
                 default:

@@ -62,6 +62,7 @@ namespace ValroNix.Device
             {
                 phone._server = EstimatesApiServer.Program.Start("http://127.0.0.1:0");
                 Environment.SetEnvironmentVariable("VALRONIX_ESTIMATES_API_URL", phone._server.Urls.First() + "/");
+                Environment.SetEnvironmentVariable("VALRONIX_ESTIMATES_SECONDARY_API_URL", phone._server.Urls.First() + "/");
                 launcher = typeof(ValroNix.Droid.Activities.SplashScreen);
             }
             else
@@ -139,6 +140,16 @@ namespace ValroNix.Device
                         return "no dialog is open";
                     }
                     return dialog.Answer(rest) ? null : "the dialog has no button " + rest;
+                case "choose":
+                    // The outside app that took the waiting intent (a file chooser) gives back a file of the phone's data folder.
+                    var sent = ActivityThread.WaitingForResult.LastOrDefault();
+                    var file = Path.Combine(ActivityThread.DataDir, rest);
+                    if (sent == null || !File.Exists(file))
+                    {
+                        return sent == null ? "no app waits for a file" : "no file " + rest + " on the phone";
+                    }
+                    ActivityThread.DeliverResult(sent, Result.Ok, new Intent((string)null, Android.Net.Uri.Parse("file://" + file)));
+                    return null;
                 case "type":
                 case "tap":
                 case "pick":
@@ -151,7 +162,7 @@ namespace ValroNix.Device
                         ? FormsScreen.Act(verb, rest)
                         : ActivityThread.TopActivity != null ? AndroidScreen.Act(verb, rest, ActivityThread.TopActivity) : "nothing on screen to " + verb;
                 default:
-                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, enter NAME, scroll NAME, answer BUTTON, copy TEXT, back, wait, quit";
+                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, enter NAME, scroll NAME, answer BUTTON, copy TEXT, choose PATH, back, wait, quit";
             }
         }
 

@@ -2,7 +2,8 @@
 // a line (show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N (long press: row N's context menu or
 // deletion), drag NAME FROM TO (a draggable list's row FROM dropped at TO), menu NAME (menu home: the action
 // bar's home button), enter NAME (the keyboard's action key), scroll NAME (a list down a screen), answer
-// BUTTON, copy TEXT (the user copies TEXT), back, wait, quit).
+// BUTTON, copy TEXT (the user copies TEXT), choose PATH (a file chooser that left the app gets the phone's
+// data folder's file PATH), back, wait, quit).
 // The screen is printed after each command. A script can be piped in.
 using System;
 

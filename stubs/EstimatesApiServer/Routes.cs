@@ -298,7 +298,7 @@ namespace EstimatesApiServer
                 SetTemporaryPassword(account);
                 return true;
             },
-            ["PUT UpdateAccount"] = c => { CopyOnto(c.B<AccountUpdateModel>(), c.Me); return true; },
+            ["PUT UpdateAccount"] = c => { CopyOnto(Call.Valid(c.B<AccountUpdateModel>()), c.Me); return true; },
             ["PUT UpdateAccountSettings"] = c => { CopyOnto(c.B<AccountSettingsModel>(), c.Me); return true; },
             ["PUT UpdateAccountCreditCard"] = c =>
             {

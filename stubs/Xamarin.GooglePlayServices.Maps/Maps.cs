@@ -36,7 +36,8 @@ namespace Android.Gms.Maps
             }
         }
 
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => new FrameLayout(Activity);
+        /// <summary>The map's view carries the map as its tag, for the host to show.</summary>
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => new FrameLayout(Activity) { Tag = Map };
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {

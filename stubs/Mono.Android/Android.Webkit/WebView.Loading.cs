@@ -1,6 +1,7 @@
 // Stand-in for the WebView's page loading and its clients: LoadUrl keeps the address and, on the main
 // looper, tells the clients the page started (progress 10), then that it finished (progress 100). A
-// "javascript:" address runs script in the page shown and loads nothing. No page is fetched or rendered.
+// "javascript:" address runs script in the page shown and loads nothing. No page is fetched or rendered. The
+// host may tap the page's file input (ChooseFiles): the chrome client is asked for files, and its answer kept.
 using System;
 using Android.Graphics;
 using Android.OS;
@@ -25,6 +26,21 @@ namespace Android.Webkit
         /// <summary>Nothing is cached: no page is fetched.</summary>
         public void ClearCache(bool includeDiskFiles)
         {
+        }
+
+        /// <summary>What the page's file input holds: the files the app last gave it.</summary>
+        public string ChosenFiles { get; private set; }
+
+        /// <summary>For the host: the user taps the page's file input, and the page asks its chrome client for files.</summary>
+        public void ChooseFiles() => _webChromeClient.OnShowFileChooser(this, new FileInput(this), null);
+
+        sealed class FileInput : Java.Lang.Object, IValueCallback
+        {
+            readonly WebView _page;
+
+            public FileInput(WebView page) => _page = page;
+
+            public void OnReceiveValue(Java.Lang.Object value) => _page.ChosenFiles = value?.ToString();
         }
 
         public void LoadUrl(string url)

@@ -44,7 +44,7 @@ namespace ValroNix.Droid.Fragments.Settings
         TextView addressHeader;
         TextView currentAddressHeader;
         TextView contactHeader;
-        IMenuItem handIcon;
+        IMenuItem handIcon { get; set; } // a property: ReactiveUI reads a null field as an error
         ProgressBar loading;
 
         public MyProfile()

@@ -90,6 +90,32 @@ namespace ValroNix.MobileCore.ViewModels.Sites
             _site = new Site();
         }
 
+        protected override void RegisterObservables()
+        {
+            _title = this.WhenAnyValue(x => x.Site.Name).Select(name => string.IsNullOrEmpty(name) ? Values.Strings.Site_Title : name)
+                .ToProperty(this, vm => vm.Title, Values.Strings.Site_Title);
+
+            LoadCommand = ReactiveCommand.CreateAsyncTask(async _ => await LoadAsync(CancellationToken));
+            SaveCommand = ReactiveCommand.CreateAsyncTask(async _ => await SaveAsync(CancellationToken));
+            NavigateBackCommand = ReactiveCommand.CreateAsyncTask(async _ => await Task.FromResult(Unit.Default));
+            ViewSiteCommand = ReactiveCommand.CreateAsyncTask(async _ => await Task.FromResult(Unit.Default));
+            ZoomToLocationCommand = ReactiveCommand.CreateAsyncTask(async _ => await Task.FromResult(Unit.Default));
+            // Gives the address to search; the view looks it up and places it on the map.
+            SearchForLocationCommand = ReactiveCommand.CreateAsyncTask(async address => await Task.FromResult((string)address));
+
+            // The address is searched once typing pauses for SearchDelay.
+            this.WhenAnyValue(x => x.SearchString)
+                .Throttle(SearchDelay)
+                .Where(x => !string.IsNullOrWhiteSpace(x))
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(x => SearchForLocationCommand.Execute(x));
+
+            // The first site type (0) is retail, the second wholesale.
+            this.WhenAnyValue(x => x.SiteTypeIndex)
+                .Where(x => x >= 0)
+                .Subscribe(x => Site.IsRetail = x == 0);
+        }
+
         protected async Task<bool> LoadAsync(CancellationToken cancellationToken)
         {
             try
