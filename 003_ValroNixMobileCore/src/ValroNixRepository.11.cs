@@ -243,13 +243,13 @@ namespace ValroNix.MobileCore
         }
 
         /// <summary>
-        /// Drops every Cache entry whose key starts with name, in any letter case, e.g. "Contacts"
-        /// drops every "contacts-..." list.
+        /// Drops every Cache entry whose key holds name, in any letter case, e.g. "Contacts" drops
+        /// every "contacts-..." and "quote-contacts-..." list.
         /// </summary>
         private async Task InvalidateAsync(string name)
         {
             var keys = await BlobCache.LocalMachine.GetAllKeys();
-            foreach (var key in keys.Where(k => k.StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToList())
+            foreach (var key in keys.Where(k => k.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0).ToList())
                 await Cache.Invalidate(key);
         }
 

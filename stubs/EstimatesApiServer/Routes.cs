@@ -702,6 +702,7 @@ namespace EstimatesApiServer
                 .Where(a => a.AccountId == c.Me.Id && a.InviteStatus == c.Q<InviteStatusType>("inviteStatus")).Select(a =>
                 {
                     a.Project = Everyone<ProjectModel>().FirstOrDefault(p => p.Id == a.ProjectId);
+                    a.Site = Everyone<SiteModel>().FirstOrDefault(s => s.Id == a.SiteId);
                     return a;
                 }).ToList(),
             ["PUT UpdateProjectSiteAccount"] = c =>
