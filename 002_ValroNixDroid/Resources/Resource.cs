@@ -297,6 +297,7 @@ namespace ValroNix.Droid
             public const int invoiceNotes = 0x7f0d05fb;
             public const int InvoicePanels_RentarelOnlySwitch = 0x7f0d05fc;
             public const int InvoicePanels_ShowConvSwitch = 0x7f0d05fd;
+            public const int Invoicing_InvoiceDetailsCommissions = 0x7f0d1700;
             public const int Invoicing_InvoiceDetailsDaysUntilDue = 0x7f0d05fe;
             public const int Invoicing_InvoiceDetailsDueDate = 0x7f0d05ff;
             public const int Invoicing_InvoiceDetailsDueLabel = 0x7f0d0600;

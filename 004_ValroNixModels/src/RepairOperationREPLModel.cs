@@ -13,8 +13,9 @@ namespace ValroNix.Models
         public IList<RepairOperationREPLPartModel> Parts { get; set; }
 
         /// <summary>
-        /// Another name for Parts.
+        /// Another name for Parts (not sent again as data, where a reader would add the parts twice).
         /// </summary>
+        [System.Runtime.Serialization.IgnoreDataMember]
         public IList<RepairOperationREPLPartModel> RepairOperationREPLParts { get { return Parts; } set { Parts = value; } }
         public double? TotalLaborHours { get; set; }
         public double? TotalPaintLaborHours { get; set; }

@@ -12,8 +12,9 @@ namespace ValroNix.Models
         public IList<RepairOperationRIPartModel> Parts { get; set; }
 
         /// <summary>
-        /// Another name for Parts.
+        /// Another name for Parts (not sent again as data, where a reader would add the parts twice).
         /// </summary>
+        [System.Runtime.Serialization.IgnoreDataMember]
         public IList<RepairOperationRIPartModel> RepairOperationRIParts { get { return Parts; } set { Parts = value; } }
         public double? TotalLaborHours { get; set; }
         public double? TotalPriceLabor { get; set; }

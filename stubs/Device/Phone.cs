@@ -37,8 +37,9 @@ namespace ValroNix.Device
             {
                 _main = new Thread(() =>
                 {
-                    // The phone's locale; the app's work started from its main thread carries it.
-                    Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+                    // The phone's locale (two decimals by default, as on the phone); the app's work started from its main thread carries it.
+                    var locale = new System.Globalization.CultureInfo("en-US") { NumberFormat = { NumberDecimalDigits = 2 } };
+                    Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = locale;
                     Looper.PrepareMainLooper();
                     ready.Set();
                     Looper.Loop();
@@ -183,6 +184,8 @@ namespace ValroNix.Device
                         .Concat(dialog.Buttons.Select(b => "[" + b + "]"))));
             }
             Drain(ActivityThread.Toasts, screen, "toast: ", t => t);
+            // What was printed: the PDF file each print job wrote.
+            Drain(ActivityThread.Printed, screen, "printed: ", p => p);
             Drain(ActivityThread.SentIntents, screen, "sent: ", i => i.ToString());
             Drain(ActivityThread.Crashes, screen, "crash: ", e => Environment.GetEnvironmentVariable("VALRONIX_DEVICE_TRACE") != null ? e.ToString() : e.GetType().Name + ": " + e.Message);
             if (!string.IsNullOrEmpty(Clipboard.Text))

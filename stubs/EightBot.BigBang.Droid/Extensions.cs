@@ -49,8 +49,8 @@ namespace EightBot.BigBang.Droid.Extensions
             }
         }
 
-        /// <summary>Enables or disables the item (a disabled item's icon is shown dimmed).</summary>
-        public static IMenuItem SetEnabledWithAlpha(this IMenuItem item, bool enabled) => item.SetEnabled(enabled);
+        /// <summary>Enables or disables the item (a disabled item's icon is shown dimmed); no item (a menu not built yet) is left alone.</summary>
+        public static IMenuItem SetEnabledWithAlpha(this IMenuItem item, bool enabled) => item?.SetEnabled(enabled);
 
         /// <summary>The image shows the highlight colour while touched and for `duration` ms after, the normal colour otherwise.</summary>
         public static IDisposable AddTouchHighlight(this ImageView view, Color highlightColor, Color normalColor, int duration = 200)

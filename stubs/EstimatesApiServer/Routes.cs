@@ -889,6 +889,7 @@ namespace EstimatesApiServer
                 .Select(i =>
                 {
                     var p = Copy<PayableModel>(i);
+                    p.PdfUrl = i.PdfUrl ??= c.Link($"files/{AddFile(InvoicePdf(i, i.AccountId))}");
                     p.PayingAccountId = c.Co;
                     p.ReceivingAccountId = i.AccountId;
                     var receiving = Everyone<AccountModel>().FirstOrDefault(a => a.Id == i.AccountId);

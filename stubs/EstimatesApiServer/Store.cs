@@ -496,6 +496,9 @@ namespace EstimatesApiServer
                     .Concat(invoice.EstimateId is int id ? new[] { id } : new int[0]).Distinct().ToList();
             if (ids.Count == 0)
                 throw new ApiError(400, "An invoice needs an estimate or a quote.");
+            // An invoice of one estimate names it; a quote's invoice names the quote's estimates.
+            invoice.EstimateId ??= invoice.QuoteId == null && ids.Count == 1 ? ids[0] : null;
+            invoice.QuoteEstimateIds = invoice.QuoteId == null ? invoice.QuoteEstimateIds : ids;
             invoice.Estimates = ids.Select(id => Copy<EstimateModel>(Recalc(Get<EstimateModel>(id, company), company))).ToList();
             foreach (var e in invoice.Estimates)
             {

@@ -108,7 +108,8 @@ namespace ValroNix.Droid.Activities
                 .DisposeWith(ControlBindings.Value);
 
         /// <summary>
-        /// Shows the entry's root screen in place of everything on the back stack.
+        /// Shows the entry's root screen in place of everything on the back stack; it is the stack's first
+        /// entry, named after its type, so a screen can pop back to it.
         /// </summary>
         public Task SwitchRoot(PrimaryNavigationMenuItem item)
         {
@@ -117,7 +118,7 @@ namespace ValroNix.Droid.Activities
             {
                 drawerLayout.CloseDrawer(drawerList);
                 SupportFragmentManager.PopBackStackImmediate(null, FragmentManager.PopBackStackInclusive);
-                SupportFragmentManager.BeginTransaction().Replace(Resource.Id.form_container, root).Commit();
+                SupportFragmentManager.BeginTransaction().Replace(Resource.Id.form_container, root).AddToBackStack(root.GetType().Name).Commit();
             }
             return Task.CompletedTask;
         }
@@ -158,7 +159,7 @@ namespace ValroNix.Droid.Activities
             if (item.ItemId == Android.Resource.Id.Home)
             {
                 // On a root screen the home button is the drawer's; on others it goes back.
-                if (SupportFragmentManager.BackStackEntryCount > 0)
+                if (SupportFragmentManager.BackStackEntryCount > 1)
                 {
                     OnBackPressed();
                 }
@@ -181,6 +182,13 @@ namespace ValroNix.Droid.Activities
             if (drawerLayout.IsDrawerOpen(drawerList))
             {
                 drawerLayout.CloseDrawer(drawerList);
+                return;
+            }
+
+            // Back from the root screen (the stack's only entry) leaves the app.
+            if (SupportFragmentManager.BackStackEntryCount == 1)
+            {
+                Finish();
                 return;
             }
 

@@ -285,7 +285,8 @@ namespace Android.Support.V4.App
 
         internal List<Fragment> Added => _added;
 
-        public IList<Fragment> Fragments => _added.ToList();
+        /// <summary>The active fragments, as this library gives them: those added, then those a back stack entry keeps to bring back.</summary>
+        public IList<Fragment> Fragments => _added.Concat(_backStack.SelectMany(t => t.Removed)).Distinct().ToList();
 
         public int BackStackEntryCount => _backStack.Count;
 
@@ -516,6 +517,8 @@ namespace Android.Support.V4.App
         public string Name { get; private set; }
 
         internal bool AddToBackStackCalled { get; private set; }
+
+        internal IEnumerable<Fragment> Removed => _done.Where(d => !d.Added).Select(d => d.Fragment);
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op('a', containerViewId, fragment, null);
 

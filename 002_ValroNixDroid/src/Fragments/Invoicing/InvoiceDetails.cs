@@ -147,6 +147,11 @@ namespace ValroNix.Droid.Fragments.Invoicing
 			_splitPayment.StylizeButtonHighlighted = ButtonThemes.StylizeButtonOrangeFill;
 			_splitPayment.StylizeButtonDisabled = ButtonThemes.StylizeButtonDisabled;
 
+            _commissions = view.FindViewById<StateButton>(Resource.Id.Invoicing_InvoiceDetailsCommissions);
+            _commissions.StylizeButtonNormal = ButtonThemes.StylizeButtonWhiteFill;
+            _commissions.StylizeButtonHighlighted = ButtonThemes.StylizeButtonOrangeFill;
+            _commissions.StylizeButtonDisabled = ButtonThemes.StylizeButtonDisabled;
+
             _markAsVoid = view.FindViewById<StateButton>(Resource.Id.Invoicing_VoidInvoice);
             _markAsVoid.StylizeButtonNormal = ButtonThemes.StylizeButtonOrangeFill;
             _markAsVoid.StylizeButtonDisabled = ButtonThemes.StylizeButtonDisabled;
