@@ -33,6 +33,7 @@ namespace ValroNix.Device
             public Action<int> Hold;
             public Action Enter;
             public Action Scroll;
+            public Action<string> Draw;
         }
 
         static Dictionary<int, string> _ids;
@@ -65,7 +66,7 @@ namespace ValroNix.Device
         public static string Act(string verb, string rest, Activity activity)
         {
             var items = Collect(activity);
-            var (name, argument) = Split(rest, verb == "type" ? 1 : verb == "pick" || verb == "hold" ? -1 : 0);
+            var (name, argument) = Split(rest, verb == "type" || verb == "draw" ? 1 : verb == "pick" || verb == "hold" ? -1 : 0);
             var candidates = verb == "menu" ? items.Where(i => i.Menu).ToList() : items.Where(i => !i.Menu || verb == "tap").ToList();
             // By id name first, then by the text the user reads (a view before a row of a list), then by hint.
             var byText = candidates.OrderBy(i => i.Row).ThenBy(i => i.Menu).ToList();
@@ -93,6 +94,9 @@ namespace ValroNix.Device
                     return null;
                 case "scroll" when item.Scroll != null:
                     item.Scroll();
+                    return null;
+                case "draw" when item.Draw != null:
+                    item.Draw(argument);
                     return null;
                 case "tap" when item.Tap != null:
                 case "menu" when item.Tap != null:
@@ -261,6 +265,11 @@ namespace ValroNix.Device
                     return new Item { Text = web.Url, Line = $"{type} \"{web.Url}\"" };
                 case ViewGroup _:
                     return Tappable(view) && view.Id != 0 ? new Item { Line = type, Tap = () => view.Tap() } : null;
+                case Xamarin.Controls.SignaturePadView pad:
+                    // draw NAME x1,y1 x2,y2 ...: a finger draws one stroke through the points.
+                    return new Item { Text = type, Line = type, Draw = points => pad.DrawStroke(points.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToList())
+                        .Select(p => new Android.Graphics.PointF(p[0], p[1]))) };
                 default:
                     return new Item { Line = type, Tap = () => view.Tap() };
             }

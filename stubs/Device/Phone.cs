@@ -148,11 +148,12 @@ namespace ValroNix.Device
                 case "menu":
                 case "enter":
                 case "scroll":
+                case "draw":
                     return ActivityThread.TopActivity is FormsAppCompatActivity
                         ? FormsScreen.Act(verb, rest)
                         : ActivityThread.TopActivity != null ? AndroidScreen.Act(verb, rest, ActivityThread.TopActivity) : "nothing on screen to " + verb;
                 default:
-                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, enter NAME, scroll NAME, answer BUTTON, copy TEXT, back, wait, quit";
+                    return "commands: show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N, drag NAME FROM TO, menu NAME, enter NAME, scroll NAME, draw NAME X,Y X,Y ..., answer BUTTON, copy TEXT, back, wait, quit";
             }
         }
 

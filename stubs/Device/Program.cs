@@ -1,8 +1,8 @@
 // The device's console: `dotnet run --project stubs/Device -- drugs|estimates [--data DIR]`, then one command
 // a line (show, type NAME TEXT, tap NAME, pick NAME N, hold NAME N (long press: row N's context menu or
 // deletion), drag NAME FROM TO (a draggable list's row FROM dropped at TO), menu NAME (menu home: the action
-// bar's home button), enter NAME (the keyboard's action key), scroll NAME (a list down a screen), answer
-// BUTTON, copy TEXT (the user copies TEXT), back, wait, quit).
+// bar's home button), enter NAME (the keyboard's action key), scroll NAME (a list down a screen), draw
+// NAME X,Y X,Y ... (a finger's stroke on a signature pad), answer BUTTON, copy TEXT (the user copies TEXT), back, wait, quit).
 // The screen is printed after each command. A script can be piped in.
 using System;
 

@@ -803,16 +803,18 @@ namespace EstimatesApiServer
                 invoice.SentDate = sent.SentDate ?? invoice.SentDate;
                 invoice.SubtotalOverridePrice = sent.SubtotalOverridePrice;
                 invoice.PriceOverrideRentarelAdjustment = sent.PriceOverrideRentarelAdjustment;
-                invoice.RefreshTotals();
+                Total(invoice);
                 return invoice;
             },
             ["POST GetInvoicePdfPreview"] = c =>
             {
                 var invoice = c.B<InvoiceModel>();
-                invoice.Estimates = (invoice.Estimates?.Select(e => e.Id) ?? new[] { invoice.EstimateId ?? 0 }).Concat(invoice.QuoteEstimateIds ?? new List<int>())
+                // Estimates narrowed to chosen panels (by their preview) stay as sent.
+                if (invoice.Estimates == null || !(invoice.SelectedEstimateItems?.Count > 0))
+                    invoice.Estimates = (invoice.Estimates?.Select(e => e.Id) ?? new[] { invoice.EstimateId ?? 0 }).Concat(invoice.QuoteEstimateIds ?? new List<int>())
                     .Concat(invoice.QuoteId is int q ? All<QuoteEstimateModel>(c.Co).Where(x => x.QuoteId == q).Select(x => x.EstimateId) : new int[0])
                     .Where(id => id > 0).Distinct().Select(id => Copy<EstimateModel>(Recalc(Get<EstimateModel>(id, c.Co), c.Co))).ToList();
-                invoice.RefreshTotals();
+                Total(invoice);
                 var pdf = InvoicePdf(invoice, c.Co);
                 return new InvoicePreview { PDF = pdf, RemotePath = c.Link($"files/{AddFile(pdf)}") };
             },
@@ -1115,6 +1117,7 @@ namespace EstimatesApiServer
             var q = add ? new QuoteModel { CreatedDate = DateTimeOffset.Now } : Get<QuoteModel>(sent.Id, c.Co);
             q.Name = sent.Name;
             q.ContactId = sent.ContactId;
+            q.PerVehiclePrice = sent.PerVehiclePrice;
             q.IsInvoiced = sent.IsInvoiced;
             q.IsVoided = sent.IsVoided;
             q.SentDate = sent.SentDate;
@@ -1175,8 +1178,13 @@ namespace EstimatesApiServer
             q.Estimates = All<QuoteEstimateModel>(company).Where(x => x.QuoteId == id).Select(x => Find<EstimateModel>(x.EstimateId, company)).Where(e => e != null)
                 .Select(e => Copy<EstimateModel>(Recalc(e, company))).ToList();
             q.VehicleCount = q.Estimates.Count;
-            q.TotalPrice = Math.Round(q.Estimates.Sum(e => e.TotalPriceWithTax ?? 0), 2);
-            q.PerVehiclePrice = q.VehicleCount == 0 ? null : Math.Round(q.TotalPrice.Value / q.VehicleCount, 2);
+            // The per-vehicle price the user set, if any, stands for each vehicle's price.
+            foreach (var e in q.Estimates)
+            {
+                e.PerVehiclePrice = q.PerVehiclePrice;
+                e.Vehicle = VehicleOut(e.VehicleId, company);
+            }
+            q.TotalPrice = Math.Round(q.PerVehiclePrice * q.VehicleCount ?? q.Estimates.Sum(e => e.TotalPriceWithTax ?? 0), 2);
             return q;
         }
     }

@@ -476,7 +476,15 @@ namespace EstimatesApiServer
         public InvoiceModel CreateInvoice(InvoiceModel invoice, AccountModel me)
         {
             var company = CompanyOf(me);
-            Add(PriceInvoice(invoice, me), company);
+            var number = invoice.Number;
+            // An invoice of chosen panels (from their preview) bills the chosen work its estimates were narrowed to.
+            var chosen = invoice.SelectedEstimateItems?.Count > 0 ? invoice.Estimates?.ToDictionary(e => e.Id) : null;
+            PriceInvoice(invoice, me, chosen == null ? null : e => CopyOnto(Copy<EstimateTotals>(chosen[e.Id]), e));
+            // The number the user gave stands, unless another invoice of the company has it.
+            if (number > 0 && All<InvoiceModel>(company).Any(i => i.Number == number))
+                throw new ApiError(400, "Error duplicate.");
+            invoice.Number = number > 0 ? number : invoice.Number;
+            Add(invoice, company);
             if (invoice.QuoteId is int q)
                 Get<QuoteModel>(q, company).IsInvoiced = true;
             return invoice;
@@ -503,6 +511,7 @@ namespace EstimatesApiServer
             foreach (var e in invoice.Estimates)
             {
                 e.Site = Find<SiteModel>(e.SiteId, company);
+                e.PerVehiclePrice = invoice.QuoteId is int q ? Find<QuoteModel>(q, company)?.PerVehiclePrice : null;
                 select?.Invoke(e);
             }
             if (invoice.IsInvoice && invoice.Estimates.FirstOrDefault(e => InvoiceOf(e.Id, company) != null) is EstimateModel billed)
@@ -515,8 +524,25 @@ namespace EstimatesApiServer
             invoice.HasLaborTax = invoice.Estimates.Any(e => e.TaxLabor == true);
             invoice.AmountPaid = null;
             invoice.IsVoided = false;
-            invoice.RefreshTotals();
+            Total(invoice);
             return invoice;
+        }
+
+        /// <summary>The totals of an estimate that its invoice bills.</summary>
+        sealed class EstimateTotals
+        {
+            public double? TotalPriceLabor, TotalPricePaintLabor, TotalPriceParts, TotalPriceRentarel, TotalPriceSubl, TotalLaborHours, TotalPaintLaborHours;
+        }
+
+        /// <summary>Totals the invoice from its estimates; a subtotal the user set (SubtotalOverridePrice) stands for theirs.</summary>
+        public static void Total(InvoiceModel invoice)
+        {
+            invoice.RefreshTotals();
+            if (invoice.SubtotalOverridePrice is double subtotal)
+            {
+                invoice.SubtotalPrice = subtotal;
+                invoice.TotalPrice = Math.Round(subtotal - (invoice.TotalDiscountPrice ?? 0) + (invoice.TotalTaxesPrice ?? 0), 2);
+            }
         }
 
         /// <summary>The estimate's totals counting only the chosen operations of its chosen items (item id → choice).</summary>
@@ -662,7 +688,7 @@ namespace EstimatesApiServer
                 if (includePhotos)
                     lines.AddRange(All<PhotoModel>(company).Where(p => p.EstimateId == e.Id).Select(p => $"  Photo {p.Name}: {p.Url}"));
             }
-            lines.AddRange(new[] { "", $"Vehicles {q.VehicleCount}   Per vehicle {q.PerVehiclePrice:0.00}", $"Total {q.TotalPrice:0.00}" });
+            lines.AddRange(new[] { "", $"Vehicles {q.VehicleCount}   Per vehicle {q.PerVehiclePrice:0.00}", $"Total {q.TotalPrice:0.00}", q.SignatureUrl == null ? "" : $"Signed {q.SignatureUrl}" });
             return Pdf(lines);
         }
 

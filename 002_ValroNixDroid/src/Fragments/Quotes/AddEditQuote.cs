@@ -42,12 +42,13 @@ namespace ValroNix.Droid.Fragments.Quotes
         ImageButton AddSignature;
 
         ReactiveListAdapter<MobileCore.ViewModels.Estimates.Estimate> EstimateListAdapter;
-        SingleSelectQuoteContactList ContactList;
-        EstimateSelectList EstimateSelectList;
-        EditPerVehicleCost EditPerVehicleCost;
+        // Properties, not fields: the bindings below read them through before they are set.
+        SingleSelectQuoteContactList ContactList { get; set; }
+        EstimateSelectList EstimateSelectList { get; set; }
+        EditPerVehicleCost EditPerVehicleCost { get; set; }
         Estimate.EmailEstimateContainer EmailQuoteContainer;
         PreviewQuote PreviewQuote;
-        SignaturePad _signaturePad;
+        SignaturePad _signaturePad { get; set; }
 
         public AddEditQuote()
         {

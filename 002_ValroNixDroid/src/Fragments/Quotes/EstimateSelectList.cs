@@ -25,7 +25,8 @@ namespace ValroNix.Droid.Fragments.Quotes
 	public class EstimateSelectList 
 		: SupportFragmentBase<ViewModel>
 	{
-		IMenuItem SearchButton;
+		// A property, not a field: the command binding reads it through before the menu sets it.
+		IMenuItem SearchButton { get; set; }
 		IMenuItem DoneButton;
 		ProgressBar ProgressBar;
 		ListView List;
