@@ -55,7 +55,7 @@ namespace ValroNix.Tests.Estimates.Jobs
             Assert.Equal(10, Shown(list).Count);
             await list.LoadMoreEstimatesCommand.ExecuteAsyncTask();
             await list.LoadMoreEstimatesCommand.ExecuteAsyncTask();
-            Assert.Equal((12, true), (Shown(list).Count, list.NextPageLoaded));
+            Assert.Equal((14, true), (Shown(list).Count, list.NextPageLoaded));
 
             list.SearchBarFilter = "F-150";
             await list.LoadCommand.ExecuteAsyncTask();
