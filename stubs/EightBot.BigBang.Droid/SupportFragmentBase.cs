@@ -184,13 +184,13 @@ namespace EightBot.BigBang.Droid.Fragments
         }
 
         /// <summary>
-        /// Replaces the screens from stack depth `depth` up (the activity's root screen, which is on no back stack
-        /// entry, is depth 0) with the fragment: the back stack keeps its first depth - 1 entries.
+        /// Replaces the screens from stack depth `depth` up (the activity's root screen is depth 0, the stack's
+        /// first entry) with the fragment: the back stack keeps its first `depth` entries.
         /// </summary>
         public void ReplaceFragmentStack(int depth, Fragment fragment)
         {
             var manager = Activity.SupportFragmentManager;
-            var keep = Math.Max(0, depth - 1);
+            var keep = Math.Max(0, depth);
             if (manager.BackStackEntryCount > keep)
             {
                 manager.PopBackStack(manager.GetBackStackEntryAt(keep).Id, FragmentManager.PopBackStackInclusive);
