@@ -26,13 +26,14 @@ namespace ValroNix.Tests.DrugJobs.Tools
         }
 
         [Fact]
-        public void CriteriaThatMatchNothing_FindNoResult_AndClearAllLeavesNothingToSearch()
+        public void CriteriaThatMatchNothing_FindNoResult_AndClearAllLeavesNothingToSearch_WithNoCrash()
         {
             using (var phone = Start())
             {
                 Run(phone, "tap Pill ID", "wait");
                 Assert.Contains("#pillIdentifierBtn Button \"No Result Found\" (disabled)", Run(phone, "type imprint1Cell zv", "tap Any Shape", "pick lstResults 4"));
                 var cleared = Run(phone, "menu Clear All", "answer Clear All");
+                Assert.DoesNotContain("crash:", cleared);
                 Assert.Contains("#imprint1Cell Entry \"\"", cleared);
                 Assert.Contains("    Any Shape\n", cleared.Replace("\r", ""));
                 Assert.Contains("#pillIdentifierBtn Button \"Select attribute(s) to see result\" (disabled)", cleared);
