@@ -520,7 +520,10 @@ namespace EstimatesApiServer
             },
 
             // Notes
-            ["GET GetNotes"] = c => All<NoteModel>(c.Co).Where(n => n.Type == c.Q<NoteType>("noteType") && n.EntityId == c.Id("entityId")).OrderByDescending(n => n.TakenDate).ToList(),
+            // Email_Search asks for every mail log of the estimate: its e-mails and its work-file mails.
+            ["GET GetNotes"] = c => All<NoteModel>(c.Co).Where(n => (n.Type == c.Q<NoteType>("noteType")
+                || c.Q<NoteType>("noteType") == NoteType.Email_Search && (n.Type == NoteType.EmailEstimateLog || n.Type == NoteType.EmailLog))
+                && n.EntityId == c.Id("entityId")).OrderByDescending(n => n.TakenDate).ToList(),
             ["POST AddNote"] = c =>
             {
                 var note = c.B<NoteModel>();

@@ -660,7 +660,7 @@ namespace EstimatesApiServer
             return Pdf(lines);
         }
 
-        /// <summary>A one-page PDF of the estimate: its vehicle, customer, each panel's work and price, the totals, and the photos' addresses if asked.</summary>
+        /// <summary>A one-page PDF of the estimate: its vehicle, customer, each panel's work and price, the totals, its signature's address, and the photos' addresses if asked.</summary>
         public byte[] EstimatePdf(EstimateModel e, bool includePhotos, int company)
         {
             Recalc(e, company);
@@ -671,7 +671,7 @@ namespace EstimatesApiServer
             lines.AddRange(Items(e.Id, company).Select(i => $"{Find<PanelModel>(Find<VehiclePanelModel>(i.VehiclePanelId, 0)?.PanelId, 0)?.Name}  " +
                 $"{(i.NoDamage ? "no damage" : i.TypeOfDamage.ToString())}  {i.TotalPrice:0.00}"));
             lines.AddRange(new[] { "", $"Repair {e.TotalPriceRentarel:0.00}  Labor {e.TotalPriceLabor:0.00}  Paint {e.TotalPricePaintLabor:0.00}  Parts {e.TotalPriceParts:0.00}  Sublet {e.TotalPriceSubl:0.00}",
-                $"Total {e.TotalPriceWithTax:0.00}" });
+                $"Total {e.TotalPriceWithTax:0.00}", e.SignatureUrl == null ? "" : $"Signed {e.SignatureUrl}" });
             if (includePhotos)
                 lines.AddRange(All<PhotoModel>(company).Where(p => p.EstimateId == e.Id).Select(p => $"Photo {p.Name}: {p.Url}"));
             return Pdf(lines);
