@@ -9,12 +9,10 @@ namespace ValroNix.Tests.EstimatesJobs
     [Collection("Device")]
     public class EstimateDetailsTests : EstimatesPhone
     {
-        /// <summary>The owner's phone on the menu of the seeded estimate 1, the '19 Ford F-150 of Dana Whitfield (sign-in waits for the splash screen's warm-up).</summary>
+        /// <summary>The owner's phone on the menu of the seeded estimate 1, the '19 Ford F-150 of Dana Whitfield.</summary>
         IsolatedPhone OnTheEstimate()
         {
-            var phone = Start();
-            phone.Run("wait");
-            SignIn(phone, Owner, OwnerPassword);
+            var phone = SignedIn();
             Assert.Contains("[19 Ford F-150]", phone.Run("pick list 2", "wait"));
             return phone;
         }

@@ -17,7 +17,13 @@ namespace ValroNix.Tests.EstimatesJobs
 
         public void Dispose() => Directory.Delete(Data, true);
 
-        internal IsolatedPhone Start() => IsolatedPhone.Start("estimates", Data);
+        /// <summary>A new phone, once the launcher's warm-up has settled on its first screen.</summary>
+        internal IsolatedPhone Start()
+        {
+            var phone = IsolatedPhone.Start("estimates", Data);
+            phone.Send("wait");
+            return phone;
+        }
 
         internal static string SignIn(IsolatedPhone phone, string user, string password) =>
             phone.Run("type Login_username " + user, "type Login_password " + password, "tap Sign In", "wait");
