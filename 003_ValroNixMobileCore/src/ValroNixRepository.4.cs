@@ -132,11 +132,12 @@ namespace ValroNix.MobileCore
                     return Enumerable.Empty<PhotoInformation>();
                 }
 
-                // Only the thumbnail, type, notes, date and photo id are copied. The larger URIs
+                // Only the photo's ids, name, addresses, type, notes and date are copied. The larger URIs
                 // and the bytes stay empty for photos loaded this way. The projection is
                 // materialised inside Task.Run, so the mapping runs before the result is returned.
                 var photos =  await Task.Run(() => response.Result.Select(p => new PhotoInformation
                 {
+                    PhotoId = p.Id, EstimateId = p.EstimateId, Name = p.Name, Url = p.Url, VehiclePanelId = p.VehiclePanelId, RelatedDamage = p.RelatedDamage,
                     ThumbnailUri = p.ThumbnailUri,
                     PhotoType = p.PhotoType,
                     Notes = p.Notes,

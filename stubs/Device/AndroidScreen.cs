@@ -255,13 +255,25 @@ namespace ValroNix.Device
                     return Tappable(view) && view.Id != 0 ? new Item { Line = type, Tap = () => view.Tap() } : null;
                 case Xamarin.Controls.SignaturePadView pad:
                     // draw NAME x1,y1 x2,y2 ...: a finger draws one stroke through the points.
-                    return new Item { Text = type, Line = type, Draw = points => pad.DrawStroke(points.Split(' ', StringSplitOptions.RemoveEmptyEntries)
-                        .Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToList())
-                        .Select(p => new Android.Graphics.PointF(p[0], p[1]))) };
+                    return new Item { Text = type, Line = type, Draw = points => pad.DrawStroke(Points(points)) };
                 default:
-                    return new Item { Line = type, Tap = () => view.Tap() };
+                    // On any other view the stroke's touches go to the view: down, moves, up.
+                    return new Item { Line = type, Tap = () => view.Tap(), Draw = points => Stroke(view, Points(points)) };
             }
         }
+
+        static void Stroke(View view, List<Android.Graphics.PointF> points)
+        {
+            for (var i = 0; i < points.Count; i++)
+            {
+                view.DispatchTouchEvent(new MotionEvent(i == 0 ? MotionEventActions.Down : MotionEventActions.Move, points[i].X, points[i].Y));
+            }
+            view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, points[^1].X, points[^1].Y));
+        }
+
+        static List<Android.Graphics.PointF> Points(string points) => points.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+            .Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToList())
+            .Select(p => new Android.Graphics.PointF(p[0], p[1])).ToList();
 
         static bool Tappable(View view) => view.Clickable || view is Button || view is ImageView || HasHandler(view);
 

@@ -38,6 +38,7 @@ namespace ReactiveUI
         readonly IConnectableObservable<bool> _canExecute;
         IDisposable _canExecuteConnection;
         bool _canExecuteLatest;
+        bool _connecting;
         int _inflightCount;
 
         public ReactiveCommand(IObservable<bool> canExecute, Func<object, IObservable<T>> executeAsync, IScheduler scheduler = null)
@@ -58,7 +59,7 @@ namespace ReactiveUI
                 {
                     var changed = _canExecuteLatest != x;
                     _canExecuteLatest = x;
-                    if (changed)
+                    if (changed && !_connecting)
                         CanExecuteChanged?.Invoke(this, EventArgs.Empty);
                 })
                 .Publish();
@@ -145,8 +146,19 @@ namespace ReactiveUI
 
         void ConnectCanExecute()
         {
-            if (_canExecuteConnection == null)
+            if (_canExecuteConnection != null)
+                return;
+            // The first value is what CanExecute answers, not a change anyone saw: raising the
+            // event then would make RxUI 20's InvokeCommand drop the value it is invoking with.
+            _connecting = true;
+            try
+            {
                 _canExecuteConnection = _canExecute.Connect();
+            }
+            finally
+            {
+                _connecting = false;
+            }
         }
     }
 

@@ -16,7 +16,8 @@ namespace Android.Content.Res
         internal static readonly Dictionary<string, int> Framework = new Dictionary<string, int>
         {
             ["id/search_src_text"] = 0x01020400,
-            ["id/home"] = Android.Resource.Id.Home
+            ["id/home"] = Android.Resource.Id.Home,
+            ["color/transparent"] = Android.Resource.Color.Transparent
         };
 
         static Resources _app;

@@ -1,7 +1,7 @@
 // Stand-in for Android.Views.LayoutInflater: builds views from the app's Resources/layout/*.xml. A tag
 // names a view class (Android.Widget/Views/Webkit for short names, the full class name otherwise), made
 // with its (Context, IAttributeSet) constructor where it has one; android:id="@+id/X" gives the app's
-// Resource.Id.X; text, hint, visibility, enabled, checked, imeOptions and a password inputType are set as written.
+// Resource.Id.X; text, hint, visibility, enabled, checked, background, imeOptions and a password inputType are set as written.
 using System;
 using System.Linq;
 using System.Runtime.Loader;
@@ -56,6 +56,11 @@ namespace Android.Views
             if (visibility != null)
             {
                 view.Visibility = (ViewStates)Enum.Parse(typeof(ViewStates), visibility, true);
+            }
+            var background = (string)element.Attribute(AndroidNs + "background");
+            if (background != null)
+            {
+                view.SetBackgroundResource(_context.Resources.GetIdentifier(background.Substring(1), "drawable", _context.PackageName));
             }
             if ((string)element.Attribute(AndroidNs + "enabled") == "false")
             {

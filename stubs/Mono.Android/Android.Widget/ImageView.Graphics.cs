@@ -1,7 +1,11 @@
 // Stand-in for ImageView's graphics members: it shows a bitmap (as a BitmapDrawable), keeps its colour
-// filter, scale type and whether it adjusts its bounds to the image; nothing is drawn.
+// filter, scale type and whether it adjusts its bounds to the image; nothing is drawn. Once added to a
+// screen it is laid out on the main thread's next turn (shown or invisible, as Android lays out both):
+// measured to the screen unless something has measured it.
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Views;
 
 namespace Android.Widget
 {
@@ -11,6 +15,24 @@ namespace Android.Widget
         bool _adjustViewBounds;
 
         public ColorFilter ColorFilter { get; private set; }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (Looper.MainLooper == null)
+            {
+                return;
+            }
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                if (Parent != null && Visibility != ViewStates.Gone && MeasuredWidth == 0 && MeasuredHeight == 0)
+                {
+                    var screen = Android.Util.DisplayMetrics.Phone;
+                    Measure(MeasureSpec.MakeMeasureSpec(screen.WidthPixels, MeasureSpecMode.AtMost),
+                        MeasureSpec.MakeMeasureSpec(screen.HeightPixels, MeasureSpecMode.AtMost));
+                }
+            });
+        }
 
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Context.Resources, bm));
 
