@@ -256,10 +256,34 @@ namespace ValroNix.Device
                 case Xamarin.Controls.SignaturePadView pad:
                     // draw NAME x1,y1 x2,y2 ...: a finger draws one stroke through the points.
                     return new Item { Text = type, Line = type, Draw = points => pad.DrawStroke(Points(points)) };
+                case ImageView image when image.Drawable is Android.Graphics.Drawables.BitmapDrawable shown && shown.Bitmap != null:
+                    // A picture shows its size and the colours a user sees on the view, drawn at its size (each on at least 0.1% of it).
+                    var seen = Android.Graphics.Bitmap.CreateBitmap(view.MeasuredWidth > 0 ? view.MeasuredWidth : shown.Bitmap.Width,
+                        view.MeasuredHeight > 0 ? view.MeasuredHeight : shown.Bitmap.Height, Android.Graphics.Bitmap.Config.Argb8888);
+                    view.Draw(new Android.Graphics.Canvas(seen));
+                    return new Item { Line = $"{type} (picture {seen.Width}x{seen.Height}: {Colours(seen)})", Tap = () => view.Tap(), Draw = points => Stroke(view, Points(points)) };
                 default:
                     // On any other view the stroke's touches go to the view: down, moves, up.
                     return new Item { Line = type, Tap = () => view.Tap(), Draw = points => Stroke(view, Points(points)) };
             }
+        }
+
+        static readonly (string Name, SkiaSharp.SKColor Colour)[] Palette =
+        {
+            ("black", SkiaSharp.SKColors.Black), ("white", SkiaSharp.SKColors.White), ("grey", new SkiaSharp.SKColor(128, 128, 128)),
+            ("yellow", new SkiaSharp.SKColor(255, 255, 0)), ("red", new SkiaSharp.SKColor(255, 0, 0)), ("green", new SkiaSharp.SKColor(0, 255, 0)), ("blue", new SkiaSharp.SKColor(0, 0, 255))
+        };
+
+        static string Colours(Android.Graphics.Bitmap bitmap)
+        {
+            using var png = new System.IO.MemoryStream();
+            bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, png);
+            using var pixels = SkiaSharp.SKBitmap.Decode(png.ToArray());
+            var all = pixels.Pixels;
+            var seen = all.GroupBy(p => p).Select(g => (Name: g.Key.Alpha < 128 ? "clear" : Palette.OrderBy(c => Math.Pow(c.Colour.Red - g.Key.Red, 2) +
+                    Math.Pow(c.Colour.Green - g.Key.Green, 2) + Math.Pow(c.Colour.Blue - g.Key.Blue, 2)).First().Name, Count: g.Count()))
+                .GroupBy(c => c.Name, c => c.Count).Select(g => (g.Key, Count: g.Sum())).Where(g => g.Count * 1000 >= all.Length).OrderByDescending(g => g.Count).Select(g => g.Key);
+            return string.Join(", ", seen);
         }
 
         static void Stroke(View view, List<Android.Graphics.PointF> points)

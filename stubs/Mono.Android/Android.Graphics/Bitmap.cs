@@ -1,9 +1,10 @@
 // Stand-in for Android.Graphics.Bitmap and BitmapFactory: real pixels, held by SkiaSharp. Bitmaps are
 // created, copied, cropped through a matrix, scaled, decoded from PNG/JPEG bytes and compressed to real
 // PNG/JPEG bytes. A drawable resource that is not an image file (the app's drawables are XML
-// placeholders) decodes to a small blank bitmap.
+// placeholders) decodes to a small bitmap of its shape's solid colour, or a blank one.
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.Content.Res;
 using SkiaSharp;
@@ -167,7 +168,8 @@ namespace Android.Graphics
             if (pixels == null)
             {
                 pixels = Bitmap.NewPixels(PlaceholderSize, PlaceholderSize);
-                pixels.Erase(SKColors.Transparent);
+                var solid = System.Xml.Linq.XDocument.Load(file).Descendants("solid").Select(e => (string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == "color")).FirstOrDefault();
+                pixels.Erase(solid != null && SKColor.TryParse(solid, out var color) ? color : SKColors.Transparent);
             }
             return new Bitmap(pixels);
         }

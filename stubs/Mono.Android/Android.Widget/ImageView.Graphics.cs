@@ -1,5 +1,6 @@
 // Stand-in for ImageView's graphics members: it shows a bitmap (as a BitmapDrawable), keeps its colour
-// filter, scale type and whether it adjusts its bounds to the image; nothing is drawn. Once added to a
+// filter, scale type and whether it adjusts its bounds to the image; drawn, it draws its bitmap at its
+// top left corner (the device draws a view to show its picture). Once added to a
 // screen it is laid out on the main thread's next turn (shown or invisible, as Android lays out both):
 // measured to the screen unless something has measured it.
 using Android.Graphics;
@@ -15,6 +16,15 @@ namespace Android.Widget
         bool _adjustViewBounds;
 
         public ColorFilter ColorFilter { get; private set; }
+
+        public override void Draw(Canvas canvas)
+        {
+            base.Draw(canvas);
+            if (Drawable is BitmapDrawable shown && shown.Bitmap != null)
+            {
+                canvas.DrawBitmap(shown.Bitmap, 0, 0, null);
+            }
+        }
 
         protected override void OnAttachedToWindow()
         {
