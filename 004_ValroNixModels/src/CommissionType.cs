@@ -7,9 +7,9 @@ namespace ValroNix.Models
     {
         Amount = 1,
         Panel = 2,
-        Estimate = 3,
-        Tech = 4,
-        TechAmount = 5,
-        AdminAmount = 6
+        Estimate = Amount,
+        Tech = Amount,
+        TechAmount = Amount,
+        AdminAmount = Panel
     }
 }

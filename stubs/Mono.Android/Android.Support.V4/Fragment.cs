@@ -408,10 +408,10 @@ namespace Android.Support.V4.App
 
         bool PopTo(Func<FragmentTransaction, bool> match, int flags)
         {
-            if (!_backStack.Any(match) && _backStack.Count > 0 && match(new FragmentTransaction(this)))
+            if (_backStack.Count > 0 && match(new FragmentTransaction(this)))
             {
                 // No name (or id): the top entry, or with PopBackStackInclusive every entry.
-                return (flags & PopBackStackInclusive) != 0 ? PopTo(t => true, flags) : PopOne();
+                return (flags & PopBackStackInclusive) != 0 ? PopTo(t => t == _backStack[0], flags) : PopOne();
             }
             var index = _backStack.FindLastIndex(t => match(t));
             if (index < 0)

@@ -685,9 +685,7 @@ namespace ValroNix.MobileCore.ViewModels.Commissions
                 }
 
                 var riData = estimateItems.Sum(i => i.RepairOperationRITotalPrice.GetValueOrDefault(0));
-                // This dereferences RepairOperationREPL on every item, including items without a
-                // replacement id.
-                var replData = estimateItems.Sum(i => i.RepairOperationREPL.Parts
+                var replData = estimateItems.Where(i => i.RepairOperationREPL != null).Sum(i => i.RepairOperationREPL.Parts
                         .Sum(j => j.TotalPriceLabor.GetValueOrDefault(0)));
 
                 // This becomes the pricing base for percent-rate installers in the price
