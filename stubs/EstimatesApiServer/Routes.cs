@@ -256,7 +256,8 @@ namespace EstimatesApiServer
                 else
                     Replace(commission, c.Co);
                 if (!TechAssigned(commission.EstimateId, commission.AccountId, c.Co))
-                    Add(new TechAssignmentModel { AccountId = commission.AccountId, EstimateId = commission.EstimateId }, c.Co);
+                    Add(new TechAssignmentModel { AccountId = commission.AccountId, EstimateId = commission.EstimateId, TechAssignmentRENTARELModels = new List<TechAssignmentRENTARELModel>(),
+                        TechAssignmentREPLModels = new List<TechAssignmentREPLModel>(), TechAssignmentRIModels = new List<TechAssignmentRIModel>() }, c.Co);
             }
             return commissions;
         }
@@ -778,7 +779,11 @@ namespace EstimatesApiServer
                     };
                 }).ToList();
             },
-            ["GET GetTechAssignmentsByEstimate"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).ToList(),
+            ["GET GetTechAssignmentsByEstimate"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).Select(t =>
+            {
+                t.Account = AccountById(t.AccountId);
+                return t;
+            }).ToList(),
             ["GET GetTechAssignmentsByEstimateAndAccount"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId") && t.AccountId == c.Id("accountId")).ToList(),
             ["GET GetTechCommissionsByEstimate"] = c => All<TechCommissionModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).Select(t =>
             {
