@@ -147,8 +147,15 @@ namespace ValroNix.MobileCore
             Map<EstimateItem, EstimateItemModel>();
             Use<VehicleModel, Vehicle, VehicleModelToVehicle>();
             Map<Vehicle, VehicleModel>();
-            Map<VehicleTypeModel, VehicleType>();
-            Map<VehiclePanelModel, VehiclePanel>();
+            Map<VehicleTypeModel, VehicleType>()
+                .ForMember(d => d.VehicleTypeId, o => o.MapFrom(s => s.Id));
+            Map<VehiclePanelModel, VehiclePanel>()
+                .ForMember(d => d.VehiclePanelId, o => o.MapFrom(s => s.Id))
+                .ForMember(d => d.VehiclePanelName, o => o.MapFrom(s => s.Panel.Name))
+                .ForMember(d => d.PanelLocationType, o => o.MapFrom(s => s.PanelLocation.Location))
+                .ForMember(d => d.PanelSectionType, o => o.MapFrom(s => s.PanelSection.Section));
+            Map<PanelLocationModel, PanelLocation>()
+                .ForMember(d => d.PanelLocationId, o => o.MapFrom(s => s.Id));
             Map<ColorModel, VehicleColor>();
             Map<PhotoModel, PhotoInformation>()
                 .ForMember(d => d.PhotoId, o => o.MapFrom(s => s.Id));

@@ -234,6 +234,8 @@ namespace EstimatesApiServer
             copy.PanelLocation = Find<PanelLocationModel>(panel.PanelLocationId, 0);
             copy.PanelSection = Find<PanelSectionModel>(panel.PanelSectionId, 0);
             copy.VehicleTypeName = Find<VehicleTypeModel>(panel.VehicleTypeId, 0)?.Name;
+            // A panel takes repair operations when a rate matrix prices it.
+            copy.HasOperation ??= All<RateMatrixPriceModel>(0).Any(p => p.PanelId == panel.PanelId);
             return copy;
         }
 

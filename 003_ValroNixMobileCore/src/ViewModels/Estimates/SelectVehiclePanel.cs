@@ -347,17 +347,22 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 		/// One row of the panel picker: the left, centre and right panels of one panel and section,
 		/// named like the panel without its side.
 		/// </summary>
-		static VehiclePanelGroup ConvertGroup(IGrouping<(int PanelId, int? PanelSectionId), VehiclePanel> group)
+		VehiclePanelGroup ConvertGroup(IGrouping<(int PanelId, int? PanelSectionId), VehiclePanel> group)
 		{
 			var panels = group.OrderBy(x => x.Order).ToList();
 			var first = panels[0];
 
-			return new VehiclePanelGroup
+			var panelGroup = new VehiclePanelGroup
 			{
 				Id = group.Key.PanelId,
 				Name = first.PanelSectionType.HasValue ? $"{first.PanelSectionType} {first.VehiclePanelName}" : first.VehiclePanelName,
 				OpenVehiclePanels = new ReactiveList<VehiclePanel>(panels)
 			};
+			// A pick in the row is a pick on this screen.
+			panelGroup.VehiclePanelSelectedCommand.Subscribe(VehiclePanelSelectedCommand.Execute);
+			panelGroup.NoDamageCommand.Subscribe(VehiclePanelNoDamageCommand.Execute);
+			panelGroup.ConventionalCommand.Subscribe(VehiclePanelConventionalCommand.Execute);
+			return panelGroup;
 		}
 
         #endregion Methods
