@@ -183,7 +183,9 @@ namespace ValroNix.MobileCore
                 .ForMember(d => d.AddOnId, o => o.MapFrom(s => s.Id));
             Map<RateMatrixSeverityModel, Severity>();
             Map<RateMatrixSizeModel, Size>();
-            Map<RateMatrixPriceModel, Price>();
+            Map<RateMatrixPriceModel, Price>()
+                .ForMember(d => d.SeverityRateMatrixId, o => o.MapFrom(s => s.RateMatrixSeverityId))
+                .ForMember(d => d.SizeRateMatrixId, o => o.MapFrom(s => s.RateMatrixSizeId));
 
             // Repair operations
             Map<PartModel, Part>();

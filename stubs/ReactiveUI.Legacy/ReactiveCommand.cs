@@ -37,7 +37,7 @@ namespace ReactiveUI
         readonly ScheduledSubject<Exception> _exceptions;
         readonly IConnectableObservable<bool> _canExecute;
         IDisposable _canExecuteConnection;
-        bool _canExecuteLatest;
+        bool _canExecuteLatest, _connecting;
         int _inflightCount;
 
         public ReactiveCommand(IObservable<bool> canExecute, Func<object, IObservable<T>> executeAsync, IScheduler scheduler = null)
@@ -58,7 +58,8 @@ namespace ReactiveUI
                 {
                     var changed = _canExecuteLatest != x;
                     _canExecuteLatest = x;
-                    if (changed)
+                    // The value found on connecting is the answer to that CanExecute, not a change.
+                    if (changed && !_connecting)
                         CanExecuteChanged?.Invoke(this, EventArgs.Empty);
                 })
                 .Publish();
@@ -146,7 +147,11 @@ namespace ReactiveUI
         void ConnectCanExecute()
         {
             if (_canExecuteConnection == null)
+            {
+                _connecting = true;
                 _canExecuteConnection = _canExecute.Connect();
+                _connecting = false;
+            }
         }
     }
 

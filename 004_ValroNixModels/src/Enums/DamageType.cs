@@ -16,8 +16,9 @@ namespace ValroNix.Models.Enums
         REPAIR = RENTAREL,
         Combination = Combo,
         CONVENTIONAL = Conventional,
-        Update = 6,
-        Replace = 7,
-        Repaired = 8,
+        // The repair operation's price of each kind: RENTAREL and add-ons, repair labor, or both.
+        Update = Combo,
+        Replace = RENTAREL,
+        Repaired = Conventional,
     }
 }

@@ -359,9 +359,9 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 				OpenVehiclePanels = new ReactiveList<VehiclePanel>(panels)
 			};
 			// A pick in the row is a pick on this screen.
-			panelGroup.VehiclePanelSelectedCommand.Subscribe(VehiclePanelSelectedCommand.Execute);
-			panelGroup.NoDamageCommand.Subscribe(VehiclePanelNoDamageCommand.Execute);
-			panelGroup.ConventionalCommand.Subscribe(VehiclePanelConventionalCommand.Execute);
+			panelGroup.VehiclePanelSelectedCommand.InvokeCommand(VehiclePanelSelectedCommand);
+			panelGroup.NoDamageCommand.InvokeCommand(VehiclePanelNoDamageCommand);
+			panelGroup.ConventionalCommand.InvokeCommand(VehiclePanelConventionalCommand);
 			return panelGroup;
 		}
 
