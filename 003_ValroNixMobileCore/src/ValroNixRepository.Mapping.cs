@@ -206,7 +206,8 @@ namespace ValroNix.MobileCore
             Map<RENTARELItem, RepairOperationRENTARELItemModel>();
             Map<RepairOperationRIModel, RI>();
             Map<RepairOperationRIPartModel, RIItem>();
-            Map<RIItem, RepairOperationRIPartModel>();
+            Map<RIItem, RepairOperationRIPartModel>()
+                .ForMember(d => d.Part, o => o.Ignore());
             Map<RepairOperationREPLModel, REPL>();
             Map<RepairOperationREPLPartModel, REPLItem>();
             Map<REPLItem, RepairOperationREPLPartModel>();

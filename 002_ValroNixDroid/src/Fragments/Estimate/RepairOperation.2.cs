@@ -305,6 +305,13 @@ namespace ValroNix.Droid.Fragments.Estimate
                 (viewModel, parent) => new AddOnsView(viewModel, Activity, parent)))
                 .DisposeWith(ControlBindings.Value);
 
+            // A ticked or cleared add-on is priced in or out.
+            this.WhenAnyObservable(x => x.ViewModel.AvailableAddOns.ItemChanged)
+                .Where(x => x.PropertyName == nameof(MobileCore.ViewModels.RateMatrix.AddOn.Selected))
+                .Select(x => x.Sender)
+                .InvokeCommand(ViewModel, vm => vm.AddOnSelectedCommand)
+                .DisposeWith(ControlBindings.Value);
+
             // The list sits inside a scroll view, so its height is recomputed from its children
             // each time the item count changes.
             this.WhenAnyObservable(x => x.ViewModel.AvailableAddOns.CountChanged)

@@ -397,7 +397,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             NklSize = new Size { RateMatrixId = -1 };
             QtrSize = new Size { RateMatrixId = -1 };
             HalfSize = new Size { RateMatrixId = -1 };
-            AvailableAddOns = new ReactiveList<RateMatrix.AddOn>();
+            AvailableAddOns = new ReactiveList<RateMatrix.AddOn> { ChangeTrackingEnabled = true };
             OriginalAddOns = new ReactiveList<ViewModels.RepairOperation.AddOn>();
             SelectedAddOnIds = new ReactiveList<int>();
             PanelRiParts = new ReactiveList<Part>();

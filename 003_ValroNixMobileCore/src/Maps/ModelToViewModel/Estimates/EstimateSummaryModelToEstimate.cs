@@ -63,11 +63,11 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel.Estimates
             target.IsLocked = source.IsLocked;
             target.RateMatrixId = source.RateMatrixId;
             target.LaborRate = source.LaborRate;
-            // Rates arrive as fractions and are shown as percentages, so 0.075 becomes "7.5". This
-            // uses the device culture, so the decimal separator can differ by locale; a missing
-            // rate gives an empty field.
-            target.LaborRateField = source.LaborRate.HasValue ? (source.LaborRate.Value*100).ToString() : string.Empty;
-            target.PaintLaborRateField = source.PaintLaborRate.HasValue ? (source.PaintLaborRate.Value*100).ToString() : string.Empty;
+            // Labor rates are amounts an hour; tax rates arrive as fractions and are shown as
+            // percentages, so 0.075 becomes "7.5". This uses the device culture, so the decimal
+            // separator can differ by locale; a missing rate gives an empty field.
+            target.LaborRateField = source.LaborRate.HasValue ? source.LaborRate.Value.ToString() : string.Empty;
+            target.PaintLaborRateField = source.PaintLaborRate.HasValue ? source.PaintLaborRate.Value.ToString() : string.Empty;
             target.TaxRateField = source.TaxRate.HasValue ? (source.TaxRate.Value*100).ToString() : string.Empty;
             target.TaxRateLaborField = source.TaxRateLabor.HasValue ? (source.TaxRateLabor.Value*100).ToString() : string.Empty;
             // A missing tax-labor flag counts as false.

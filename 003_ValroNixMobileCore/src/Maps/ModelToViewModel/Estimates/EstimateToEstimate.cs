@@ -69,11 +69,11 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel.Estimates
             target.TaxRateLabor = source.TaxRateLabor;
             // A missing tax-labor flag counts as false.
             target.TaxLabor = source.TaxLabor ?? false;
-            // Fractions become percent text in invariant culture, so 0.2 gives "20" on every
-            // device. Missing rates give empty fields.
-            target.LaborRateField = source.LaborRate.HasValue ? (source.LaborRate.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
-            target.PaintLaborRateField = source.PaintLaborRate.HasValue ? (source.PaintLaborRate.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
-            target.PMRateField = source.PMRate.HasValue ? (source.PMRate.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
+            // Labor and P&M rates are amounts; tax fractions become percent text in invariant
+            // culture, so 0.2 gives "20" on every device. Missing rates give empty fields.
+            target.LaborRateField = source.LaborRate.HasValue ? source.LaborRate.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+            target.PaintLaborRateField = source.PaintLaborRate.HasValue ? source.PaintLaborRate.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+            target.PMRateField = source.PMRate.HasValue ? source.PMRate.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
             target.TaxRateField = source.TaxRate.HasValue ? (source.TaxRate.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
             target.TaxRateLaborField = source.TaxRateLabor.HasValue ? (source.TaxRateLabor.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
             target.CreatedDate = source.CreatedDate;
