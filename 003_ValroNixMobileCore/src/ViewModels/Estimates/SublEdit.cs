@@ -179,7 +179,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 			SaveCommand = ReactiveCommand.CreateAsyncTask (async x => await Save ());
 			NavigateBackCommand = ReactiveCommand.CreateAsyncTask (async _ => await Task.FromResult (Unit.Default));
 
-			this.WhenAny(vm => vm.LaborHours, laborHours => { return laborHours.Value.ToString ("D"); }).ToProperty (this, vm => vm.LaborHoursFormatted, out _laborHoursFormatted);
+			this.WhenAny(vm => vm.LaborHours, laborHours => { return laborHours.Value.ToString ("N"); }).ToProperty (this, vm => vm.LaborHoursFormatted, out _laborHoursFormatted);
 			this.WhenAny(vm => vm.Price, price => { return price.Value.ToString ("C"); }).ToProperty (this, vm => vm.PriceFormatted, out _priceFormatted);
 			// IsLoading stays true while either initializing or saving is under way.
 			this.WhenAny(vm => vm.IsInitializing, vm => vm.IsSaving, (isInitializing, isSaving) => isInitializing.Value || isSaving.Value).ToProperty(this, vm => vm.IsLoading, false);
