@@ -117,6 +117,8 @@ namespace ReactiveUI
 
                 var subscription = Observable.Defer(() => _executeAsync(parameter))
                     .ObserveOn(_scheduler)
+                    // The task's one result ends the run, so whoever hears it may run the command again.
+                    .Do(_ => decrement.Disposable = Disposable.Empty)
                     .Finally(() => decrement.Disposable = Disposable.Empty)
                     .Do(_results.OnNext, _exceptions.OnNext)
                     .Subscribe(observer);
