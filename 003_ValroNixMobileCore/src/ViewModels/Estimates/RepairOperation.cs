@@ -644,6 +644,15 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
             EditReplItemCommand = ReactiveCommand.CreateAsyncTask(async x => await Task.FromResult(x as REPLItem));
 
+            // Each listed part's edit button opens that part for editing.
+            this.WhenAnyObservable(x => x.AvailableReplItems.Changed)
+                .Subscribe(_ =>
+                {
+                    _replCommandDisposable.Clear();
+                    foreach (var replItem in AvailableReplItems)
+                        replItem.EditCommand.InvokeCommand(EditReplItemCommand).DisposeWith(_replCommandDisposable);
+                }).DisposeWith(ViewModelBindings);
+
             #endregion
 
             SaveCommand = ReactiveCommand.CreateAsyncTask(this.WhenAnyObservable(x => x.SaveCommand.IsExecuting).ValueIsFalse(), async _ => 
