@@ -64,6 +64,7 @@ namespace ValroNix.Device
                 phone._server = EstimatesApiServer.Program.Start("http://127.0.0.1:0");
                 Environment.SetEnvironmentVariable("VALRONIX_ESTIMATES_API_URL", phone._server.Urls.First() + "/");
                 Environment.SetEnvironmentVariable("VALRONIX_ESTIMATES_SECONDARY_API_URL", phone._server.Urls.First() + "/");
+                Environment.SetEnvironmentVariable("VALRONIX_EXTERNAL_PARTS_API_URL", phone._server.Urls.First() + "/");
                 launcher = typeof(ValroNix.Droid.Activities.SplashScreen);
             }
             else

@@ -53,6 +53,15 @@ namespace EstimatesApiServer
                 return Results.Bytes(bytes, pdf ? "application/pdf" : bytes.Length > 3 && bytes[0] == 0xFF && bytes[1] == 0xD8 ? "image/jpeg" : "image/png");
             });
 
+            // The parts catalogue the app asks for a panel's replacement parts (VALRONIX_EXTERNAL_PARTS_API_URL).
+            app.MapPost("/parts", async (HttpContext ctx) =>
+            {
+                using var reader = new StreamReader(ctx.Request.Body);
+                var ask = JsonConvert.DeserializeObject<ValroNix.Models.ExternalPartsRequestModel>(await reader.ReadToEndAsync());
+                lock (store.Lock)
+                    return Json(store.CatalogueParts(ask));
+            });
+
             app.Map("/api/{name}", async (HttpContext ctx, string name) =>
             {
                 var key = $"{ctx.Request.Method} {name}";

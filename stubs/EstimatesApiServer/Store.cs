@@ -227,6 +227,14 @@ namespace EstimatesApiServer
             return vehicle;
         }
 
+        /// <summary>The catalogue's parts of the panel the app names (its full name ends with the panel's name), for a vehicle with a VIN.</summary>
+        public ExternalPartsResponseModel CatalogueParts(ExternalPartsRequestModel ask)
+        {
+            var parts = All<PartModel>(0).Where(p => !string.IsNullOrEmpty(ask?.VIN) && (ask.PointOfImpact ?? "").EndsWith(Find<PanelModel>(p.PanelId, 0)?.Name ?? "\0"))
+                .Select(p => new ExternalPart { KeyPartNumber = "P" + p.Id, PartType = RepairOperationREPLPartModel.MileRoExternalOEM, Description = p.Name, KeyList = p.Price, BodyLabor = p.LaborHours }).ToList();
+            return new ExternalPartsResponseModel { Parts = parts, ESTIMATE = new List<ExternalPartsEstimate> { new ExternalPartsEstimate { CATEGORIES = new List<ExternalPartsCategory> { new ExternalPartsCategory { PARTS = parts } } } } };
+        }
+
         public VehiclePanelModel VehiclePanelOut(VehiclePanelModel panel)
         {
             var copy = Copy<VehiclePanelModel>(panel);

@@ -136,6 +136,8 @@ namespace ReactiveUI
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
+            // Whoever hears the results may ask CanExecute later: it follows its sources from now on.
+            ConnectCanExecute();
             return _results.Subscribe(observer);
         }
 
