@@ -147,8 +147,15 @@ namespace ValroNix.MobileCore
             Map<EstimateItem, EstimateItemModel>();
             Use<VehicleModel, Vehicle, VehicleModelToVehicle>();
             Map<Vehicle, VehicleModel>();
-            Map<VehicleTypeModel, VehicleType>();
-            Map<VehiclePanelModel, VehiclePanel>();
+            Map<VehicleTypeModel, VehicleType>()
+                .ForMember(d => d.VehicleTypeId, o => o.MapFrom(s => s.Id));
+            Map<VehiclePanelModel, VehiclePanel>()
+                .ForMember(d => d.VehiclePanelId, o => o.MapFrom(s => s.Id))
+                .ForMember(d => d.VehiclePanelName, o => o.MapFrom(s => s.Panel.Name))
+                .ForMember(d => d.PanelLocationType, o => o.MapFrom(s => s.PanelLocation.Location))
+                .ForMember(d => d.PanelSectionType, o => o.MapFrom(s => s.PanelSection.Section));
+            Map<PanelLocationModel, PanelLocation>()
+                .ForMember(d => d.PanelLocationId, o => o.MapFrom(s => s.Id));
             Map<ColorModel, VehicleColor>();
             Map<PhotoModel, PhotoInformation>()
                 .ForMember(d => d.PhotoId, o => o.MapFrom(s => s.Id));
@@ -176,7 +183,9 @@ namespace ValroNix.MobileCore
                 .ForMember(d => d.AddOnId, o => o.MapFrom(s => s.Id));
             Map<RateMatrixSeverityModel, Severity>();
             Map<RateMatrixSizeModel, Size>();
-            Map<RateMatrixPriceModel, Price>();
+            Map<RateMatrixPriceModel, Price>()
+                .ForMember(d => d.SeverityRateMatrixId, o => o.MapFrom(s => s.RateMatrixSeverityId))
+                .ForMember(d => d.SizeRateMatrixId, o => o.MapFrom(s => s.RateMatrixSizeId));
 
             // Repair operations
             Map<PartModel, Part>();
@@ -197,7 +206,8 @@ namespace ValroNix.MobileCore
             Map<RENTARELItem, RepairOperationRENTARELItemModel>();
             Map<RepairOperationRIModel, RI>();
             Map<RepairOperationRIPartModel, RIItem>();
-            Map<RIItem, RepairOperationRIPartModel>();
+            Map<RIItem, RepairOperationRIPartModel>()
+                .ForMember(d => d.Part, o => o.Ignore());
             Map<RepairOperationREPLModel, REPL>();
             Map<RepairOperationREPLPartModel, REPLItem>();
             Map<REPLItem, RepairOperationREPLPartModel>();

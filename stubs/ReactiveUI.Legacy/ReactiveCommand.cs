@@ -117,6 +117,8 @@ namespace ReactiveUI
 
                 var subscription = Observable.Defer(() => _executeAsync(parameter))
                     .ObserveOn(_scheduler)
+                    // The task's one result ends the run, so whoever hears it may run the command again.
+                    .Do(_ => decrement.Disposable = Disposable.Empty)
                     .Finally(() => decrement.Disposable = Disposable.Empty)
                     .Do(_results.OnNext, _exceptions.OnNext)
                     .Subscribe(observer);
@@ -134,6 +136,8 @@ namespace ReactiveUI
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
+            // Whoever hears the results may ask CanExecute later: it follows its sources from now on.
+            ConnectCanExecute();
             return _results.Subscribe(observer);
         }
 

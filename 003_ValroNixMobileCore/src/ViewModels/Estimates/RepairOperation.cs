@@ -397,7 +397,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             NklSize = new Size { RateMatrixId = -1 };
             QtrSize = new Size { RateMatrixId = -1 };
             HalfSize = new Size { RateMatrixId = -1 };
-            AvailableAddOns = new ReactiveList<RateMatrix.AddOn>();
+            AvailableAddOns = new ReactiveList<RateMatrix.AddOn> { ChangeTrackingEnabled = true };
             OriginalAddOns = new ReactiveList<ViewModels.RepairOperation.AddOn>();
             SelectedAddOnIds = new ReactiveList<int>();
             PanelRiParts = new ReactiveList<Part>();
@@ -643,6 +643,15 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             }).DisposeWith(ViewModelBindings);
 
             EditReplItemCommand = ReactiveCommand.CreateAsyncTask(async x => await Task.FromResult(x as REPLItem));
+
+            // Each listed part's edit button opens that part for editing.
+            this.WhenAnyObservable(x => x.AvailableReplItems.Changed)
+                .Subscribe(_ =>
+                {
+                    _replCommandDisposable.Clear();
+                    foreach (var replItem in AvailableReplItems)
+                        replItem.EditCommand.InvokeCommand(EditReplItemCommand).DisposeWith(_replCommandDisposable);
+                }).DisposeWith(ViewModelBindings);
 
             #endregion
 
