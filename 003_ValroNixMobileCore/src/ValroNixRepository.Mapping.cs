@@ -147,7 +147,8 @@ namespace ValroNix.MobileCore
             Map<EstimateItem, EstimateItemModel>();
             Use<VehicleModel, Vehicle, VehicleModelToVehicle>();
             Map<Vehicle, VehicleModel>();
-            Map<VehicleTypeModel, VehicleType>();
+            Map<VehicleTypeModel, VehicleType>()
+                .ForMember(d => d.VehicleTypeId, o => o.MapFrom(s => s.Id));
             Map<VehiclePanelModel, VehiclePanel>();
             Map<ColorModel, VehicleColor>();
             Map<PhotoModel, PhotoInformation>()

@@ -345,7 +345,13 @@ namespace EstimatesApiServer
 
             // Estimates
             ["GET GetEstimate"] = c => Summary(Estimate(c), c.Co),
-            ["POST AddEstimate"] = c => AddEstimate(c, c.B<EstimateModel>() ?? throw new ApiError(400, "No estimate sent.")),
+            ["POST AddEstimate"] = c =>
+            {
+                // A new estimate starts with the user's rates; what the app sends stands over them.
+                var e = NewEstimate(c, null, null, null);
+                CopySerializer.Populate((c.B<EstimateModel>() == null ? throw new ApiError(400, "No estimate sent.") : c.Body).CreateReader(), e);
+                return AddEstimate(c, e);
+            },
             ["POST AddEstimateFromVin"] = c =>
             {
                 var vin = c.Q<string>("vin");

@@ -410,18 +410,18 @@ namespace ValroNix.Droid.Fragments.Estimate
 						"Previous Estimate Found",
 						"This vehicle is already being estimated. Would you like to create a new estimate or view a previous estimate?",
                         "Create New",
-                        null,
                         "View Previous",
+                        null,
                         Colors.Orange.ToNative()
 					);
 
-					// Left creates a new estimate and Right filters the list to this VIN.
+					// Left creates a new estimate and Primary (the second button) filters the list to this VIN.
 					// Dismissing the dialog any other way does nothing.
 					if (alertResult == SelectedModalAlertViewButton.Left)
 					{
 						ViewModel.CreateNewEstimateFromScannedVinCommand.Execute(null);
 					}
-                    else if (alertResult == SelectedModalAlertViewButton.Right)
+                    else if (alertResult == SelectedModalAlertViewButton.Primary)
 					{
 						ViewModel.FilterByVinCommand.Execute(null);
 					}
