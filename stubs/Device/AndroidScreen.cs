@@ -249,6 +249,10 @@ namespace ValroNix.Device
                 case Android.Webkit.WebView web:
                     // A tap is a tap on the page's file input.
                     return new Item { Text = web.Url, Line = $"{type} \"{web.Url}\"" + (web.ChosenFiles == null ? "" : $" file: {web.ChosenFiles}"), Tap = web.ChooseFiles };
+                case DatePicker picker:
+                    // type DatePicker yyyy-mm-dd: the user turns the picker's wheels to that date.
+                    return new Item { Line = $"{type} \"{picker.DateTime:yyyy-MM-dd}\"", Type = text =>
+                        { var date = DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture); picker.UpdateDate(date.Year, date.Month - 1, date.Day); } };
                 case ViewGroup _ when view.Tag is Android.Gms.Maps.GoogleMap map:
                     return new Item { Line = $"Map ({string.Join("; ", map.Markers.Select(m => $"{m.Position.Latitude}, {m.Position.Longitude}").Concat(map.Circles.Select(c => $"circle at {c.Center.Latitude}, {c.Center.Longitude}")))})" };
                 case ViewGroup _:

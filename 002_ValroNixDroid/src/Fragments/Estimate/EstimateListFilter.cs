@@ -85,6 +85,7 @@ namespace ValroNix.Droid.Fragments.Estimate
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            HasOptionsMenu = true;
             // Both loads start before the view exists, so the spinner sources and project/site
             // data can arrive while the layout is inflated. Bindings in BindControls then pick up
             // whatever values are already present.

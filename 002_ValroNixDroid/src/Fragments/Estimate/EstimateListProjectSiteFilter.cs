@@ -109,9 +109,8 @@ namespace ValroNix.Droid.Fragments.Estimate
                 x => x != null ? ViewModel.ProjectFilter.ProjectId == x.ProjectId : false,
                 x=>x.Name).DisposeWith(ControlBindings.Value);
 
-            // Not registered with ControlBindings, unlike the surrounding subscriptions.
             _siteList.Bind(new ReactiveListAdapter<Site>(ViewModel.AvailableProjectSites,
-                (viewModel, parent) => new SelectableSiteView(viewModel, Activity, parent)));
+                (viewModel, parent) => new SelectableSiteView(viewModel, Activity, parent))).DisposeWith(ControlBindings.Value);
 
             _siteList.Events().ItemClick.ObserveOn(RxApp.MainThreadScheduler).Subscribe(e =>
             {
