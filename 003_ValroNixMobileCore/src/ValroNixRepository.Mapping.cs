@@ -146,7 +146,8 @@ namespace ValroNix.MobileCore
             Map<Estimate, EstimateSettingsModel>();
             Map<EstimateItem, EstimateItemModel>();
             Use<VehicleModel, Vehicle, VehicleModelToVehicle>();
-            Map<Vehicle, VehicleModel>();
+            Map<Vehicle, VehicleModel>()
+                .ForMember(d => d.Id, o => o.MapFrom(s => s.VehicleId));
             Map<VehicleTypeModel, VehicleType>()
                 .ForMember(d => d.VehicleTypeId, o => o.MapFrom(s => s.Id));
             Map<VehiclePanelModel, VehiclePanel>();

@@ -39,6 +39,8 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel.Vehicles {
             target.Plate = source.Plate;
             target.Stock = source.Stock;
             target.JobNumber = source.JobNumber;
+            target.State = source.State;
+            target.Mileage = source.Mileage;
         }
         #endregion
     }
