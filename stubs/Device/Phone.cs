@@ -267,7 +267,7 @@ namespace ValroNix.Device
 
         /// <summary>
         /// Lets the app run until it has been idle for the quiet time: nothing queued or due soon, and no
-        /// async call still awaiting, unless it awaits the user's answer to a dialog.
+        /// async call still awaiting, unless it awaits the user's answer to a dialog or to the barcode scan screen.
         /// </summary>
         void WaitIdle(TimeSpan quiet, TimeSpan limit)
         {
@@ -275,7 +275,8 @@ namespace ValroNix.Device
             var end = DateTime.UtcNow + limit;
             while (DateTime.UtcNow < end)
             {
-                var idle = OnMain(() => Looper.MainLooper.IsIdle(Soon, ActivityThread.Dialogs.OfType<AlertDialog>().Any(d => !(d is ProgressDialog))));
+                var idle = OnMain(() => Looper.MainLooper.IsIdle(Soon, ActivityThread.Dialogs.OfType<AlertDialog>().Any(d => !(d is ProgressDialog)) ||
+                    ActivityThread.TopActivity is ZXing.Mobile.ScanActivity));
                 if (!idle)
                 {
                     since = DateTime.UtcNow;
