@@ -256,7 +256,8 @@ namespace EstimatesApiServer
                 else
                     Replace(commission, c.Co);
                 if (!TechAssigned(commission.EstimateId, commission.AccountId, c.Co))
-                    Add(new TechAssignmentModel { AccountId = commission.AccountId, EstimateId = commission.EstimateId }, c.Co);
+                    Add(new TechAssignmentModel { AccountId = commission.AccountId, EstimateId = commission.EstimateId, TechAssignmentRENTARELModels = new List<TechAssignmentRENTARELModel>(),
+                        TechAssignmentREPLModels = new List<TechAssignmentREPLModel>(), TechAssignmentRIModels = new List<TechAssignmentRIModel>() }, c.Co);
             }
             return commissions;
         }
@@ -526,7 +527,10 @@ namespace EstimatesApiServer
             },
 
             // Notes
-            ["GET GetNotes"] = c => All<NoteModel>(c.Co).Where(n => n.Type == c.Q<NoteType>("noteType") && n.EntityId == c.Id("entityId")).OrderByDescending(n => n.TakenDate).ToList(),
+            // Email_Search asks for every mail log of the estimate: its e-mails and its work-file mails.
+            ["GET GetNotes"] = c => All<NoteModel>(c.Co).Where(n => (n.Type == c.Q<NoteType>("noteType")
+                || c.Q<NoteType>("noteType") == NoteType.Email_Search && (n.Type == NoteType.EmailEstimateLog || n.Type == NoteType.EmailLog))
+                && n.EntityId == c.Id("entityId")).OrderByDescending(n => n.TakenDate).ToList(),
             ["POST AddNote"] = c =>
             {
                 var note = c.B<NoteModel>();
@@ -784,7 +788,11 @@ namespace EstimatesApiServer
                     };
                 }).ToList();
             },
-            ["GET GetTechAssignmentsByEstimate"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).ToList(),
+            ["GET GetTechAssignmentsByEstimate"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).Select(t =>
+            {
+                t.Account = AccountById(t.AccountId);
+                return t;
+            }).ToList(),
             ["GET GetTechAssignmentsByEstimateAndAccount"] = c => All<TechAssignmentModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId") && t.AccountId == c.Id("accountId")).ToList(),
             ["GET GetTechCommissionsByEstimate"] = c => All<TechCommissionModel>(c.Co).Where(t => t.EstimateId == c.Id("estimateId")).Select(t =>
             {
