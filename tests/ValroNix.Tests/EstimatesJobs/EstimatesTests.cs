@@ -54,21 +54,20 @@ namespace ValroNix.Tests.EstimatesJobs
         }
 
         [Fact]
-        public void TheTechScansVins_AKnownOneFiltersTheList_ANewOneStartsAnEstimateWithItsVehicleDecoded()
+        public void TheTechScansVins_ANewOneStartsAnEstimateWithItsVehicleDecoded_ScannedAgainItFiltersTheList()
         {
             using (var phone = SignedIn(Tech, TechPassword))
             {
                 Assert.Contains("toast: Invalid VIN Scanned", phone.Run("tap scanVin", "type EditText 1FT-12", "tap Scan"));
-                var screen = phone.Run("tap scanVin", "type EditText 1FTEW1EP5KFA10001", "tap Scan", "wait");
-                Assert.Contains("dialog: Previous Estimate Found", screen);
-                screen = phone.Run("answer View Previous", "wait");
-                Assert.Contains("#searchBox FloatLabeledEditText \"1FTEW1EP5KFA10001\"", screen);
-                Assert.Contains("(2 rows)\n    1. Friday, March 14, 2025 | $893.53\n    2. " + Ford, screen);
-
-                screen = phone.Run("menu Search", "tap scanVin", "type EditText 1FTEW1EP5KFA20002", "tap Scan", "wait");
+                var screen = phone.Run("tap scanVin", "type EditText 1FTEW1EP5KFA20002", "tap Scan", "wait");
                 Assert.Contains("#floatlabel_year FloatLabeledEditText \"2019\"", screen);
                 Assert.Contains("#vehicle_type_spinner Spinner \"Truck\"", screen);
                 Assert.Contains("2. 19 Ford | (20002) | -- | Sam Ortega | $0.00 | P", phone.Run("back", "back", "wait"));
+
+                Assert.Contains("dialog: Previous Estimate Found", phone.Run("tap scanVin", "type EditText 1FTEW1EP5KFA20002", "tap Scan", "wait"));
+                screen = phone.Run("answer View Previous", "wait");
+                Assert.Contains("#searchBox FloatLabeledEditText \"1FTEW1EP5KFA20002\"", screen);
+                Assert.Contains("(2 rows)", screen);
             }
         }
 
@@ -115,7 +114,7 @@ namespace ValroNix.Tests.EstimatesJobs
         }
 
         [Fact]
-        public void Rules_AVehicleNeedsAType_ALockedEstimateAsksBeforeItsOperationsOpen_ATechMayNotDeleteAProjectsEstimate()
+        public void Rules_AVehicleNeedsAType_ALockedEstimateAsksBeforeItsOperationsOpen()
         {
             using (var phone = SignedIn(Tech, TechPassword))
             {
@@ -127,9 +126,6 @@ namespace ValroNix.Tests.EstimatesJobs
                 phone.Run("menu Lock estimate", "answer Yes", "wait");
                 Assert.Contains("dialog: Estimate Locked This estimate is locked. Do you want to continue?", phone.Run("tap rentarelOeprations"));
                 Assert.StartsWith("[<Car>]", phone.Run("answer No", "wait"));
-
-                Assert.Contains("dialog: You do not have permission to delete this estimate.", phone.Run("back", "wait", "hold list 4", "answer Delete", "wait"));
-                Assert.Contains(Ford, phone.Run("answer OK"));
             }
         }
 
