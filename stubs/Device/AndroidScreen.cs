@@ -34,6 +34,7 @@ namespace ValroNix.Device
             public Action Enter;
             public Action Scroll;
             public Action<string> Draw;
+            public int Rows = int.MaxValue;
         }
 
         static Dictionary<int, string> _ids;
@@ -65,7 +66,17 @@ namespace ValroNix.Device
 
         public static string Act(string verb, string rest, Activity activity)
         {
-            var items = Collect(activity);
+            // An open dialog takes the touches: only its views and buttons answer to names.
+            var dialog = ActivityThread.Dialogs.OfType<AlertDialog>().LastOrDefault();
+            var items = dialog == null ? Collect(activity) : new List<Item>();
+            if (dialog != null)
+            {
+                if (dialog.ContentView != null)
+                {
+                    Walk(dialog.ContentView, items, 0);
+                }
+                items.AddRange(dialog.Buttons.Select(b => new Item { Text = b, Line = "[" + b + "]", Tap = () => dialog.Answer(b) }));
+            }
             var (name, argument) = FormsScreen.Split(rest, verb == "type" || verb == "draw" ? 1 : verb == "pick" || verb == "hold" ? -1 : 0);
             var candidates = verb == "menu" ? items.Where(i => i.Menu).ToList() : items.Where(i => !i.Menu || verb == "tap").ToList();
             // By id name first, then by the text the user reads (a view before a row of a list), then by hint.
@@ -84,10 +95,11 @@ namespace ValroNix.Device
                 case "type" when item.Type != null:
                     item.Type(argument);
                     return null;
-                case "pick" when item.Pick != null && int.TryParse(argument, out var row):
+                // A finger can't touch a row past the list's last one.
+                case "pick" when item.Pick != null && int.TryParse(argument, out var row) && row >= 1 && row <= item.Rows:
                     item.Pick(row);
                     return null;
-                case "hold" when item.Hold != null && int.TryParse(argument, out var held):
+                case "hold" when item.Hold != null && int.TryParse(argument, out var held) && held >= 1 && held <= item.Rows:
                     item.Hold(held);
                     return null;
                 case "enter" when item.Enter != null:
@@ -203,7 +215,8 @@ namespace ValroNix.Device
                     {
                         Text = selected,
                         Line = $"{type} \"{selected}\" ({string.Join(" | ", options.Select((o, i) => (i + 1) + ". " + o))})",
-                        Pick = row => spinner.SetSelection(row - 1)
+                        Pick = row => spinner.SetSelection(row - 1),
+                        Rows = spinner.RowCount
                     };
                 case AbsListView list:
                     return new Item
@@ -211,13 +224,15 @@ namespace ValroNix.Device
                         Line = $"{type} ({list.RowCount} rows)",
                         Pick = row => list.PerformItemClick(list.GetRowView(row - 1), row - 1, list.GetItemIdAtPosition(row - 1)),
                         Hold = row => list.PerformItemLongClick(row - 1),
-                        Scroll = () => list.ScrollByPages(1)
+                        Scroll = () => list.ScrollByPages(1),
+                        Rows = list.RowCount
                     };
                 case ViewPager pager:
                     return new Item
                     {
                         Line = $"{type} (page {pager.CurrentItem + 1} of {pager.Adapter?.Count ?? 0})",
-                        Pick = page => pager.CurrentItem = page - 1
+                        Pick = page => pager.CurrentItem = page - 1,
+                        Rows = pager.Adapter?.Count ?? 0
                     };
                 case CompoundButton button:
                     return new Item

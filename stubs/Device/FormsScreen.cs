@@ -28,6 +28,7 @@ namespace ValroNix.Device
             public Action<int> Pick;
             public Action<int> Hold;
             public Action<int, int> Drag;
+            public int Rows = int.MaxValue;
             public string Tabs;
             public bool Toolbar;
             public bool Hidden;
@@ -78,10 +79,11 @@ namespace ValroNix.Device
                 case "type" when item.Type != null:
                     item.Type(argument);
                     return null;
-                case "pick" when item.Pick != null && int.TryParse(argument, out var row):
+                // A finger can't touch a row past the list's last one.
+                case "pick" when item.Pick != null && int.TryParse(argument, out var row) && row >= 1 && row <= item.Rows:
                     item.Pick(row);
                     return null;
-                case "hold" when item.Hold != null && int.TryParse(argument, out var held):
+                case "hold" when item.Hold != null && int.TryParse(argument, out var held) && held >= 1 && held <= item.Rows:
                     item.Hold(held);
                     return null;
                 case "drag" when item.Drag != null && argument.Split(' ') is [var from, var to] && int.TryParse(from, out var a) && int.TryParse(to, out var b):
@@ -258,7 +260,7 @@ namespace ValroNix.Device
                     return new Item { Line = "CheckBox " + (check.IsChecked ? "checked" : "unchecked"), Tap = Enabled(check, () => check.IsChecked = !check.IsChecked) };
                 case Picker picker:
                     return new Item { Text = picker.Title, Line = $"Picker \"{picker.SelectedItem ?? picker.Items.ElementAtOrDefault(picker.SelectedIndex)}\"{Hint(picker.Title)}",
-                        Pick = row => picker.SelectedIndex = row - 1 };
+                        Pick = row => picker.SelectedIndex = row - 1, Rows = picker.Items.Count };
                 case DatePicker date:
                     return new Item { Line = $"DatePicker {date.Date:d}" };
                 case Label label when !string.IsNullOrEmpty(label.Text ?? label.FormattedText?.ToString()) || tap != null:
@@ -270,7 +272,7 @@ namespace ValroNix.Device
                 case ActivityIndicator spinner when spinner.IsRunning:
                     return new Item { Line = "ActivityIndicator running" };
                 case ListView list:
-                    return new Item { Line = "ListView", Pick = row => Rows(list).ElementAtOrDefault(row - 1).Tap?.Invoke(), Hold = row => Hold(list, row),
+                    return new Item { Line = "ListView", Pick = row => Rows(list).ElementAtOrDefault(row - 1).Tap?.Invoke(), Hold = row => Hold(list, row), Rows = Rows(list).Count(),
                         Drag = (from, to) => (Platform.GetRenderer(list) as Android.Views.ViewGroup)?.GetChildAt(0).ToDraggable()?.MoveRow(from - 1, to - 1) };
                 case TableView _:
                     return new Item { Line = "TableView" };

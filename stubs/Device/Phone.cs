@@ -161,7 +161,8 @@ namespace ValroNix.Device
                 case "enter":
                 case "scroll":
                 case "draw":
-                    return ActivityThread.TopActivity is FormsAppCompatActivity
+                    // A dialog over a Forms page takes the touches as an Android one does.
+                    return ActivityThread.TopActivity is FormsAppCompatActivity && !ActivityThread.Dialogs.OfType<AlertDialog>().Any()
                         ? FormsScreen.Act(verb, rest)
                         : ActivityThread.TopActivity != null ? AndroidScreen.Act(verb, rest, ActivityThread.TopActivity) : "nothing on screen to " + verb;
                 default:

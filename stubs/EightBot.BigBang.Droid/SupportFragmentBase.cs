@@ -3,8 +3,8 @@
 // derived screen inflates) -> OnViewCreated: SetupUserInterface(view), UserInterfaceSetup telling
 // whether it already ran for that same view -> OnResume: the activity hears the home button does not open
 // the drawer (screens that want it say so in BindControls), BindControls runs when the bindings are not
-// alive, then Activated fires. The bindings (ControlBindings) end when the fragment pauses unless
-// MaintainBindings is set, and always when its view is destroyed; ControlReferences end with the view.
+// alive, then Activated fires. The bindings (ControlBindings) end when the fragment pauses or its view is
+// destroyed unless MaintainBindings is set, and always when it is destroyed; ControlReferences end with the view.
 // CreateOptionsMenuCompleted fires at the end of OnCreateOptionsMenu. SwitchToFragment pushes a screen
 // onto the back stack in the activity's main container; the activity's back key asks
 // ProcessBackButtonPressed first. Objects handed between screens are kept for the whole app.
@@ -79,7 +79,7 @@ namespace EightBot.BigBang.Droid.Fragments
 
         public Lazy<CompositeDisposable> ControlReferences { get; private set; } = NewDisposables();
 
-        /// <summary>Keeps the bindings alive while the fragment is paused (not once its view is destroyed).</summary>
+        /// <summary>Keeps the bindings alive while the fragment is paused and its view destroyed, until the fragment is destroyed.</summary>
         public bool MaintainBindings { get; set; }
 
         /// <summary>True while SetupUserInterface runs again for the view it already set up.</summary>
@@ -130,13 +130,22 @@ namespace EightBot.BigBang.Droid.Fragments
 
         public override void OnDestroyView()
         {
-            DisposeBindings();
+            if (!MaintainBindings)
+            {
+                DisposeBindings();
+            }
             if (ControlReferences.IsValueCreated)
             {
                 ControlReferences.Value.Dispose();
                 ControlReferences = NewDisposables();
             }
             base.OnDestroyView();
+        }
+
+        public override void OnDestroy()
+        {
+            DisposeBindings();
+            base.OnDestroy();
         }
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)

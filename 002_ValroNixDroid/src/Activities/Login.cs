@@ -68,9 +68,10 @@ namespace ValroNix.Droid.Activities
                 .Subscribe(isLoading => loading.Visibility = isLoading ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone)
                 .DisposeWith(ControlBindings.Value);
 
-            // The first values are the empty form (or the stored login): messages start with typing.
-            this.WhenAnyValue(x => x.ViewModel.LoginInformation.UserName, x => x.ViewModel.LoginInformation.Password)
-                .Skip(1)
+            // The first values of each login shown are the empty form, or the stored login once it has loaded: messages start with the user's first edit.
+            this.WhenAnyValue(x => x.ViewModel.LoginInformation)
+                .Select(login => login.WhenAnyValue(x => x.UserName, x => x.Password).Skip(1))
+                .Switch()
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(_ =>
                 {

@@ -49,6 +49,8 @@ namespace ValroNix.Droid.Fragments
         public override void OnResume()
         {
             base.OnResume();
+            // The kept title binding sets the title once; a panel's screen replaces it, so it is set again on return.
+            Activity.ActionBar.Title = ViewModel.Title;
             Activity.ActionBar.SetDisplayHomeAsUpEnabled(true);
             HasOptionsMenu = true;
             ViewModel.LoadCommand.ExecuteIfCan();

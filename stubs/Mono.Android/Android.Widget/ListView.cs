@@ -114,7 +114,7 @@ namespace Android.Widget
                     _adapter.DataSetChanged += OnDataSetChanged;
                 }
                 RaisePropertyChanged("Adapter");
-                LayoutChildren();
+                RequestLayoutPass();
             }
         }
 
@@ -466,7 +466,7 @@ namespace Android.Widget
             {
                 _unselectable.Add(v);
             }
-            LayoutChildren();
+            RequestLayoutPass();
         }
 
         bool RemoveRow(List<View> rows, View v)
@@ -476,7 +476,7 @@ namespace Android.Widget
                 return false;
             }
             _unselectable.Remove(v);
-            LayoutChildren();
+            RequestLayoutPass();
             return true;
         }
 

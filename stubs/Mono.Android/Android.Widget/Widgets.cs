@@ -21,6 +21,8 @@ namespace Android.Widget
         string _hint;
         string _error;
         IInputFilter[] _filters = new IInputFilter[0];
+        System.Collections.Generic.IReadOnlyList<Android.Text.Style.URLSpan> _links;
+        IMovementMethod _movementMethod;
 
         public TextView(Context context) : base(context)
         {
@@ -44,13 +46,22 @@ namespace Android.Widget
         public string Text
         {
             get => _text;
-            set => Set(ref _text, _filters.Aggregate(value, (text, filter) => text == null ? null : filter.FilterFormatted(new Java.Lang.String(text), 0, text.Length, null, 0, 0)?.ToString() ?? text));
+            set
+            {
+                _links = null;
+                Set(ref _text, _filters.Aggregate(value, (text, filter) => text == null ? null : filter.FilterFormatted(new Java.Lang.String(text), 0, text.Length, null, 0, 0)?.ToString() ?? text));
+            }
         }
 
+        /// <summary>The text; markup from Html.FromHtml keeps its links.</summary>
         public Java.Lang.ICharSequence TextFormatted
         {
             get => _text == null ? null : new Java.Lang.String(_text);
-            set => Text = value?.ToString();
+            set
+            {
+                Text = value?.ToString();
+                _links = (value as Html.Spanned)?.Links;
+            }
         }
 
         public string Hint
@@ -77,7 +88,16 @@ namespace Android.Widget
         /// <summary>The keyboard's action key for this field (android:imeOptions).</summary>
         public ImeAction ImeOptions { get; set; } = ImeAction.Unspecified;
 
-        public IMovementMethod MovementMethod { get; set; }
+        /// <summary>LinkMovementMethod makes the view clickable, and a tap on it follows its link, as on Android.</summary>
+        public IMovementMethod MovementMethod
+        {
+            get => _movementMethod;
+            set
+            {
+                _movementMethod = value;
+                Clickable |= value != null;
+            }
+        }
 
         public float TextSize { get; private set; } = 14;
 
@@ -104,6 +124,17 @@ namespace Android.Widget
         public void SetHintTextColor(Color color) => HintTextColor = color;
 
         public void SetTextIsSelectable(bool selectable) => TextIsSelectable = selectable;
+
+        /// <summary>A finger lifted on a text with links and LinkMovementMethod follows the link (this phone lays out no text: the first).</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action != MotionEventActions.Up || !(_movementMethod is LinkMovementMethod) || !(_links?.Count > 0))
+            {
+                return base.OnTouchEvent(e);
+            }
+            _links[0].OnClick(this);
+            return true;
+        }
 
         /// <summary>The keyboard's action key pressed in this field: the listener hears it with the field's action.</summary>
         public bool OnEditorAction(ImeAction action)

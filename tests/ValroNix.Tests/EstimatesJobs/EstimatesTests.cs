@@ -20,11 +20,10 @@ namespace ValroNix.Tests.EstimatesJobs
         {
             using (var phone = SignedIn())
             {
-                // Right after sign-in a page the list pulls while it first loads can show twice for a moment (left as the
-                // code has it), so the whole list is read once a search has been cleared.
+                Assert.Contains("(5 rows)\n    1. Friday, March 14, 2025 | $893.53\n    2. " + Ford + "\n    3. Monday, March 10, 2025 | $416.76", phone.Run("wait"));
                 var screen = phone.Run("menu Search", "type searchBox civic", "enter searchBox", "wait");
                 Assert.Contains("(2 rows)\n    1. Monday, March 10, 2025 | $156.96\n    2. 19 Honda Civic | (50002) | Sunrise Motors | Taylor Brooks | $156.96 | P", screen);
-                Assert.Contains("(5 rows)\n    1. Friday, March 14, 2025 | $893.53\n    2. " + Ford + "\n    3. Monday, March 10, 2025 | $416.76", phone.Run("tap searchBoxClear", "wait"));
+                Assert.Contains("(5 rows)", phone.Run("tap searchBoxClear", "wait"));
 
                 for (var i = 0; i < 8; i++)
                     phone.Run(new[] { "menu Add estimate" }.Concat(Car).Append("back").ToArray());

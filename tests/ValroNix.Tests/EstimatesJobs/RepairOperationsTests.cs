@@ -46,7 +46,7 @@ namespace ValroNix.Tests.EstimatesJobs
             {
                 phone.Run("tap repairoperation_addcustomri_button", "wait", "pick selectATemplate 2", "type name Grille", "type laborHours 1.5");
                 var screen = phone.Run("menu Save", "wait");
-                Assert.Contains("1. [x] Grille | 1.5", screen);
+                Assert.Contains("3. [x] Grille | 1.5", screen);
                 Assert.Contains(Price + "\"$441.25\"", screen);
 
                 phone.Run("tap repairoperation_addcustomrepl_button", "wait", "pick author 2", "type name Hood emblem", "type price 40", "type quantity 2");

@@ -35,7 +35,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = Drawer(phone, "Logout");
                 Assert.StartsWith("[Login]", screen);
                 Assert.Contains("#Login_username FloatLabeledEditText \"" + Owner + "\"", screen);
-                Assert.Contains("#Login_password FloatLabeledEditText \"\"", screen);
+                Assert.Contains("#Login_password FloatLabeledEditText \"\" [Password]\n", screen);
             }
             using (var phone = Start())
             {
