@@ -69,8 +69,8 @@ namespace ValroNix.MobileCore
                     // the check.
                     if (result.Response.Equals("{\"Message\":\"Error duplicate.\"}", StringComparison.OrdinalIgnoreCase))
                     {
-                        // This throw happens inside the try, so the catch below swallows it and
-                        // the caller gets null, the same as for any other failure.
+                        // The catch below lets this exception through, so the caller learns of
+                        // the duplicate; any other failure gives null.
                         throw new DuplicateInvoiceNumberException();
                     }
 
@@ -80,7 +80,7 @@ namespace ValroNix.MobileCore
                 var mapper = new InvoiceModelToInvoice();
                 return mapper.Map(result.Result);
             }
-            catch
+            catch (Exception e) when (!(e is DuplicateInvoiceNumberException))
             {
                 return null;
             }

@@ -4,7 +4,8 @@ namespace EightBot.BigBang.Droid.Enums
     /// <summary>
     /// The answer to ModalAlertDialog.ShowModalAlertViewAsync(context, title, promptText, first, second,
     /// third). The names come from several generations of callers; a name has the value of the button
-    /// its callers mean by it. The first text (shown as the neutral button): Button1, ButtonOne, OK,
+    /// its callers mean by it. The first text (shown as the neutral button): Button1
+    /// (Invoicing/EditNewInvoice: "Button1 is the first button passed in"), ButtonOne, OK,
     /// Positive (Quotes/AddEditQuote "Single"; Estimate/EstimateContactList neutralButtonText Ok),
     /// Left and LeftButton (Estimate/EstimateList: "Left is the Yes button, since the buttons are passed
     /// as left, middle and right"; Invoicing/InvoiceDetails), Middle (Sites/SiteList: "Ok is passed as
@@ -12,7 +13,7 @@ namespace EightBot.BigBang.Droid.Enums
     /// Projects/ProjectList, ProjectSiteUsers/*, Estimate/AddEditVehicle "Yes"), Secondary
     /// (Estimate/EmailEstimateContainer "Lock Estimate") and SecondaryButton
     /// (Estimate/EstimateListProjectSiteSelection "Yes"). The second text (the positive button): Button2
-    /// (Invoicing/EditNewInvoice: "Button2 is the second button passed in"; EstimatesMenu "REJECT"),
+    /// (EstimatesMenu "REJECT"),
     /// Negative (AddEditQuote "Per Vehicle") and Primary (Estimate/RepairOperation "Clear All Panel
     /// Data"). The third text (the negative button) or closing the dialog: Cancel (Invoicing/SplitPayment:
     /// "The No button maps to Cancel"; default).

@@ -496,7 +496,11 @@ namespace EstimatesApiServer
             invoice.Number = number > 0 ? number : invoice.Number;
             Add(invoice, company);
             if (invoice.QuoteId is int q)
+            {
                 Get<QuoteModel>(q, company).IsInvoiced = true;
+                // A quote's invoice comes back with its quote and the quote's estimates (the app mails the invoice to their contacts).
+                invoice.Quote = QuoteOut(q, company);
+            }
             return invoice;
         }
 

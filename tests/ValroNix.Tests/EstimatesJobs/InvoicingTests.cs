@@ -19,12 +19,12 @@ namespace ValroNix.Tests.EstimatesJobs
         static string Panels(IsolatedPhone phone, string estimate) =>
             phone.Run(estimate, "tap createEditInvoiceButton", "wait", "answer Do Nothing", "wait");
 
-        /// <summary>An invoice of the estimate's panels as they come, saved, back on the estimate list.</summary>
+        /// <summary>An invoice of the estimate's panels as they come, saved, not mailed, back on the estimate list.</summary>
         static void Invoice(IsolatedPhone phone, string estimate)
         {
             Panels(phone, estimate);
             Assert.Contains("dialog: Send Invoice", phone.Run("menu Save", "wait", "menu Save", "wait"));
-            phone.Run("answer OK", "wait");
+            phone.Run("answer No", "wait");
         }
 
         /// <summary>Every screen the commands give, one after the other (a line that shows once, like printed:, is on one of them).</summary>
@@ -52,7 +52,10 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = phone.Run("tap edit_invoice_total_price", "type edit_invoice_total_price 120", "tap edit_invoice_number", "type edit_invoice_number 1050",
                     "tap edit_invoice_discount", "wait", "menu Save", "wait");
                 Assert.Contains("dialog: Send Invoice The invoice has been created.", screen);
-                Assert.Contains("19 Honda Civic | (50002) | Sunrise Motors | Taylor Brooks | $156.96 | P | 1050", phone.Run("answer OK", "wait"));
+                Assert.Contains("tabs: *Estimate Contacts", phone.Run("answer OK", "wait"));
+                var mails = Mails(() => screen = phone.Run("pick selectableContacts_ContactList 1", "menu Save", "wait"));
+                Assert.Contains("[mail to ap@sunrise-motors.example] Invoice 1050 from Taylor Brooks, total 124.11", mails);
+                Assert.Contains("19 Honda Civic | (50002) | Sunrise Motors | Taylor Brooks | $156.96 | P | 1050", screen);
 
                 screen = Invoices(phone);
                 Assert.Contains("#InvoicingAmountValue TextView \"$124.11\"", screen);
@@ -119,7 +122,10 @@ namespace ValroNix.Tests.EstimatesJobs
 
                 phone.Run("back", "back", "wait");
                 Drawer(phone, "Estimates");
-                Invoice(phone, Camry);
+                Panels(phone, Camry);
+                screen = phone.Run("menu Save", "wait", "type edit_invoice_number 1001", "menu Save", "wait");
+                Assert.Contains("dialog: Duplicate Invoice This invoice number is already in use. Please change the number. [OK]", screen);
+                phone.Run("answer OK", "answer OK", "type edit_invoice_number 1002", "menu Save", "wait", "answer No", "wait");
                 screen = phone.Run(Camry + " | 1002", "tap createEditInvoiceButton", "wait", "tap Void invoice", "answer Yes", "wait");
                 Assert.Contains("#noNotes TextView \"No notes\"", screen);
                 screen = phone.Run("type newNote Customer cancelled the repair", "menu Save", "wait");
@@ -128,8 +134,9 @@ namespace ValroNix.Tests.EstimatesJobs
                 phone.Run("back", "wait");
                 Assert.Contains("(0 rows)", Invoices(phone));
                 Assert.Contains("1. 1001 | Sunrise Motors | '19 Honda Civic    Stock: S-2240 | $0.00", phone.Run("tap InvoicingListFilterAll", "wait"));
+                Assert.Contains("#lvCommon PagedListView (0 rows)", phone.Run("menu Pay in full", "wait"));
 
-                phone.Run("back", "wait");
+                phone.Run("back", "back", "wait");
                 Drawer(phone, "Logout");
                 SignIn(phone, Owner, OwnerPassword);
                 screen = phone.Run(Civic + " | 1001", "tap createEditInvoiceButton", "wait");

@@ -46,13 +46,19 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("dialog: Create Invoice Would you like to create a single invoice or an invoice per vehicle?", screen);
                 screen = phone.Run("answer Single", "wait");
                 Assert.Contains("[New Invoice]", screen);
+                Assert.Contains("#edit_invoice_total_price FloatLabeledEditText \"400.00\"", screen);
                 Assert.Contains("dialog: Send Invoice", phone.Run("menu Save", "wait"));
-                Assert.Contains("#List ListView (0 rows)", phone.Run("answer OK", "wait"));
+                Assert.Contains("tabs: *Estimate Contacts", phone.Run("answer OK", "wait"));
+                mails = Mails(() => screen = phone.Run("pick selectableContacts_ContactList 1", "menu Save", "wait"));
+                Assert.Contains("[mail to ap@sunrise-motors.example] Invoice 1001 from Taylor Brooks", mails);
+                Assert.Contains("#List ListView (0 rows)", screen);
                 Assert.Contains("2. " + Quote, phone.Run("tap AllQuotesButton", "wait"));
 
                 Drawer(phone, "Accounting");
                 Assert.Contains("1. 1001 | Sunrise Motors | Multiple Vehicles", phone.Run("pick AccountingHome_List 1", "wait"));
                 Assert.Contains("(Subtotal 400.00) Tj", File.ReadAllText(Path.Combine(Data, "cache", "NewInvoiceReport.pdf")));
+                Assert.Contains("[Tech Commissions]", phone.Run("pick InvoicingListView 1", "wait", "tap Commissions", "wait",
+                    "tap \"EstimateList_SelectableCell_CheckBox 2\"", "menu Next", "wait"));
             }
         }
 

@@ -52,7 +52,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 var mails = Mails(() => Assert.Contains("toast: A new password has been sent to your email address.", phone.Run("tap ResetPassword")));
 
                 var screen = SignIn(phone, Tech, TemporaryPassword(mails));
-                Assert.Contains("dialog: Temporary Password You signed in with a temporary password.", screen);
+                Assert.Contains("dialog: Temporary Password You signed in with a temporary password. Please change it. [OK]", screen);
                 Assert.Contains("[Estimates]", phone.Run("answer OK", "wait"));
             }
         }

@@ -127,7 +127,7 @@ namespace ValroNix.Tests.EstimatesJobs
             {
                 Verify(phone, 3);
                 phone.Run("menu Save", "wait", "tap " + Ford + " | Spring Hail Event, North Lot | $893.53 | P | Sam Ortega", "tap createEditInvoiceButton", "wait",
-                    "answer Do Nothing", "wait", "menu Save", "wait", "menu Save", "wait", "answer OK", "wait");
+                    "answer Do Nothing", "wait", "menu Save", "wait", "menu Save", "wait", "answer No", "wait");
                 Drawer(phone, "Accounting");
                 var screen = phone.Run("pick AccountingHome_List 1", "wait", "pick InvoicingListView 1", "wait", "tap Commissions", "wait");
                 Assert.Contains("[Tech Commissions]", screen);

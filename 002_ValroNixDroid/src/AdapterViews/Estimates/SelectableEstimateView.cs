@@ -9,9 +9,8 @@ using EightBot.BigBang.Extensions;
 namespace ValroNix.Droid.AdapterViews.Estimates
 {
     /// <summary>
-    /// List cell for an estimate that can be picked: its check box follows IsSelected, beside the
-    /// vehicle, the contact or company and the price with tax. The list's item click toggles the
-    /// selection.
+    /// List cell for an estimate that can be picked: its check box sets and follows IsSelected,
+    /// beside the vehicle, the contact or company and the price with tax.
     /// </summary>
     public class SelectableEstimateView : AdapterViewBase<SelectableEstimate>
     {
@@ -28,7 +27,7 @@ namespace ValroNix.Droid.AdapterViews.Estimates
         {
             ViewModel = viewModel;
 
-            this.OneWayBind(ViewModel, vm => vm.IsSelected, vc => vc.EstimateList_SelectableCell_CheckBox.Checked).DisposeWith(ControlBindings.Value);
+            this.Bind(ViewModel, vm => vm.IsSelected, vc => vc.EstimateList_SelectableCell_CheckBox.Checked).DisposeWith(ControlBindings.Value);
             this.OneWayBind(ViewModel, vm => vm.Estimate.VehicleDescriptionFormatted, vc => vc.EstimateList_SelectableCell_Name.Text).DisposeWith(ControlBindings.Value);
             this.OneWayBind(ViewModel, vm => vm.Estimate.ContactOrCompanyNameFormatted, vc => vc.EstimateList_SelectableCell_CompanyOrContactName.Text).DisposeWith(ControlBindings.Value);
             this.OneWayBind(ViewModel, vm => vm.Estimate.DisplayPriceWithTax, vc => vc.EstimateList_SelectableCell_Price.Text).DisposeWith(ControlBindings.Value);

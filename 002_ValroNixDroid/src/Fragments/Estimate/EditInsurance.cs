@@ -61,7 +61,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            Activity.MenuInflater.Inflate(Resource.Menu.save, menu);
+            Activity.MenuInflater.Inflate(Resource.Menu.RightSaveOnlyMenu, menu);
 
             base.OnCreateOptionsMenu(menu, inflater);
         }

@@ -211,9 +211,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
                             Strings.Common_Ok,
                             Strings.Common_No);
 
-                        // Button2 is the second button passed in, Common_No, yet it leads to the
-                        // email screen; Common_Ok falls through to popping back to a list.
-                        if (dialog == EightBot.BigBang.Droid.Enums.SelectedModalAlertViewButton.Button2)
+                        // Button1 is the first button passed in, Common_Ok, which leads to the
+                        // email screen; Common_No falls through to popping back to a list.
+                        if (dialog == EightBot.BigBang.Droid.Enums.SelectedModalAlertViewButton.Button1)
                         {
                             ViewModel.NavigateToEmailCommand.Execute(null);
                         }

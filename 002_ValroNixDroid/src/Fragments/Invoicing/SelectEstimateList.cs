@@ -120,11 +120,12 @@ namespace ValroNix.Droid.Fragments.Invoicing
             this.OneWayBind(ViewModel, vm => vm.Title, f => f.Activity.ActionBar.Title).DisposeWith(ControlBindings.Value);
 
             // LoadCommand yields a success flag; a false result shows a network alert but leaves
-            // the list as it is.
+            // the list as it is. The menu is prepared again, so Next goes by the loaded count.
             this.WhenAnyObservable(frag => frag.ViewModel.LoadCommand)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(async success =>
                 {
+                    Activity.InvalidateOptionsMenu();
                     if (!success)
                     {
                         await ModalAlertDialog.ShowModalAlertViewAsync(Activity, Strings.Alert_LoadFailed, Strings.AlertMessage_NetworkErrorCheckConnection, Strings.Common_Ok);

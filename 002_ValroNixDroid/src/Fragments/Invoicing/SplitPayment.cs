@@ -73,7 +73,7 @@ namespace ValroNix.Droid.Fragments.Invoicing
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            Activity.MenuInflater.Inflate(Resource.Menu.save, menu);
+            Activity.MenuInflater.Inflate(Resource.Menu.menu_save, menu);
             base.OnCreateOptionsMenu(menu, inflater);
         }
 

@@ -57,8 +57,8 @@ namespace ValroNix.Droid.Fragments.Sites
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
             // This inflates through the activity's inflater rather than the one passed in. The
-            // save item comes from the save menu resource.
-            Activity.MenuInflater.Inflate(Resource.Menu.save, menu);
+            // save item comes from the save_edit_menu resource.
+            Activity.MenuInflater.Inflate(Resource.Menu.save_edit_menu, menu);
 
             _save = menu.FindItem(Resource.Id.save);
             // Save starts enabled. The IsExecuting subscription then greys it out while the

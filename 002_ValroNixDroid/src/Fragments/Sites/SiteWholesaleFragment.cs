@@ -73,7 +73,7 @@ namespace ValroNix.Droid.Fragments.Sites
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            Activity.MenuInflater.Inflate(Resource.Menu.save, menu);
+            Activity.MenuInflater.Inflate(Resource.Menu.save_edit_menu, menu);
 
             _save = menu.FindItem(Resource.Id.save);
             _save.SetEnabledWithAlpha(true);

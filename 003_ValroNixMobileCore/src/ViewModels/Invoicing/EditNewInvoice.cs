@@ -383,10 +383,12 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
                 {
                     InvoiceModel = await ValroNixRepository.Current.PreviewInvoiceFromQuote(QuoteId, cancellationToken);
                     // The override subtotal prefers the per-vehicle subtotal and falls back to the
-                    // plain subtotal when that has no value.
+                    // plain subtotal when that has no value. It is what is saved, so it is also the
+                    // subtotal shown and previewed.
                     InvoiceModel.SubtotalOverridePrice =
                         InvoiceModel.PerVehicleSubtotalPrice.HasValue ? InvoiceModel.PerVehicleSubtotalPrice : InvoiceModel.SubtotalPrice;
                     Invoice = new InvoiceModelToInvoice().Map(InvoiceModel);
+                    Invoice.SubtotalPrice = InvoiceModel.SubtotalOverridePrice;
                 }
 
                 // Returns false when neither a passed-in invoice nor an id produced one.
@@ -410,7 +412,9 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
                 }
                 else
                 {
-                    pdfContent = await ValroNixRepository.Current.CreateAndGetInvoicePreview(Invoice, cancellationToken);
+                    pdfContent = QuoteId > 0
+                               ? await ValroNixRepository.Current.CreateAndGetInvoicePreview(InvoiceModel, cancellationToken)
+                               : await ValroNixRepository.Current.CreateAndGetInvoicePreview(Invoice, cancellationToken);
                 }
 
                 if (pdfContent != null)

@@ -184,7 +184,7 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
             { 
                 IsLoading = true;
 
-                var invoices = await ValroNixRepository.Current.LoadInvoicesForListAsync(0, PageSize, InvoiceStatus.All, SearchBarFilter, cancellationToken);
+                var invoices = await ValroNixRepository.Current.LoadInvoicesForListAsync(0, PageSize, InvoiceStatus.Unpaid, SearchBarFilter, cancellationToken);
                 // A short first page means nothing more to fetch. For example, 13 results sets the
                 // flag, while a full 20 leaves load-more enabled.
                 NextPageLoaded = invoices.Invoices.Count() < 20;
