@@ -42,6 +42,8 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("Alvarez, Maria | Alvarez Auto Body", screen);
                 Assert.Contains("Watanabe, Kenji | Hailstorm Repair Co.", screen);
                 Assert.Contains("ContactList_List ListView (11 rows)", screen);
+                Assert.Matches("(?s)#editContact_billing1 FloatLabeledEditText \"418 Cedar Lane\".*#editContact_componentCity FloatLabeledEditText \"Springfield\""
+                    + ".*#editContact_componentState FloatLabeledEditText \"IL\".*#editContact_componentZip FloatLabeledEditText \"62704\"", phone.Run("pick ContactList_List 2"));
             }
         }
 
@@ -177,11 +179,15 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("menu: Edit", screen);
                 Assert.Contains("#NameEdit FloatLabeledEditText \"Sam Ortega\"", screen);
                 Assert.Contains("#DefaultRoleEdit FloatLabeledEditText \"RENTAREL Tech\"", screen);
+                const string NorthLotRates = @"North Lot\s+Car Commission % 40\s+SUV Flat Rate \$\s+Van Flat Rate \$\s+Truck Commission % 45";
+                Assert.Matches(NorthLotRates, screen);
                 screen = phone.Run("menu Edit");
                 Assert.Contains("#FirstName FloatLabeledEditText \"Sam\" [First Name*] (disabled)", screen);
-                screen = phone.Run("pick DefaultRole 14", "tap Sites", "tap \"selectableSiteCell_checkBox 1\"", "tap \"selectableSiteCell_checkBox 2\"", "menu Done", "menu Save");
+                Assert.Contains("1. [x] Selected | North Lot | [ ] Site manager | 40 | 45", phone.Run("pick DefaultRole 14", "tap Sites"));
+                screen = phone.Run("tap \"selectableSiteCell_checkBox 2\"", "menu Done", "menu Save");
                 Assert.Contains("#DefaultRoleEdit FloatLabeledEditText \"ProjectManager\"", screen);
                 Assert.Contains("#SiteButton FloatLabeledEditText \"North Lot, Sunrise Motors\"", screen);
+                Assert.Matches(NorthLotRates, screen);
             }
         }
 

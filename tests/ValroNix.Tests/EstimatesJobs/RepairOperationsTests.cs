@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
 using ValroNix.Tests.Device;
 using Xunit;
 
@@ -8,6 +10,9 @@ namespace ValroNix.Tests.EstimatesJobs
     public class RepairOperationsTests : EstimatesPhone
     {
         const string Price = "#repairoperation_price TextView ";
+
+        static decimal AddOnsTotal(string screen) =>
+            decimal.Parse(Regex.Match(screen, "#rentarelTotalPrice TextView \"\\$([0-9.,]+)\"").Groups[1].Value, NumberStyles.Number, CultureInfo.InvariantCulture);
 
         /// <summary>The owner's phone on the seeded Ford's hood: RENTAREL, nickel and moderate (255), one oversize (25), aluminum add-on (25%).</summary>
         IsolatedPhone OnTheFordsHood(out string screen)
@@ -61,6 +66,12 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = phone.Run("menu menu_save", "wait");
                 Assert.Contains("#repairoperation_subl_button Button \"$126.50\"", screen);
                 Assert.Contains(Price + "\"$680.25\"", screen);
+
+                // Glue pull ticked, then a new part saves the panel twice (its own save and its list's reload): the estimate's add-ons grow by its $35 once.
+                var addOns = AddOnsTotal(phone.Run("tap repairoperation_done", "wait", "back", "wait"));
+                phone.Run("tap rentarelOeprations", "wait", "tap RENTARELPanelSelection_Center 2", "wait", "tap rentarel_addons_ckitem 2", "tap repairoperation_addcustomrepl_button",
+                    "wait", "pick author 2", "type name Hood clip", "type price 5", "type quantity 1", "menu Save", "wait");
+                Assert.Equal(addOns + 35, AddOnsTotal(phone.Run("back", "wait")));
             }
         }
 
@@ -75,7 +86,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("#Rates_taxRate FloatLabeledEditText \"8.25\"", screen);
                 phone.Run("type Rates_taxRate 10", "wait");
                 Assert.Contains("#totalRepairPrice TextView \"$259.80\"", phone.Run("menu mainSaveBarButtonId", "wait"));
-                phone.Run("tap projectEstimateRates", "wait", "type Rates_laborTaxRate 10", "wait");
+                Assert.Contains("#Rates_pmRate FloatLabeledEditText \"30\"", phone.Run("tap projectEstimateRates", "wait", "type Rates_laborTaxRate 10", "wait"));
                 Assert.Contains("#totalRepairPrice TextView \"$264.00\"", phone.Run("menu mainSaveBarButtonId", "wait"));
                 Assert.Contains("19 Toyota Camry | (50003) | Sunrise Motors | Taylor Brooks | $264.00", phone.Run("back", "wait"));
             }

@@ -28,6 +28,9 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("#rate_labor_Input FloatLabeledEditText \"65\"", screen);
                 screen = phone.Run("type rate_labor_Input 72", "menu Save", "pick SettingsListView 3");
                 Assert.Contains("#rate_labor_Input FloatLabeledEditText \"72\"", screen);
+                // The tax rates show as percentages and the invoice settings as stored, so the save kept them.
+                Assert.Matches("(?s)rate_tax_Input FloatLabeledEditText \"8.25\".*rate_labor_tax_Input FloatLabeledEditText \"8.25\".*daysUntilLateInvoice FloatLabeledEditText \"30\""
+                    + ".*quoteStartingNumber FloatLabeledEditText \"500\".*invoiceStartingNumber FloatLabeledEditText \"1000\"", screen);
 
                 phone.Run("back");
                 Assert.Contains("#AppVersion TextView \"1.0.7.0 (7)\"", Drawer(phone, "About"));

@@ -291,10 +291,10 @@ using System;
 									LastName = c.LastName,
 									EmailAddress = c.Emails.Any() ? c.Emails.FirstOrDefault().Address : string.Empty,
 									CompanyName = c.Organizations.Any() ? c.Organizations.FirstOrDefault().Name : string.Empty,
-									StreetAddress1 = address != null ? address.StreetAddress : string.Empty,
-									City = address != null ? address.City : string.Empty,
-									Region = address != null ? address.Region : string.Empty,
-									Zip = address != null ? address.PostalCode : string.Empty
+									BillingAddress1 = address != null ? address.StreetAddress : string.Empty,
+									BillingAddressCity = address != null ? address.City : string.Empty,
+									BillingAddressState = address != null ? address.Region : string.Empty,
+									BillingAddressZip = address != null ? address.PostalCode : string.Empty
 								}
 							};
 						})

@@ -55,9 +55,9 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel {
             target.State = source.State;
             target.TaxLabor = source.TaxLabor;
             target.TaxRate = source.TaxRate;
-            target.TaxRateField = source.TaxRate.HasValue ? source.TaxRate.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+            target.TaxRateField = source.TaxRate.HasValue ? (source.TaxRate.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
             target.TaxRateLabor = source.TaxRateLabor;
-            target.TaxRateLaborField = source.TaxRateLabor.HasValue ? source.TaxRateLabor.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+            target.TaxRateLaborField = source.TaxRateLabor.HasValue ? (source.TaxRateLabor.Value * 100).ToString(CultureInfo.InvariantCulture) : string.Empty;
             target.UserClassificationId = source.UserClassificationId;
             target.UserClassificationName = source.UserClassificationName;
             // UserId arrives as a string; null, empty or non-numeric text, or a number beyond int
@@ -67,6 +67,9 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel {
             target.UserId = userId;
             target.Zip = source.Zip;
             target.CommissionPercent = source.CommissionPercent;
+            target.DaysUntilLateInvoice = source.DaysUntilLateInvoice;
+            target.InvoiceNumberSeed = source.InvoiceNumberSeed;
+            target.QuoteNumberSeed = source.QuoteNumberSeed;
             target.OwnerAccountId = source.OwnerAccountId; 
         }
 

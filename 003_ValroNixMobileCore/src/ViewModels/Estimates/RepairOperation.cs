@@ -1442,7 +1442,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                 OriginalAddOns.AddRange(selectedAddons.Select(x => new ViewModels.RepairOperation.AddOn 
                 { 
                     AddOnId = x.AddOnId, 
-                    RateMatrixAddOnId = x.RateMatrixId, 
+                    RateMatrixAddOnId = x.AddOnId, 
                     RepairOperationAddId = EstimateItem.RepairOperationAddId.Value
                 }));
             }

@@ -68,6 +68,7 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel.Estimates
             // separator can differ by locale; a missing rate gives an empty field.
             target.LaborRateField = source.LaborRate.HasValue ? source.LaborRate.Value.ToString() : string.Empty;
             target.PaintLaborRateField = source.PaintLaborRate.HasValue ? source.PaintLaborRate.Value.ToString() : string.Empty;
+            target.PMRateField = source.PMRate.HasValue ? source.PMRate.Value.ToString() : string.Empty;
             target.TaxRateField = source.TaxRate.HasValue ? (source.TaxRate.Value*100).ToString() : string.Empty;
             target.TaxRateLaborField = source.TaxRateLabor.HasValue ? (source.TaxRateLabor.Value*100).ToString() : string.Empty;
             // A missing tax-labor flag counts as false.

@@ -1,3 +1,4 @@
+using System.Linq;
 using ReactiveUI;
 using ValroNix.MobileCore.ViewModels.ProjectSiteUsers;
 using ValroNix.Models;
@@ -32,10 +33,19 @@ namespace ValroNix.MobileCore.Maps.ModelToViewModel.ProjectSiteInvite {
             target.ProjectSiteRole = source.ProjectSiteRole;
             target.ResponseNotes = source.ResponseNotes;
             target.IsProjectOwner = source.IsProjectOwner;
-            // SiteIds is copied into a new ReactiveList so the screen can observe changes; a null
-            // source list leaves the target's current list as it is.
+            // SiteIds and Sites are copied into new ReactiveLists so the screen can observe changes;
+            // a null source list leaves the target's current list as it is. Sites holds the rates as
+            // the screen enters them: the commission and each percent rate as a whole percentage
+            // (0.45 becomes 45), the flat rates as they are.
             if (source.SiteIds != null)
                 target.SiteIds = new ReactiveList<int>(source.SiteIds);
+            if (source.SiteAccountInvites != null)
+                target.Sites = new ReactiveList<SiteAccountInvite>(source.SiteAccountInvites.Select(o => new SiteAccountInvite {
+                    SiteId = o.SiteId ?? 0, SiteName = o.SiteName, IsSiteManager = o.IsSiteManager, ShowSingleCommission = o.ShowSiteCommission, Commission = o.Commission * 100,
+                    TechRateCar = o.IsTechRateCarPercent ? o.TechRateCar * 100 : o.TechRateCar, IsTechRateCarPercent = o.IsTechRateCarPercent,
+                    TechRateSuv = o.IsTechRateSuvPercent ? o.TechRateSuv * 100 : o.TechRateSuv, IsTechRateSuvPercent = o.IsTechRateSuvPercent,
+                    TechRateVan = o.IsTechRateVanPercent ? o.TechRateVan * 100 : o.TechRateVan, IsTechRateVanPercent = o.IsTechRateVanPercent,
+                    TechRateTruck = o.IsTechRateTruckPercent ? o.TechRateTruck * 100 : o.TechRateTruck, IsTechRateTruckPercent = o.IsTechRateTruckPercent }));
         }
         #endregion
     }
