@@ -75,7 +75,9 @@ namespace EstimatesApiServer
             return new EstimateModel
             {
                 Vehicle = vehicle, ProjectId = projectId, SiteId = siteId, Status = EstimateStatusType.Open, RateMatrixId = me.RateMatrixId,
-                LaborRate = me.LaborRate, PaintLaborRate = me.PaintLaborRate, TaxRate = me.TaxRate, TaxRateLabor = me.TaxRateLabor, TaxLabor = me.TaxLabor, PMRate = me.PMRate
+                LaborRate = me.LaborRate, PaintLaborRate = me.PaintLaborRate, TaxRate = me.TaxRate, TaxRateLabor = me.TaxRateLabor, TaxLabor = me.TaxLabor, PMRate = me.PMRate,
+                // The techs' commissions by amount, as the app's tech assignment sets them.
+                CommissionType = CommissionType.Tech
             };
         }
 
@@ -348,9 +350,12 @@ namespace EstimatesApiServer
             ["GET GetEstimate"] = c => Summary(Estimate(c), c.Co),
             ["POST AddEstimate"] = c =>
             {
-                // A new estimate starts with the user's rates; what the app sends stands over them.
+                // A new estimate starts with the user's rates; what the app sends stands over them, but for a commission type it
+                // leaves unset (0: its map of an estimate has none).
                 var e = NewEstimate(c, null, null, null);
+                var commissionType = e.CommissionType;
                 CopySerializer.Populate((c.B<EstimateModel>() == null ? throw new ApiError(400, "No estimate sent.") : c.Body).CreateReader(), e);
+                e.CommissionType = e.CommissionType == 0 ? commissionType : e.CommissionType;
                 return AddEstimate(c, e);
             },
             ["POST AddEstimateFromVin"] = c =>

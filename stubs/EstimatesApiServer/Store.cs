@@ -285,6 +285,7 @@ namespace EstimatesApiServer
             {
                 var panelId = Find<VehiclePanelModel>(item.VehiclePanelId, 0)?.PanelId;
                 double rentarel = 0, add = 0, subl = 0, sublLabor = 0;
+                RepairOperationRENTARELItemModel currentRentarel = null;
                 if (item.RepairOperationRENTARELId is int rentarelId)
                 {
                     foreach (var r in All<RepairOperationRENTARELItemModel>(company).Where(i => i.RepairOperationRENTARELId == rentarelId))
@@ -297,16 +298,23 @@ namespace EstimatesApiServer
                         r.TotalPrice = RepairOperationRENTARELItemModel.TotalPriceCalc(item.TypeOfDamage is DamageType.RI or DamageType.Combo ? item.TypeOfDamage : DamageType.RENTAREL, r.IsConventionalRepair, r.IsLaborOnly, r.Price,
                             r.LaborHours, rate, r.IsPushToPaint, r.PushToPaintCost, price?.Value ?? 0, matrix?.OversizePrice, r.Oversize, r.DiscountAmount, r.DiscountPercentage);
                     }
-                    rentarel = CurrentRentarelItem(rentarelId, company)?.TotalPrice ?? 0;
+                    currentRentarel = CurrentRentarelItem(rentarelId, company);
+                    rentarel = currentRentarel?.TotalPrice ?? 0;
                     var op = Get<RepairOperationRENTARELModel>(rentarelId, company);
                     op.TotalPrice = rentarel;
                 }
                 if (item.RepairOperationAddId is int addId)
                 {
+                    // Priced as the app prices an add-on: on the panel's matrix price (not its oversize), none of a percentage when the
+                    // user set the RENTAREL price, and less the RENTAREL discount percentage only on a combo (RENTAREL and repair) panel.
+                    var r = currentRentarel;
+                    var basePrice = Math.Max(r?.Price ?? Find<RateMatrixPriceModel>(r?.RateMatrixPriceId, 0)?.Value ?? 0, 0);
+                    var discounted = item.TypeOfDamage == DamageType.Combo;
                     foreach (var a in All<RepairOperationAddOnModel>(company).Where(a => a.RepairOperationAddId == addId))
                     {
                         var addOn = Find<RateMatrixAddOnModel>(a.RateMatrixAddOnId, 0);
-                        a.TotalPrice = addOn == null ? 0 : RepairOperationAddOnModel.TotalPriceCalc(addOn.Value, addOn.IsMultiplier, rentarel, addOn.MaxPanelValue, false, 0, 0);
+                        a.TotalPrice = addOn == null ? 0 : RepairOperationAddOnModel.TotalPriceCalc(addOn.Value, addOn.IsMultiplier, basePrice, addOn.MaxPanelValue, r?.Price != null,
+                            discounted ? r?.DiscountAmount ?? 0 : 0, discounted ? r?.DiscountPercentage ?? 0 : 0);
                         add += a.TotalPrice ?? 0;
                     }
                     Get<RepairOperationAddModel>(addId, company).TotalPrice = add;
@@ -422,11 +430,11 @@ namespace EstimatesApiServer
             var items = Items(e.Id, company).ToList();
             var replIds = items.Select(i => i.RepairOperationREPLId).ToList();
             var riIds = items.Select(i => i.RepairOperationRIId).ToList();
-            var addIds = items.Select(i => i.RepairOperationAddId).ToList();
             s.TotalReplLaborHours = All<RepairOperationREPLPartModel>(company).Where(p => replIds.Contains(p.RepairOperationREPLId)).Sum(p => p.TotalLaborHours ?? 0);
             s.TotalPartCount = All<RepairOperationREPLPartModel>(company).Where(p => replIds.Contains(p.RepairOperationREPLId)).Sum(p => p.Quantity) +
                                All<RepairOperationRIPartModel>(company).Where(p => riIds.Contains(p.RepairOperationRIId)).Sum(p => p.Quantity);
-            s.RepairOperationRENTARELAddTotalPrice = All<RepairOperationAddModel>(company).Where(a => addIds.Contains(a.Id)).Sum(a => a.TotalPrice ?? 0);
+            // The RENTAREL total with its add-ons, which the estimate's menu shows as its RENTAREL line.
+            s.RepairOperationRENTARELAddTotalPrice = e.TotalPriceRentarel;
             s.HasTechCommissions = All<TechCommissionModel>(company).Any(c => c.EstimateId == e.Id);
             return s;
         }

@@ -73,7 +73,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 phone.Run("tap projectEstimateEmail", "wait", "pick selectableContacts_ContactList 1", "menu Global Contacts", "wait", "pick selectableContacts_ContactList 2",
                     "menu Custom", "wait", "type selectableContacts_CustomContact claims@prairie.example", "tap Add");
                 var mails = Mails(() => Assert.Contains("dialog: Lock Estimate?", phone.Run("menu Save", "wait")));
-                Assert.Contains("[mail to dana.whitfield@mail.example] Estimate 1 from Jordan Reyes, total 893.53.", mails);
+                Assert.Contains("[mail to dana.whitfield@mail.example] Estimate 1 from Jordan Reyes, total 886.76.", mails);
                 Assert.Contains("[mail to ap@sunrise-motors.example] Estimate 1", mails);
                 Assert.Contains("[mail to claims@prairie.example] Estimate 1", mails);
 
@@ -94,7 +94,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("printed: " + printed, InvoicingTests.Screens(phone, "menu Print", "wait"));
                 var pdf = File.ReadAllText(printed);
                 Assert.Contains("(Customer Dana Whitfield) Tj", pdf);
-                Assert.Contains("(Total 893.53) Tj", pdf);
+                Assert.Contains("(Total 886.76) Tj", pdf);
                 Assert.Contains("(Signed http://", pdf);
             }
         }

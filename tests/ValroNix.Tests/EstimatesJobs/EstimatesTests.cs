@@ -8,7 +8,7 @@ namespace ValroNix.Tests.EstimatesJobs
     [Collection("Device")]
     public class EstimatesTests : EstimatesPhone
     {
-        const string Ford = "19 Ford F-150 | (10001) | Whitfield, Dana | Jordan Reyes | Spring Hail Event, North Lot | $893.53 | P";
+        const string Ford = "19 Ford F-150 | (10001) | Whitfield, Dana | Jordan Reyes | Spring Hail Event, North Lot | $886.76 | P";
         static readonly string[] Car = { "tap projectEstimateVehicle", "pick vehicle_type_spinner 2", "menu Save" };
 
         /// <summary>Opens the filter screen, makes the changes, goes back to the list and gives its row count.</summary>
@@ -24,7 +24,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 // code has it), so the whole list is read once a search has been cleared.
                 var screen = phone.Run("menu Search", "type searchBox civic", "enter searchBox", "wait");
                 Assert.Contains("(2 rows)\n    1. Monday, March 10, 2025 | $156.96\n    2. 19 Honda Civic | (50002) | Sunrise Motors | Taylor Brooks | $156.96 | P", screen);
-                Assert.Contains("(5 rows)\n    1. Friday, March 14, 2025 | $893.53\n    2. " + Ford + "\n    3. Monday, March 10, 2025 | $416.76", phone.Run("tap searchBoxClear", "wait"));
+                Assert.Contains("(5 rows)\n    1. Friday, March 14, 2025 | $886.76\n    2. " + Ford + "\n    3. Monday, March 10, 2025 | $416.76", phone.Run("tap searchBoxClear", "wait"));
 
                 for (var i = 0; i < 8; i++)
                     phone.Run(new[] { "menu Add estimate" }.Concat(Car).Append("back").ToArray());
@@ -101,7 +101,9 @@ namespace ValroNix.Tests.EstimatesJobs
                 var screen = phone.Run("pick list 2", "wait");
                 Assert.Contains("#totalLaborHours TextView \"4.00\"", screen);
                 Assert.Contains("#totalPartsPrice TextView \"$150.00\"", screen);
-                Assert.Contains("#totalRepairPrice TextView \"$893.53\"", screen);
+                // The RENTAREL line: the hood's 255 and one oversize (25), with its aluminum add-on (25% of 255).
+                Assert.Contains("#rentarelTotalPrice TextView \"$343.75\"", screen);
+                Assert.Contains("#totalRepairPrice TextView \"$886.76\"", screen);
                 Assert.Contains("dialog: Lock Estimate", phone.Run("menu Lock estimate"));
                 Assert.Contains("dialog: Estimate Locked", phone.Run("answer Yes", "wait", "tap projectEstimatePhoto"));
                 Assert.Contains("dialog: Unlock Estimate", phone.Run("answer No", "menu Lock estimate"));

@@ -13,7 +13,7 @@ namespace ValroNix.Tests.EstimatesJobs
         internal const string AdminPassword = "admin1234";
         internal const string Civic = "tap 19 Honda Civic | (50002) | Sunrise Motors | Taylor Brooks | $156.96 | P";
         const string Camry = "tap 19 Toyota Camry | (50003) | Sunrise Motors | Taylor Brooks | $259.80 | P";
-        const string Ford = "tap 19 Ford F-150 | (10001) | Whitfield, Dana | Jordan Reyes | Spring Hail Event, North Lot | $893.53 | P";
+        const string Ford = "tap 19 Ford F-150 | (10001) | Whitfield, Dana | Jordan Reyes | Spring Hail Event, North Lot | $886.76 | P";
 
         /// <summary>From the estimate list: the estimate's Create New Invoice, Do Nothing to the lock, its panels.</summary>
         static string Panels(IsolatedPhone phone, string estimate) =>
@@ -75,23 +75,23 @@ namespace ValroNix.Tests.EstimatesJobs
             using (var phone = SignedIn(Admin, AdminPassword))
             {
                 Invoice(phone, Ford);
-                Assert.Contains("1. 1001 | '19 Ford F-150    Stock: S-2231 | $576.44", Invoices(phone));
+                Assert.Contains("1. 1001 | '19 Ford F-150    Stock: S-2231 | $569.67", Invoices(phone));
                 var screen = phone.Run("pick InvoicingListView 1", "wait");
                 Assert.Contains("[Invoice: 1001]", screen);
-                Assert.Contains("Total Price: $576.44", screen);
+                Assert.Contains("Total Price: $569.67", screen);
 
                 screen = phone.Run("tap Split payment", "wait", "type fle_payment_amount 300", "type fle_payment_notes Check 4410 received", "menu menu_save", "wait");
-                Assert.Contains("Remaining Price: $276.44", screen);
+                Assert.Contains("Remaining Price: $269.67", screen);
                 Assert.Contains("Check 4410 received", phone.Run("menu Notes", "wait"));
                 phone.Send("back");
 
                 var mails = Mails(() => phone.Run("tap Resend invoice", "wait", "pick selectableContacts_ContactList 1", "menu Save", "wait"));
-                Assert.Contains("[mail to dana.whitfield@mail.example] Invoice 1001 from Taylor Brooks, total 576.44", mails);
+                Assert.Contains("[mail to dana.whitfield@mail.example] Invoice 1001 from Taylor Brooks, total 569.67", mails);
 
                 phone.Run("pick InvoicingListView 1", "wait");
                 screen = Screens(phone, "menu Print", "answer No", "wait");
                 Assert.Contains("printed: " + Path.Combine(Data, "Printed", "Invoice: 1001.pdf"), screen);
-                Assert.Contains("(Total 576.44) Tj", File.ReadAllText(Path.Combine(Data, "Printed", "Invoice: 1001.pdf")));
+                Assert.Contains("(Total 569.67) Tj", File.ReadAllText(Path.Combine(Data, "Printed", "Invoice: 1001.pdf")));
 
                 Assert.Contains("[Tech Commissions]", phone.Run("tap Commissions", "wait"));
                 phone.Run("back", "wait");

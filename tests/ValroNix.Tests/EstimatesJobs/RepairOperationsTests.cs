@@ -25,6 +25,11 @@ namespace ValroNix.Tests.EstimatesJobs
             {
                 Assert.Contains("1. [x] Aluminum panel | 25%", screen);
                 Assert.Contains(Price + "\"$343.75\"", screen);
+                // The estimate charges the panel as it showed: its percentage add-on on the matrix price (255), not with the oversize.
+                screen = phone.Run("tap repairoperation_done", "wait", "back", "wait");
+                Assert.Contains("#rentarelTotalPrice TextView \"$343.75\"", screen);
+                Assert.Contains("#totalRepairPrice TextView \"$886.76\"", screen);
+                phone.Run("tap rentarelOeprations", "wait", "tap RENTARELPanelSelection_Center 2", "wait");
                 Assert.Contains(Price + "\"$168.75\"", phone.Run("tap button1", "wait"));
                 Assert.Contains(Price + "\"$137.50\"", phone.Run("tap Dime", "wait"));
                 Assert.Contains(Price + "\"$115.00\"", phone.Run("tap rentarel_addons_ckitem 1", "wait"));

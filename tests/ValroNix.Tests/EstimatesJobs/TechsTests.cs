@@ -39,7 +39,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = phone.Run("menu Save", "wait");
                 Assert.Contains("[Estimates]", screen);
                 Assert.Contains("19 Toyota Camry | (50003) | Sunrise Motors | Taylor Brooks | $259.80 | P | Sam Ortega", screen);
-                Assert.Contains("Spring Hail Event, North Lot | $893.53 | P | Sam Ortega", screen);
+                Assert.Contains("Spring Hail Event, North Lot | $886.76 | P | Sam Ortega", screen);
 
                 Drawer(phone, "Logout");
                 screen = SignIn(phone, Tech, TechPassword);
@@ -49,7 +49,7 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = phone.Run("hold list 2", "answer Assign techs", "wait", "menu Next", "wait");
                 Assert.Contains("[Tech Commissions]", screen);
                 Assert.Contains("1. " + Sam + "100% Assigned | 45.00% Commission", screen);
-                Assert.DoesNotContain("$279.00", screen);
+                Assert.DoesNotContain("$276.19", screen);
             }
         }
 
@@ -74,26 +74,31 @@ namespace ValroNix.Tests.EstimatesJobs
             {
                 var screen = FordCommissions(phone);
                 Assert.Contains("#SplitEvenly CheckBox \"Split evenly\" [x]", screen);
-                Assert.Contains("1. " + Sam + "100% Assigned | 45.00% Commission | $279.00", screen);
+                Assert.Contains("1. " + Sam + "100% Assigned | 45.00% Commission | $276.19", screen);
                 Assert.Contains("#WorkCompletedPercent EditText \"100.00\" [Work completed (%)] (disabled)", phone.Run("pick ListView 1", "wait"));
 
                 screen = phone.Run("back", "tap SplitEvenly", "pick ListView 1", "wait");
-                Assert.Contains("#WorkCompletedAmount EditText \"830.00\"", screen);
+                Assert.Contains("#WorkCompletedAmount EditText \"823.75\"", screen);
                 screen = phone.Run("tap WorkCompletedPercent", "type WorkCompletedPercent 30", "tap WorkCompletedAmount");
-                Assert.Contains("#WorkCompletedAmount EditText \"249.00\"", screen);
+                Assert.Contains("#WorkCompletedAmount EditText \"247.13\"", screen);
                 Assert.Contains("\"Percent Remaining: 70%\"", screen);
-                Assert.Contains("\"Tech Commission: $83.70\"", screen);
+                Assert.Contains("\"Tech Commission: $82.86\"", screen);
                 screen = phone.Run("type WorkCompletedAmount 62", "tap WorkCompletedPercent");
-                Assert.Contains("#WorkCompletedPercent EditText \"7.47\"", screen);
-                Assert.Contains("\"Percent Remaining: 93%\"", screen);
-                Assert.Contains("\"Tech Commission: $20.84\"", screen);
+                Assert.Contains("#WorkCompletedPercent EditText \"7.53\"", screen);
+                Assert.Contains("\"Percent Remaining: 92%\"", screen);
+                Assert.Contains("\"Tech Commission: $20.80\"", screen);
                 screen = phone.Run("tap Assign remaining");
                 Assert.Contains("#WorkCompletedPercent EditText \"100.00\"", screen);
                 Assert.Contains("\"Percent Remaining: 0%\"", screen);
 
                 screen = phone.Run("tap WorkCompletedPercent", "type WorkCompletedPercent 30", "menu Save", "wait");
-                Assert.Contains("1. " + Sam + "30% Assigned | 45.00% Commission | $83.70", screen);
-                Assert.Contains(Ford + " | Spring Hail Event, North Lot | $893.53 | P | Sam Ortega", phone.Run("menu Save", "wait"));
+                Assert.Contains("1. " + Sam + "30% Assigned | 45.00% Commission | $82.86", screen);
+                Assert.Contains(Ford + " | Spring Hail Event, North Lot | $886.76 | P | Sam Ortega", phone.Run("menu Save", "wait"));
+
+                // The seeded Camry (no site): Sam at his own 40% of its $240.00 RENTAREL.
+                phone.Run("menu Search", "type searchBox camry", "enter searchBox", "wait", "hold list 2", "answer Assign techs", "wait");
+                screen = phone.Run("tap \"Techs_SelectableTechAccountListCell_cbItem 2\"", "menu Next", "wait");
+                Assert.Contains("1. Sam Ortega | 100% Assigned | 40.00% Commission | $96.00", screen);
             }
         }
 
@@ -115,8 +120,8 @@ namespace ValroNix.Tests.EstimatesJobs
 
                 screen = phone.Run("back", "wait");
                 Assert.Contains("Operations Remaining\n1", screen);
-                Assert.Contains("1. Sam Ortega | 3 Operations | 40.00% Commission | $153.00", screen);
-                Assert.Contains(Ford + " | $893.53 | P | Sam Ortega", phone.Run("menu Save", "wait"));
+                Assert.Contains("1. Sam Ortega | 3 Operations | 40.00% Commission | $150.50", screen);
+                Assert.Contains(Ford + " | $886.76 | P | Sam Ortega", phone.Run("menu Save", "wait"));
             }
         }
 
@@ -126,7 +131,7 @@ namespace ValroNix.Tests.EstimatesJobs
             using (var phone = SignedIn(InvoicingTests.Admin, InvoicingTests.AdminPassword))
             {
                 Verify(phone, 3);
-                phone.Run("menu Save", "wait", "tap " + Ford + " | Spring Hail Event, North Lot | $893.53 | P | Sam Ortega", "tap createEditInvoiceButton", "wait",
+                phone.Run("menu Save", "wait", "tap " + Ford + " | Spring Hail Event, North Lot | $886.76 | P | Sam Ortega", "tap createEditInvoiceButton", "wait",
                     "answer Do Nothing", "wait", "menu Save", "wait", "menu Save", "wait", "answer OK", "wait");
                 Drawer(phone, "Accounting");
                 var screen = phone.Run("pick AccountingHome_List 1", "wait", "pick InvoicingListView 1", "wait", "tap Commissions", "wait");

@@ -79,7 +79,7 @@ namespace ValroNix.Tests.Estimates.Jobs
 
             Assert.Equal("19 Ford F-150", menu.Title);
             Assert.Equal($"{Strings.EstimatesMenu_Notes} (1)", menu.NoteCountFormatted);
-            Assert.Equal(893.53.ToString("C2"), menu.FormattedTotalPriceWithTax);
+            Assert.Equal(886.76.ToString("C2"), menu.FormattedTotalPriceWithTax);
         }
     }
 }
