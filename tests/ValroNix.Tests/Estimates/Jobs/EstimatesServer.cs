@@ -43,8 +43,15 @@ namespace ValroNix.Tests.Estimates.Jobs
         public void Dispose()
         {
             _server.StopAsync().GetAwaiter().GetResult();
-            if (Directory.Exists(_data))
-                Directory.Delete(_data, true);
+            // A cache write the app left running may still add a file; the folder is then left in the temp directory.
+            try
+            {
+                if (Directory.Exists(_data))
+                    Directory.Delete(_data, true);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 
