@@ -351,11 +351,12 @@ namespace EstimatesApiServer
             ["POST AddEstimate"] = c =>
             {
                 // A new estimate starts with the user's rates; what the app sends stands over them, but for a commission type it
-                // leaves unset (0: its map of an estimate has none).
+                // leaves unset (0: its map of an estimate has none) and Tax labor (a plain bool there, always sent as false).
                 var e = NewEstimate(c, null, null, null);
-                var commissionType = e.CommissionType;
+                var (commissionType, taxLabor) = (e.CommissionType, e.TaxLabor);
                 CopySerializer.Populate((c.B<EstimateModel>() == null ? throw new ApiError(400, "No estimate sent.") : c.Body).CreateReader(), e);
                 e.CommissionType = e.CommissionType == 0 ? commissionType : e.CommissionType;
+                e.TaxLabor = taxLabor;
                 return AddEstimate(c, e);
             },
             ["POST AddEstimateFromVin"] = c =>

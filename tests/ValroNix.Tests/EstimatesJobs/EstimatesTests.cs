@@ -80,6 +80,8 @@ namespace ValroNix.Tests.EstimatesJobs
                 var screen = phone.Run("pick model_spinner 2", "pick color_spinner 6", "type floatlabel_plate ab 123", "type floatlabel_mileage 12500", "menu Save", "wait");
                 Assert.StartsWith("[19 Ford F-150]", screen);
                 Assert.Contains("#totalRepairPrice TextView \"$0.00\"", screen);
+                Assert.Contains("#Rates_taxLabor CheckBox \"Tax labor\" [x]", phone.Run("tap projectEstimateRates", "wait"));
+                phone.Run("back", "wait");
 
                 screen = phone.Run("tap projectEstimateVehicle", "wait");
                 Assert.Contains("#vehicle_type_spinner Spinner \"Truck\"", screen);

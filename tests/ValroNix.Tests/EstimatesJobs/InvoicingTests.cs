@@ -97,9 +97,9 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("(Total 569.67) Tj", File.ReadAllText(Path.Combine(Data, "Printed", "Invoice: 1001.pdf")));
 
                 Assert.Contains("[Tech Commissions]", phone.Run("tap Commissions", "wait"));
-                phone.Run("back", "wait");
+                Assert.Contains("#InvoicingListView PagedListView (1 rows)", phone.Run("back", "wait", "back", "wait"));
 
-                screen = phone.Run("tap Paid in full", "answer Yes", "wait");
+                screen = phone.Run("pick InvoicingListView 1", "wait", "tap Paid in full", "answer Yes", "wait");
                 Assert.Contains("[Invoices]", screen);
                 Assert.Contains("(0 rows)", screen);
                 Assert.Contains("1. 1001 | '19 Ford F-150    Stock: S-2231 | $0.00", phone.Run("tap InvoicingListFilterAll", "wait"));

@@ -328,6 +328,7 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 
 				// Must load current account to determine if acting user is owner/admin
 				await LoadCurrentAccountAsync();
+				IsLoading = true;
 
                 switch (ListType)
                 {
