@@ -228,7 +228,7 @@ namespace ValroNix.Core
 
 		public static async Task RefreshCredentials()
 		{
-			var needsUpdate = string.IsNullOrEmpty(RentarelClient.TokenInfo?.AccessToken) || RentarelClient.TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(-30);
+			var needsUpdate = string.IsNullOrEmpty(RentarelClient.TokenInfo?.AccessToken) || RentarelClient.TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(30);
 			if (!needsUpdate) { return; }
 
 			var userInfo = LoginPreference.GetUserInfo();
@@ -251,7 +251,7 @@ namespace ValroNix.Core
 
 		public static async Task RefreshAdminCredentials()
 		{
-			var needsUpdate = string.IsNullOrEmpty(AdminClient.TokenInfo?.AccessToken) || AdminClient.TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(-30);
+			var needsUpdate = string.IsNullOrEmpty(AdminClient.TokenInfo?.AccessToken) || AdminClient.TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(30);
 			if (!needsUpdate) { return; }
 
 			if (NetworkHelper.IsConnected)
