@@ -208,16 +208,22 @@ namespace ValroNix.Core.Areas.Account.ViewModels
                 NetworkId = "";
             } else
             {
-                var info = await App.UserDataAccess.GetUserAccountInfo();
-                Email = info.Email;
-                FirstName = info.FirstName;
-                LastName = info.LastName;
-                WorkZipCode = info.WorkZipCode;
-                ProfessionCode = info.Profession;
-                SpecialtyCode = info.Specialty;
-                ProfessionDescription = ProfessionSpecialtyInfo.GetProfessionDescription(ProfessionCode);
-                SpecialtyDescription = ProfessionSpecialtyInfo.GetSpecialtyDescription(ProfessionCode, SpecialtyCode);
-                NetworkId = "";
+                try
+                {
+                    var info = await App.UserDataAccess.GetUserAccountInfo();
+                    Email = info.Email;
+                    FirstName = info.FirstName;
+                    LastName = info.LastName;
+                    WorkZipCode = info.WorkZipCode;
+                    ProfessionCode = info.Profession;
+                    SpecialtyCode = info.Specialty;
+                    ProfessionDescription = ProfessionSpecialtyInfo.GetProfessionDescription(ProfessionCode);
+                    SpecialtyDescription = ProfessionSpecialtyInfo.GetSpecialtyDescription(ProfessionCode, SpecialtyCode);
+                    NetworkId = "";
+                }
+                catch
+                {
+                }
             }
         }
 

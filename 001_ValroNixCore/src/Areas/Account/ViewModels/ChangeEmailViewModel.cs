@@ -66,8 +66,14 @@ namespace ValroNix.Core.Areas.Account.ViewModels
 
         public async void LoadUserInfoAsync()
         {
-            var info = await App.UserDataAccess.GetUserAccountInfo();
-            CurrentEmail = info.Email;
+            try
+            {
+                var info = await App.UserDataAccess.GetUserAccountInfo();
+                CurrentEmail = info.Email;
+            }
+            catch
+            {
+            }
         }
 
         public List<string> ValidateModel()
