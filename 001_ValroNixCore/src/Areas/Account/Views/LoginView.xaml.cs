@@ -32,8 +32,8 @@ namespace ValroNix.Core.Areas.Account.Views
             if (_tapLock) return;
             _tapLock = true;
 
-            // Every failure, including authentication and account-info errors, is swallowed
-            // without a message; finally still frees the lock.
+            // Every failure, including authentication and account-info errors, is reported
+            // with a message; finally still frees the lock.
             try
             { 
 
@@ -89,6 +89,9 @@ namespace ValroNix.Core.Areas.Account.Views
             }
             catch (Exception e)
             {
+                await DisplayAlert("Login Unsuccessful",
+                    "Something went wrong while signing in. Please try again.",
+                    "OK");
             }
             finally
             {
