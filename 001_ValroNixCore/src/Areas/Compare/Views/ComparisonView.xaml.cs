@@ -74,6 +74,10 @@ namespace ValroNix.Core.Areas.Compare.Views
                 await App.Features.SetFeatureHasBeenShown(AppFeatureNames.ComparisonTipsView, true);
             }
 
+            MessagingCenter.Unsubscribe<object, string>(this, "CompareItemsChanged");
+            MessagingCenter.Unsubscribe<MessageSender, string[]>(this, "CompareSectionChanged");
+            MessagingCenter.Unsubscribe<MessageSender, string[]>(this, "CompareSectionCollapsed");
+
             // These subscriptions are removed in OnDisappearing, so the handlers run only while
             // the page is showing.
             MessagingCenter.Subscribe<object, string>(this, "CompareItemsChanged", (s, c) =>  
