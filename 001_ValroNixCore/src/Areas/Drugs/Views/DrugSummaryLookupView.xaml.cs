@@ -278,6 +278,8 @@ namespace ValroNix.Core.Areas.Drugs.Views
 
                 if (string.Compare(searchText, _lastSearch, StringComparison.OrdinalIgnoreCase) == 0)
                 {
+                    lstResults.IsVisible = lstResults.ItemsSource is List<ILookupViewSearchResult> shown && shown.Count > 0;
+                    lblMessage.IsVisible = !string.IsNullOrEmpty(lblMessage.Text);
                     return;
                 }
 
