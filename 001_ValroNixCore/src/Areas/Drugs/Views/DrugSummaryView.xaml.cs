@@ -171,6 +171,10 @@ namespace ValroNix.Core.Areas.Drugs.Views
                     btn.Text = "compare";
                     btn.CurrentText = "compare";
                 }
+                else
+                {
+                    btn.ImageName = "iconCloseBlue.png";
+                }
             }
             catch (Exception ex)
             {
