@@ -36,8 +36,9 @@ namespace ValroNix.Core.Areas.Drugs.Views
 
         public async void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            // Drops selections while a push is still awaiting, so one tap opens one page.
-            if (PageIsBusy)
+            // Clearing the selection below raises this event again with a null item. PageIsBusy
+            // drops selections while a push is still awaiting, so one tap opens one page.
+            if (e.SelectedItem == null || PageIsBusy)
             {
                 return;
             }
@@ -46,6 +47,7 @@ namespace ValroNix.Core.Areas.Drugs.Views
             {
                 PageIsBusy = true;
                 var item = (DbDrugLabel)e.SelectedItem;
+                MultiLabelListView.SelectedItem = null;
                 // The drug summary is passed on so the section page can track its views and taps.
                 await Navigation.PushAsync(new FullLabelListView(DrugSummaryItem, item));
             }
