@@ -23,6 +23,7 @@ namespace ValroNix.Core.Areas.Drugs.Views
         private bool _databaseCreated;
         private bool _initialized;
         private bool _keyPressed;
+        private bool _timerRunning;
         private string _lastSearch = string.Empty;
 
         public DrugSummaryLookupView()
@@ -197,13 +198,14 @@ namespace ValroNix.Core.Areas.Drugs.Views
             }
             else
             {
-                // Debounce: only the first keystroke starts a timer. Later keystrokes set
-                // _keyPressed again, and each 450 ms tick that finds it set clears it and keeps
+                // Debounce: only a keystroke while no timer runs starts one. Every keystroke sets
+                // _keyPressed, and each 450 ms tick that finds it set clears it and keeps
                 // waiting. The search runs on the first tick with no new keystroke, between 450
                 // and 900 ms after the last one.
-                if (!_keyPressed)
+                _keyPressed = true;
+                if (!_timerRunning)
                 {
-                    _keyPressed = true;
+                    _timerRunning = true;
 
                     Device.StartTimer(new TimeSpan(0, 0, 0, 0, 450), () =>
                     {
@@ -213,6 +215,8 @@ namespace ValroNix.Core.Areas.Drugs.Views
 
                             return true;
                         }
+
+                        _timerRunning = false;
 
                         // Timer callbacks may run off the UI thread, and DoSearch touches
                         // controls.

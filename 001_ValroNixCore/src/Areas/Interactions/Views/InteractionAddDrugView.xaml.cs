@@ -79,14 +79,15 @@ namespace ValroNix.Core.Areas.Interactions.Views
             {
                 if (this.srchInteractionDrug.TypeTimerEnabled && !string.IsNullOrWhiteSpace(this.srchInteractionDrug.Text))
                 {
-                    if (!_keyPressed)
+                    _keyPressed = true;
+                    if (!_timerRunning)
                     {
-                        _keyPressed = true;
+                        _timerRunning = true;
 
                         // Debounce: the timer fires every 600 ms and keeps running while a key was
                         // pressed in the last interval, so the search runs only after a quiet tick
                         // with no further typing. Only one timer is started at a time because
-                        // _keyPressed gates it.
+                        // _timerRunning gates it.
                         Device.StartTimer(TimeSpan.FromMilliseconds(600), () =>
                         {
                             if (_keyPressed)
@@ -94,6 +95,8 @@ namespace ValroNix.Core.Areas.Interactions.Views
                                 _keyPressed = false;
                                 return true;
                             }
+
+                            _timerRunning = false;
 
                             // The timer callback may not run on the UI thread, and DoSearch
                             // touches controls, so it is marshalled to the main thread.
@@ -118,6 +121,7 @@ namespace ValroNix.Core.Areas.Interactions.Views
             }
 
             private bool _keyPressed = false;
+            private bool _timerRunning = false;
             private string _lastSearch = string.Empty;
 
             private async Task<bool> DoSearch(string searchText, int minimumChars = 1)
@@ -135,6 +139,8 @@ namespace ValroNix.Core.Areas.Interactions.Views
                     // lessens the call of SearchInteractionDrug for any other reason aside from search text change
                     if (string.Compare(searchText, _lastSearch, StringComparison.OrdinalIgnoreCase) == 0)
                     {
+                        this.lstResults.IsVisible = this.lstResults.ItemsSource != null;
+                        this.lblMessage.IsVisible = !string.IsNullOrEmpty(this.lblMessage.Text);
                         return false;
                     }
                     _lastSearch = searchText;
