@@ -101,7 +101,7 @@ namespace ValroNix.Core.Areas.Interactions.Views
                         if (ViewModel.InteractionList.Count >= 2)
                         {
                             await ViewModel.LoadInteractionCheckList();
-                            this.btnCheck.IsEnabled = true;
+                            this.btnCheck.IsEnabled = ViewModel.InteractionResult?.Error?.Code == 0 && ViewModel.InteractionResult.DrugDrugResults?.Count > 0;
                         }
                         else if (ViewModel.InteractionList.Count == 1)
                         {
