@@ -21,10 +21,14 @@ namespace ValroNix.Core.Areas.Tools.Views
         /// </summary>
         private bool _initialized = false;
         /// <summary>
-        /// Shared by both imprint cells, so typing in one while the other's timer runs only extends
-        /// that single pending search.
+        /// Set on each key in the first imprint cell; the pending timer clears it on each tick and
+        /// searches once a tick finds it clear.
         /// </summary>
         private bool _keyPressed;
+        private bool _timerRunning;
+        private bool _keyPressed2;
+        private bool _timerRunning2;
+        private bool _refreshPending;
  
 
         /// <summary>
@@ -63,11 +67,12 @@ namespace ValroNix.Core.Areas.Tools.Views
                     }
                     else
                     {
+                        _keyPressed = true;
                         // A timer is already pending; it will see the fresh text when it fires.
-                        if (_keyPressed)
+                        if (_timerRunning)
                             return;
 
-                        _keyPressed = true;
+                        _timerRunning = true;
 
                         // Debounce: each tick that finds _keyPressed set clears it and keeps the
                         // timer alive, so the search runs 600 ms after the tick where no new key
@@ -81,6 +86,7 @@ namespace ValroNix.Core.Areas.Tools.Views
                                 return true;
                             }
 
+                            _timerRunning = false;
                             // Timer callbacks may not run on the UI thread, and the cell and
                             // button are touched below.
                             Device.BeginInvokeOnMainThread(async () =>
@@ -115,19 +121,21 @@ namespace ValroNix.Core.Areas.Tools.Views
                     }
                     else
                     {
-                        if (_keyPressed)
+                        _keyPressed2 = true;
+                        if (_timerRunning2)
                             return;
 
-                        _keyPressed = true;
+                        _timerRunning2 = true;
 
                         Device.StartTimer(new TimeSpan(0, 0, 0, 0, 600), () =>
                         {
-                            if (_keyPressed)
+                            if (_keyPressed2)
                             {
-                                _keyPressed = false;
+                                _keyPressed2 = false;
                                 return true;
                             }
 
+                            _timerRunning2 = false;
                             Device.BeginInvokeOnMainThread(async () =>
                             {
                                 var imprint = imprint2Cell.Text.Trim();
@@ -351,6 +359,9 @@ namespace ValroNix.Core.Areas.Tools.Views
         /// </summary>
         private async void LoadTable()
         {
+            if (ViewModel == null)
+                return;
+
             await ViewModel.LoadPillAttributesLookup();
         }
 
@@ -411,12 +422,19 @@ namespace ValroNix.Core.Areas.Tools.Views
         /// </summary>
         public async Task RefreshResults()
         {
-            // Skips overlapping searches; a change made while one is running is not searched again
-            // until the next edit.
+            // Skips overlapping searches; a change made while one is running is searched again
+            // once that search completes.
             if (ViewModel.IsBusy)
+            {
+                _refreshPending = true;
                 return;
+            }
 
-            await ViewModel.SearchProductIdentifier();
+            do
+            {
+                _refreshPending = false;
+                await ViewModel.SearchProductIdentifier();
+            } while (_refreshPending);
 
             // The button text and enabled state come from the PillIdentifierResult change handler;
             // this only covers the case where no attribute is set.
