@@ -273,19 +273,24 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
         public async Task AddRecentItemAsync(IRecentItem recentItem)
         {
-            // The lock is taken before EnsureConnectionIsInitialized, and that call can enter
+            if (recentItem == null)
+            {
+                return;
+            }
+
+            var canConnect = await EnsureConnectionIsInitialized();
+
+            if (!canConnect)
+            {
+                return;
+            }
+
+            // The lock is taken after EnsureConnectionIsInitialized, because that call can enter
             // SetConnectionAsync, which waits on the same lock when Connection is null.
             await LockerSlim.WaitAsync();
             try
             {
-                if (recentItem == null)
-                {
-                    return;
-                }
-
-                var canConnect = await EnsureConnectionIsInitialized();
-
-                if (!canConnect)
+                if (Connection == null)
                 {
                     return;
                 }
@@ -442,9 +447,13 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
             foreach (var mapping in currentMappings)
             {
-                // drugSummary is used without a null check, so a mapped id missing from the
-                // reference data throws here.
+                // A mapped id missing from the reference data is skipped.
                 var drugSummary = await App.RentarelNetDataAccess.GetDrugSummaryAsync(mapping.Item2);
+
+                if (drugSummary == null)
+                {
+                    continue;
+                }
 
                 await AddRecentItemAsync(new RecentItem
                 {
@@ -1011,18 +1020,18 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
                     return;
                 }
 
-                await Connection.RunInTransactionAsync(async tran =>
+                await Connection.RunInTransactionAsync(tran =>
                 {
                     var rows = tran.Execute("delete from DrugCompareItem where GroupId = @groupID and DrugSummaryId = @drugSummaryId", groupId,
                         drugSummaryId);
 
                     if (rows > 0)
                     {
-                        // GetItemsAsync waits on LockerSlim, which this method already holds, and
-                        // the transaction callback does not await the result.
-                        var items = await GetItemsAsync(groupId);
+                        // The remaining items are counted on the transaction's own connection,
+                        // since this method already holds LockerSlim.
+                        var remaining = tran.Table<DbDrugCompareItem>().Where(row => row.GroupId == groupId).Count();
 
-                        if (!items.Any())
+                        if (remaining == 0)
                         {
                             tran.Delete<DbDrugCompareGroup>(groupId);
                         }
