@@ -18,9 +18,9 @@ namespace ValroNix.Core.Tracking.Events
             if( drugSummary == null )
                 return;
 
-            // With index 0 no id keys are added, only the combined info string. For example, index
+            // With index 0 the keys carry no number suffix. For example, index
             // 2 adds "DrugSummaryId2", "DrugSummaryVersionId2" and "Drug Summary Info2".
-            if( index > 0 )
+            if( index >= 0 )
             {
                 Add("DrugSummaryId" + (index > 0 ? index.ToString() : ""), new TrackingEventProperty() {Destination = TrackingDestinationTypes.Internal, Value = drugSummary.DrugSummaryId.ToString()});
                 Add("DrugSummaryVersionId" + (index > 0 ? index.ToString() : ""), new TrackingEventProperty() {Destination = TrackingDestinationTypes.Internal, Value = drugSummary.DrugSummaryVersionId.ToString()});
