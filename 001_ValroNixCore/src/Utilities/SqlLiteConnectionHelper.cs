@@ -40,11 +40,11 @@ namespace ValroNix.Core.Utilities
             }
 			
 
-			// If another caller cached this name first, this returns null and the connection
-			// opened here is left uncached.
+			// If another caller cached this name first, that cached connection is returned and
+			// the connection opened here is left uncached.
 			if (!_cachedConnections.TryAdd(dbName, conn))
 			{
-				return null;
+				return _cachedConnections.GetOrAdd(dbName, conn);
 			}
 
 			return conn;
