@@ -65,7 +65,7 @@ namespace ValroNix.Droid.AdapterViews.Estimates
                 .DisposeWith(ControlBindings);
 
             this.RiPartSelectViewCell_Minus.Events().Click
-                .Select(_ => Math.Round(ViewModel.LaborHours - 0.1, 2))
+                .Select(_ => Math.Max(0.0, Math.Round(ViewModel.LaborHours - 0.1, 2)))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .BindTo(viewModel, vm => vm.LaborHours)
                 .DisposeWith(ControlBindings);

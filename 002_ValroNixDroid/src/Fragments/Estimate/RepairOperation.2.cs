@@ -242,13 +242,13 @@ namespace ValroNix.Droid.Fragments.Estimate
                 .BindTo(ViewModel, vm => vm.EstimateItem.RepairBodyLaborHoursField)
                 .DisposeWith(ControlBindings.Value);
 
-            // Body labor steps down by 0.1 only while the hours are above zero. The result is
-            // rounded to two places to avoid floating-point drift. For example, 0.3 - 0.1 gives
-            // 0.2 rather than 0.19999999999999998.
+            // Body labor steps down by 0.1 only while the hours are above zero, and never below
+            // zero. The result is rounded to two places to avoid floating-point drift. For example,
+            // 0.3 - 0.1 gives 0.2 rather than 0.19999999999999998.
             _bodyLaborMinusButton.Events()
                 .Click
                 .Where(_ => ViewModel.EstimateItem.RepairBodyLaborHours.GetValueOrDefault(0) > 0)
-                .Select(_ => (Math.Round((ViewModel.EstimateItem.RepairBodyLaborHours.GetValueOrDefault(0)) - .1, 2).ToString()))
+                .Select(_ => (Math.Max(0, Math.Round((ViewModel.EstimateItem.RepairBodyLaborHours.GetValueOrDefault(0)) - .1, 2)).ToString()))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .BindTo(ViewModel, vm => vm.EstimateItem.RepairBodyLaborHoursField)
                 .DisposeWith(ControlBindings.Value);
@@ -261,12 +261,11 @@ namespace ValroNix.Droid.Fragments.Estimate
                 .BindTo(ViewModel, vm => vm.EstimateItem.RepairPaintLaborHoursField)
                 .DisposeWith(ControlBindings.Value);
 
-            // The same rule applies to paint labor. From 0.05 one click gives -0.05, because the
-            // guard only checks that the hours are greater than zero before subtracting.
+            // The same rule applies to paint labor. From 0.05 one click gives 0, not -0.05.
             _paintLaborMinusButton.Events()
                 .Click
                 .Where(_ => ViewModel.EstimateItem.RepairPaintLaborHours.GetValueOrDefault(0) > 0)
-                .Select(_ => (Math.Round((ViewModel.EstimateItem.RepairPaintLaborHours.GetValueOrDefault(0)) - .1, 2).ToString()))
+                .Select(_ => (Math.Max(0, Math.Round((ViewModel.EstimateItem.RepairPaintLaborHours.GetValueOrDefault(0)) - .1, 2)).ToString()))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .BindTo(ViewModel, vm => vm.EstimateItem.RepairPaintLaborHoursField)
                 .DisposeWith(ControlBindings.Value);
