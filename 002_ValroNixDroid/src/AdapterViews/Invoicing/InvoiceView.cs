@@ -56,7 +56,7 @@ namespace ValroNix.Droid.AdapterViews.Invoicing
                         // A missing stock value shows "--" instead of an empty label after
                         // "Stock:".
                         InvoiceListCell_Vehicle.Text = string.Format("'{0} {1} {2}    Stock: {3}",
-                                                                     !string.IsNullOrEmpty(vehicle.Year) ? vehicle.Year.Substring(vehicle.Year.Length - 2) : string.Empty,
+                                                                     !string.IsNullOrEmpty(vehicle.Year) ? vehicle.Year.Substring(Math.Max(0, vehicle.Year.Length - 2)) : string.Empty,
                                                                      vehicle.Make,
                                                                      vehicle.Model,
                                                                      !string.IsNullOrEmpty(vehicle.Stock) ? vehicle.Stock : "--");

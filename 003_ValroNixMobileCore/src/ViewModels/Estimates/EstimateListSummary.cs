@@ -346,7 +346,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             {
                 var list = new List<string>();
                 if (!string.IsNullOrWhiteSpace(year))
-                    list.Add(year.Substring(year.Length - 2));
+                    list.Add(year.Substring(Math.Max(0, year.Length - 2)));
                 if (!string.IsNullOrWhiteSpace(make))
                     list.Add(make);
                 if (!string.IsNullOrWhiteSpace(model))
