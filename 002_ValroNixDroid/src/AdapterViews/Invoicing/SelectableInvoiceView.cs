@@ -57,7 +57,7 @@ namespace ValroNix.Droid.AdapterViews.Invoicing
                        // Two-digit year, e.g. Year "2017" gives "'17 Ford F-150    Stock: --" when
                        // Stock is empty. An empty Year leaves just the apostrophe; a one-character
                        // Year yields that character.
-                       PaidInFullList_Cell_VehicleInfo.Text = $"'{(!string.IsNullOrEmpty(vehicle.Year) ? vehicle.Year.Substring(vehicle.Year.Length - 2) : string.Empty)} {vehicle.Make} {vehicle.Model}    Stock: {(!string.IsNullOrEmpty(vehicle.Stock) ? vehicle.Stock : "--")}";
+                       PaidInFullList_Cell_VehicleInfo.Text = $"'{(!string.IsNullOrEmpty(vehicle.Year) ? vehicle.Year.Substring(Math.Max(0, vehicle.Year.Length - 2)) : string.Empty)} {vehicle.Make} {vehicle.Model}    Stock: {(!string.IsNullOrEmpty(vehicle.Stock) ? vehicle.Stock : "--")}";
                        return;
                    }
                    // Two or more vehicles collapse to a count, e.g. "Multiple Vehicles (3)".
