@@ -56,11 +56,13 @@ namespace ValroNix.Droid.Adapters
 
 				callback.OnWriteFinished(new[]{PageRange.AllPages});
 			}
-			catch (FileNotFoundException)
+			catch (FileNotFoundException e)
 			{
+				callback.OnWriteFailed(e.Message);
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
+				callback.OnWriteFailed(e.Message);
 			}
 			finally
 			{

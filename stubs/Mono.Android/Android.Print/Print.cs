@@ -72,6 +72,8 @@ namespace Android.Print
             }
 
             public override void OnWriteFinished(PageRange[] pages) => _done(true);
+
+            public override void OnWriteFailed(string error) => _done(false);
         }
     }
 
@@ -112,6 +114,10 @@ namespace Android.Print
             }
 
             public virtual void OnWriteFinished(PageRange[] pages)
+            {
+            }
+
+            public virtual void OnWriteFailed(string error)
             {
             }
         }
