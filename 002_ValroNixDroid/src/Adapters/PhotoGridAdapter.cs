@@ -56,7 +56,13 @@ namespace ValroNix.Droid.Adapters
 		public Android.Views.View GetHeaderView(int p0, Android.Views.View p1, Android.Views.ViewGroup p2)
 		{
 			GroupedEstimatePhoto ep = _groupedPhotos.ElementAt(p0);
-			return p1 ?? new EstimatePhotoHeaderView(ep, _context, p2);
+			// A recycled header is given the new group, so it shows that group's title.
+			if (p1 is EstimatePhotoHeaderView header)
+			{
+				header.ViewModel = ep;
+				return header;
+			}
+			return new EstimatePhotoHeaderView(ep, _context, p2);
 		}
 
 		public int NumHeaders
@@ -106,7 +112,13 @@ namespace ValroNix.Droid.Adapters
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			PhotoInformation xpi = PhotoInformationAt(position);
-			return convertView ?? new EstimatePhotoView(xpi, _context, parent);
+			// A recycled cell is given the new photo, so it shows that photo.
+			if (convertView is EstimatePhotoView cell)
+			{
+				cell.ViewModel = xpi;
+				return cell;
+			}
+			return new EstimatePhotoView(xpi, _context, parent);
 		}
 
 		#endregion
