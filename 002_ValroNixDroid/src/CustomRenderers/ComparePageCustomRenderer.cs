@@ -34,6 +34,8 @@ namespace ValroNix.Droid.CustomRenderers
 
             // Runs on attach because _viewPager and _page are set in OnElementChanged, which comes
             // first.
+            if (_viewPager.Adapter is ComparePagerAdapter)
+                return;
             LoadTabStrip();
         }
 
