@@ -31,8 +31,9 @@ namespace ValroNix.Droid.CustomRenderers
                 SetNativeControl(checkBox);
             }
 
-            // e.NewElement is null on detach, so this cast then throws.
-            Control.Checked = ((Switch) e.NewElement).IsToggled;
+            // e.NewElement is null on detach, so the state is only read while attached.
+            if (e.NewElement != null)
+                Control.Checked = ((Switch) e.NewElement).IsToggled;
         }
 
         private void CheckBoxCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
