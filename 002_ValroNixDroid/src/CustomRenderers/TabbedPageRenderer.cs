@@ -62,8 +62,9 @@ namespace ValroNix.Droid.CustomRenderers
 
             SetTabIcons();
 
-            // Runs on every draw. MessagingCenter holds one subscription per subscriber and
-            // message, so repeat calls do not stack handlers.
+            // Runs on every draw. The earlier subscription is removed first so repeat calls do not
+            // stack handlers.
+            MessagingCenter.Unsubscribe<MessageSender>(this, "FeedCountCheck");
             MessagingCenter.Subscribe<MessageSender>(this, "FeedCountCheck",
                 (MessageSender sender) =>
                 {
@@ -109,9 +110,9 @@ namespace ValroNix.Droid.CustomRenderers
         {
             if (Element == null) return;
 
-            var actionBar = _activity.ActionBar;
-		    // This runs before the null check below, so a null action bar throws here.
-		    actionBar.SetCustomView(Resource.Layout.ActionbarTabLayout);
+            var actionBar = _activity?.ActionBar;
+		    // This runs before the null check below, so a null action bar is skipped here.
+		    actionBar?.SetCustomView(Resource.Layout.ActionbarTabLayout);
             if (_activity?.ActionBar == null || _activity.ActionBar.TabCount <= 0) return;
          
             // Tabs are assumed to match Element.Children by index.
