@@ -75,9 +75,10 @@ namespace ValroNix.Droid.Fragments.Commissions
             switch(item.ItemId)
             {
                 case Resource.Id.Menu_Save:
-                    // Moving focus off the percent field fires its FocusChange, which is the
+                    // Moving focus off the amount and percent fields fires their FocusChange, which is the
                     // signal that pushes the typed text into the view model; without it an edit
                     // still in progress would be lost before DoneCommand runs.
+                    _workCompletedAmount.ClearFocus();
                     _workCompletedPercent.ClearFocus();
                     ViewModel.DoneCommand.Execute(null);
 
