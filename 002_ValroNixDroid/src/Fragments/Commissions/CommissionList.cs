@@ -34,13 +34,18 @@ namespace ValroNix.Droid.Fragments.Commissions
 		private ReactiveListAdapter<CommissionTech> _listAdapter;
 		private LinearLayout _paymentTypeSelection;
 
+		private const string EstimateIdKey = "estimateId";
+
 		/// <summary>
-		/// The parameterless constructor leaves ViewModel unset, and OnCreate executes LoadCommand
-		/// on it straight away.
+		/// The parameterless constructor leaves ViewModel unset; OnCreate rebuilds it from the
+		/// arguments before executing LoadCommand on it.
 		/// </summary>
 		public CommissionList(int estimateId)
 		{
 			ViewModel = new MobileCore.ViewModels.Commissions.CommissionList(estimateId);
+			var args = new Bundle();
+			args.PutInt(EstimateIdKey, estimateId);
+			Arguments = args;
 		}
 
 		public CommissionList()
@@ -88,6 +93,11 @@ namespace ValroNix.Droid.Fragments.Commissions
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
+
+			if (ViewModel == null && Arguments != null && Arguments.ContainsKey(EstimateIdKey))
+			{
+				ViewModel = new MobileCore.ViewModels.Commissions.CommissionList(Arguments.GetInt(EstimateIdKey));
+			}
 
 			ViewModel.LoadCommand.Execute(null);
 		}
