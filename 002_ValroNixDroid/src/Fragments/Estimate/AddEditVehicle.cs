@@ -46,11 +46,19 @@ namespace ValroNix.Droid.Fragments.Estimate
         private Spinner Model;
         private ProgressBar Loading;
 
+        private const string VehicleIdKey = "vehicleId";
+        private const string ScopedKey = "scoped";
+        private const string ProjectKey = "project";
+        private const string SiteKey = "site";
+        private const string VinKey = "vin";
+
         public AddEditVehicle(int vehicleId)
         {
             // Loading starts in the constructor, before the view exists, so data may arrive before
             // BindControls runs and is picked up by the bindings then.
             ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(vehicleId);
+            Arguments = new Bundle();
+            Arguments.PutInt(VehicleIdKey, vehicleId);
 
             ViewModel.LoadCommand.ExecuteIfCan();
         }
@@ -58,6 +66,13 @@ namespace ValroNix.Droid.Fragments.Estimate
         public AddEditVehicle(int vehicleId, int? project, int? site)
         {
             ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(vehicleId, project, site);
+            Arguments = new Bundle();
+            Arguments.PutInt(VehicleIdKey, vehicleId);
+            Arguments.PutBoolean(ScopedKey, true);
+            if (project.HasValue)
+                Arguments.PutInt(ProjectKey, project.Value);
+            if (site.HasValue)
+                Arguments.PutInt(SiteKey, site.Value);
 
             ViewModel.LoadCommand.ExecuteIfCan();
         }
@@ -65,17 +80,39 @@ namespace ValroNix.Droid.Fragments.Estimate
         public AddEditVehicle(string vin)
         {
             ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(vin);
+            Arguments = new Bundle();
+            Arguments.PutString(VinKey, vin);
 
             ViewModel.LoadCommand.ExecuteIfCan();
         }
 
         /// <summary>
-        /// Parameterless constructor leaves ViewModel unset; the BindControls code assumes a
-        /// ViewModel is present.
+        /// Parameterless constructor leaves ViewModel unset; OnCreate rebuilds it from the
+        /// arguments before BindControls runs.
         /// </summary>
         public AddEditVehicle()
         {
 
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            if (ViewModel == null && Arguments != null)
+            {
+                if (Arguments.ContainsKey(VinKey))
+                    ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(Arguments.GetString(VinKey));
+                else if (Arguments.GetBoolean(ScopedKey))
+                    ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(Arguments.GetInt(VehicleIdKey),
+                        Arguments.ContainsKey(ProjectKey) ? Arguments.GetInt(ProjectKey) : (int?)null,
+                        Arguments.ContainsKey(SiteKey) ? Arguments.GetInt(SiteKey) : (int?)null);
+                else if (Arguments.ContainsKey(VehicleIdKey))
+                    ViewModel = new MobileCore.ViewModels.Vehicles.AddEditVehicle(Arguments.GetInt(VehicleIdKey));
+
+                if (ViewModel != null)
+                    ViewModel.LoadCommand.ExecuteIfCan();
+            }
+
+            base.OnCreate(savedInstanceState);
         }
 
         public override void OnResume()
