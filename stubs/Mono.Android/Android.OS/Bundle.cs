@@ -22,6 +22,10 @@ namespace Android.OS
 
         public int GetInt(string key, int defaultValue) => _values.TryGetValue(key, out var value) && value is int i ? i : defaultValue;
 
+        public void PutIntArray(string key, int[] value) => _values[key] = value;
+
+        public int[] GetIntArray(string key) => _values.TryGetValue(key, out var value) ? value as int[] : null;
+
         public void PutBoolean(string key, bool value) => _values[key] = value;
 
         public bool GetBoolean(string key, bool defaultValue = false) => _values.TryGetValue(key, out var value) && value is bool b ? b : defaultValue;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reactive.Linq;
 
 using Android.App;
@@ -47,6 +48,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 		public ContactSelectList(int estimateId, ContactType contactType, bool alwaysRefresh = false, bool displayMenu = true, bool emailRequired = false, bool showContactType = false)
 		{
 			this.ViewModel = new ViewModels.Estimates.ContactSelectList(estimateId, contactType, emailRequired, showContactType);
+			this.Arguments = CreateArguments(new[] { estimateId }, false, contactType, alwaysRefresh, displayMenu, emailRequired, showContactType);
 			this._alwaysRefresh = alwaysRefresh;
 			this._displayMenu = displayMenu;
 		}
@@ -56,17 +58,50 @@ namespace ValroNix.Droid.Fragments.Estimate
             // The multi-estimate form never shows the contact type, and its emailRequired comes
             // before alwaysRefresh, unlike the single-estimate form.
             this.ViewModel = new ViewModels.Estimates.ContactSelectList(estimateIds, contactType, emailRequired, false);
+            this.Arguments = CreateArguments(estimateIds.ToArray(), true, contactType, alwaysRefresh, displayMenu, emailRequired, false);
             this._alwaysRefresh = alwaysRefresh;
             this._displayMenu = displayMenu;
         }
 
 		/// <summary>
 		/// A parameterless constructor lets Android recreate the fragment; it sets no view model or
-		/// flags, so alwaysRefresh and displayMenu are false.
+		/// flags itself, OnCreate restores them from the arguments.
 		/// </summary>
 		public ContactSelectList()
 			: base()
 		{
+		}
+
+		private static Bundle CreateArguments(int[] estimateIds, bool multiple, ContactType contactType, bool alwaysRefresh, bool displayMenu, bool emailRequired, bool showContactType)
+		{
+			var args = new Bundle();
+			args.PutIntArray("estimateIds", estimateIds);
+			args.PutBoolean("multiple", multiple);
+			args.PutInt("contactType", (int)contactType);
+			args.PutBoolean("alwaysRefresh", alwaysRefresh);
+			args.PutBoolean("displayMenu", displayMenu);
+			args.PutBoolean("emailRequired", emailRequired);
+			args.PutBoolean("showContactType", showContactType);
+			return args;
+		}
+
+		private void RestoreFromArguments(Bundle args)
+		{
+			int[] ids = args.GetIntArray("estimateIds");
+			var contactType = (ContactType)args.GetInt("contactType");
+			bool emailRequired = args.GetBoolean("emailRequired");
+			this.ViewModel = args.GetBoolean("multiple")
+				? new ViewModels.Estimates.ContactSelectList(ids, contactType, emailRequired, false)
+				: new ViewModels.Estimates.ContactSelectList(ids[0], contactType, emailRequired, args.GetBoolean("showContactType"));
+			this._alwaysRefresh = args.GetBoolean("alwaysRefresh");
+			this._displayMenu = args.GetBoolean("displayMenu");
+		}
+
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			if (this.ViewModel == null && this.Arguments != null)
+				RestoreFromArguments(this.Arguments);
+			base.OnCreate(savedInstanceState);
 		}
 
 		public override void OnResume()
