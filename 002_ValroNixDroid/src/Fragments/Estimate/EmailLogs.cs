@@ -31,10 +31,14 @@ using ValroNix.Droid.AdapterViews.Appointments;
         /// <param name="noteType">Note type.</param>
         public EmailLogs(int estimateId, NoteType noteType)
         {
-            // The view model is created only by this constructor; the parameterless one leaves it
-            // unset, so an instance created that way has no view model for OnResume and
-            // BindControls to use.
+            // The view model is created here and its values are kept in the arguments; the
+            // parameterless one leaves it unset until OnCreateView rebuilds it from them.
             this.ViewModel = new MobileCore.ViewModels.Estimates.EmailLogs(estimateId, noteType);
+
+            var args = new Bundle();
+            args.PutInt("estimateId", estimateId);
+            args.PutInt("noteType", (int)noteType);
+            this.Arguments = args;
         }
 
         /// <summary>
@@ -49,6 +53,13 @@ using ValroNix.Droid.AdapterViews.Appointments;
             // Inflated with a null root, so layout parameters from the container are not applied;
             // the view is returned as is, after the base call.
             var view = inflater.Inflate(Resource.Layout.EmailLogs, null);
+            if (this.ViewModel == null && this.Arguments != null)
+            {
+                this.ViewModel = new MobileCore.ViewModels.Estimates.EmailLogs(
+                    this.Arguments.GetInt("estimateId"),
+                    (NoteType)this.Arguments.GetInt("noteType"));
+            }
+
             base.OnCreateView(inflater, container, savedInstanceState);
 
             return view;
