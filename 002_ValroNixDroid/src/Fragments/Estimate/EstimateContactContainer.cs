@@ -28,14 +28,17 @@ namespace ValroNix.Droid.Fragments.Estimate
         private ContactContainerAdapter contactAdapter;
         private Tab _estimateContactsTab;
         private Tab _importGlobalContactsTab;
+        private const string EstimateIdKey = "EstimateContactContainer.EstimateId";
 
         /// <summary>
         /// Builds the view model for the given estimate; the parameterless constructor leaves
-        /// ViewModel unset.
+        /// ViewModel unset until it is rebuilt from the arguments in OnCreateView.
         /// </summary>
         public EstimateContactContainer(int estimateId)
         {
             ViewModel = new MobileCore.ViewModels.Estimates.EstimateContactContainer(estimateId);
+            Arguments = new Android.OS.Bundle();
+            Arguments.PutInt(EstimateIdKey, estimateId);
         }
 
         public EstimateContactContainer() : base() { }
@@ -74,6 +77,8 @@ namespace ValroNix.Droid.Fragments.Estimate
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
+            if (ViewModel == null && Arguments != null && Arguments.ContainsKey(EstimateIdKey))
+                ViewModel = new MobileCore.ViewModels.Estimates.EstimateContactContainer(Arguments.GetInt(EstimateIdKey));
             var rootView = inflater.Inflate(Resource.Layout.Fragment_ContactContainer, null);
             base.OnCreateView(inflater, container, savedInstanceState);
             return rootView;
