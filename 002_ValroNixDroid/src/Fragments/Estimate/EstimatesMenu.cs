@@ -692,7 +692,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 			this.WhenAnyObservable(x => x.ViewModel.NavigateBackCommand).ObserveOn(RxApp.MainThreadScheduler).Subscribe(_ =>
 				{
 					this.FragmentManager.PopBackStack();
-				});
+				}).DisposeWith(ControlBindings.Value);
 		}
 	}
 }
