@@ -468,6 +468,7 @@ namespace ValroNix.Droid.Fragments.Estimate
                 })
                 .DisposeWith(ControlBindings);
 
+            var severityVersion = 0;
             this.WhenAnyObservable(x => x.ViewModel.Severities.Changed)
                 .Select(_ => this != null ? ViewModel?.Severities : null)
                 .IsNotNull()
@@ -475,6 +476,7 @@ namespace ValroNix.Droid.Fragments.Estimate
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(async severities =>
                 {
+                    var version = ++severityVersion;
                     // Drops the bindings of the previous severity buttons before their views are
                     // removed, so old buttons stop driving the view model.
                     _severityDisposables?.Clear();
@@ -495,6 +497,10 @@ namespace ValroNix.Droid.Fragments.Estimate
                             .GroupBy(x => x.Index/3)
                             .Select(x => x.Select(v => v.Value).ToList())
                             .ToList());
+
+                    // A newer severities change has started its own rebuild, so this one stops.
+                    if (version != severityVersion)
+                        return;
 
                     foreach (var safeye in groups)
                     {
