@@ -91,7 +91,7 @@ namespace ValroNix.Droid.Fragments.Estimate
 
             // Runs on every resume, so photos taken on another screen are picked up when the user
             // returns here.
-            ViewModel.SetupPhotosCommand.ExecuteIfCan();
+            ViewModel?.SetupPhotosCommand.ExecuteIfCan();
         }
         #endregion
 
