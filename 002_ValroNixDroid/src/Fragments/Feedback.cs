@@ -40,6 +40,7 @@ namespace ValroNix.Droid.Fragments
 	    /// and cleared after one answer is sent back.
 	    /// </summary>
 	    private IValueCallback mUploadMessage;
+	    private bool mUploadSingle;
 	    private const int FileChooserResultCode = 42;
 
         public Feedback()
@@ -73,6 +74,7 @@ namespace ValroNix.Droid.Fragments
 		    // sets the pending callback before the result arrives.
 		    _feedbackWebViewClient = new FeedbackWebViewClient((uploadMsg, acceptType, capture) => {
 			    mUploadMessage = uploadMsg;
+			    mUploadSingle = true;
 			    var i = new Intent(Intent.ActionGetContent);
 			    i.AddCategory(Intent.CategoryOpenable);
 			    i.SetType("image/*");
@@ -80,6 +82,7 @@ namespace ValroNix.Droid.Fragments
 			},
 			(webView, valueCallBack, fileChooserParams) => {
 				mUploadMessage = valueCallBack;
+				mUploadSingle = false;
 				Intent i = new Intent(Intent.ActionGetContent);
 				i.AddCategory(Intent.CategoryOpenable);
 				i.SetType("image/*");
@@ -94,7 +97,7 @@ namespace ValroNix.Droid.Fragments
 			    if (null == mUploadMessage)
 				    return;
 			    List<Android.Net.Uri> images = new List<Android.Net.Uri>();
-				// A cancelled chooser or a missing intent yields null, and an empty array is still
+				// A cancelled chooser or a missing intent yields null, and an empty array (or null for the older entry point) is still
 				// sent. The page's callback must be answered, even with nothing, or later chooser
 				// requests can stall.
 				Android.Net.Uri result = intent == null || resultCode != (int)Result.Ok ? null : intent.Data;
@@ -102,7 +105,10 @@ namespace ValroNix.Droid.Fragments
 			    {
 					images.Add(result);
 			    }            
-			    mUploadMessage.OnReceiveValue(images.ToArray());
+			    if (mUploadSingle)
+				    mUploadMessage.OnReceiveValue(result);
+			    else
+				    mUploadMessage.OnReceiveValue(images.ToArray());
 			    // Cleared so a later result for the same request code is ignored rather than
 			    // answered twice.
 			    mUploadMessage = null;
