@@ -139,11 +139,11 @@ namespace ValroNix.Droid.Fragments.Invoicing
                 .DisposeWith(ControlBindings);
 
             // Clears or sets the save item whenever loading changes. nextButton is assigned only
-            // in OnCreateOptionsMenu, so an IsLoading change pushed before the menu exists reaches
-            // a null item here.
+            // in OnCreateOptionsMenu, so an IsLoading change pushed before the menu exists is
+            // skipped here and the menu sets the starting state when it is built.
             this.WhenAnyValue(x => x.ViewModel.IsLoading)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(isLoading => nextButton.SetEnabledWithAlpha(!isLoading))
+                .Subscribe(isLoading => nextButton?.SetEnabledWithAlpha(!isLoading))
                 .DisposeWith(ControlBindings);
         }
     }
