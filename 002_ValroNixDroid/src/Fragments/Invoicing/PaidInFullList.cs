@@ -141,11 +141,12 @@ namespace ValroNix.Droid.Fragments.Invoicing
 					}
 				}).DisposeWith(ControlBindings);
 
-			// This subscription is not added to ControlBindings, so it lives on after the other
-			// bindings are disposed.
+			// This subscription is added to ControlBindings, so it ends when the other bindings
+			// are disposed.
 			this.WhenAnyObservable(x => x.ViewModel.NavigateBackCommand)
 			    .ObserveOn(RxApp.MainThreadScheduler)
-				.Subscribe(_ => FragmentManager.PopBackStackImmediate());
+				.Subscribe(_ => FragmentManager.PopBackStackImmediate())
+				.DisposeWith(ControlBindings);
 
 			// The count itself is unused; any change to the selection rebuilds the options menu so
 			// its items can reflect the new selection.
