@@ -35,7 +35,11 @@ namespace ValroNix.Droid.Fragments.Invoicing
         public SelectEstimateList(int quoteId)
         {
             ViewModel = new SelectEstimateListViewModel(quoteId);
+            Arguments = new Bundle();
+            Arguments.PutInt(QuoteIdKey, quoteId);
         }
+
+        const string QuoteIdKey = "quoteId";
 
         /// <summary>
         /// Android needs a public parameterless constructor to recreate fragments; this one leaves
@@ -87,6 +91,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
 
         public override void OnCreate(Bundle savedInstanceState)
         {
+            if (ViewModel == null && Arguments != null)
+                ViewModel = new SelectEstimateListViewModel(Arguments.GetInt(QuoteIdKey));
+
             base.OnCreate(savedInstanceState);
 
             // Loading starts in OnCreate, before the view exists; results reach the list later
