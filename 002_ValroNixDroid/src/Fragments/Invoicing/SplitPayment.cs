@@ -33,11 +33,14 @@ namespace ValroNix.Droid.Fragments.Invoicing
         public SplitPayment(int invoiceId)
         {
             ViewModel = new ValroNix.MobileCore.ViewModels.Invoicing.SplitPayment(invoiceId);
+            var args = new Bundle();
+            args.PutInt("invoiceId", invoiceId);
+            Arguments = args;
         }
 
         /// <summary>
-        /// A parameterless constructor leaves ViewModel unset; only the invoice-id constructor
-        /// creates one.
+        /// A parameterless constructor leaves ViewModel unset; it is created from the fragment
+        /// arguments when the view is created.
         /// </summary>
         public SplitPayment() { }
 
@@ -46,6 +49,8 @@ namespace ValroNix.Droid.Fragments.Invoicing
             // The layout is inflated without a parent, so layout parameters from the container are
             // not applied.
             var layout = inflater.Inflate(Resource.Layout.fragment_split_payment, null);
+            if (ViewModel == null && Arguments != null && Arguments.ContainsKey("invoiceId"))
+                ViewModel = new ValroNix.MobileCore.ViewModels.Invoicing.SplitPayment(Arguments.GetInt("invoiceId"));
             // The base call happens after inflation; its return value is ignored and the inflated
             // layout is returned instead.
             base.OnCreateView(inflater, container, savedInstanceState);
