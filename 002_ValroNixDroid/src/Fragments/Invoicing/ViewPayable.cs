@@ -225,7 +225,7 @@ namespace ValroNix.Droid.Fragments.Invoicing
 
                     FragmentManager.PopBackStack();
                 })
-                .DisposeWith(ControlBindings);
+                .DisposeWith(ControlBindings.Value);
 
             // The WebView is shown 1.5 seconds after the page finishes loading, giving the viewer
             // time to render before it becomes visible.
