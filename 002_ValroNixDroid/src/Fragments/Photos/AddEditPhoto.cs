@@ -382,10 +382,10 @@ namespace ValroNix.Droid.Fragments.Photos
                                 }
                                 var parameters = _camera.GetParameters();
                                 // Continuous autofocus is used when the device supports it.
-                                // Otherwise the focus mode is set to an empty string.
+                                // Otherwise the current focus mode is kept.
                                 parameters.FocusMode = parameters.SupportedFocusModes.Any(sfm => sfm.Equals("continuous-picture", StringComparison.OrdinalIgnoreCase))
                                                 ? "continuous-picture"
-                                                : string.Empty;
+                                                : parameters.FocusMode;
 
                                 // Sizes are sorted widest first. The loop picks the first one that
                                 // is no wider than the surface. For example, with sizes 1920, 1280
