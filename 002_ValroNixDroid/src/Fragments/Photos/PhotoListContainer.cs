@@ -27,7 +27,7 @@ namespace ValroNix.Droid.Fragments.Photos
 {
     /// <summary>
     /// Hosts four photo lists in a ViewPager, mirrored by action bar tabs, and asks for camera
-    /// permission on resume.
+    /// permission on resume, once per fragment instance.
     /// </summary>
     class PhotoListContainer : SupportFragmentBase<PhotoContainer>
 	{
@@ -82,6 +82,7 @@ namespace ValroNix.Droid.Fragments.Photos
 		ViewPager contactContainer;
 		PhotoListContainerAdapter contactAdapter;
 		int currentTab;
+		bool cameraPermissionRequested;
 
 		public PhotoListContainer(int estimateId) : base()
         {
@@ -129,9 +130,10 @@ namespace ValroNix.Droid.Fragments.Photos
 	        {
 	            var status = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Camera);
 	            // The rationale dialog and the system request run only when the permission is not
-	            // already granted.
-	            if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+	            // already granted and has not yet been requested by this fragment.
+	            if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted && !cameraPermissionRequested)
 	            {
+	                cameraPermissionRequested = true;
 	                var shouldExplainPermission = await Plugin.Permissions.CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Plugin.Permissions.Abstractions.Permission.Camera);
 	                if (shouldExplainPermission && status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
 	                {
