@@ -55,7 +55,7 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
 
             // The data is reloaded every time the screen resumes, so markers and the circle are
             // drawn again after each load.
-            this.ViewModel.LoadCommand.Execute(null);
+            this.ViewModel?.LoadCommand.Execute(null);
         }
 
         protected override void SetupUserInterface(Android.Views.View view)
@@ -80,7 +80,7 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
             // up.
             _map.GetMapAsync(this);
 
-            using (var x = this.Activity.SupportFragmentManager.BeginTransaction())
+            using (var x = this.ChildFragmentManager.BeginTransaction())
             {
                 x.Add(Resource.Id.ViewUserInRadiusMapContainer, _map);
                 x.Commit();
@@ -113,6 +113,9 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
                 var options = (from x in this.ViewModel.AvailableUsers
                                where x.Latitude.HasValue && x.Longitude.HasValue
                                select new MarkerOptions().SetPosition(new LatLng(x.Latitude.Value, x.Longitude.Value)).SetTitle($"{x.FirstName ?? string.Empty} {x.LastName ?? string.Empty}").SetSnippet($"{x.AccountId}")).ToArray();
+
+                if (_map?.Map == null)
+                    return;
 
                 _map.Map.PlotItemsWithCustomMarker(this.Activity, true, options);
 

@@ -150,6 +150,9 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
                     })
                     .ToArray();
 
+                    if (_map.Map == null)
+                        return;
+
                     // Removing before adding keeps exactly one handler attached, since this runs
                     // every time ZoomToProjectLocationCommand fires, and a repeat subscription
                     // would select the same person more than once.

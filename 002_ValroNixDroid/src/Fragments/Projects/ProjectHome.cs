@@ -157,6 +157,9 @@ namespace ValroNix.Droid.Fragments.Projects
                         })
                         .ToArray();
 
+                    if (_map.Map == null)
+                        return;
+
                     _map.Map.PlotItems(true, sites);
 
                     // When the project has no full coordinate pair, the camera stays where it is

@@ -250,6 +250,9 @@ namespace ValroNix.Droid.Fragments.Sites
                         var marker = new MarkerOptions();
 						marker.SetPosition(position);
 
+                        if (Map.Map == null)
+                            return;
+
                         Map.Map.PlotItems(true, marker);
 
                         using (var cameraPositionBuilder = CameraPosition.InvokeBuilder()
