@@ -49,6 +49,8 @@ namespace Android.App
 
         public bool IsFinishing { get; internal set; }
 
+        public bool IsDestroyed { get; private set; }
+
         /// <summary>The options menu as the user sees it, built on first use.</summary>
         public IMenu OptionsMenu
         {
@@ -193,7 +195,11 @@ namespace Android.App
         }
         internal void PerformPause() => OnPause();
         internal void PerformStop() => OnStop();
-        internal void PerformDestroy() => OnDestroy();
+        internal void PerformDestroy()
+        {
+            OnDestroy();
+            IsDestroyed = true;
+        }
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
     }
 

@@ -65,6 +65,20 @@ namespace ValroNix.Droid.Fragments.ProjectSiteUsers
             ViewModel.LoadCommand.Execute(null);
         }
 
+        public override void OnDestroyView()
+        {
+            if (_map != null && Activity != null && !Activity.IsDestroyed)
+            {
+                using (var transaction = Activity.SupportFragmentManager.BeginTransaction())
+                {
+                    transaction.Remove(_map);
+                    transaction.CommitAllowingStateLoss();
+                }
+            }
+
+            base.OnDestroyView();
+        }
+
         #endregion Overrides
 
         #region Functions
