@@ -121,10 +121,10 @@ namespace ValroNix.Droid.Fragments.Projects
 
             _map = SupportMapFragment.NewInstance(options);
 
-            // The map fragment is placed in the container through the activity's fragment manager.
-            using (var transaction = Activity.SupportFragmentManager.BeginTransaction())
+            // The map fragment is placed in the container through this fragment's child fragment manager.
+            using (var transaction = ChildFragmentManager.BeginTransaction())
             {
-                transaction.Add(Resource.Id.projects_home_map_container, _map);
+                transaction.Replace(Resource.Id.projects_home_map_container, _map);
                 transaction.Commit();
             }
 

@@ -118,9 +118,9 @@ namespace ValroNix.Droid.Fragments.Sites
             Map = SupportMapFragment.NewInstance(options);
             // The map fragment is added to the container at run time because its options are only
             // available in code.
-            using (var fm = Activity.SupportFragmentManager.BeginTransaction())
+            using (var fm = ChildFragmentManager.BeginTransaction())
             {
-                fm.Add(ValroNix.Droid.Resource.Id.map_container, Map);
+                fm.Replace(ValroNix.Droid.Resource.Id.map_container, Map);
                 fm.Commit();
             }
             ProgressBar = view.FindViewById<ProgressBar>(ValroNix.Droid.Resource.Id.progress);
