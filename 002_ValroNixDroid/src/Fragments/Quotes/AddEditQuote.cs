@@ -98,8 +98,8 @@ namespace ValroNix.Droid.Fragments.Quotes
             
             Activity.MenuInflater.Inflate(Resource.Menu.QuoteSaveMenu, menu);
             SaveButton = menu.FindItem(Resource.Id.Save);
-            // Save starts disabled. The CanSave subscription enables it once the menu item exists.
-            SaveButton.SetEnabledWithAlpha(false);
+            // Save starts from the current CanSave value; the CanSave subscription keeps it updated.
+            SaveButton.SetEnabledWithAlpha(ViewModel != null && ViewModel.CanSave);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -353,7 +353,7 @@ namespace ValroNix.Droid.Fragments.Quotes
 
             this.WhenAnyValue(x => x.ViewModel.CanSave)
                         .ObserveOn(RxApp.MainThreadScheduler)
-                        .Subscribe(canSave => View.Post(() => SaveButton.SetEnabledWithAlpha(canSave)))
+                        .Subscribe(canSave => View.Post(() => SaveButton?.SetEnabledWithAlpha(canSave)))
                         .DisposeWith(ControlBindings.Value);
 
             // Any change to the selection in the estimate picker replaces the quote's estimates
