@@ -28,11 +28,22 @@ namespace ValroNix.Droid.Fragments.RepairOperation {
 			// The trailing true is passed straight to the view model, and repairOperationAddId may
 			// be null.
 			ViewModel = new RepairOperationAddOns (estimateId, estimateItemId, repairOperationAddId, true);
+			var args = new Bundle();
+			args.PutInt("estimateId", estimateId);
+			args.PutInt("estimateItemId", estimateItemId);
+			if (repairOperationAddId.HasValue)
+				args.PutInt("repairOperationAddId", repairOperationAddId.Value);
+			Arguments = args;
 		}
 
 		public AddOn() {}
 
 		public override void OnCreate(Bundle savedInstanceState) {
+			if (ViewModel == null && Arguments != null) {
+				var args = Arguments;
+				ViewModel = new RepairOperationAddOns (args.GetInt("estimateId"), args.GetInt("estimateItemId"),
+					args.ContainsKey("repairOperationAddId") ? (int?)args.GetInt("repairOperationAddId") : null, true);
+			}
 			base.OnCreate(savedInstanceState);
 			HasOptionsMenu = true;
 			// Load data here, which maintains the data while the view is destroyed (i.e. rotation,
