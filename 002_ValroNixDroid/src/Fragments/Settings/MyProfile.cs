@@ -73,6 +73,7 @@ namespace ValroNix.Droid.Fragments.Settings
             Activity.MenuInflater.Inflate(ValroNix.Droid.Resource.Menu.menu_manage_profile, menu);
             base.OnCreateOptionsMenu(menu, inflater);
             handIcon = menu.FindItem(Resource.Id.raiseHandIcon);
+            handIcon?.SetVisible(!ViewModel.RaiseHandDisabled);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -89,7 +90,7 @@ namespace ValroNix.Droid.Fragments.Settings
                     ViewModel.SaveCommand.ExecuteAsync().Where(x => !ViewModel.IsSaving).Subscribe(result =>
                     {
                         FragmentManager.PopBackStack();
-                    }).DisposeWith(ControlBindings);
+                    }, ex => { }).DisposeWith(ControlBindings);
                     break;
                 // Back Button
                 case Android.Resource.Id.Home:
