@@ -79,8 +79,8 @@ namespace ValroNix.Droid.Fragments.Sites
                 Activity.ActionBar.AddTab(_siteProfileTab);
 		    }
 
-			// The pager always holds three pages, so for users who get only the info tab this can
-			// still select page 1 or 2 with no matching tab.
+			// The pager holds only the info page for users who get only the info tab, so a larger
+			// index falls back to that page.
 			_viewPager.CurrentItem = _selectedTab;
 
 			HasOptionsMenu = true;
@@ -126,16 +126,18 @@ namespace ValroNix.Droid.Fragments.Sites
         {
 			// Child fragment manager is used because the pages are nested inside this fragment.
 			_viewPager
-                .Bind(_siteAdapter = new SiteContainerAdapter(this.ChildFragmentManager, ViewModel.ProjectId, ViewModel.SiteId, _isRetail,  this.ViewModel))
+                .Bind(_siteAdapter = new SiteContainerAdapter(this.ChildFragmentManager, ViewModel.ProjectId, ViewModel.SiteId, _isRetail,  this.ViewModel) { ShowAllPages = _isSiteManagerOrOwner })
                 .DisposeWith(ControlBindings);
 
-			// Keeps the action bar tab in step with swipes; with only one tab, GetTabAt for
-			// position 1 or 2 finds no tab.
+			// Keeps the action bar tab in step with swipes; positions without a tab are skipped.
 			Observable
 				.FromEventPattern<EventHandler<ViewPager.PageSelectedEventArgs>, ViewPager.PageSelectedEventArgs>(
 					x => _viewPager.PageSelected += x,
 					x => _viewPager.PageSelected -= x)
-				.Subscribe(args => Activity.ActionBar.SelectTab(Activity.ActionBar.GetTabAt(args.EventArgs.Position)))
+				.Subscribe(args => {
+					if (args.EventArgs.Position < Activity.ActionBar.TabCount)
+						Activity.ActionBar.SelectTab(Activity.ActionBar.GetTabAt(args.EventArgs.Position));
+				})
 				.DisposeWith(ControlBindings);
 
             this.WhenAnyValue(x => x.ViewModel.IsLoading)
@@ -160,10 +162,11 @@ namespace ValroNix.Droid.Fragments.Sites
 		class SiteContainerAdapter : FragmentStatePagerAdapter
 		{
 			/// <summary>
-			/// Fixed page count regardless of role; the matching tabs exist only for managers or
-			/// owners.
+			/// Page count for managers or owners; other users get only the info page.
 			/// </summary>
 			const int _tabCount = 3;
+
+			public bool ShowAllPages { get; set; }
 
 			public SiteHome ViewSiteFragment { get; set; }
 			public SiteContactListFragment ContactListFragment { get; set; }
@@ -202,7 +205,7 @@ namespace ValroNix.Droid.Fragments.Sites
 
 			public override int Count {
 				get {
-					return _tabCount;
+					return ShowAllPages ? _tabCount : 1;
 				}
 			}
 		}
