@@ -129,9 +129,9 @@ namespace ValroNix.Droid.Fragments.Sites
             _map = SupportMapFragment.NewInstance(options);
             // The map fragment is placed into the map container by id, so the layout must hold a
             // view with that id before this runs.
-            using (var transaction = Activity.SupportFragmentManager.BeginTransaction())
+            using (var transaction = ChildFragmentManager.BeginTransaction())
             {
-                transaction.Add(Resource.Id.map, _map);
+                transaction.Replace(Resource.Id.map, _map);
                 transaction.Commit();
             }
 
@@ -162,6 +162,9 @@ namespace ValroNix.Droid.Fragments.Sites
                     var sitePosition = new MarkerOptions();
                     sitePosition.SetPosition(new LatLng(ViewModel.Site.Latitude.Value, ViewModel.Site.Longitude.Value));
                     sitePosition.SetTitle(ViewModel.Site.Name);
+
+                    if (_map.Map == null)
+                        return;
 
                     // PlotItems clears the map before adding the marker, so this call must come
                     // before AddCircle below; reversed, the circle would be wiped by the Clear.
