@@ -35,11 +35,25 @@ namespace ValroNix.Droid.Fragments.Techs
         private ListView _listView;
         private ReactiveListAdapter<SelectableViewModel<EstimateTech>> _listAdapter;
 
+        private const string EstimateIdKey = "estimateId";
+
         public TechAccountList(int estimateId)
         {
-            // Only this constructor creates a view model. The parameterless one leaves ViewModel
-            // unset, so it must be assigned some other way before the bindings run.
+            // This constructor creates a view model. The parameterless one leaves ViewModel unset,
+            // and OnCreate rebuilds it from the arguments when the system recreates the fragment.
             ViewModel = new MobileCore.ViewModels.Techs.TechAccountList(estimateId);
+            var args = new Bundle();
+            args.PutInt(EstimateIdKey, estimateId);
+            Arguments = args;
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (ViewModel == null && Arguments != null && Arguments.ContainsKey(EstimateIdKey))
+            {
+                ViewModel = new MobileCore.ViewModels.Techs.TechAccountList(Arguments.GetInt(EstimateIdKey));
+            }
         }
 
         public TechAccountList()
