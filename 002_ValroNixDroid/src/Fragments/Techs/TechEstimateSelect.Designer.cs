@@ -115,6 +115,8 @@ namespace ValroNix.Droid.Fragments.Techs
 
 			_listView.Events().ItemClick.ObserveOn(RxApp.MainThreadScheduler).Subscribe(itm =>
 			{
+				if (itm.Position >= _listAdapter.Count)
+					return;
 				var model = _listAdapter[itm.Position];
 				model.IsSelected = !model.IsSelected;
 			}).DisposeWith(ControlBindings.Value);
