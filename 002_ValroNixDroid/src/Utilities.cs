@@ -74,7 +74,7 @@ namespace ValroNix.Droid
         }
 
         /// <summary>
-        /// Shows the keyboard only when some view already has focus; focusView then takes focus
+        /// Shows the keyboard for focusView; focusView takes focus
         /// before the request.
         /// </summary>
         private static void ShowKeyboardInternal(Activity activity, EditText focusView)
@@ -85,7 +85,7 @@ namespace ValroNix.Droid
             }
 
             var imm = activity.GetSystemService(Context.InputMethodService) as InputMethodManager;
-            if (imm == null || activity.CurrentFocus == null)
+            if (imm == null)
             {
                 return;
             }
