@@ -14,6 +14,7 @@ namespace ValroNix.Droid.Services
     public class AndroidClipboardService : IClipboardService
     {
         private Clipboard _clipboardManager;
+        private string _ownText;
 
         public event EventHandler OnClipboardChanged;
 
@@ -26,13 +27,18 @@ namespace ValroNix.Droid.Services
 
         private void _clipboardManager_PrimaryClipChanged(object sender, EventArgs e)
         {
+            string ownText = _ownText;
+            _ownText = null;
+            if (ownText != null && ownText == GetClipboardText())
+                return;
             OnClipboardChanged?.Invoke(sender, e);
         }
 
         public void CopyToClipboard(string text)
         {
-            // The handler is detached while writing so the app's own copy does not raise
+            // The written text is remembered so the app's own copy does not raise
             // OnClipboardChanged.
+            _ownText = text;
             _clipboardManager.PrimaryClipChanged -= _clipboardManager_PrimaryClipChanged;
             _clipboardManager.Text =  text;
             _clipboardManager.PrimaryClipChanged += _clipboardManager_PrimaryClipChanged;
@@ -41,7 +47,10 @@ namespace ValroNix.Droid.Services
         public string GetClipboardText()
         {
             // Reads only the first item of the primary clip.
-            return (string)_clipboardManager.PrimaryClip.GetItemAt(0).Text;
+            var clip = _clipboardManager.PrimaryClip;
+            if (clip == null || clip.ItemCount == 0)
+                return null;
+            return (string)clip.GetItemAt(0).Text;
         }
 
         public void ClearClipboard()

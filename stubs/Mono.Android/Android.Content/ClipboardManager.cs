@@ -37,6 +37,8 @@ namespace Android.Content
 
         public static ClipData NewPlainText(string label, string text) => new ClipData(new Item(text));
 
+        public int ItemCount => 1;
+
         public Item GetItemAt(int index) => index == 0 ? _item : throw new IndexOutOfRangeException();
 
         public class Item : Java.Lang.Object
