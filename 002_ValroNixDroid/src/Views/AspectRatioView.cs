@@ -73,10 +73,10 @@ namespace ValroNix.Droid.Views
 				// Limit the height if needed
 				if (newHeight > screenSize.Y) {
 					newHeight = screenSize.Y;
-					// When the height is clamped the width is recomputed by multiplying by the
-					// same ratio, not dividing, so with ratio 1.5 and screen height 1920 the width
-					// becomes 2880.
-					newWidth = (int)(newHeight * aspectRatio);
+					// When the height is clamped the width is recomputed by dividing by the
+					// same ratio, so with ratio 1.5 and screen height 1920 the width
+					// becomes 1280.
+					newWidth = (int)(newHeight / aspectRatio);
 				}
 				break;
 			case MEASUREMENT_HEIGHT:
@@ -90,9 +90,9 @@ namespace ValroNix.Droid.Views
 				// Limit the width if needed
 				if (newWidth > screenSize.X) {
 					newWidth = screenSize.X;
-					// The same multiply-by-ratio step is used after clamping the width, so with a
-					// ratio other than 1 the result no longer matches the first calculation.
-					newHeight = (int)(newWidth * aspectRatio);
+					// The height is recomputed by dividing by the same ratio, so it still
+					// matches the first calculation.
+					newHeight = (int)(newWidth / aspectRatio);
 				}
 				break;
 			default:

@@ -741,7 +741,7 @@ namespace ValroNix.Droid.Views
                     if (measuredHeight > size.Y)
                     {
                         measuredHeight = size.Y;
-                        measuredWidth = (int)(measuredHeight * this.aspectRatio);
+                        measuredWidth = (int)(measuredHeight / this.aspectRatio);
                     }
                     break;
                 case MEASUREMENT_HEIGHT:
@@ -762,7 +762,7 @@ namespace ValroNix.Droid.Views
                     if (measuredWidth > size.X)
                     {
                         measuredWidth = size.X;
-                        measuredHeight = (int)(measuredWidth * this.aspectRatio);
+                        measuredHeight = (int)(measuredWidth / this.aspectRatio);
                     }
                     break;
                 default:
