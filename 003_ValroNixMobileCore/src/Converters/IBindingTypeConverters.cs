@@ -99,8 +99,13 @@ namespace ValroNix.MobileCore.Converters
             }
 
             // Parses with the current culture, so the text from ToString must match its number
-            // format; other text throws.
-            var asNumeric = double.Parse (@from.ToString (), NumberStyles.Any);
+            // format; other text is not converted.
+            if (!double.TryParse (@from.ToString (), NumberStyles.Any, CultureInfo.CurrentCulture, out double asNumeric))
+            {
+                result = null;
+
+                return false;
+            }
             // Zero shows as an empty field, the reverse of the converter above turning empty text
             // into 0.
             if (asNumeric == 0)
