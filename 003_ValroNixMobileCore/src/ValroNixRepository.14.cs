@@ -124,7 +124,7 @@ namespace ValroNix.MobileCore
 
             var savedAccount = await accountRequest.RetrieveAsync();
 
-            if (!savedAccount.Success && !savedAccount.HasResult()) return null;
+            if (!savedAccount.Success || !savedAccount.HasResult()) return null;
 
             // An empty profile is set before mapping and replaced below by the mapped one. Readers
             // in between see an empty profile, not null.
