@@ -139,9 +139,10 @@ namespace ValroNix.MobileCore
             {
                 return result;
             }
-            // The loading dialog is hidden only after both requests return normally. If either
-            // call throws, the dialog stays on screen.
+            // The loading dialog is hidden once both requests return, and again on any exit.
             UserDialogs.Instance.ShowLoading("Loading...", MaskType.None);
+            try
+            {
             using (var apiClient = await BuildApiClientAsync())
             {
                 var isAdmin = await IsUserAdminForCurrentCompany();
@@ -189,6 +190,11 @@ namespace ValroNix.MobileCore
                     ContactTypeId = c.ContactTypeId
                 }).ToList(), cancellationToken).ConfigureAwait(false);
                 await BlobCache.LocalMachine.InsertObject("AllCompanyContacts", result, Caching.CacheTimeSpanLong);
+            }
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
             }
             return result;
         }
