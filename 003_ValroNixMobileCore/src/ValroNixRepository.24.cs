@@ -88,7 +88,7 @@ namespace ValroNix.MobileCore
                 var result = await Observable.FromAsync(() => apiClient.GetUserClassifications(cancellationToken)).Timeout(TimeSpan.FromSeconds(10)).Retry(5)
                     .Catch<ValroNix.API.Client.APIResponse<IList<ValroNix.Models.UserClassificationModel>>, Exception>(_ => Observable.Return<ValroNix.API.Client.APIResponse<IList<ValroNix.Models.UserClassificationModel>>>(null));
 
-                if (!result.Success || !result.HasResult())
+                if (result == null || !result.Success || !result.HasResult())
                 {
                     success = false;
                     return Enumerable.Empty<UserClassification>();
