@@ -80,8 +80,10 @@ namespace ValroNix.MobileCore
 
                 //we were stale so try registering again... 
                 if (response.Code == HttpStatusCode.Gone || !response.Success) {
-                    // The retry sends the same id and handle, and runs on a Gone status or on any
-                    // other failure.
+                    // The retry sends the same handle and runs on a Gone status or on any other
+                    // failure; a Gone status drops the cached id so the device registers anew.
+                    if (response.Code == HttpStatusCode.Gone)
+                        registrationId = string.Empty;
                     response = await client.UpdatePushNotification (registrationId, new DevicePushRegistrationModel {
                         DevicePlatform = devicePlatform,
                         Handle = token
