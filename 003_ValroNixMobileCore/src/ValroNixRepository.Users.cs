@@ -182,7 +182,7 @@ namespace ValroNix.MobileCore
                     .GroupBy(x => x.ProjectId)
                     .Select(x => new ProjectInvite
                     {
-                        Ids = new ReactiveUI.ReactiveList<int>(x.Select(y => y.Id)),
+                        Ids = new ReactiveUI.ReactiveList<int>(x.Where(y => y.SiteId.HasValue).Concat(x.Where(y => !y.SiteId.HasValue)).Select(y => y.Id)),
                         ProjectId = x.Key,
                         SiteIds = new ReactiveUI.ReactiveList<int>(x.Where(y => y.SiteId.HasValue).Select(y => y.SiteId.Value)),
                         AccountId = x.First().AccountId,
