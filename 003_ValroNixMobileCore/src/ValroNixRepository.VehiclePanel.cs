@@ -38,8 +38,8 @@ namespace ValroNix.MobileCore
             }
         }
         /// <summary>
-        /// Reads the panels through the cache. A failed fetch still stores the empty list; it only
-        /// shows a toast and leaves the entry in place.
+        /// Reads the panels through the cache. A failed fetch shows a toast and invalidates the
+        /// entry, so the empty result does not stick.
         /// </summary>
         public async Task<IEnumerable<VehiclePanel>> GetCachedVehiclePanelsAsync(int vehicleTypeId, CancellationToken cancellationToken)
         {
@@ -51,13 +51,16 @@ namespace ValroNix.MobileCore
                     DateTimeOffset.Now.AddDays(7));
 
             if (!success)
+            {
                 Acr.UserDialogs.UserDialogs.Instance.Toast("Loading data from cache.");
+                await Akavache.BlobCache.LocalMachine.Invalidate(CacheKey_VehiclePanels.FormatWith(vehicleTypeId));
+            }
 
             return vehiclePanels;
         }
         /// <summary>
-        /// Same lookup as the cached read, but on a failed fetch it invalidates the entry, so the
-        /// empty result does not stick.
+        /// Same lookup as the cached read, without the toast: a failed fetch invalidates the
+        /// entry, so the empty result does not stick.
         /// </summary>
         public async Task<IEnumerable<VehiclePanel>> RefreshCachedVehiclePanelsAsync(int vehicleTypeId, CancellationToken cancellationToken)
         {
