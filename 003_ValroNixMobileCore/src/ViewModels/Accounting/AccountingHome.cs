@@ -190,6 +190,10 @@ namespace ValroNix.MobileCore.ViewModels.Accounting
                 PayablesVisible = account.AccountRole.Equals(AccountRoleType.AccountHolder) || account.AccountRole.Equals(AccountRoleType.Administrator);
                 return true;
             }
+            catch (Exception)
+            {
+                return false;
+            }
             finally
             {
                 IsLoading = false;
@@ -204,6 +208,10 @@ namespace ValroNix.MobileCore.ViewModels.Accounting
                 PayablesEnabled = await ValroNixRepository.Current.GetSubscriptionAccess(SubscriptionAccess.Payables);
                 ReportLinkVisible = await ValroNixRepository.Current.GetSubscriptionAccess(SubscriptionAccess.AccountingHome_ReportLink);
                 return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
             finally
             {
