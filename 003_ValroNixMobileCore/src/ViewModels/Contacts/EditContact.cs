@@ -243,8 +243,8 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                     if (IsSaving) return false;
 
                     IsSaving = true;
-                    Contact.ProjectId = _projectId;
-                    Contact.SiteId = _siteId;
+                    Contact.ProjectId = _projectId ?? Contact.ProjectId;
+                    Contact.SiteId = _siteId ?? Contact.SiteId;
 
                     // Add this contact to the SiteEdit's ContactHelper, this will be used to manage the contacts added for a new site
 
