@@ -84,9 +84,10 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
         {
             // Yields -1 when the estimate's rate matrix is not in the display list, for example
             // before the list has loaded.
-            this.WhenAny(vm => vm.Estimate.RateMatrixId, vm => vm.RateMatriciesForDisplay.Changed,
+            this.WhenAny(vm => vm.Estimate.RateMatrixId, rateMatrixId => rateMatrixId.Value)
+                .CombineLatest(RateMatriciesForDisplay.Changed.Select(_ => Unit.Default).StartWith(Unit.Default),
                 (rateMatrixId, rmfd) =>
-                    RateMatriciesForDisplay.FindIndex(rm => rm.RateMatrixId.Equals(rateMatrixId.Value))).ToProperty
+                    RateMatriciesForDisplay.FindIndex(rm => rm.RateMatrixId.Equals(rateMatrixId))).ToProperty
                 (this, vm => vm.SelectedRateMatrixIdIndexInRateMatriciesForDisplay, out _selectedRateMatrixIdIndexInRateMatriciesForDisplay);
 
             NavigateBackCommand = ReactiveCommand.CreateAsyncTask(async _ => await Task.FromResult(Unit.Default));
