@@ -312,6 +312,12 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             // Sites are cleared after the selection runs, so this Reset ends with no sites chosen
             // even on the first call, when the preserve flag would have kept them.
             SiteFilters.Clear();
+
+            lock (_locker)
+            {
+                foreach (var site in AvailableProjectSites)
+                    site.IsSelected = false;
+            }
         }
     }
 }
