@@ -288,6 +288,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             // marked.
             DeselectProjects();
             DeselectSites();
+            SelectedSite = null;
 
             if (project != null)
             {
@@ -306,8 +307,8 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
         }
 
         /// <summary>
-        /// Marks exactly one site as selected. SelectedSite is not cleared when the project
-        /// changes, so it may still point at a site from the previous project.
+        /// Marks exactly one site as selected. SelectedSite is cleared when the project
+        /// changes, so it does not point at a site from the previous project.
         /// </summary>
         protected void SelectSite(Site site)
         {
