@@ -137,10 +137,13 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 				var cancellationToken = new CancellationTokenSource().Token;          
 				CurrentEstimate = await ValroNixRepository.Current.GetEstimateDetailInformationAsync(EstimateId, cancellationToken, false);
 
-				// With no rate matrix there is nothing to offer; the finally block still marks the
-				// view initialized.
+				// With no rate matrix there is nothing to offer; the view is still marked
+				// initialized.
 				if (!CurrentEstimate.RateMatrixId.HasValue)
+				{
+					Initialized = true;
 					return false;
+				}
 
 				var addons = (await ValroNixRepository.Current
 					.LoadAddOnRateMatricies(CurrentEstimate.RateMatrixId.Value, new CancellationTokenSource().Token))
@@ -188,14 +191,12 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 					}
 				}
 
+				Initialized = true;
 				return true;
 			}
 			finally
 			{
 				IsLoading = false;
-				// Set even when loading fails or returns early, so Save can run against a partial
-				// or empty list.
-				Initialized = true;
 			}
 		}
 
@@ -259,11 +260,15 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
 				// The saved selection becomes the new baseline, so a second save with no changes
 				// sends nothing.
+				var savedOperation = await ValroNixRepository.Current.LoadAddRepairOperationAsync(EstimateId, EstimateItemId, RepairOperationAddId, cancellationToken);
+
 				using (OriginalAddOns.SuppressChangeNotifications())
 				{
 					OriginalAddOns.Clear();
-					// AddOnId is set to the rate-matrix id here, unlike records loaded from the
-					// server.
+					// Stored records are taken from the server so AddOnId holds each record's id.
+					if (savedOperation != null)
+						OriginalAddOns.AddRange(savedOperation.RateMatrixAddOns);
+					else
 					OriginalAddOns.AddRange(selectedAddons.Select(x => new ValroNix.MobileCore.ViewModels.RepairOperation.AddOn
 					{
 						AddOnId = x.AddOnId,
