@@ -61,9 +61,8 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                 result.AddRange(ReplItems.Where(x => x.Selected));
                 // Cleared only after the result is built, since the query above reads this list.
                 ReplItemsToUpdate.Clear();
-                // Intersect uses the item type's equality, so only entries that are also selected
-                // catalog items are kept, with duplicates removed.
-                ReplItemsToUpdate.AddRange(result.Intersect(ReplItems.Where(x => x.Selected)));
+                // Distinct uses the item type's equality, so duplicates are removed.
+                ReplItemsToUpdate.AddRange(result.Distinct());
                 return System.Threading.Tasks.Task.FromResult(System.Reactive.Unit.Default);
             });
         }
