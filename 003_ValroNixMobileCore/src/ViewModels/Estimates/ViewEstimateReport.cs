@@ -135,6 +135,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             // before the first load, so this never triggers the first fetch.
             this.WhenAnyValue(x => x.IncludePhotos)
                 .Throttle(TimeSpan.FromSeconds(.5))
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Where(x => this.HasLoaded)
                 .Subscribe(_ => this.LoadEstimateReport.Execute(null));
         }
