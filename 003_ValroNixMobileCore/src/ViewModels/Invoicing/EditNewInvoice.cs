@@ -507,17 +507,20 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 
         protected async Task RefreshAsync()
         {
+            var pdfToken = CancellationToken.None;
             try
             {
                 IsLoading = true;
 
-                if (_pdfCancellationTokenSource.Token.IsCancellationRequested)
+                if (!_pdfCancellationTokenSource.Token.IsCancellationRequested)
                 {
                     if (_pdfCancellationTokenSource.Token.CanBeCanceled)
                     {
                         _pdfCancellationTokenSource.Cancel();
                     }
                 }
+                _pdfCancellationTokenSource = new CancellationTokenSource();
+                pdfToken = _pdfCancellationTokenSource.Token;
 
                 InvoiceModel.Number = InvoiceNumber;
                 InvoiceModel.Discount = InvoiceDiscount;
@@ -530,9 +533,9 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 
                 InvoiceModel.RefreshTotals();
 
-                var pdfContent = await ValroNixRepository.Current.CreateAndGetInvoicePreview(InvoiceModel, _pdfCancellationTokenSource.Token);
+                var pdfContent = await ValroNixRepository.Current.CreateAndGetInvoicePreview(InvoiceModel, pdfToken);
 
-                if (pdfContent != null)
+                if (pdfContent != null && !pdfToken.IsCancellationRequested)
                 {
                     if (InvoiceModel != null)
                     {
@@ -540,6 +543,13 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
                     }
                     
                     PdfContent = pdfContent.PDF;
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                if (!pdfToken.IsCancellationRequested)
+                {
+                    throw;
                 }
             }
             finally
