@@ -556,23 +556,30 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 			             .Select(x => $"Invoice: {x}")
 			             .ToProperty(this, vm => vm.Title);
 
-			// The handler is async void inside Subscribe, so an exception from the account fetch
-			// is not routed through the command's error handling.
+			// The handler is async void inside Subscribe, so a failed account fetch is caught here
+			// and shown as a user error instead of escaping it.
 			this.WhenAnyValue(x => x.Invoice)
 				.Where(invoice => invoice != null)
 				.Subscribe(async invoice =>
 				{
-					var account = await ValroNixRepository.Current.GetUserAccountAsync();
-					// Void is disabled only when the invoice comes from an estimate with a project
-					// that belongs to a different account. An invoice without an estimate can
-					// always be voided.
-					IsEnabledVoid =
-					(!(Invoice.EstimateId.HasValue &&
-					   Invoice.EstimateProjectId.HasValue &&
-					   Invoice.EstimateAccountId != account.AccountId));
+					try
+					{
+						var account = await ValroNixRepository.Current.GetUserAccountAsync();
+						// Void is disabled only when the invoice comes from an estimate with a project
+						// that belongs to a different account. An invoice without an estimate can
+						// always be voided.
+						IsEnabledVoid =
+						(!(Invoice.EstimateId.HasValue &&
+						   Invoice.EstimateProjectId.HasValue &&
+						   Invoice.EstimateAccountId != account.AccountId));
+					}
+					catch (Exception)
+					{
+						await UserError.Throw("Failed to load account.");
+					}
 					// Reads AccountRole at the moment the invoice arrives. LoadCurrentAccountAsync
-					// runs in parallel, so the role may still be at its default then, and this
-					// line is not re-evaluated when the role arrives later.
+					// runs in parallel, so the role may still be at its default then; the
+					// AccountRole subscription below re-evaluates it when the role arrives.
 					IsEnabledNotes = AccountRole == AccountRoleType.Admin || AccountRole == AccountRoleType.Support;
 					IsNavigateToEstimateEnabled = invoice.EstimateId.HasValue;
 				});
@@ -593,7 +600,11 @@ namespace ValroNix.MobileCore.ViewModels.Invoicing
 
 			this.WhenAnyValue(x => x.AccountRole)
 				.Subscribe(
-					role => IsEnabledSendInvoice = role == AccountRoleType.Admin || role == AccountRoleType.Support);
+					role =>
+					{
+						IsEnabledSendInvoice = role == AccountRoleType.Admin || role == AccountRoleType.Support;
+						IsEnabledNotes = Invoice != null && IsEnabledSendInvoice;
+					});
 
 			// The && binds tighter than ||, so Support is enabled regardless of subscription or
 			// loading state, while Admin needs subscription access and no load running.
