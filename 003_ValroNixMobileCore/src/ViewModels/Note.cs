@@ -116,9 +116,9 @@ namespace ValroNix.MobileCore.ViewModels
                 .Select(x => string.Format("{0} on {1:d MMM yyyy}:", x.Item1, x.Item2.ToLocalTime()))
                 .ToProperty(this, vm => vm.HeaderFormatted, out _headerFormatted);
 
-            // Internal is read inside the selector and is not observed, so flipping Internal alone
-            // leaves ValueFormatted stale until Value changes again.
-            this.WhenAny(vm => vm.Value, nt => this.Internal ? string.Format("{0} {1}", "[Internal]", nt.Value) : nt.Value)
+            // Both Value and Internal are observed, so a change to either rebuilds ValueFormatted.
+            this.WhenAnyValue(vm => vm.Value, vm => vm.Internal)
+                .Select(x => x.Item2 ? string.Format("{0} {1}", "[Internal]", x.Item1) : x.Item1)
                 .ToProperty(this, x => x.ValueFormatted, out _valueFormatted);
         }
     }
