@@ -111,8 +111,10 @@ namespace ValroNix.MobileCore.ViewModels.Operations
                 {
                     // The token source is never cancelled here, so the load runs to completion.
                     var cts = new CancellationTokenSource();
-                    // IsLoading is not reset in a finally block, so a failed load leaves it true.
+                    // IsLoading is reset in a finally block, so a failed load does not leave it true.
                     IsLoading = true;
+                    try
+                    {
                     IEnumerable<VehicleType> vehicleTypes = await ValroNixRepository.Current.LoadVehicleTypesAsync(cts.Token);
 
                     var vehicleTypesResult = vehicleTypes;
@@ -132,7 +134,11 @@ namespace ValroNix.MobileCore.ViewModels.Operations
                             });
                         }
                     }
-                    IsLoading = false;
+                    }
+                    finally
+                    {
+                        IsLoading = false;
+                    }
 
                 });
             // Authentication failures from the load are turned into a user-facing error with the
