@@ -655,7 +655,7 @@ namespace ValroNix.MobileCore.ViewModels.Photos
                 bool savedAllNotes = true;
 
                 CancellationToken cancellationToken = new CancellationTokenSource().Token;
-                foreach (var note in NewNotes)
+                foreach (var note in NewNotes.ToList())
                 {
                     // Each note is attached to this photo's id before it is sent.
                     note.EntityId = PhotoInformation.PhotoId.Value;
@@ -663,6 +663,7 @@ namespace ValroNix.MobileCore.ViewModels.Photos
                     var result = await ValroNixRepository.Current.SaveEstimatePhotoNoteAsync(PhotoInformation.EstimateId, note, cancellationToken);
                     if (result != null)
                     {
+                        NewNotes.Remove(note);
                         await ValroNixRepository.Current.InvalidateEstimate(PhotoInformation.EstimateId);
                     }
 
