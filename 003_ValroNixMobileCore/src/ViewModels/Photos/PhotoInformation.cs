@@ -292,7 +292,7 @@ namespace ValroNix.MobileCore.ViewModels.Photos
                       .Select((_) =>
                               {
                                   return SelectedCategoriesFormatted = string.Join(", ", PhotoCategories.ToList());
-                              });
+                              }).Subscribe();
         }
 
         public override string Title
@@ -314,13 +314,17 @@ namespace ValroNix.MobileCore.ViewModels.Photos
                 PhotoCategories.Clear();
                 PhotoCategories.AddRange(photoCategories);
 
-                // With an empty input the list is cleared, but SelectedCategoriesFormatted keeps
-                // its previous text.
+                // With an empty input the list is cleared and SelectedCategoriesFormatted is
+                // emptied.
                 if (photoCategories.Any())
                 {
                     // Joins each category's ToString output with ", ", so two categories give "A,
                     // B".
                     SelectedCategoriesFormatted = string.Join(", ", PhotoCategories.ToList());
+                }
+                else
+                {
+                    SelectedCategoriesFormatted = string.Empty;
                 }
             }
         }
