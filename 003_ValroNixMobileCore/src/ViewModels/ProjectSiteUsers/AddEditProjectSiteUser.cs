@@ -120,7 +120,7 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                                                                  // This is checked again because IsLoading may have
                                                                  // changed after the command was allowed to run.
                                                                  if (!IsLoading)
-                                                                     SaveCommand.Execute();
+                                                                     SaveCommand.Execute(null);
 
                                                                  return Task.FromResult(new Tuple<bool, string>(true, string.Empty));
                                                              });
@@ -168,7 +168,8 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                     // site's entered rates alone.
                     if (_previousSelectedRole.HasValue)
                     {
-                        if (_previousSelectedRole == ProjectSiteRoleType.Rep || role == ProjectSiteRoleType.Rep)
+                        var isRepSwitch = _previousSelectedRole == ProjectSiteRoleType.Rep || role == ProjectSiteRoleType.Rep;
+                        if (isRepSwitch || _previousSelectedRole == ProjectSiteRoleType.ScannerSales || role == ProjectSiteRoleType.ScannerSales)
                         {
                             var isRiTechRoleSelected = role == ProjectSiteRoleType.Rep;
                             foreach (var siteInvite in ProjectSiteUserInvite.Sites)
@@ -182,6 +183,7 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                                                                   && (!isRiTechRoleSelected
                                                                       || isRiTechRoleSelected && (!site.RetailRiTechFlatRate.HasValue || site.RetailRiTechFlatRate.Value == 0));
                                 siteInvite.ShowCommissionsPerCarType = !site.IsRetail && role != ProjectSiteRoleType.ScannerSales;
+                                if (!isRepSwitch) continue;
 
                                 siteInvite.TechRateCar = isRiTechRoleSelected ? site.RiTechRateCar : site.RentarelTechRateCar;
                                 siteInvite.TechRateSuv = isRiTechRoleSelected ? site.RiTechRateSuv : site.RentarelTechRateSuv;
