@@ -305,14 +305,12 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
 
 				// Clear and AddRange are wrapped in suppressed notifications so bound views and
 				// the derived list see one reset instead of a change per item.
+				// Members are shown ordered by last name.
+				var orderedUsers = await Task.Run(() => users.OrderBy(x => x.Account.LastName).ToList());
 				using (ProjectSiteUsers.SuppressChangeNotifications())
                 {
-					await Task.Run(() => 
-					{
-						ProjectSiteUsers.Clear();
-						// Members are shown ordered by last name.
-						ProjectSiteUsers.AddRange(users.OrderBy(x => x.Account.LastName));					
-					});
+					ProjectSiteUsers.Clear();
+					ProjectSiteUsers.AddRange(orderedUsers);
                 }
 
                 return true;
