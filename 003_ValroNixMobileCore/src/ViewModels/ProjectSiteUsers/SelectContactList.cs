@@ -100,13 +100,11 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
 				{
 					// One reset notification for the whole replacement, contacts sorted by last
 					// name.
+					var sortedContacts = await Task.Run(() => contacts.OrderBy(x => x.LastName).ToList());
 					using (AvailableContacts.SuppressChangeNotifications())
 					{
-						await Task.Run(() =>
-						{
-							AvailableContacts.Clear();
-							AvailableContacts.AddRange(contacts.OrderBy(x => x.LastName));
-						});
+						AvailableContacts.Clear();
+						AvailableContacts.AddRange(sortedContacts);
 					}
 				}
 
