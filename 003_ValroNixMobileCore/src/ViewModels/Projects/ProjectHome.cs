@@ -140,12 +140,11 @@ namespace ValroNix.MobileCore.ViewModels.Projects
             this.WhenAnyValue(vm => vm.Project.Name)
                 .ToProperty(this, vm => vm.Title, out _title, String.Empty);
 
-            // CanEdit is copied from IsSiteManager whenever the role changes. LoadAsync sets
-            // IsSiteManager before the role, so the copy sees the current value. Swapping those
-            // two steps would leave CanEdit one load behind.
-            this.WhenAnyValue(vm => vm.CurrentProjectSiteRole)
+            // CanEdit is copied from IsSiteManager whenever the role or the site-manager status
+            // changes, so the order in which LoadAsync sets them does not matter.
+            this.WhenAnyValue(vm => vm.CurrentProjectSiteRole, vm => vm.IsSiteManager, (role, isSiteManager) => isSiteManager)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe((role) => { CanEdit = IsSiteManager; });
+                .Subscribe((isSiteManager) => { CanEdit = isSiteManager; });
         }
 
         /// <summary>
