@@ -73,7 +73,17 @@ namespace ValroNix.MobileCore.ViewModels.Projects
                 .Throttle(TimeSpan.FromSeconds(2))
                 .Where(x => !IsLoading)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(async (searchTerm) => { await SearchAsync(searchTerm); });
+                .Subscribe(async (searchTerm) =>
+                {
+                    try
+                    {
+                        await SearchAsync(searchTerm);
+                    }
+                    catch (Exception)
+                    {
+                        // A failed or cancelled search leaves the current results and keeps listening.
+                    }
+                });
 
             this.WhenAnyObservable(x => x.DisplayedUsers.CountChanged)
                 .ToProperty(this, vm => vm.UserResultsCount, out _userResultsCount);
