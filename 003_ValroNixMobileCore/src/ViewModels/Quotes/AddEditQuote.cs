@@ -36,6 +36,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
 		private bool _createInvoiceEnabled;
 		private bool _createInvoiceVisible;
         private bool _canSave = false;
+        private bool _quoteSaved;
         private int _generatedInvoicesCount;
         private string _generatedInvoicesResult;
         private string _generatedInvoicesResultTitle;
@@ -195,7 +196,8 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                     this.IsLoading = true;
 
                     await this.SaveQuote();
-                    await this.LoadQuote();
+                    if (_quoteSaved)
+                        await this.LoadQuote();
                 }
                 finally
                 {
@@ -225,6 +227,9 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                     }
 
                     await this.SaveQuote();
+
+                    if (!_quoteSaved)
+                        return false;
 
                     await this.LoadQuote();
                 }
@@ -348,7 +353,8 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                     this.IsLoading = true;
 
                     await this.SaveQuote();
-                    await this.LoadQuote();
+                    if (_quoteSaved)
+                        await this.LoadQuote();
 
                     await Task.FromResult(Unit.Default);
                 }
@@ -414,11 +420,10 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
             // Shown total: a positive PerVehiclePrice wins and is multiplied by the current
             // estimate count, otherwise TotalPrice is used, and a null result becomes 0. Example:
             // PerVehiclePrice 150 with 3 estimates shows 450 formatted as currency;
-            // PerVehiclePrice 0 or null falls back to TotalPrice. Only changes to TotalPrice or
-            // PerVehiclePrice re-run this, so a change in estimate count alone does not refresh
-            // the text.
-            this.WhenAnyValue(x => x.Quote.TotalPrice, x => x.Quote.PerVehiclePrice,
-            (totalPrice, perVehiclePrice) => ((perVehiclePrice != null && perVehiclePrice.Value > 0) ? perVehiclePrice * this.Quote.Estimates.Count : totalPrice) ?? 0)
+            // PerVehiclePrice 0 or null falls back to TotalPrice. Changes to TotalPrice,
+            // PerVehiclePrice or the estimate count re-run this.
+            this.WhenAnyValue(x => x.Quote.TotalPrice, x => x.Quote.PerVehiclePrice, x => x.QuoteEstimateCount,
+            (totalPrice, perVehiclePrice, estimateCount) => ((perVehiclePrice != null && perVehiclePrice.Value > 0) ? perVehiclePrice * this.Quote.Estimates.Count : totalPrice) ?? 0)
                 .Select(x => $"{x:C}")
                 .ToProperty(this, x => x.TotalPriceFormatted, out _totalPriceFormatted, null);
 
@@ -472,14 +477,15 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
 
         /// <summary>
         /// A null response from the repository is reported to the user but does not throw to the
-        /// caller. Callers such as preview and email then go on to LoadQuote with the previous
-        /// QuoteId.
+        /// caller. Callers such as preview and email skip LoadQuote when the save did not
+        /// succeed.
         /// </summary>
         private async Task SaveQuote()
 		{
 			var tokenSource = new CancellationTokenSource();
 			var response = await ValroNixRepository.Current.SaveQuote(this.Quote, tokenSource.Token);
              
+            _quoteSaved = response != null;
             if (response != null)
                 this.QuoteId = response.QuoteId;
             else
