@@ -169,6 +169,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
             // When IncludePhotos changes, re-load the report with photos or without them.
             this.WhenAnyValue(x => x.IncludePhotos)
                 .Throttle(TimeSpan.FromSeconds(0.5))
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Where(x => QuoteReportHasLoaded)
                 .Subscribe(_ => LoadCommand.Execute(null));
         }
