@@ -165,8 +165,9 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
             this.WhenAnyObservable(x => x.Estimates.Changed).Subscribe(_ =>
                 {
                     // The total is the sum of each estimate's TotalPriceWithTax, and it is 0
-                    // rather than null when there are no estimates. It is recomputed only when the
-                    // list itself changes, not when a price inside an estimate changes.
+                    // rather than null when there are no estimates. It is recomputed when the list
+                    // itself changes or the per-vehicle price changes, not when another price inside
+                    // an estimate changes.
                     TotalPrice = Estimates.Any() ? Estimates.Sum(e => e.TotalPriceWithTax) : (double?) 0;
                 });
 
@@ -187,6 +188,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                         {
                             estimate.PerVehiclePrice = pvp;
                         }
+                        TotalPrice = Estimates.Any() ? Estimates.Sum(e => e.TotalPriceWithTax) : (double?) 0;
                     });
             
             this.WhenAnyObservable(x => x.Estimates.Changed).Subscribe(changed =>
@@ -205,6 +207,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                                 estimate.PerVehiclePrice = PerVehiclePrice;
                             }
                         }
+                        TotalPrice = Estimates.Any() ? Estimates.Sum(e => e.TotalPriceWithTax) : (double?) 0;
                     }
                 });
         }
