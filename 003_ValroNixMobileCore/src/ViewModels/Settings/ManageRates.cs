@@ -89,7 +89,7 @@ namespace ValroNix.MobileCore.ViewModels.Settings
             // Index of the account's rate matrix in the display list, or -1 when it is absent or
             // the list is still empty. It is recomputed when either the id or the list changes, so
             // loading matrices after the account still selects the right entry.
-            this.WhenAny(vm => vm.Account.RateMatrixId, vm => vm.RateMatriciesForDisplay.Changed, (rateMatrixId, rmfd) => RateMatriciesForDisplay.FindIndex(rm => rm.RateMatrixId.Equals(rateMatrixId.Value))).ToProperty(this, vm => vm.SelectedRateMatrixIdIndexInRateMatriciesForDisplay, out _selectedRateMatrixIdIndexInRateMatriciesForDisplay);
+            this.WhenAnyValue(vm => vm.Account.RateMatrixId).CombineLatest(RateMatriciesForDisplay.Changed.Select(change => Unit.Default).StartWith(Unit.Default), (rateMatrixId, rmfd) => RateMatriciesForDisplay.FindIndex(rm => rm.RateMatrixId.Equals(rateMatrixId))).ToProperty(this, vm => vm.SelectedRateMatrixIdIndexInRateMatriciesForDisplay, out _selectedRateMatrixIdIndexInRateMatriciesForDisplay);
 
             LoadCommand = ReactiveCommand.CreateAsyncTask(async obj =>
             {
