@@ -220,7 +220,7 @@ namespace ValroNix.MobileCore.ViewModels.Accounting
             // reset.
             using (AllPayables.SuppressChangeNotifications())
             {
-                await Task.Run(() =>
+                await Observable.Start(() =>
                 {
                     AllPayables.Clear();
                     // Newest entries first by creation date; materialising the list keeps the
@@ -234,7 +234,7 @@ namespace ValroNix.MobileCore.ViewModels.Accounting
                         .Merge(AllPayables.Select(p => p.ViewPayableCommand))
                         .Subscribe(invoiceId => ViewPayableCommand.Execute(invoiceId))
                         .DisposeWith(ViewModelBindings.Value);
-                });
+                }, RxApp.MainThreadScheduler);
             }
         }
     }

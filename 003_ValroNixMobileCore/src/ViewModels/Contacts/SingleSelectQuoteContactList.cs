@@ -123,7 +123,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                 // Rebuilds every group from scratch on each change of AllContacts.
                 using (GroupedContacts.SuppressChangeNotifications())
                 {
-                    await Task.Run(() =>
+                    await Observable.Start(() =>
                     {
                         GroupedContacts.Clear();
                         GroupedContacts.AddRange(AllContacts
@@ -134,7 +134,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                                     GroupTitle = item.Key,
                                     Items = new ReactiveList<SelectableContact>(item.OrderBy(x => x.Contact.LastName).ToList())
                                 }));
-                    });
+                    }, RxApp.MainThreadScheduler);
                 }
             });
 
@@ -159,7 +159,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
         {
             using (AllContacts.SuppressChangeNotifications())
             {
-                await Task.Run(() =>
+                await Observable.Start(() =>
                 {
                     AllContacts.Clear();
                     // Every load wraps new SelectableContact objects, so selections from an
@@ -212,7 +212,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                                     }
                                 })
                                 .DisposeWith(ViewModelBindings.Value);
-                });
+                }, RxApp.MainThreadScheduler);
             }
         }
     }

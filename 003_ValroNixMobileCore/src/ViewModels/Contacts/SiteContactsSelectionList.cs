@@ -220,10 +220,9 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
             // FilteredContacts and the groups rebuild once instead of for each added item.
             using (AllContacts.SuppressChangeNotifications())
                 {
-                // Filling the list off the UI thread, while notifications are suppressed, keeps
-                // the projection of a large contact set off the main thread. The later grouping
-                // subscriber moves back to the main thread through ObserveOn.
-                await Task.Run(() =>
+                // The list is filled on the main thread, while notifications are suppressed, so
+                // bound views never read it halfway through the refill.
+                await Observable.Start(() =>
                     {
                     AllContacts.Clear();
                     AllContacts.AddRange(contacts.Select(c => new SelectableContact
@@ -231,7 +230,7 @@ namespace ValroNix.MobileCore.ViewModels.Contacts
                         Contact = c,
                         ContactId = c.ContactId,
                         }));
-                    });
+                    }, RxApp.MainThreadScheduler);
                 }
             }
         }

@@ -658,9 +658,9 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
                 using (AvailableSites.SuppressChangeNotifications())
                 {
 					// siteInvites is a deferred LINQ query, so the SiteAccountInvite objects are
-					// built here, inside AddRange on the worker thread. They are not built when
+					// built here, inside AddRange on the main thread. They are not built when
 					// the query is declared.
-					await Task.Run(() =>
+					await Observable.Start(() =>
 					{
 						AvailableSites.Clear();
 						AvailableSites.AddRange(siteInvites);
@@ -699,7 +699,7 @@ namespace ValroNix.MobileCore.ViewModels.ProjectSiteUsers
 							site.TechRateTruck = invite.TechRateTruck;
 							site.IsTechRateTruckPercent = invite.IsTechRateTruckPercent;
 						}
-					});
+					}, RxApp.MainThreadScheduler);
                 }
 
                 return true;

@@ -6,6 +6,7 @@ using ReactiveUI;
 using System;
 using System.Collections.Generic;
 using System.Reactive;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 
 namespace ValroNix.MobileCore.ViewModels.Projects
@@ -69,11 +70,11 @@ namespace ValroNix.MobileCore.ViewModels.Projects
                 // reset, not one change per item.
                 using (ProjectInvites.SuppressChangeNotifications())
                 {
-                    await Task.Run(() =>
+                    await Observable.Start(() =>
                     {
                         ProjectInvites.Clear();
                         ProjectInvites.AddRange(projectInvites);
-                    });
+                    }, RxApp.MainThreadScheduler);
                 }
 
                 // Picking an invite's row opens it through NavigateToEditProjectInviteCommand.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using EightBot.BigBang.Extensions;
 using EightBot.BigBang.ViewModel;
@@ -257,7 +258,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
             // for every item added.
             using (AllEstimates.SuppressChangeNotifications())
             {
-                await Task.Run(() =>
+                await Observable.Start(() =>
                 {
                     AllEstimates.Clear();
                     // Only estimates without an invoice are offered, so invoiced ones can never be
@@ -274,7 +275,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
                             thisSelectedEstimate.IsSelected = true;
                         }
                     }
-                });
+                }, RxApp.MainThreadScheduler);
             }
         }
     }

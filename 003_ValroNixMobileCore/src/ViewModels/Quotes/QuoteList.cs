@@ -187,12 +187,12 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
 
 		private async Task UpdateQuotesAsync(IEnumerable<QuoteSummary> quotes)
 		{
-			// Change notifications stay suppressed until the background reload finishes, so the
+			// Change notifications stay suppressed until the reload finishes, so the
 			// derived filtered list and the grouping see one reset rather than an update per added
 			// quote.
 			using (AllQuotes.SuppressChangeNotifications())
 			{
-				await Task.Run(() =>
+				await Observable.Start(() =>
 				{
 					AllQuotes.Clear();
 					AllQuotes.AddRange(quotes);
@@ -201,7 +201,7 @@ namespace ValroNix.MobileCore.ViewModels.Quotes
 					Observable.Merge(AllQuotes.Select(e => e.ViewQuoteCommand)).Subscribe(x => ViewQuoteCommand.Execute(x)).DisposeWith(ViewModelBindings.Value);
 					// creates the subscription (with dispose) to delete a quote
 					Observable.Merge(AllQuotes.Select(e => e.DeleteCommand)).Subscribe(x => DeleteQuoteCommand.Execute(x)).DisposeWith(ViewModelBindings.Value);
-				});
+				}, RxApp.MainThreadScheduler);
 			}
 		}
 	}

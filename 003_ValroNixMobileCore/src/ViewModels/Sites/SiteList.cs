@@ -206,7 +206,7 @@ namespace ValroNix.MobileCore.ViewModels.Sites
                     // item.
                     using (AllSites.SuppressChangeNotifications())
                     {
-                        await Task.Run(() => 
+                        await Observable.Start(() => 
                         {
                             AllSites.Clear();
                             AllSites.AddRange(sites);
@@ -239,7 +239,7 @@ namespace ValroNix.MobileCore.ViewModels.Sites
                                     .DisposeWith(ViewModelBindings.Value);
 
                             }
-                        });
+                        }, RxApp.MainThreadScheduler);
                     }
 
                     return true;
