@@ -95,12 +95,12 @@ namespace ValroNix.MobileCore.ViewModels.Sites
 
         protected async Task<bool> SaveAsync()
         {
-            // An invalid form shows an error and returns true, so the command completes without
+            // An invalid form shows an error and returns false, so the command completes without
             // saving.
             if (!Validator.Validate(this).IsValid)
             {
                 await UserError.Throw("Please fill all required fields");
-                return true;
+                return false;
             }
 
             try
