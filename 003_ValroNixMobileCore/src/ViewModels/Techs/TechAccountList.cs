@@ -227,9 +227,9 @@ namespace ValroNix.MobileCore.ViewModels.Techs
                         }
                         else
                         {
-                            // A tech with no role and no other selected non-repair tech makes this
-                            // sum zero, so the rate becomes Infinity or NaN.
-                            var count = countOfFlatRateTechInRoles.Where(g => g.Role != ProjectSiteRoleType.RepairTechnician).Sum(g => g.Count);
+                            // Counts every selected non-repair tech, roleless ones included, so the
+                            // selected tech itself keeps this above zero.
+                            var count = this.SelectableFilteredTechAccounts.Count(o => o.IsSelected && o.ViewModel.Role != ProjectSiteRoleType.RepairTechnician);
                             result = result / count;
                         }
                     }
