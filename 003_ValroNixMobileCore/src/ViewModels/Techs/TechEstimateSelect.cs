@@ -142,6 +142,8 @@ namespace ValroNix.MobileCore.ViewModels.Techs
                         Estimates.AddRange(estimatesData.OrderByDescending(x => x.Id).Select(e => new SelectableViewModel<EstimateListSummary>(e, false)));
                     }
 
+                    NextPageLoaded = false;
+
                     return true;
                 }
                 finally
