@@ -77,6 +77,7 @@ namespace ValroNix.MobileCore.ViewModels.Techs
             // Vehicles are built only for display from the summary fields, and keep the same order
             // as EstimateIds.
             Vehicles.AddRange(estimates.Select(e => new Vehicle() { Make = e.VehicleMake, Model = e.VehicleModel, Year = e.VehicleYear }));
+            _vehicleCount = Vehicles.CountChanged.StartWith(Vehicles.Count).ToProperty(this, vm => vm.VehicleCount, Vehicles.Count);
 
             EstimateIds = new ReactiveList<int>();
             EstimateIds.AddRange(estimates.Select(e => e.Id));
