@@ -431,7 +431,23 @@ namespace ValroNix.MobileCore.ViewModels.Vehicles
                 .DistinctUntilChanged()
                 .Subscribe(async make =>
                 {
-                    var models = await ValroNixRepository.Current.GetVehicleModelsByMakeName(make);
+                    var modelsTask = ValroNixRepository.Current.GetVehicleModelsByMakeName(make);
+                    try
+                    {
+                        await modelsTask;
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+
+                    // A reply for a make the user has since changed away from is ignored.
+                    if (make != Vehicle.Make)
+                    {
+                        return;
+                    }
+
+                    var models = modelsTask.Result;
 
                     // This is captured before the list is rebuilt so the user's model can be
                     // checked against the new make.
