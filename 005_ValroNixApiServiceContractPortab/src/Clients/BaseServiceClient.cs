@@ -92,6 +92,7 @@ namespace ValroNix.Api.ServiceContract.Portable.Clients
                     if (webResponse.IsSuccessStatusCode)
                     {
                         response = webResponseJson.FromJson<TResponse>();
+                        response.HttpStatusCode = webResponse.StatusCode;
                         // A successful reply without an error object gets Code 0 and an empty
                         // Message, so callers can read Error.Code without a null check.
                         if (response.Error == null)
@@ -168,7 +169,13 @@ namespace ValroNix.Api.ServiceContract.Portable.Clients
                     if (webResponse.IsSuccessStatusCode)
                     {
                         var json = await webResponse.Content.ReadAsStringAsync();
-                        response = json.FromJson<TResponse>();
+                        var received = json.FromJson<TResponse>();
+                        received.HttpStatusCode = response.HttpStatusCode;
+                        if (ct.IsCancellationRequested)
+                        {
+                            received.Error = response.Error;
+                        }
+                        response = received;
                     }
                     else
                     {
