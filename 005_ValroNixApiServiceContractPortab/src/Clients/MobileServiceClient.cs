@@ -37,11 +37,11 @@ namespace ValroNix.Api.ServiceContract.Portable.Clients
 
 		/// <summary>
 		/// Signs in again with the stored credentials when no access token is held, and also when
-		/// the timestamp test against the current UTC time minus 30 minutes matches.
+		/// the timestamp test against the current UTC time plus 30 minutes matches.
 		/// </summary>
 		public async Task RefreshCredentials()
 		{
-			if (string.IsNullOrEmpty(TokenInfo?.AccessToken) || TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(-30))
+			if (string.IsNullOrEmpty(TokenInfo?.AccessToken) || TokenInfo.Expires <= DateTime.UtcNow.AddMinutes(30))
 				await Authenticate(this.UserName, this.Password);
 		}
 
