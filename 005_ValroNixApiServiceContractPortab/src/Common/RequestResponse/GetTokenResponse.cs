@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ValroNix.Api.ServiceContract.Portable.Common.RequestResponse
@@ -35,10 +36,10 @@ namespace ValroNix.Api.ServiceContract.Portable.Common.RequestResponse
         [OnDeserialized]
         private void OnDeserializing(StreamingContext context)
         {
-            // DateTime.Parse uses the current culture and throws on an unparseable string; a
+            // DateTime.Parse uses the invariant culture and throws on an unparseable string; a
             // missing value gives default(DateTime).
-            Expires = _expires != null ? DateTime.Parse(_expires).ToUniversalTime() : default(DateTime);
-            Issued = _issued != null ? DateTime.Parse(_issued).ToUniversalTime() : default(DateTime);
+            Expires = _expires != null ? DateTime.Parse(_expires, CultureInfo.InvariantCulture).ToUniversalTime() : default(DateTime);
+            Issued = _issued != null ? DateTime.Parse(_issued, CultureInfo.InvariantCulture).ToUniversalTime() : default(DateTime);
         }
     }
 }
