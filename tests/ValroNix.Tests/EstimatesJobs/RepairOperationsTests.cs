@@ -77,6 +77,15 @@ namespace ValroNix.Tests.EstimatesJobs
                 phone.Run("tap rentarelOeprations", "wait", "tap RENTARELPanelSelection_Center 2", "wait", "tap rentarel_addons_ckitem 2", "tap repairoperation_addcustomrepl_button",
                     "wait", "pick author 2", "type name Hood clip", "type price 5", "type quantity 1", "menu Save", "wait");
                 Assert.Equal(addOns + 35, AddOnsTotal(phone.Run("back", "wait")));
+
+                // The minus buttons stop at zero: the insulator's R&I 0.3 hours after four taps, and the body and paint labor from 0.05.
+                phone.Run("tap rentarelOeprations", "wait", "tap RENTARELPanelSelection_Center 2", "wait", "tap RiPartSelectViewCell_Check 3",
+                    "tap \"RiPartSelectViewCell_Minus 3\"", "tap \"RiPartSelectViewCell_Minus 3\"", "tap \"RiPartSelectViewCell_Minus 3\"");
+                Assert.Contains("3. [x] Hood insulator | 0 |", phone.Run("tap \"RiPartSelectViewCell_Minus 3\""));
+                screen = phone.Run("tap Combination", "type repairoperation_body_edittext 0.05", "tap repairoperation_body_minus_button",
+                    "type repairoperation_paint_edittext 0.05", "tap repairoperation_paint_minus_button");
+                Assert.Contains("#repairoperation_body_edittext EditText \"0\"", screen);
+                Assert.Contains("#repairoperation_paint_edittext EditText \"0\"", screen);
             }
         }
 
