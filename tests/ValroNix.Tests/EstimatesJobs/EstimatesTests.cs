@@ -110,7 +110,12 @@ namespace ValroNix.Tests.EstimatesJobs
                 Assert.Contains("dialog: Unlock Estimate", phone.Run("answer No", "menu Lock estimate"));
                 Assert.StartsWith("[Select Panel]", phone.Run("answer Yes", "wait", "tap rentarelOeprations", "wait"));
 
-                phone.Run("back", "back", "wait", "hold list 4", "answer Delete");
+                // North Lot ticked, then the project left and picked again (no site ticked): Done links no site.
+                phone.Run("back", "back", "wait", "hold list 4", "answer Assign project/site", "wait", "pick project_selection_spinner 2", "wait", "pick site_selection_list 1",
+                    "pick project_selection_spinner 1", "wait", "pick project_selection_spinner 2", "wait");
+                Assert.Contains("4. 19 Toyota Camry | (50003) | Sunrise Motors | Taylor Brooks | $259.80 | P", phone.Run("menu Done", "wait"));
+
+                phone.Run("hold list 4", "answer Delete");
                 screen = phone.Run("answer Yes", "wait");
                 Assert.Contains("(4 rows)", screen);
                 Assert.DoesNotContain("Camry", screen);
