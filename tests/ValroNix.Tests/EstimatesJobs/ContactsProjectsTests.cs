@@ -90,8 +90,12 @@ namespace ValroNix.Tests.EstimatesJobs
                 screen = phone.Run("menu Projects", "pick List 1");
                 Assert.Contains("#project_site_users StateButton \"Users\" (disabled)", screen);
                 Assert.Contains("menu: Add site (disabled)", screen);
+                // A user who is not the site's manager or owner gets only its info page: a swipe finds no other page.
+                phone.Run("pick site_list 1", "wait");
+                Assert.StartsWith("cannot pick viewpager_site_container", phone.Send("pick viewpager_site_container 2"));
+                Assert.Contains("#viewpager_site_container ViewPager (page 1 of 1)", phone.Send("wait"));
 
-                phone.Run("back", "menu home", "tap Logout");
+                phone.Run("back", "back", "menu home", "tap Logout");
                 SignIn(phone, Admin, AdminPassword);
                 screen = Drawer(phone, "Projects");
                 Assert.Contains("#EmptyLabel TextView \"No projects\"", screen);
