@@ -85,10 +85,19 @@ namespace ValroNix.Tests.DrugJobs.Account
         [Fact]
         public void CreateAccount_WithATakenEmail_IsRefused()
         {
-            using (var phone = Start())
+            // Tokens that live 1.5 s: the admin token taken before the form is filled in has lapsed at I Agree, and is renewed.
+            Environment.SetEnvironmentVariable("DRUGAPI_TOKEN_LIFETIME", "00:00:01.5");
+            try
             {
-                CreateAccount(phone, Demo);
-                Assert.Contains("dialog: Error Your email address is already associated with an account.", phone.Send("tap I Agree"));
+                using (var phone = Start())
+                {
+                    CreateAccount(phone, Demo);
+                    Assert.Contains("dialog: Error Your email address is already associated with an account.", Run(phone, "wait", "tap I Agree"));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DRUGAPI_TOKEN_LIFETIME", null);
             }
         }
 
