@@ -30,6 +30,8 @@ namespace ValroNix.Tests.DrugJobs.Drugs
                     "4. Neu<HL>ra</HL>l Receptor Agonists",
                     "5. Renal T<HL>ra</HL>nsport Inhibitors"
                 }, Lines(screen, "").Where(l => char.IsDigit(l[0])));
+                // Text that normalizes to the last search (here only the case differs) is not searched again, and the results stay shown.
+                Assert.Contains("5. Renal T<HL>ra</HL>nsport Inhibitors", Run(phone, "type srchDrugSummary Ra", "wait"));
             }
         }
 
