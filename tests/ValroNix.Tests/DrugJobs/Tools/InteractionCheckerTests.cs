@@ -15,7 +15,9 @@ namespace ValroNix.Tests.DrugJobs.Tools
                 Run(phone, "tap Interactions");
                 Assert.Contains("#btnCheck Button \"Check Interactions\" (disabled)", Run(phone, Add("zorvatil 10")));
 
-                var checker = Run(phone, Add("quintera 5"));
+                // Retyping the search in another case (no new search) keeps the results shown.
+                Assert.Contains("1. Quintera 5 mg capsule", Run(phone, "tap + Add Drug", "type srchInteractionDrug quintera 5", "type srchInteractionDrug Quintera 5"));
+                var checker = Run(phone, "pick lstResults 1");
                 Assert.Contains("2. Quintera 5 mg capsule", checker);
                 Assert.Contains("#btnCheck Button \"1 Interaction Found\" #FFFF0000", checker);
 
