@@ -32,7 +32,7 @@ namespace ValroNix.Core.Data.DataAccess.Common
         /// </summary>
         internal SQLiteAsyncConnection Connection { get; set; }
 
-        protected static SqlLiteConnectionHelper SqlLiteConnectionHelper { get; private set; } = new SqlLiteConnectionHelper();
+        protected static SQLiteConnectionHelper SQLiteConnectionHelper { get; private set; } = new SQLiteConnectionHelper();
 
         #endregion
 

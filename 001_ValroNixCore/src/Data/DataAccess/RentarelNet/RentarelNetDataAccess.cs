@@ -40,7 +40,7 @@ namespace ValroNix.Core.Data.DataAccess.RentarelNet
             await LockerSlim.WaitAsync();
             try
             {
-                Connection = SqlLiteConnectionHelper.GetConnection("ValroNixData.db3", true);
+                Connection = SQLiteConnectionHelper.GetConnection("ValroNixData.db3", true);
 
                 //check for new tables.
                 await CreateTablesAsync();
@@ -856,7 +856,7 @@ namespace ValroNix.Core.Data.DataAccess.RentarelNet
             {
                 if (Connection == null)
                 {
-                    Connection = SqlLiteConnectionHelper.GetConnection("ValroNixData.db3", true);
+                    Connection = SQLiteConnectionHelper.GetConnection("ValroNixData.db3", true);
                 }
 
                 await Connection.CreateTableIfNotExistsAsync<DbDatabaseVersion>();

@@ -73,12 +73,12 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
                 // Set the connection to the client's db
                 // If we don't have the cached connection migrate the most recent file to new db format and save the cached connection
-                if (!SqlLiteConnectionHelper.CachedConnectionFound(info.UserDbName))
+                if (!SQLiteConnectionHelper.CachedConnectionFound(info.UserDbName))
                 {
-                    SqlLiteConnectionHelper.MigrateMostRecentConnectionfile("ValroNixUserInfo*.db3", info.UserDbName);
+                    SQLiteConnectionHelper.MigrateMostRecentConnectionfile("ValroNixUserInfo*.db3", info.UserDbName);
                 }
 
-                Connection = SqlLiteConnectionHelper.GetConnection(info.UserDbName, false);
+                Connection = SQLiteConnectionHelper.GetConnection(info.UserDbName, false);
 
                 // GetConnection can give back null. Returning here leaves Connection null, so
                 // EnsureConnectionIsInitialized reports false and every caller falls back to its

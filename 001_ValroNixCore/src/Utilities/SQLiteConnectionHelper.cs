@@ -6,17 +6,17 @@ using Xamarin.Forms;
 
 namespace ValroNix.Core.Utilities
 {
-    public class SqlLiteConnectionHelper : IDisposable
+    public class SQLiteConnectionHelper : IDisposable
     {
-        private static readonly ISQLiteAsync _sqlLiteAsync;
+        private static readonly ISQLiteAsync _sqliteAsync;
         private static readonly ConcurrentDictionary<string, SQLiteAsyncConnection> _cachedConnections;
 
         private bool _disposed;
 
-        static SqlLiteConnectionHelper()
+        static SQLiteConnectionHelper()
         {
             _cachedConnections = new ConcurrentDictionary<string, SQLiteAsyncConnection>();
-            _sqlLiteAsync = DependencyService.Get<ISQLiteAsync>();
+            _sqliteAsync = DependencyService.Get<ISQLiteAsync>();
         }
 
         public SQLiteAsyncConnection GetConnection(string dbName, bool skipBackup = true)
@@ -30,11 +30,11 @@ namespace ValroNix.Core.Utilities
             SQLiteAsyncConnection conn;
             try
             {
-                conn = _sqlLiteAsync.GetConnection(dbName, skipBackup);
+                conn = _sqliteAsync.GetConnection(dbName, skipBackup);
             }
             catch (Exception ex)
             {
-                ErrorLogger.ReportError(ex, @"SqlLiteConnectionHelper.cs", "GetConnection", "Cannot get connection for db " + dbName);
+                ErrorLogger.ReportError(ex, @"SQLiteConnectionHelper.cs", "GetConnection", "Cannot get connection for db " + dbName);
                 // Callers must handle null when opening fails.
                 return null;
             }
@@ -58,7 +58,7 @@ namespace ValroNix.Core.Utilities
 
         public void MigrateMostRecentConnectionfile(string dbPattern, string dbName)
         {
-            _sqlLiteAsync.MigrateMostRecentConnectionfile(dbPattern, dbName);
+            _sqliteAsync.MigrateMostRecentConnectionfile(dbPattern, dbName);
         }
 
         public void Dispose()
