@@ -48,21 +48,21 @@ namespace ValroNix.Droid.Adapters
 		/// <summary>
 		/// Must agree with Count, which sums these same per-group counts.
 		/// </summary>
-		public int GetCountForHeader(int p0)
+		public int GetCountForHeader(int headerPosition)
 		{
-			return _groupedPhotos[p0].PhotoInformation.Count;
+			return _groupedPhotos[headerPosition].PhotoInformation.Count;
 		}
 
-		public Android.Views.View GetHeaderView(int p0, Android.Views.View p1, Android.Views.ViewGroup p2)
+		public Android.Views.View GetHeaderView(int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
 		{
-			GroupedEstimatePhoto ep = _groupedPhotos.ElementAt(p0);
+			GroupedEstimatePhoto group = _groupedPhotos.ElementAt(position);
 			// A recycled header is given the new group, so it shows that group's title.
-			if (p1 is EstimatePhotoHeaderView header)
+			if (convertView is EstimatePhotoHeaderView header)
 			{
-				header.ViewModel = ep;
+				header.ViewModel = group;
 				return header;
 			}
-			return new EstimatePhotoHeaderView(ep, _context, p2);
+			return new EstimatePhotoHeaderView(group, _context, parent);
 		}
 
 		public int NumHeaders
@@ -111,14 +111,14 @@ namespace ValroNix.Droid.Adapters
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
-			PhotoInformation xpi = PhotoInformationAt(position);
+			PhotoInformation photo = PhotoInformationAt(position);
 			// A recycled cell is given the new photo, so it shows that photo.
 			if (convertView is EstimatePhotoView cell)
 			{
-				cell.ViewModel = xpi;
+				cell.ViewModel = photo;
 				return cell;
 			}
-			return new EstimatePhotoView(xpi, _context, parent);
+			return new EstimatePhotoView(photo, _context, parent);
 		}
 
 		#endregion
