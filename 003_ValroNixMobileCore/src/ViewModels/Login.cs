@@ -327,9 +327,9 @@ namespace ValroNix.MobileCore.ViewModels
 					Task.Run(() =>
 					{
 						var analytics = Locator.Current.GetServices<IAnalytics>();
-						foreach (var ioc in analytics)
+						foreach (var analytic in analytics)
 						{
-							ioc.LogError("Login Facebook Exception", $"Failed to Authenticate due to exception in ViewModel SendFacebookLoginInfoCommand", $"{e.Message}\n{e.StackTrace}");
+							analytic.LogError("Login Facebook Exception", $"Failed to Authenticate due to exception in ViewModel SendFacebookLoginInfoCommand", $"{e.Message}\n{e.StackTrace}");
 						}
 					}).FireAndForget();
 				}

@@ -265,7 +265,7 @@ namespace ValroNix.Droid.Fragments.Estimate
             // Both values feed one decision: inputs are editable only when loading has finished
             // and the view model allows input, e.g. not loading but InputFieldsEnabled false keeps
             // them disabled.
-            this.WhenAnyValue(vm => vm.ViewModel.IsLoading, vm3 => vm3.ViewModel.InputFieldsEnabled)
+            this.WhenAnyValue(vm => vm.ViewModel.IsLoading, vm => vm.ViewModel.InputFieldsEnabled)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(arg =>
                     {

@@ -502,7 +502,7 @@ namespace ValroNix.Droid.Fragments.Estimate
                     if (version != severityVersion)
                         return;
 
-                    foreach (var safeye in groups)
+                    foreach (var severityRow in groups)
                     {
                         var grouping = _inflater.Inflate(Resource.Layout.RepairOperation_Row_Severity, null);
 
@@ -525,9 +525,9 @@ namespace ValroNix.Droid.Fragments.Estimate
                         // The last row may have fewer than three severities. Positions without one
                         // get null.
                         BindSeverityRow(button1, button2, button3,
-                            safeye.Count > 0 ? safeye[0] : null,
-                            safeye.Count > 1 ? safeye[1] : null,
-                            safeye.Count > 2 ? safeye[2] : null);
+                            severityRow.Count > 0 ? severityRow[0] : null,
+                            severityRow.Count > 1 ? severityRow[1] : null,
+                            severityRow.Count > 2 ? severityRow[2] : null);
                     }
 
                 })

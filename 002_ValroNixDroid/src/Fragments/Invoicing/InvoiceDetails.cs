@@ -446,9 +446,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
             // --
 
             this.WhenAnyValue(x => x.ViewModel.NoInvoiceReportFound)
-                .Where(nerp => nerp)
+                .Where(notFound => notFound)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(async nerp => 
+                .Subscribe(async notFound => 
             {
                 await ModalAlertDialog.ShowModalAlertViewAsync(Activity, "No Invoice Found", "No Invoice Found. Please check your network connection.", MobileCore.Values.Strings.Common_Ok, null, null, MobileCore.Values.Colors.Orange.ToNative());
             })

@@ -241,9 +241,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
             // The alert fires only when the flag becomes true, not on the false value emitted at
             // subscription.
             this.WhenAnyValue(x => x.ViewModel.NoPayableReportFound)
-                .Where(nerp => nerp == true)
+                .Where(notFound => notFound == true)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(async nerp =>
+                .Subscribe(async notFound =>
                 {
                     await ModalAlertDialog.ShowModalAlertViewAsync(Activity, "No Payable Found",
                         "No report found for this payable",

@@ -14,22 +14,22 @@ namespace ValroNix.MobileCore.Validators.Invoicing
 
         public EditNewInvoiceValidator()
         {
-            RuleFor(cna => cna.Invoice.Number)
+            RuleFor(vm => vm.Invoice.Number)
                 .NotEmpty()
                 .WithMessage("Invoice Number cannot be blank");
 
             // Zero is allowed, so a free invoice is valid.
-            RuleFor(cna => cna.Invoice.TotalPrice)
+            RuleFor(vm => vm.Invoice.TotalPrice)
                 .GreaterThanOrEqualTo(0d)
                 .WithMessage("Total Price cannot be negative.");
 
             RuleSet(RuleSet_Discount, () =>
             {
                 // Discount is a percentage from 0 to 100 inclusive; 100 passes, 100.5 fails.
-                RuleFor(cna => cna.Invoice.Discount)
+                RuleFor(vm => vm.Invoice.Discount)
                 .LessThanOrEqualTo(100).WithMessage("Discount cannot be more than 100%");
 
-                RuleFor(cna => cna.Invoice.Discount)
+                RuleFor(vm => vm.Invoice.Discount)
                     .GreaterThanOrEqualTo(0).WithMessage("Discount cannot be less than 0%");
             });
 

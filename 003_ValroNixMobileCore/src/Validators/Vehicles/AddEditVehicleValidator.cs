@@ -10,7 +10,7 @@ namespace ValroNix.MobileCore.Validators.Vehicles
         public AddEditVehicleValidator()
         {            
             // Validity comes only from the Vehicle's own IsValid flag.
-            RuleFor(cnv => cnv.Vehicle.IsValid).Equal(true);
+            RuleFor(vm => vm.Vehicle.IsValid).Equal(true);
         }
     }
 }

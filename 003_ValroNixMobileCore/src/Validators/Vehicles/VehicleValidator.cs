@@ -14,10 +14,10 @@ namespace ValroNix.MobileCore.Validators.Vehicles
 		{
 			// Year is optional, but when entered it must be exactly Validation.VehicleYearLength
 			// characters long.
-			RuleFor(cnv => cnv.Year).Length(Validation.VehicleYearLength).When(cnv => !
-				String.IsNullOrEmpty(cnv.Year)).WithMessage("Year must be {0} characters long".FormatWith(Validation.VehicleYearLength));
+			RuleFor(vehicle => vehicle.Year).Length(Validation.VehicleYearLength).When(vehicle => !
+				String.IsNullOrEmpty(vehicle.Year)).WithMessage("Year must be {0} characters long".FormatWith(Validation.VehicleYearLength));
 			// Zero or negative means no vehicle type was picked.
-			RuleFor(cnv => cnv.VehicleTypeId).GreaterThan(0).WithMessage("Please select a vehicle type");
+			RuleFor(vehicle => vehicle.VehicleTypeId).GreaterThan(0).WithMessage("Please select a vehicle type");
 		}
 	}
 

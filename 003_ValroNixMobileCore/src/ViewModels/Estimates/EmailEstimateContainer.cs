@@ -178,7 +178,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                     if (!selectedEmails.Any())
                         return Unit.Default;
 
-                    var cancelationToken = new CancellationTokenSource();
+                    var cancellationTokenSource = new CancellationTokenSource();
 
                     switch (EmailType)
                     {
@@ -197,7 +197,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
                             // Estimate sends are the only ones that may lead on to locking; an
                             // already locked estimate skips that step.
-                            var isEstimateEmailSent = await ValroNixRepository.Current.EmailEstimateContacts(EstimateId, selectedEmails, cancelationToken.Token);
+                            var isEstimateEmailSent = await ValroNixRepository.Current.EmailEstimateContacts(EstimateId, selectedEmails, cancellationTokenSource.Token);
                             if (isEstimateEmailSent)
                             {
                                 if (EstimateIsLocked == false)
@@ -218,7 +218,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
                             // Invoice and quote mails are addressed by ContainerId, not
                             // EstimateId.
-                            var isInvoiceSent = await ValroNixRepository.Current.EmailInvoiceEstimateContacts(ContainerId, selectedEmails, cancelationToken.Token);
+                            var isInvoiceSent = await ValroNixRepository.Current.EmailInvoiceEstimateContacts(ContainerId, selectedEmails, cancellationTokenSource.Token);
 
                             if(isInvoiceSent)
                                 NavigateBackCommand.Execute(null);
@@ -229,7 +229,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
 
                         case EmailType.Quote:
 
-                            var isQuoteSent = await ValroNixRepository.Current.EmailQuote(ContainerId, selectedEmails, cancelationToken.Token);
+                            var isQuoteSent = await ValroNixRepository.Current.EmailQuote(ContainerId, selectedEmails, cancellationTokenSource.Token);
 
                             if(isQuoteSent)
                                 NavigateBackCommand.Execute(null);

@@ -1101,8 +1101,8 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
             // local currency. A sum of 0 or less shows "--".
             this.WhenAny(vm => vm.TotalPriceRentarel, vm => vm.FullVehiclePrice, (totalRENTARELPrice, fullVehiclePrice) =>
             {
-                double temp = totalRENTARELPrice.Value.GetValueOrDefault(0) + fullVehiclePrice.Value.GetValueOrDefault(0);
-                return temp > 0 ? $"{(temp):C}" : "--";
+                double total = totalRENTARELPrice.Value.GetValueOrDefault(0) + fullVehiclePrice.Value.GetValueOrDefault(0);
+                return total > 0 ? $"{(total):C}" : "--";
             }).ToProperty(this, vm => vm.TotalPriceRentarelFormatted, out _totalPriceRentarelFormatted);
 
             // A null rate or null hours counts as 0. For example, PMRate 30 × 2.5 hours gives 75.

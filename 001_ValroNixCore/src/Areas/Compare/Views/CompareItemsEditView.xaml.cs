@@ -150,9 +150,9 @@ namespace ValroNix.Core.Areas.Compare.Views
             if (ViewModel.IsBusy)
                 return;
 
-            MenuItem temp = (MenuItem)sender;
+            MenuItem menuItem = (MenuItem)sender;
 
-            if (temp.CommandParameter is DrugSummarySearchInfo compareItem)
+            if (menuItem.CommandParameter is DrugSummarySearchInfo compareItem)
             {
                 ViewModel.RemoveCompareItem(compareItem.DrugSummaryId);
 

@@ -720,9 +720,9 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
                 }
 
                 // At most 25 groups are returned, ordered by SortOrder, then by Name.
-                var cmprs = await Connection.Table<DbDrugCompareGroup>().OrderBy(row => row.SortOrder).ThenBy(row => row.Name).Take(25).ToListAsync();
+                var compareGroups = await Connection.Table<DbDrugCompareGroup>().OrderBy(row => row.SortOrder).ThenBy(row => row.Name).Take(25).ToListAsync();
 
-                foreach (var c in cmprs)
+                foreach (var c in compareGroups)
                 {
                     // Any group with a positive SortOrder gets SortGroup 1, and the rest keep
                     // their stored value.
@@ -732,7 +732,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
                     }
                 }
 
-                return cmprs;
+                return compareGroups;
             }
             finally
             {
