@@ -502,7 +502,7 @@ namespace ValroNix.Core
 			CompareItems.RemoveAll(x => x.DrugSummaryId == item.DrugSummaryId);
 
 			// limit to 8 items in list
-			if (CompareItems.Count == 8)
+			if (CompareItems.Count == AppSettings.CompareItemsLimit)
 			{
 				if (showAlert)
 				{

@@ -523,7 +523,7 @@ namespace ValroNix.MobileCore.ViewModels.Estimates
                 parsedScannedVin = VinHelper.FormatScannedVin(parsedScannedVin);
 
                 // check for valid VIN (now using the name "13 character ID" instead)... still haven't seen a total length outside of 17
-                if (parsedScannedVin.Length < 17 || parsedScannedVin.Length > 17)
+                if (parsedScannedVin.Length < VinHelper.MinimumVinLength || parsedScannedVin.Length > VinHelper.MaximumVinLength)
                 {
                     // Only a formatted length of exactly 17 characters is accepted.
                     InvalidVinScanCommand.Execute(null);

@@ -272,9 +272,9 @@ namespace ValroNix.Core.Areas.Compare.Views
             {
                 // Saving is refused once 25 groups exist; the same constant appears in the
                 // message, so both must be changed together.
-                if (ViewModel.CompareGroups.Count >= 25)
+                if (ViewModel.CompareGroups.Count >= AppSettings.CompareGroupsLimit)
                 {
-                    await UserDialogs.Instance.AlertAsync(string.Format("You can only save up to {0} comparison lists at a time.", 25), "Error");
+                    await UserDialogs.Instance.AlertAsync(string.Format("You can only save up to {0} comparison lists at a time.", AppSettings.CompareGroupsLimit), "Error");
                 }
                 else
                 {

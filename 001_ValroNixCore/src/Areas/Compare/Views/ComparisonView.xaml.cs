@@ -3,6 +3,7 @@ using ValroNix.Core.Areas.Drugs.ViewModels;
 using ValroNix.Core.Areas.Drugs.Views;
 using ValroNix.Core.Areas.Settings.Views;
 using ValroNix.Core.Areas.Tutorial.Views;
+using ValroNix.Core.Config;
 using ValroNix.Core.Controls;
 using ValroNix.Core.Data.Models.Common.Interfaces;
 using ValroNix.Core.Data.Models.UserInfo;
@@ -296,9 +297,9 @@ namespace ValroNix.Core.Areas.Compare.Views
 
             // At 25 or more saved groups, saving is refused. For example, with 25 groups the user
             // sees the error and no save page opens.
-            if (compareLandingViewModel.CompareGroups.Count >= 25)
+            if (compareLandingViewModel.CompareGroups.Count >= AppSettings.CompareGroupsLimit)
             {
-                var msg = $"You can only save up to {25} comparison lists at a time.";
+                var msg = $"You can only save up to {AppSettings.CompareGroupsLimit} comparison lists at a time.";
                 await UserDialogs.Instance.AlertAsync(msg, "Error");
                 return;
             }

@@ -1,6 +1,7 @@
 namespace ValroNix.Core.Areas.Drugs.ViewModels
 {
     using Common.ViewModels;
+    using Config;
     using Data.Models.Common;
     using System.Threading.Tasks;
 
@@ -15,7 +16,7 @@ namespace ValroNix.Core.Areas.Drugs.ViewModels
         public async Task<DrugSummarySearchResults> SearchDrugSummary(string searchText)
         {
             // Search results are capped at 100.
-            var results = await App.RentarelNetDataAccess.SearchDrugSummaryAsync(searchText, 100);
+            var results = await App.RentarelNetDataAccess.SearchDrugSummaryAsync(searchText, AppSettings.SearchLimit);
             return results;
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValroNix.Core.Areas.Drugs.ViewModels;
 using ValroNix.Core.Areas.Drugs.Views;
+using ValroNix.Core.Config;
 using ValroNix.Core.Controls;
 using ValroNix.Core.Data.Models.Common;
 using ValroNix.Core.Data.Models.Common.Interfaces;
@@ -207,7 +208,7 @@ namespace ValroNix.Core.Areas.Drugs.Views
                 {
                     _timerRunning = true;
 
-                    Device.StartTimer(new TimeSpan(0, 0, 0, 0, 450), () =>
+                    Device.StartTimer(TimeSpan.FromMilliseconds(AppSettings.DrugSummaryLookupTimeSpan), () =>
                     {
                         if (_keyPressed)
                         {

@@ -5,6 +5,7 @@ namespace ValroNix.Core.Areas.Drugs.Views
     using Acr.UserDialogs;
     using Common.ViewModels;
     using Compare.ViewModels;
+    using Config;
     using Core;
     using Core.Areas.Tutorial.Views;
     using Data.Models.Common.Interfaces;
@@ -281,9 +282,9 @@ namespace ValroNix.Core.Areas.Drugs.Views
             {
                 case saveDrug:
                     // The saved-drug limit is 50, and it is checked before the insert.
-                    if (await App.UserDataAccess.GetSavedDrugCountAsync() >= 50)
+                    if (await App.UserDataAccess.GetSavedDrugCountAsync() >= AppSettings.SavedDrugsLimit)
                     {
-                        await DisplayAlert(saveDrug, $"You have reached the maximum of {50} drugs in My Saved Drugs. You can manage your saved drugs profile in Settings.", "OK");
+                        await DisplayAlert(saveDrug, $"You have reached the maximum of {AppSettings.SavedDrugsLimit} drugs in My Saved Drugs. You can manage your saved drugs profile in Settings.", "OK");
                         break;
                     }
 

@@ -1,5 +1,6 @@
 namespace ValroNix.Core.Areas.Interactions.Views
 {
+    using Config;
     using Controls;
     using Interactions.ViewModels;
     using ValroNix.Core.Data.Models.Common;
@@ -88,7 +89,7 @@ namespace ValroNix.Core.Areas.Interactions.Views
                         // pressed in the last interval, so the search runs only after a quiet tick
                         // with no further typing. Only one timer is started at a time because
                         // _timerRunning gates it.
-                        Device.StartTimer(TimeSpan.FromMilliseconds(600), () =>
+                        Device.StartTimer(TimeSpan.FromMilliseconds(AppSettings.InteractionAddDrugTypeTimeSpan), () =>
                         {
                             if (_keyPressed)
                             {

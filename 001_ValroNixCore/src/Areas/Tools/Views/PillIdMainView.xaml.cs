@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using ValroNix.Core.Areas.Common.ViewModels;
+using ValroNix.Core.Config;
 using ValroNix.Core.Data.Interfaces;
 using ValroNix.Core.Tracking.Events;
 using ValroNix.Core.Tracking.Events.Tools;
@@ -77,7 +78,7 @@ namespace ValroNix.Core.Areas.Tools.Views
                         // Debounce: each tick that finds _keyPressed set clears it and keeps the
                         // timer alive, so the search runs 600 ms after the tick where no new key
                         // arrived.
-                        Device.StartTimer(new TimeSpan(0, 0, 0, 0, 600), () =>
+                        Device.StartTimer(TimeSpan.FromMilliseconds(AppSettings.ImprintTextTimeSpan), () =>
                         {
                             // A key came in since the last tick; wait another 600 ms.
                             if (_keyPressed)
@@ -127,7 +128,7 @@ namespace ValroNix.Core.Areas.Tools.Views
 
                         _timerRunning2 = true;
 
-                        Device.StartTimer(new TimeSpan(0, 0, 0, 0, 600), () =>
+                        Device.StartTimer(TimeSpan.FromMilliseconds(AppSettings.ImprintTextTimeSpan), () =>
                         {
                             if (_keyPressed2)
                             {

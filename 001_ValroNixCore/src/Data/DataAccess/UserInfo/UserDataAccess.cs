@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ValroNix.Core.Config;
 using ValroNix.Core.Data.DataAccess.Common;
 using ValroNix.Core.Data.Models.Common.Interfaces;
 using ValroNix.Core.Data.Models.RentarelNet.Db;
@@ -255,7 +256,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
                 // Only the 10 newest rows are returned, newest first, matching the cap
                 // AddRecentItemAsync works with.
-                List<DbRecentItem> recentItems = await Connection.Table<DbRecentItem>().OrderByDescending(x => x.Created).Take(10).ToListAsync();
+                List<DbRecentItem> recentItems = await Connection.Table<DbRecentItem>().OrderByDescending(x => x.Created).Take(AppSettings.RecentItemsLimit).ToListAsync();
                 return recentItems.Select(x => new RecentItem
                 {
                     Id = x.Id,
@@ -306,7 +307,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
                 // The oldest entry is removed from the in-memory list only; no delete is issued,
                 // so the table can grow past 10 while reads still show the newest 10.
-                if (recentItems.Count >= 10)
+                if (recentItems.Count >= AppSettings.RecentItemsLimit)
                 {
                     recentItems.Remove(recentItems.OrderBy(x => x.Created).First());
                 }
@@ -344,7 +345,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
 
             // At most 50 saved rows are read. Ids with no drug summary in the reference data are
             // left out, and the result is sorted by GenericName, not by save order.
-            var savedDrugSummaries = await ExecuteAsync(async () => await Connection.Table<DbSavedDrugSummary>().Take(50).ToListAsync());
+            var savedDrugSummaries = await ExecuteAsync(async () => await Connection.Table<DbSavedDrugSummary>().Take(AppSettings.SavedDrugsLimit).ToListAsync());
 
             var response = new List<IDrugSummaryInfo>();
             foreach (var summary in savedDrugSummaries)
@@ -720,7 +721,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
                 }
 
                 // At most 25 groups are returned, ordered by SortOrder, then by Name.
-                var compareGroups = await Connection.Table<DbDrugCompareGroup>().OrderBy(row => row.SortOrder).ThenBy(row => row.Name).Take(25).ToListAsync();
+                var compareGroups = await Connection.Table<DbDrugCompareGroup>().OrderBy(row => row.SortOrder).ThenBy(row => row.Name).Take(AppSettings.CompareGroupsLimit).ToListAsync();
 
                 foreach (var c in compareGroups)
                 {
@@ -994,7 +995,7 @@ namespace ValroNix.Core.Data.DataAccess.UserInfo
                 }
 
                 // Returns at most 8 items for the group, ordered by SortOrder.
-                return await Connection.Table<DbDrugCompareItem>().Where(row => row.GroupId == groupId).OrderBy(row => row.SortOrder).Take(8).ToListAsync();
+                return await Connection.Table<DbDrugCompareItem>().Where(row => row.GroupId == groupId).OrderBy(row => row.SortOrder).Take(AppSettings.CompareItemsLimit).ToListAsync();
             }
             finally
             {
