@@ -50,7 +50,7 @@ namespace ValroNix.Droid.Services
             var clip = _clipboardManager.PrimaryClip;
             if (clip == null || clip.ItemCount == 0)
                 return null;
-            return (string)clip.GetItemAt(0).Text;
+            return clip.GetItemAt(0).Text;
         }
 
         public void ClearClipboard()

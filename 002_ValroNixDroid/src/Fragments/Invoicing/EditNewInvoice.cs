@@ -363,9 +363,8 @@ namespace ValroNix.Droid.Fragments.Invoicing
                         _invoiceTotalPrice.SetBackgroundColor(Colors.LightMidGray.ToNative());
                     }
 
-                    var calcDiscountEnabled = calcEnabled;
-                    _invoiceDiscount.Enabled = calcDiscountEnabled;
-                    if(!calcDiscountEnabled)
+                    _invoiceDiscount.Enabled = calcEnabled;
+                    if(!calcEnabled)
                     {
                         _invoiceDiscount.SetTextColor(Colors.DarkGray.ToNative());
                         _invoiceDiscount.SetBackgroundColor(Colors.LightMidGray.ToNative());

@@ -692,9 +692,8 @@ namespace ValroNix.MobileCore.ViewModels.Commissions
                 // subscription above.
                 ReplAndRiBodyLaborTotalPrice = riData + replData;
 
-                var summary = await ValroNixRepository.Current.GetEstimateSummaryInformationAsync(EstimateId,
+                var estimate = await ValroNixRepository.Current.GetEstimateSummaryInformationAsync(EstimateId,
                     cancellationToken);
-                var estimate = summary;
                 if (estimate == null) return false;
 
                 var techs = await

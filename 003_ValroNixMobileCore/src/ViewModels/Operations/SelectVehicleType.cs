@@ -117,11 +117,10 @@ namespace ValroNix.MobileCore.ViewModels.Operations
                     {
                     IEnumerable<VehicleType> vehicleTypes = await ValroNixRepository.Current.LoadVehicleTypesAsync(cts.Token);
 
-                    var vehicleTypesResult = vehicleTypes;
                     using (VehicleTypes.SuppressChangeNotifications())
                     {
                         VehicleTypes.Clear();
-                        VehicleTypes.AddRange(vehicleTypesResult);
+                        VehicleTypes.AddRange(vehicleTypes);
 
                         // Each vehicle type forwards its own accept command to
                         // VehicleTypeSelectedCommand. A reload subscribes again to the new

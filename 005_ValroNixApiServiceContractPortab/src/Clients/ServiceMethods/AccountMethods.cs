@@ -30,8 +30,7 @@ namespace ValroNix.Api.ServiceContract.Portable.Clients.ServiceMethods
 		/// </summary>
 		public async Task<string> UpdateUserAccount(RegisterBindingModel request)
 		{
-			var userAccountRsponse = await Client.PostRequestAsync(MethodPrefix + "UpdateAccount", request);
-			return userAccountRsponse;
+			return await Client.PostRequestAsync(MethodPrefix + "UpdateAccount", request);
 		}
 
 		public async Task<string> ChangePassword(ChangePasswordBindingModel request)

@@ -188,12 +188,11 @@ namespace ValroNix.Core.Areas.Interactions.ViewModels
         {
             // At most 50 products are requested per search.
             var productResults = await App.RentarelNetDataAccess.GetGsddProductsAsync(searchText, 50);
-            var searchResponse = productResults;
 
             var data = new InteractionDrugSearchResults();
 
             // Only id and name are copied; other product fields are dropped.
-            foreach (var each in searchResponse.Products)
+            foreach (var each in productResults.Products)
             {
                 data.Results.Add(new InteractionDrugSearchInfo
                 {

@@ -197,8 +197,7 @@ namespace ValroNix.Core.Data.DataAccess.RentarelNet
             // Version 0 asks the service for everything. Otherwise it asks only for changes since
             // the locally stored version.
             var dbVersion = forceUpdate ? 0 : (await GetDatabaseVersionAsync()).VersionId;
-            var response = await AdminMethods.GetLegalTextAsync(dbVersion);
-            var dbLegalChanges = response;
+            var dbLegalChanges = await AdminMethods.GetLegalTextAsync(dbVersion);
             // A non-zero error code aborts the sync before any local row changes.
             if (dbLegalChanges.Error.Code != 0)
                 throw new WebServiceException($"Error synchronizing database. Code: {dbLegalChanges.Error.Code}, Message: {dbLegalChanges.Error.Message}", dbLegalChanges.Error, dbLegalChanges.HttpStatusCode);
@@ -278,8 +277,7 @@ namespace ValroNix.Core.Data.DataAccess.RentarelNet
             bool isSynchronized = false;
 
 
-            var response = await MobileMethods.GetDatabaseAsync(dbVersion, ct, false);
-            var dbChanges = response;
+            var dbChanges = await MobileMethods.GetDatabaseAsync(dbVersion, ct, false);
             if (dbChanges.Error.Code != 0)
                 throw new WebServiceException($"Error synchronizing database. Code: {dbChanges.Error.Code}, Message: {dbChanges.Error.Message}", dbChanges.Error, dbChanges.HttpStatusCode);
 
@@ -720,7 +718,7 @@ namespace ValroNix.Core.Data.DataAccess.RentarelNet
             var dop = 4;
             if (Environment.ProcessorCount < 4)
             {
-                dop = (int)Math.Ceiling(Environment.ProcessorCount / (decimal)2.0);
+                dop = (int)Math.Ceiling(Environment.ProcessorCount / 2m);
             }
 
             //partition the section ids to ensure we have threading available...
