@@ -65,8 +65,8 @@ namespace ValroNix.Core.Areas.Drugs.ViewModels
                     {
                         var html = labelFull.LabelInfo.LabelHtml;
 
-                        // Patch for LT-2709
-                        // This class was creating alignment issues when using a color theme
+                        // Removes the DocumentTitle class from the label, because it broke the
+                        // alignment when a colour theme is used.
                         html = html.Replace("class=\"DocumentTitle\"", @"");
 
                         var doc = new HtmlDocument();
@@ -81,7 +81,7 @@ namespace ValroNix.Core.Areas.Drugs.ViewModels
                             // remove any hard-coded widths (seems to have problems with some of the HTML)
                             element.Attributes.Remove("Width");
 
-                            // Hack to tell calling code to adjust font size for android - LT-2709
+                            // Tags the body so the calling code can adjust the font size on Android.
                             if (element.Name.Equals("body"))
                             {
                                 // Puts the body inside a section with id fpiSection, which the
