@@ -176,8 +176,8 @@ namespace ValroNix.Droid.Fragments.Estimate
                     _webView.Visibility = ViewStates.Visible;
                 }).DisposeWith(ControlBindings.Value);
 
-            this.WhenAnyValue(x => x.ViewModel.NoEstimateReportFound).Where(nerp => nerp)
-                .ObserveOn(RxApp.MainThreadScheduler).Subscribe(async nerp =>
+            this.WhenAnyValue(x => x.ViewModel.NoEstimateReportFound).Where(notFound => notFound)
+                .ObserveOn(RxApp.MainThreadScheduler).Subscribe(async notFound =>
                 {
                     await ModalAlertDialog.ShowModalAlertViewAsync(Activity, "No Report Found", 
                                                                     "No report found for this estimate",

@@ -174,9 +174,9 @@ namespace ValroNix.Droid.Fragments.Quotes
 
             // Only a true value raises the alert. A switch back to false does nothing.
             this.WhenAnyValue(x => x.ViewModel.NoQuoteReportFound)
-                .Where(nerp => nerp)
+                .Where(notFound => notFound)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(async nerp =>
+                .Subscribe(async notFound =>
                 {
                     await ModalAlertDialog.ShowModalAlertViewAsync(Activity, "No Report Found", "No report found for this estimate", Strings.Common_Ok, null, null, Colors.Orange.ToNative());
                 })
