@@ -45,22 +45,41 @@ namespace ValroNix.Droid.Fragments.Estimate
         {
             var estimateContact = new ValroNix.MobileCore.ViewModels.Estimates.EstimateContact(estimateID);
             this.ViewModel = new ValroNix.MobileCore.ViewModels.Estimates.EditEstimateContact(estimateContact, isOnlyContact);
+            var args = new Bundle();
+            args.PutInt("estimateId", estimateID);
+            args.PutBoolean("isOnlyContact", isOnlyContact);
+            this.Arguments = args;
             
             this.ViewModel.LoadCommand.ExecuteIfCan();
         }
 
+        /// <summary>
+        /// The contact being edited lives only in memory, so the instance is retained when the
+        /// activity is re-created.
+        /// </summary>
         public EditEstimateContact(ValroNix.MobileCore.ViewModels.Estimates.EstimateContact estimate, bool isOnlyContact = false)
         {
             this.ViewModel = new ValroNix.MobileCore.ViewModels.Estimates.EditEstimateContact(estimate, isOnlyContact);
+            this.RetainInstance = true;
 
             this.ViewModel.LoadCommand.ExecuteIfCan();
         }
 
         /// <summary>
-        /// Parameterless constructor for the platform to re-create the fragment; it sets no view
-        /// model, so OnResume will dereference a null ViewModel on this path.
+        /// Parameterless constructor for the platform to re-create the fragment; OnCreate rebuilds
+        /// the view model of a new contact from the arguments.
         /// </summary>
         public EditEstimateContact() { }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (this.ViewModel == null && this.Arguments != null && this.Arguments.ContainsKey("estimateId"))
+            {
+                var estimateContact = new ValroNix.MobileCore.ViewModels.Estimates.EstimateContact(this.Arguments.GetInt("estimateId"));
+                this.ViewModel = new ValroNix.MobileCore.ViewModels.Estimates.EditEstimateContact(estimateContact, this.Arguments.GetBoolean("isOnlyContact"));
+            }
+        }
 
         public override void OnResume()
         {
