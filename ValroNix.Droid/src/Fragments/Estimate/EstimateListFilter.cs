@@ -49,11 +49,12 @@ namespace ValroNix.Droid.Fragments.Estimate
         }
 
         /// <summary>
-        /// The parameterless constructor leaves ViewModel unset. OnCreate calls LoadCommand on
-        /// ViewModel, so a ViewModel must be assigned before the fragment is created.
+        /// The parameterless constructor, used when the fragment is re-created, takes the shared
+        /// Instance that the estimate list filters with.
         /// </summary>
         public EstimateListFilter()
         {
+            ViewModel = MobileCore.ViewModels.Estimates.EstimateListFilter.Instance;
         }
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
