@@ -50,6 +50,9 @@ namespace ValroNix.Droid.Fragments.Invoicing
         { 
             _useCancelButton = true;
             ViewModel = new MobileCore.ViewModels.Invoicing.EditNewInvoice(invoice, invoiceModel, shouldSave, hasSite);
+            // The invoice being edited lives only in memory, so the instance is retained when the
+            // activity is re-created.
+            RetainInstance = true;
         }
 
         /// <summary>
@@ -59,10 +62,17 @@ namespace ValroNix.Droid.Fragments.Invoicing
         {
             _useCancelButton = false;
             ViewModel = new MobileCore.ViewModels.Invoicing.EditNewInvoice(invoiceOrQuoteId, isQuote, invoiceEstimateIds);
+            var args = new Bundle();
+            args.PutInt("invoiceOrQuoteId", invoiceOrQuoteId);
+            args.PutBoolean("isQuote", isQuote);
+            if (invoiceEstimateIds != null)
+                args.PutIntArray("invoiceEstimateIds", invoiceEstimateIds.ToArray());
+            Arguments = args;
         }
 
         /// <summary>
-        /// Parameterless constructor for fragment re-creation; ViewModel is not set here.
+        /// Parameterless constructor for fragment re-creation; OnCreate rebuilds the view model
+        /// from the arguments.
         /// </summary>
         public EditNewInvoice()
         {
@@ -110,6 +120,8 @@ namespace ValroNix.Droid.Fragments.Invoicing
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (ViewModel == null && Arguments != null && Arguments.ContainsKey("invoiceOrQuoteId"))
+                ViewModel = new MobileCore.ViewModels.Invoicing.EditNewInvoice(Arguments.GetInt("invoiceOrQuoteId"), Arguments.GetBoolean("isQuote"), Arguments.GetIntArray("invoiceEstimateIds"));
 
             // Loading starts in OnCreate, before the bindings in BindControls exist, so the load
             // result handler must be bound in time to see its outcome.
