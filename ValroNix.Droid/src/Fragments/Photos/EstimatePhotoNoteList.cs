@@ -38,11 +38,13 @@ namespace ValroNix.Droid.Fragments.Photos
 
         /// <summary>
         /// Sets ViewModel directly, so this overload must be used whenever the screen is opened
-        /// with data; existingNewNotes goes through to PhotoNotes unchanged.
+        /// with data; existingNewNotes goes through to PhotoNotes unchanged. That list belongs to
+        /// the photo screen, so the instance is retained when the activity is re-created.
         /// </summary>
         public EstimatePhotoNoteList(int estimateId, int? photoId, IList<Note> existingNewNotes) : base()
         {
             ViewModel = new PhotoNotes (estimateId, photoId, existingNewNotes);
+            RetainInstance = true;
         }
 
         /// <summary>

@@ -38,6 +38,9 @@ namespace ValroNix.Droid.Fragments.Techs
 		public TechEstimateSelect(ValroNix.MobileCore.ViewModels.Account techAccount) : this()
 		{
 			ViewModel = new ValroNix.MobileCore.ViewModels.Techs.TechEstimateSelect(techAccount);
+			// The tech account lives only in memory, so the instance is retained when the activity
+			// is re-created.
+			RetainInstance = true;
 		}
 
 		public TechEstimateSelect()

@@ -29,12 +29,13 @@ namespace ValroNix.Droid.Fragments.Techs
         LinearLayout _paymentTypeSection;
 
         /// <summary>
-        /// The view model is built only by this constructor. When the parameterless constructor is
-        /// used, ViewModel is never assigned here.
+        /// The view model is built only by this constructor. Its tech and estimates live only in
+        /// memory, so the instance is retained when the activity is re-created.
         /// </summary>
         public TechVerification(Account techAccount, IEnumerable<EstimateListSummary> estimates)
         {
             ViewModel = new ValroNix.MobileCore.ViewModels.Techs.TechVerification(techAccount, estimates);
+            RetainInstance = true;
         }
 
         /// <summary>
