@@ -28,7 +28,7 @@ namespace ValroNix.MobileCore
 
             await BlobCache.LocalMachine.Invalidate("QuoteContacts");
 
-            await BlobCache.LocalMachine.Invalidate("ProjectContacts");
+            await InvalidateAsync("ProjectContacts");
 
             using (var apiClient = await BuildApiClientAsync().ConfigureAwait(false))
             {

@@ -73,8 +73,9 @@ namespace ValroNix.MobileCore
 						// Cached contact lists may still hold the deleted contact, so they are
 						// dropped as well.
 						await Akavache.BlobCache.LocalMachine.Invalidate("AllGlobalContacts");
+						await Akavache.BlobCache.LocalMachine.Invalidate("AllCompanyContacts");
 						await Akavache.BlobCache.LocalMachine.Invalidate("QuoteContacts");
-						await Akavache.BlobCache.LocalMachine.Invalidate("ProjectContacts");
+						await InvalidateAsync("ProjectContacts");
 					}
 
 					return deleteReponse.Success ? contactId : -1;

@@ -78,14 +78,13 @@ namespace ValroNix.MobileCore
       var foundContacts = new List<Contact>();
       try
       {
-        foundContacts = await BlobCache.LocalMachine.GetObject<List<Contact>>("ProjectContacts");
+        foundContacts = await BlobCache.LocalMachine.GetObject<List<Contact>>("ProjectContacts_{0}".FormatWith(projectId));
       }
       catch (KeyNotFoundException)
       {
       }
 
-      // Every project shares the single "ProjectContacts" key, so a cached list from one projectId
-      // is returned for any other until reload is set.
+      // Each project's list is cached under its own "ProjectContacts_{projectId}" key.
       if (!foundContacts.Any() || reload)
       {
         using (var apiClient = await BuildApiClientAsync().ConfigureAwait(false))
@@ -111,9 +110,7 @@ namespace ValroNix.MobileCore
             LastName = c.LastName,
             ContactTypeId = c.ContactTypeId
           }).ToList(), cancellationToken).ConfigureAwait(false);
-          // Cached under the shared key regardless of projectId, overwriting whatever list another
-          // project stored.
-          await BlobCache.LocalMachine.InsertObject("ProjectContacts", foundContacts, Constants.Caching.CacheTimeSpanLong);
+          await BlobCache.LocalMachine.InsertObject("ProjectContacts_{0}".FormatWith(projectId), foundContacts, Constants.Caching.CacheTimeSpanLong);
         }
       }
       results = foundContacts;
