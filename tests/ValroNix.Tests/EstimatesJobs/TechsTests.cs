@@ -99,6 +99,13 @@ namespace ValroNix.Tests.EstimatesJobs
                 phone.Run("menu Search", "type searchBox camry", "enter searchBox", "wait", "hold list 2", "answer Assign techs", "wait");
                 screen = phone.Run("tap \"Techs_SelectableTechAccountListCell_cbItem 2\"", "menu Next", "wait");
                 Assert.Contains("1. Sam Ortega | 100% Assigned | 40.00% Commission | $96.00", screen);
+
+                // A new estimate, at $0.00: an amount typed for Sam is no share of it, so his percent stays.
+                phone.Run("back", "back", "wait", "tap searchBoxClear", "wait", "menu Add estimate", "tap projectEstimateVehicle", "pick vehicle_type_spinner 2", "menu Save", "wait", "back", "wait");
+                phone.Run("hold list 2", "answer Assign techs", "wait", "tap \"Techs_SelectableTechAccountListCell_cbItem 2\"", "menu Next", "wait");
+                screen = phone.Run("tap SplitEvenly", "pick ListView 1", "wait", "tap WorkCompletedAmount", "type WorkCompletedAmount 62", "tap WorkCompletedPercent");
+                Assert.Contains("#WorkCompletedPercent EditText \"100.00\"", screen);
+                Assert.Contains("1. Sam Ortega | 100% Assigned | 40.00% Commission | $0.00", phone.Run("menu Save", "wait"));
             }
         }
 

@@ -188,9 +188,10 @@ namespace ValroNix.MobileCore.ViewModels.Commissions
             this.WhenAnyValue(vm => vm.WorkPrice)
                 .Subscribe(price =>
                 {
-                    // An EstimateTotalPrice of zero gives a division by zero: NaN when the price
-                    // is also zero, infinity otherwise.
-                    CommissionTech.WorkCompletedPercent = price / EstimateTotalPrice;
+                    // With an EstimateTotalPrice of zero no price is a share of it, so the
+                    // tech's percent is kept.
+                    if (EstimateTotalPrice != 0)
+                        CommissionTech.WorkCompletedPercent = price / EstimateTotalPrice;
                 });
 
             this.WhenAnyValue(vm => vm.WorkPercentFloat)
